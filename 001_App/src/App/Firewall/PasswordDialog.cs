@@ -1,0 +1,143 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Markup;
+using FirstFloor.ModernUI.Windows.Controls;
+
+namespace App.Firewall
+{
+    internal sealed class PasswordDialog : ModernDialog, IComponentConnector
+    {
+        private string enteredPassword;
+        internal dje_q7UJS9L7FGXDRCY2ZKSJ2RAKLCGEJWM9YAX4RX5L4T3KW3CFFA4CY5PE5WC5V5RHFUJ7Z5BL3XL9A3_ejd passwordBox;
+        private bool contentLoaded;
+
+        public PasswordDialog()
+        {
+            base.Buttons = new Button[]
+            {
+                base.OkButton,
+                base.CancelButton
+            };
+            // The command is cleared so the base OK button no longer closes the dialog on its own.
+            // The dialog then closes only when a ChangePasswordResult reply reports Ok.
+            base.OkButton.Command = null;
+            base.OkButton.IsEnabled = false;
+            base.OkButton.Click += this.OnOkClick;
+            base.CancelButton.Click += this.OnCancelClick;
+            InitializeComponent();
+            // The handler is registered here and removed in OnClosing. If that pairing breaks, the
+            // manager keeps a reference to a closed dialog.
+            MainApplication.Manager.jrl(new MessageHandler(this.OnMessageReceived));
+            // This binding drives IsEnabled for OK from a property of the password box, so
+            // whatever was set on line 31 only lasts until the binding takes over.
+            Binding binding = new Binding(Resources2.ehy(884089531));
+            binding.Source = this.passwordBox;
+            base.OkButton.SetBinding(UIElement.IsEnabledProperty, binding);
+        }
+
+        private void OnOkClick(object sender, RoutedEventArgs e)
+        {
+            ServerManager manager = MainApplication.Manager;
+            MessageKind msg = MessageKind.ChangePassword;
+            PasswordPayload value = default(PasswordPayload);
+            value.fvh = MainApplication.Manager.UserPassword;
+            value.fvg = this.passwordBox.Password;
+            manager.juu(msg, value);
+            // The password is kept in a field because the reply comes back later as a separate
+            // message. On success, OnMessageReceived hands this value to the manager.
+            this.enteredPassword = this.passwordBox.Password;
+            e.Handled = true;
+        }
+
+        private void OnCancelClick(object sender, RoutedEventArgs e)
+        {
+            MainApplication.Manager.jur();
+        }
+
+        private void OnMessageReceived(object s, MessageReceivedArgs e)
+        {
+            MessageEnvelope eventArgs = e.fda;
+            MessageKind kind = eventArgs.bwq.fgb;
+            // Every message the manager receives reaches this handler, and only
+            // ChangePasswordResult is handled. Any reply other than Ok leaves the dialog open so
+            // the operator can try again.
+            if (kind == MessageKind.ChangePasswordResult)
+            {
+                ResponseMessage response = MessageParser.jaa<ResponseMessage>(eventArgs.bwr);
+                if (response.cko == ResponseCode.Ok)
+                {
+                    // Close is queued through the dispatcher, since this handler may run off the
+                    // UI thread. The new password is recorded right away, so the manager holds it
+                    // before the dialog actually closes.
+                    Dispatcher2.hqa().BeginInvoke(new Action(this.CloseDialog), new object[0]);
+                    MainApplication.Manager.juo(this.enteredPassword);
+                }
+                else if (response.cko == ResponseCode.Denied)
+                {
+                    MainApplication.MainWindow.mue(Resources2.ehy(884096867), MessageBoxImage.Hand);
+                }
+                else if (response.cko == ResponseCode.Error)
+                {
+                    MainApplication.MainWindow.mue(Resources2.ehy(884096833) + ErrorFormatter.gmh(), MessageBoxImage.Hand);
+                }
+                else
+                {
+                    MainApplication.MainWindow.mue(Resources2.ehy(884096806), MessageBoxImage.Hand);
+                }
+            }
+        }
+
+        private void OnClosing(object sender, CancelEventArgs e)
+        {
+            MainApplication.Manager.jrm(new MessageHandler(this.OnMessageReceived));
+        }
+
+        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent()
+        {
+            if (this.contentLoaded)
+            {
+                return;
+            }
+            this.contentLoaded = true;
+            Uri resourceLocator = new Uri(Resources2.ehy(884096779), UriKind.Relative);
+            System.Windows.Application.LoadComponent(this, resourceLocator);
+        }
+
+        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+        internal Delegate CreateEventHandler(Type delegateType, string handler)
+        {
+            return Delegate.CreateDelegate(delegateType, this, handler);
+        }
+
+        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
+        void IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+                // Connection IDs follow the order of the elements in the compiled XAML.
+                case 1:
+                {
+                    ((PasswordDialog)target).Closing += new CancelEventHandler(this.OnClosing);
+                    return;
+                }
+                case 2:
+                {
+                    this.passwordBox = (dje_q7UJS9L7FGXDRCY2ZKSJ2RAKLCGEJWM9YAX4RX5L4T3KW3CFFA4CY5PE5WC5V5RHFUJ7Z5BL3XL9A3_ejd)target;
+                    return;
+                }
+            }
+            this.contentLoaded = true;
+        }
+
+        private void CloseDialog()
+        {
+            this.Close();
+        }
+    }
+}

@@ -1,0 +1,651 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Resources;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security.AccessControl;
+using System.Security.Principal;
+using System.Windows;
+using System.Windows.Controls;
+using FirstFloor.ModernUI.Presentation;
+using Microsoft.Maps.MapControl.WPF;
+using QRCoder;
+
+namespace App.Firewall
+{
+    internal sealed partial class ServerManager : System.ComponentModel.INotifyPropertyChanged, IRemoteSessionHost, IServerSession
+    {
+        private sealed partial class DataUpdater
+        {
+            internal bool MatchesConfigId(DeviceEntry entry)
+            {
+                return entry.fwe == this.Config.ikn;
+            }
+        }
+
+        /// <summary>
+        /// Applies a device update to the first device in the tree whose GUID matches the filter.
+        /// The lookup always starts at the first entry of DirectoryViewModel.
+        /// </summary>
+        private sealed class DeviceGuidSelector
+        {
+            public ku DeviceFilter;
+
+            public ServerManager Owner;
+
+            public Predicate<DeviceViewModel> cachedMatcher;
+
+            internal void SelectDevice()
+            {
+                // Indexing an empty DirectoryViewModel would throw, so an update that arrives
+                // before the tree is loaded is dropped.
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                {
+                    return;
+                }
+
+                DirectoryItem root = this.Owner.DirectoryViewModel[0];
+
+                // The matcher is created on first use and kept in this instance, so repeated calls
+                // reuse one delegate.
+                Predicate<DeviceViewModel> matcher = this.cachedMatcher;
+                if (matcher == null)
+                {
+                    matcher = new Predicate<DeviceViewModel>(this.MatchesDeviceGuid);
+                    this.cachedMatcher = matcher;
+                }
+
+                DeviceViewModel device = root.gcn<DeviceViewModel>(matcher);
+                // Nothing happens when no device matches; no state is reported back.
+                if (device != null)
+                {
+                    device.ApplyDeviceUpdate(this.DeviceFilter);
+                }
+            }
+
+            internal bool MatchesDeviceGuid(DeviceViewModel device)
+            {
+                return xf.fss(device.DeviceInfo.GUID, this.DeviceFilter.dfr);
+            }
+        }
+
+        private sealed class NodeLinker
+        {
+            public ou Links;
+
+            public ServerManager Owner;
+
+            /// <summary>
+            /// Moves a device from one folder to another and leaves it expanded and selected.
+            /// </summary>
+            internal void LinkNodes()
+            {
+                FolderItem source = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Links.dxi);
+                FolderItem target = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Links.dxj);
+                DeviceViewModel device = this.Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(this.Links.dxh);
+                // When any of the three nodes is missing, the tree is left unchanged and state 0
+                // is sent to the session instead.
+                if (source == null || (target == null || device == null))
+                {
+                    MainApplication.Manager.SendSessionState(0);
+                    return;
+                }
+
+                // The device is deselected before it leaves the source folder and selected again
+                // only after it is in the target, so it is never selected while detached.
+                device.IsSelected = false;
+                source.nae(device);
+                target.nad(device);
+                device.IsExpanded = true;
+                device.IsSelected = true;
+            }
+        }
+
+        private sealed class UpdateHandler
+        {
+            public ConnectionUpdateArgs Settings;
+
+            public ServerManager Owner2;
+
+            /// <summary>
+            /// Adds a new folder under the parent named in the settings.
+            /// </summary>
+            internal void CreateFolderNode()
+            {
+                FolderItem parent = this.Owner2.DirectoryViewModel[0].gcn<FolderItem>(this.Settings.hap);
+                // A missing parent is reported with state 0 and no node is created.
+                if (parent == null)
+                {
+                    this.Owner2.SendSessionState(0);
+                    return;
+                }
+
+                FolderItem node;
+
+                DeviceEntry entry;
+
+                entry = default (DeviceEntry);
+                entry.fwe = this.Settings.hao;
+                entry.fwf = this.Settings.haq;
+                // The parent reference stored in the entry is the same value that was used to find
+                // the parent.
+                entry.fwg = this.Settings.hap;
+
+                // The new folder takes the permission mask of its parent.
+                entry.fwh = parent.PermissionMask;
+
+                node = new FolderItem(entry, parent.myf);
+                parent.nad(node);
+
+                node.IsExpanded = true;
+                node.IsSelected = true;
+            }
+        }
+
+        private sealed class CommentUpdater
+        {
+            public string Text;
+
+            internal void ShowTextDialog()
+            {
+                dje_qDQ64NULP7FHTHEPVGZRSK4KVHPUHB4R65FTZXMNE67MYWB5TJ5VDPPXZUGEFWGVQFSSMRU8Q6FD4S_ejd dialog = new dje_qDQ64NULP7FHTHEPVGZRSK4KVHPUHB4R65FTZXMNE67MYWB5TJ5VDPPXZUGEFWGVQFSSMRU8Q6FD4S_ejd();
+                dialog.kyj.Text = this.Text;
+                // ShowDialog blocks until the user closes the dialog.
+                dialog.ShowDialog();
+            }
+        }
+
+        private sealed class DialogResultHandler
+        {
+            public jk Args;
+
+            public ServerManager Owner;
+
+            /// <summary>
+            /// Shows a confirmation prompt and sends the user's answer back as message kind 252.
+            /// </summary>
+            internal void ShowDialogAndNotify()
+            {
+                ConfirmDialog dialog = ConfirmDialog.khm(this.Args.das, this.Args.dat, this.Args.dau, this.Args.dav);
+                // ShowDialog is modal, so the reply below is built only after the user has
+                // answered.
+                dialog.ShowDialog();
+                // This value is read and discarded; only khd goes into the reply.
+                _ = dialog.FinalResult;
+
+                // The reply carries the original request arguments together with the answer.
+                kv response = new kv()
+                {
+                    dgd = this.Args,
+                    dge = dialog.khd
+                };
+
+                this.Owner.SendMessage((MessageKind)252, response);
+            }
+        }
+
+        private sealed class RoutingRuleUpdater
+        {
+            public bw Args;
+
+            public ServerManager Owner;
+
+            public Func<wr, bool> cachedMatcher;
+
+            internal void UpdateRoutingRule()
+            {
+                if (Enumerable.Count<DirectoryItem>(this.Owner.DirectoryViewModel) == 0)
+                {
+                    return;
+                }
+
+                DeviceViewModel device = this.Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(this.Args.blg);
+                if (device == null)
+                {
+                    return;
+                }
+
+                Func<wr, bool> matcher = this.cachedMatcher;
+                if (matcher == null)
+                {
+                    matcher = new Func<wr, bool>(this.MatchesRoutingRuleId);
+                    this.cachedMatcher = matcher;
+                }
+
+                // Only the first rule with a matching ID is updated; any duplicates keep their old
+                // values.
+                wr rule = Enumerable.FirstOrDefault<wr>(device.RoutingRules, matcher);
+                if (rule == null)
+                {
+                    return;
+                }
+
+                // Null or empty strings leave the current value in place, so these fields can be
+                // changed but never cleared through this message.
+                if (!string.IsNullOrEmpty(this.Args.blh))
+                {
+                    rule.SubnetIP = this.Args.blh;
+                }
+
+                if (!string.IsNullOrEmpty(this.Args.bli))
+                {
+                    rule.SubnetMask = this.Args.bli;
+                }
+
+                if (!string.IsNullOrEmpty(this.Args.blj))
+                {
+                    rule.GatewayIP = this.Args.blj;
+                }
+            }
+
+            internal bool MatchesRoutingRuleId(wr rule)
+            {
+                return rule.ID == this.Args.blf;
+            }
+        }
+
+        private sealed class RuleRemover
+        {
+            public ck Args;
+
+            public ServerManager Owner;
+
+            public Func<FirewallRule, bool> cachedMatcher;
+
+            internal void RemoveRule()
+            {
+                // An empty tree means there is nothing to remove; indexing it would throw.
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                {
+                    return;
+                }
+
+                FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Args.bmf.gtq);
+                if (folder == null)
+                {
+                    return;
+                }
+
+                Func<FirewallRule, bool> matcher = this.cachedMatcher;
+                if (matcher == null)
+                {
+                    matcher = new Func<FirewallRule, bool>(this.MatchesRuleId);
+                    this.cachedMatcher = matcher;
+                }
+
+                // Only the first rule with a matching ID is removed; duplicates stay in the
+                // folder.
+                FirewallRule rule = Enumerable.FirstOrDefault<FirewallRule>(folder.Rules, matcher);
+                if (rule != null)
+                {
+                    folder.Rules.Remove(rule);
+                }
+            }
+
+            internal bool MatchesRuleId(FirewallRule rule)
+            {
+                return rule.ID == this.Args.bmf.gtp;
+            }
+        }
+
+        private sealed class RuleUpdater
+        {
+            public ua Args;
+
+            public ServerManager Owner;
+
+            public Func<FirewallRule, bool> cachedMatcher;
+
+            /// <summary>
+            /// Applies a partial update: each field changes only when its own flag is set, and the
+            /// other fields keep their values.
+            /// </summary>
+            internal void UpdateRule()
+            {
+                if (Enumerable.Count<DirectoryItem>(this.Owner.DirectoryViewModel) == 0)
+                {
+                    return;
+                }
+
+                FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Args.fdc.ila);
+                if (folder == null)
+                {
+                    return;
+                }
+
+                Func<FirewallRule, bool> matcher = this.cachedMatcher;
+                if (matcher == null)
+                {
+                    matcher = new Func<FirewallRule, bool>(this.MatchesRuleIdForUpdate);
+                    this.cachedMatcher = matcher;
+                }
+
+                FirewallRule rule = Enumerable.FirstOrDefault<FirewallRule>(folder.Rules, matcher);
+                if (rule == null)
+                {
+                    return;
+                }
+
+                if (this.Args.fdc.ilb)
+                {
+                    rule.MACAddress = this.Args.fdc.ilc;
+                }
+
+                if (this.Args.fdc.ilf)
+                {
+                    rule.IPAddress1 = this.Args.fdc.ilg;
+                }
+
+                if (this.Args.fdc.ilh)
+                {
+                    rule.IPAddress2 = this.Args.fdc.ili;
+                }
+
+                if (this.Args.fdc.ilj)
+                {
+                    // The subnet flag is true only when the kind equals 1; every other kind clears
+                    // it.
+                    rule.IsIPAddress2Subnet = this.Args.fdc.ilk == (IpAddressKind)1;
+                }
+
+                if (this.Args.fdc.iln)
+                {
+                    rule.IPPort1 = this.Args.fdc.ilo;
+                }
+
+                if (this.Args.fdc.ilp)
+                {
+                    rule.IPPort2 = this.Args.fdc.ilq;
+                }
+
+                if (this.Args.fdc.ild)
+                {
+                    // An enum cast accepts any number, so a value with no named member is stored
+                    // as it is.
+                    rule.EthernetType = (EthernetFrameType.EthernetType)this.Args.fdc.ile;
+                }
+
+                if (this.Args.fdc.ill)
+                {
+                    rule.ProtocolType = (EthernetFrameType.IPProtocolType)this.Args.fdc.ilm;
+                }
+            }
+
+            internal bool MatchesRuleIdForUpdate(FirewallRule rule)
+            {
+                return rule.ID == this.Args.fdc.ikz;
+            }
+        }
+
+        private sealed class StateUpdater
+        {
+            public bool IsEnabled;
+
+            public ServerManager Owner2;
+
+            internal void ApplyConnectionState()
+            {
+                // Turning the state off also clears ConnectionIssue. Turning it on leaves
+                // ConnectionIssue as it was.
+                if (!this.IsEnabled)
+                {
+                    this.Owner2.ConnectionIssue = false;
+                }
+
+                // The reconnect timer always runs exactly when the state is enabled.
+                this.Owner2.reconnectTimer.Enabled = this.IsEnabled;
+            }
+        }
+
+        private sealed class RoutingRuleRemover
+        {
+            public oi Args;
+
+            public ServerManager Owner;
+
+            public Func<wr, bool> cachedMatcher;
+
+            internal void RemoveRoutingRule()
+            {
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                {
+                    return;
+                }
+
+                DeviceViewModel device = this.Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(this.Args.dwp);
+                if (device == null)
+                {
+                    return;
+                }
+
+                Func<wr, bool> matcher = this.cachedMatcher;
+                if (matcher == null)
+                {
+                    matcher = new Func<wr, bool>(this.MatchesRoutingRemoveId);
+                    this.cachedMatcher = matcher;
+                }
+
+                // Only the first routing rule with a matching ID is removed.
+                wr rule = Enumerable.FirstOrDefault<wr>(device.RoutingRules, matcher);
+                if (rule != null)
+                {
+                    device.RoutingRules.Remove(rule);
+                }
+            }
+
+            internal bool MatchesRoutingRemoveId(wr rule)
+            {
+                return rule.ID == this.Args.dwo;
+            }
+        }
+
+        private sealed class RuleNameUpdater
+        {
+            public aky Args;
+
+            public ServerManager Owner;
+
+            internal void UpdateNodeName()
+            {
+                if (Enumerable.Count<DirectoryItem>(this.Owner.DirectoryViewModel) == 0)
+                {
+                    return;
+                }
+
+                FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Args.igh.bqk);
+                if (folder == null)
+                {
+                    return;
+                }
+
+                // The name is replaced only when the flag is set. An empty string is accepted
+                // here, unlike in the routing rule update.
+                if (this.Args.igh.bql)
+                {
+                    folder.Name = this.Args.igh.bqm;
+                }
+            }
+        }
+
+        private sealed class ConnectionSyncer
+        {
+            public ajy Args;
+
+            public ServerManager Owner;
+
+            internal void SyncConnection()
+            {
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                {
+                    return;
+                }
+
+                UserEditor user = this.Owner.DirectoryViewModel[0].gcn<UserEditor>(this.Args.icq);
+                // An unknown user is ignored silently. A failed move, by contrast, reports state
+                // 0.
+                if (user != null)
+                {
+                    user.SetGroups(this.Args.icr);
+                }
+            }
+        }
+
+        private sealed class TunnelRefresher
+        {
+            public GroupAssignment Args;
+
+            public ServerManager Owner;
+
+            internal void RefreshTunnel()
+            {
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                {
+                    return;
+                }
+
+                DeviceLeaf leaf = this.Owner.DirectoryViewModel[0].gcn<DeviceLeaf>(this.Args.dqz);
+                // A missing leaf is ignored silently and nothing is sent back.
+                if (leaf != null)
+                {
+                    leaf.mfx(this.Args);
+                }
+            }
+        }
+
+        private sealed class NodeMover
+        {
+            public akz Args;
+
+            public ServerManager Owner;
+
+            /// <summary>
+            /// Moves a user between folders, using the same deselect, move and reselect order as
+            /// LinkNodes.
+            /// </summary>
+            internal void MoveNode()
+            {
+                FolderItem source = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Args.igk);
+                FolderItem target = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Args.igl);
+                UserEditor user = this.Owner.DirectoryViewModel[0].gcn<UserEditor>(this.Args.igj);
+                // When any of the three nodes is missing, the tree is left unchanged and state 0
+                // is sent to the session.
+                if (source == null || (target == null || user == null))
+                {
+                    MainApplication.Manager.SendSessionState(0);
+                    return;
+                }
+
+                user.IsSelected = false;
+                source.nae(user);
+                target.nad(user);
+                user.IsExpanded = true;
+                user.IsSelected = true;
+            }
+        }
+
+        private sealed class RuleListRebuilder
+        {
+            public agn Args;
+
+            public ServerManager Owner;
+
+            /// <summary>
+            /// Replaces the whole rule list of a folder with the rules in the message, keeping
+            /// their order.
+            /// </summary>
+            internal void RebuildRules()
+            {
+                if (this.Owner.DirectoryViewModel.Count > 0)
+                {
+                    FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Args.hho.iep);
+                    // The old rules are cleared only after the folder is found, so an unknown
+                    // folder keeps its existing list.
+                    if (folder == null)
+                    {
+                        return;
+                    }
+
+                    // Clearing first means the result holds only the incoming rules. Two incoming
+                    // rules with the same ID both end up in the list.
+                    folder.Rules.Clear();
+
+                    foreach (fl rule in this.Args.hhq)
+                    {
+                        folder.Rules.Add(new FirewallRule(rule.bwx)
+                        {
+                            EthernetType = (EthernetFrameType.EthernetType)rule.bxf,
+
+                            IPAddress1 = rule.bxa,
+
+                            IPAddress2 = rule.bxb,
+
+                            IsIPAddress2Subnet = rule.bxc == (IpAddressKind)1,
+
+                            IPPort1 = rule.bxd,
+
+                            IPPort2 = rule.bxe,
+
+                            MACAddress = rule.bwz,
+
+                            ProtocolType = (EthernetFrameType.IPProtocolType)rule.bxg
+                        }
+                        );
+                    }
+                }
+            }
+        }
+
+        [Serializable]
+        private sealed partial class DelegateCache
+        {
+            /// <summary>
+            /// Static delegate slots shared by all ServerManager instances; each stays null until
+            /// something assigns it.
+            /// </summary>
+            public static Predicate<object> CanExecute1;
+
+            public static Predicate<DeviceEntry> EntryMatcher1;
+
+            public static DirectoryItem.aad<DirectoryItem> ItemHandler1;
+
+            public static DirectoryItem.aad<DirectoryItem> ItemHandler2;
+
+            public static Action Callback1;
+
+            public static Predicate<object> CanExecute2;
+
+            public static Action<object> Execute1;
+
+            public static Predicate<object> CanExecute3;
+
+            public static Action<object> Execute2;
+
+            public static Predicate<object> CanExecute4;
+
+            public static Predicate<object> CanExecute5;
+
+            public static Predicate<object> CanExecute6;
+
+            public static Action<object> Execute3;
+
+            public static Predicate<object> CanExecute7;
+
+            public static Predicate<object> CanExecute8;
+
+            public static Action Callback2;
+
+            public static Action Callback3;
+
+            public static Predicate<DeviceEntry> EntryMatcher2;
+
+            public static DirectoryItem.aad<DirectoryItem> ItemHandler3;
+
+            /// <summary>
+            /// Created once when the type is initialized.
+            /// </summary>
+            public static readonly ServerManager.DelegateCache Instance = new ServerManager.DelegateCache();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace App.Management
+{
+    // Describes the type of an account.
+    internal enum AccountScope : int
+    {
+        /// <summary>
+        /// The runtime.
+        /// </summary>
+        Runtime = 0,
+
+        /// <summary>
+        /// The user.
+        /// </summary>
+        User = 1,
+    }
+}

@@ -1,0 +1,1008 @@
+using FirstFloor.ModernUI.Presentation;
+using FirstFloor.ModernUI.Windows.Controls;
+using Microsoft.Maps.MapControl.WPF;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Device.Location;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Interactivity;
+using System.Windows.Media;
+
+namespace App.Views
+{
+    internal sealed partial class MainView : PageBase, INotifyPropertyChanged, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    {
+        private DirectoryItem.FilterCriteria filterCriteria;
+        private bool zoomOnNextUpdate = true;
+        private bool isDevicePermissionExpanderExpanded;
+        private bool isDeviceRemoteDesktopExpanderExpanded;
+        private bool isDeviceFirewallExpanderExpanded;
+        private bool isDeviceRoutingRulesExpanderExpanded;
+        private bool isFolderPermissionExpanderExpanded;
+        private bool isFolderFirewallExpanderExpanded;
+        internal TextBox SearchTextBox;
+        internal RadioButton NoLocationRadio;
+        internal RadioButton CurrentLocationRadio;
+        internal Grid OptionsGrid;
+        internal ToggleButton FilterTwoToggle;
+        internal ToggleButton FilterOneToggle;
+        internal SearchInput SearchField;
+        internal Grid ContentGrid;
+        internal TreeView DirectoryTree;
+        internal Grid GeoPanelGrid;
+        internal ComboBox ViewCombo;
+        internal Map GeoMap;
+        internal MapLayer PrimaryLayer;
+        internal MapLayer SecondaryLayer;
+        internal Grid PushpinInfoPanel;
+        internal TextBlock PushpinNameText;
+        internal TextBlock PushpinIspText;
+        private bool contentLoaded;
+
+        public MainView(DomainManager manager, GeolocationMapViewModel geoViewModel)
+        {
+            DataContext = manager;
+            InitializeComponent();
+            GeoPanelGrid.DataContext = geoViewModel;
+            GeoViewModel = geoViewModel;
+            GeoViewModel.PropertyChanged += OnGeoViewModelPropertyChanged;
+            RegisterKeyBindings();
+            LoadExpanderState();
+        }
+
+        public void SelectNoLocation()
+        {
+            NoLocationRadio.IsChecked = true;
+        }
+
+        public void SelectCurrentLocation()
+        {
+            if (CurrentLocationRadio.IsChecked != true)
+            {
+                CurrentLocationRadio.IsChecked = true;
+                UpdateMapCenter();
+            }
+        }
+
+        private void dje_zQYRNS3SZK934SPKDD7T2R_ejd(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Return)
+            {
+                if (string.IsNullOrWhiteSpace(SearchField.Text) && filterCriteria == DirectoryItem.FilterCriteria.None)
+                {
+                    ResetSearch();
+                    return;
+                }
+
+                ApplyFilter(SearchField.Text, filterCriteria);
+            }
+        }
+
+        private void ApplyFilter(string text, DirectoryItem.FilterCriteria criteria)
+        {
+            if (string.IsNullOrWhiteSpace(text) && criteria == DirectoryItem.FilterCriteria.None)
+            {
+                ResetSearch();
+                return;
+            }
+
+            if (ShellApplication.Manager.DirectoryViewModel.Count > 0)
+            {
+                if (DirectoryTree.SelectedItem is DirectoryItem item)
+                    item.IsSelected = false;
+                ShellApplication.Manager.DirectoryViewModel[0].SetContent(text, criteria);
+            }
+
+            if (ShellApplication.Manager.DirectoryViewModel.Count > 0)
+            {
+                ShellApplication.Manager.DirectoryViewModel[0].ExpandAll();
+            }
+        }
+
+        private void dje_zUNZD2K6DA93U75Z9Q7ATR_ejd(object sender, RoutedEventArgs e)
+        {
+            SearchField.Text = string.Empty;
+            ResetSearch();
+        }
+
+        public void ResetSearch()
+        {
+            if (ShellApplication.Manager.DirectoryViewModel.Count > 0)
+            {
+                if (DirectoryTree.SelectedItem is DirectoryItem item)
+                    item.IsSelected = false;
+                ShellApplication.Manager.DirectoryViewModel[0].Clear();
+                filterCriteria = DirectoryItem.FilterCriteria.None;
+                if (FilterTwoToggle.IsChecked.HasValue)
+                {
+                    if (FilterTwoToggle.IsChecked.Value)
+                    {
+                        FilterTwoToggle.IsChecked = false;
+                    }
+                }
+
+                if (FilterOneToggle.IsChecked.HasValue)
+                {
+                    if (FilterOneToggle.IsChecked.Value)
+                    {
+                        FilterOneToggle.IsChecked = false;
+                    }
+                }
+
+                SearchField.Text = string.Empty;
+            }
+        }
+
+        private void dje_z8FTEQ978L63RDQGXP84H3_ejd(object sender, RoutedEventArgs e)
+        {
+            if (string.IsNullOrWhiteSpace(SearchField.Text) && ShellApplication.Manager.DirectoryViewModel.Count > 0 && ShellApplication.Manager.DirectoryViewModel[0].HasContent())
+            {
+                ResetSearch();
+            }
+        }
+
+        private static DependencyObject FindAncestor<T>(DependencyObject element)
+        {
+            while (element != null && element.GetType() != typeof(T))
+            {
+                element = VisualTreeHelper.GetParent(element);
+            }
+
+            return element;
+        }
+
+        private void OnTreePreviewRightMouseDown(object sender, MouseEventArgs e)
+        {
+            if (FindAncestor<TreeViewItem>(e.OriginalSource as DependencyObject) is TreeViewItem treeViewItem)
+            {
+                treeViewItem.IsSelected = true;
+                e.Handled = true;
+            }
+        }
+
+        private void OnShowStateClick(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is DeviceViewModel device)
+            {
+                ShellApplication.shellWindow.statePanel.ShowDevices();
+                SelectionDataGrid grid = ShellApplication.shellWindow.statePanel.DevicesGrid;
+                grid.SelectedItem = device;
+                grid.ScrollIntoView(device);
+                ShellApplication.shellWindow.NavigateTo(ShellWindow.PageTarget.DeviceStatus);
+            }
+        }
+
+        private void OnShowOnMapClick(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is DeviceViewModel device)
+            {
+                ShellApplication.Manager.SelectedItem = device;
+                CurrentLocationRadio.IsChecked = true;
+            }
+        }
+
+        private void OnEditDeviceClick(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is DeviceViewModel device)
+            {
+                ShellApplication.Manager.OpenEditor(device.ID, DirectoryObjectType.Machine);
+            }
+        }
+
+        private void OnEditFolderClick(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is FirewallFolder folder)
+            {
+                ShellApplication.Manager.OpenEditor(folder.ID, DirectoryObjectType.Folder);
+            }
+        }
+
+        private void OnEditUserClick(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is DirectoryUser user)
+            {
+                ShellApplication.Manager.OpenEditor(user.ID, DirectoryObjectType.User);
+            }
+        }
+
+        private void OnEditGroupClick(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is DirectoryGroup group)
+            {
+                ShellApplication.Manager.OpenEditor(group.ID, DirectoryObjectType.Group);
+            }
+        }
+
+        private void OnEditPolicyClick(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is FirewallPolicyItem policy)
+            {
+                ShellApplication.Manager.OpenEditor(policy.ID, DirectoryObjectType.FirewallPolicy);
+            }
+        }
+
+        private void RegisterKeyBindings()
+        {
+            DirectoryTree.InputBindings.Add(new KeyBinding(new RelayCommand(DeleteSelected,
+                    parameter => true
+                ), new KeyGesture(Key.Delete))
+            );
+            DirectoryTree.InputBindings.Add(new KeyBinding(new RelayCommand(parameter =>
+                    {
+                        if (DirectoryTree.SelectedItem is DirectoryItem item)
+                            item.RefreshCommand?.Execute(item.ID);
+                    },
+                    parameter => true
+                ), new KeyGesture(Key.F5))
+            );
+            DirectoryTree.InputBindings.Add(new KeyBinding(new RelayCommand(RenameSelected,
+                    parameter => true
+                ), new KeyGesture(Key.F2))
+            );
+            DirectoryTree.InputBindings.Add(new KeyBinding(new RelayCommand(ConnectSelected,
+                    parameter => true
+                ), new KeyGesture(Key.Return))
+            );
+            DirectoryTree.InputBindings.Add(new KeyBinding(new RelayCommand(parameter =>
+            {
+                if (DirectoryTree.SelectedItem is FirewallPolicyItem policy)
+                    policy.CopyCommand.Execute(null);
+            },
+                parameter => true
+            ), new KeyGesture(Key.C, ModifierKeys.Control)));
+            DirectoryTree.InputBindings.Add(new KeyBinding(new RelayCommand(PasteIntoSelected,
+                parameter => true
+            ), new KeyGesture(Key.V, ModifierKeys.Control)));
+        }
+
+        private void OnTreeSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            var treeView = sender as TreeView;
+            var item = treeView.SelectedItem as DirectoryItem;
+            ShellApplication.Manager.SelectedItem = item;
+            if (item != null && item.Root() == item)
+            {
+                var container = treeView.ItemContainerGenerator.ContainerFromItem(item) as TreeViewItem;
+                FocusManager.SetFocusedElement(treeView, container);
+            }
+        }
+
+        public GeolocationMapViewModel GeoViewModel { get; private set; }
+
+        private void OnPushpinMouseLeave(object sender, MouseEventArgs e)
+        {
+            PushpinInfoPanel.Visibility = Visibility.Collapsed;
+        }
+
+        private void OnChangePushpinLocationClick(object sender, RoutedEventArgs e)
+        {
+            if (GeoViewModel.ChangePushpinGeolocationCommand.CanExecute(null))
+            {
+                GeoViewModel.ChangePushpinGeolocationCommand.Execute(null);
+            }
+        }
+
+        private void OnMapPanelRightClick(object sender, MouseButtonEventArgs e)
+        {
+            if (GeoViewModel.OnMapClick.CanExecute(null))
+            {
+                GeoViewModel.OnMapClick.Execute(null);
+            }
+        }
+
+        private void UpdateMapCenter()
+        {
+            if (GeoViewModel.SelectedItem == null)
+            {
+                var watcher = new GeoCoordinateWatcher();
+                watcher.Start();
+                watcher.PositionChanged += (sender, e) =>
+                {
+                    if (!watcher.Position.Location.IsUnknown)
+                    {
+                        GeoMap.SetView(new Location(watcher.Position.Location.Latitude, watcher.Position.Location.Longitude), 8);
+                        watcher.Stop();
+                    }
+                };
+            }
+            else
+            {
+                var loc = GeoViewModel.SelectedItem.DeviceInfo.DevLocation;
+                if (loc != null && (loc.GetX() != 0 || loc.GetY() != 0))
+                {
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        GeoMap.Center = new Location(loc.GetX(), loc.GetY());
+                        if (zoomOnNextUpdate)
+                        {
+                            GeoMap.ZoomLevel = 8;
+                            zoomOnNextUpdate = false;
+                        }
+                    }));
+                }
+            }
+        }
+
+        public void SaveExpanderState()
+        {
+            var fElements = StringTable.GetString(739809767);
+            if (IsFolderPermissionExpanderExpanded)
+            {
+                fElements = StringTable.GetString(739809767);
+            }
+            else if (IsFolderFirewallExpanderExpanded)
+            {
+                fElements = StringTable.GetString(739809775);
+            }
+
+            AppHost.GetInstance().SetValue(StringTable.GetString(739827106), fElements);
+
+            var dElements = StringTable.GetString(739809767);
+            if (IsDeviceRemoteDesktopExpanderExpanded)
+            {
+                dElements = StringTable.GetString(739809767);
+            }
+            else if (IsDevicePermissionExpanderExpanded)
+            {
+                dElements = StringTable.GetString(739809775);
+            }
+            else if (IsDeviceFirewallExpanderExpanded)
+            {
+                dElements = StringTable.GetString(739827039);
+            }
+            else if (IsDeviceRoutingRulesExpanderExpanded)
+            {
+                dElements = StringTable.GetString(739827015);
+            }
+
+            AppHost.GetInstance().SetValue(StringTable.GetString(739827023), dElements);
+        }
+
+        public void LoadExpanderState()
+        {
+            try
+            {
+                var fElements = AppHost.GetInstance().GetValue(StringTable.GetString(739827106), StringTable.GetString(739809767));
+                if (fElements == StringTable.GetString(739809767))
+                {
+                    IsFolderPermissionExpanderExpanded = true;
+                }
+                else if (fElements == StringTable.GetString(739809775))
+                {
+                    IsFolderFirewallExpanderExpanded = true;
+                }
+            }
+            catch { }
+
+            try
+            {
+                var dElements = AppHost.GetInstance().GetValue(StringTable.GetString(739827023), StringTable.GetString(739809775));
+                if (dElements == StringTable.GetString(739809767))
+                {
+                    IsDeviceRemoteDesktopExpanderExpanded = true;
+                }
+                else if (dElements == StringTable.GetString(739809775))
+                {
+                    IsDevicePermissionExpanderExpanded = true;
+                }
+                else if (dElements == StringTable.GetString(739827039))
+                {
+                    IsDeviceFirewallExpanderExpanded = true;
+                }
+                else if (dElements == StringTable.GetString(739827015))
+                {
+                    IsDeviceRoutingRulesExpanderExpanded = true;
+                }
+            }
+            catch { }
+        }
+
+        private void CollectUsersAndGroups(FirewallFolder folder, out List<DirectoryUser> users, out List<DirectoryGroup> groups)
+        {
+            users = new List<DirectoryUser>();
+            groups = new List<DirectoryGroup>();
+
+            while (folder != null)
+            {
+                foreach (var node in folder.PolicyCategory.Children)
+                {
+                    if (node is DirectoryUser)
+                    {
+                        users.Add(node as DirectoryUser);
+                    }
+                }
+
+                foreach (var node in folder.AssociationCategory.Children)
+                {
+                    if (node is DirectoryGroup)
+                    {
+                        groups.Add(node as DirectoryGroup);
+                    }
+                }
+
+                folder = folder.ParentFolder;
+            }
+        }
+
+        private List<DirectoryUser> CollectUsers(FirewallFolder folder)
+        {
+            var users = new List<DirectoryUser>();
+
+            while (folder != null)
+            {
+                foreach (ITreeNode node in folder.PolicyCategory.Children)
+                {
+                    if (node is DirectoryUser)
+                    {
+                        users.Add(node as DirectoryUser);
+                    }
+                }
+
+                folder = folder.ParentFolder;
+            }
+
+            return users;
+        }
+
+        private void OnFilterOneClick(object sender, RoutedEventArgs e)
+        {
+            if (FilterOneToggle.IsChecked.HasValue && FilterOneToggle.IsChecked.Value)
+            {
+                filterCriteria |= DirectoryItem.FilterCriteria.FilterOne;
+            }
+            else
+            {
+                filterCriteria ^= DirectoryItem.FilterCriteria.FilterOne;
+            }
+
+            ApplyFilter(SearchField.Text, filterCriteria);
+        }
+
+        private void OnFilterTwoClick(object sender, RoutedEventArgs e)
+        {
+            if (FilterTwoToggle.IsChecked.HasValue && FilterTwoToggle.IsChecked.Value)
+            {
+                filterCriteria |= DirectoryItem.FilterCriteria.FilterTwo;
+            }
+            else
+            {
+                filterCriteria ^= DirectoryItem.FilterCriteria.FilterTwo;
+            }
+
+            ApplyFilter(SearchField.Text, filterCriteria);
+        }
+
+        private void OnTreeItemDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if ((sender as TreeViewItem) is TreeViewItem treeViewItem)
+            {
+                if (treeViewItem.DataContext is DeviceViewModel device)
+                {
+                    device.BestConnectCommand.Execute(null);
+                    e.Handled = true;
+                }
+            }
+        }
+
+        private void OnEditClick(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is DirectoryItem item)
+            {
+                if (item is DeviceViewModel)
+                {
+                    ShellApplication.Manager.OpenEditor(item.ID, DirectoryObjectType.Machine);
+                }
+                else if (item is FirewallFolder)
+                {
+                    ShellApplication.Manager.OpenEditor(item.ID, DirectoryObjectType.Folder);
+                }
+                else if (item is DirectoryUser)
+                {
+                    ShellApplication.Manager.OpenEditor(item.ID, DirectoryObjectType.User);
+                }
+                else if (item is DirectoryGroup)
+                {
+                    ShellApplication.Manager.OpenEditor(item.ID, DirectoryObjectType.Group);
+                }
+                else if (item is FirewallPolicyItem)
+                {
+                    ShellApplication.Manager.OpenEditor(item.ID, DirectoryObjectType.FirewallPolicy);
+                }
+            }
+        }
+
+        private void OnRefreshClick(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is DirectoryItem item)
+            {
+                item.Refresh();
+            }
+            else
+            {
+                ShellApplication.Manager.RefreshDirectory(0);
+            }
+        }
+
+        private void OnAddUserClick(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is DirectoryGroup group)
+            {
+                var users = CollectUsers(group.ParentFolder)
+                    .Where(user => !user.IsAuthorizationManagedExternally)
+                    .OrderBy(user => user.Name);
+
+                var picker = new FolderPickerDialog();
+                picker.Title = StringTable.GetString(739826904);
+                picker.PickerGrid.ItemsSource = users;
+                picker.PickerGrid.DisplayMemberPath = StringTable.GetString(739809185);
+                picker.ShowDialog();
+
+                if (picker.FinalResult == true)
+                {
+                    if (picker.PickerGrid.SelectedItem is DirectoryUser user)
+                    {
+                        group.AddUserCommand.Execute(user.ID);
+                    }
+                }
+            }
+
+        }
+
+        private void OnMapMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            if (sender is Map map)
+            {
+                map.Focus();
+            }
+        }
+
+        public bool IsDevicePermissionExpanderExpanded
+        {
+            get
+            {
+                return isDevicePermissionExpanderExpanded;
+            }
+            set
+            {
+                if (value != isDevicePermissionExpanderExpanded)
+                {
+                    isDevicePermissionExpanderExpanded = value;
+                    RaisePropertyChanged(StringTable.GetString(739826891));
+                    if (value)
+                    {
+                        IsFolderPermissionExpanderExpanded = true;
+                        IsDeviceRemoteDesktopExpanderExpanded = false;
+                        IsDeviceFirewallExpanderExpanded = false;
+                        IsDeviceRoutingRulesExpanderExpanded = false;
+                    }
+                }
+            }
+        }
+
+        public bool IsDeviceRemoteDesktopExpanderExpanded
+        {
+            get
+            {
+                return isDeviceRemoteDesktopExpanderExpanded;
+            }
+            set
+            {
+                if (value != isDeviceRemoteDesktopExpanderExpanded)
+                {
+                    isDeviceRemoteDesktopExpanderExpanded = value;
+                    RaisePropertyChanged(StringTable.GetString(739826832));
+                    if (value)
+                    {
+                        IsDevicePermissionExpanderExpanded = false;
+                        IsDeviceFirewallExpanderExpanded = false;
+                        IsDeviceRoutingRulesExpanderExpanded = false;
+                    }
+                }
+            }
+        }
+
+        public bool IsDeviceFirewallExpanderExpanded
+        {
+            get
+            {
+                return isDeviceFirewallExpanderExpanded;
+            }
+            set
+            {
+                if (value != isDeviceFirewallExpanderExpanded)
+                {
+                    isDeviceFirewallExpanderExpanded = value;
+                    RaisePropertyChanged(StringTable.GetString(739826876));
+                    if (value)
+                    {
+                        IsFolderFirewallExpanderExpanded = true;
+                        IsDevicePermissionExpanderExpanded = false;
+                        IsDeviceRemoteDesktopExpanderExpanded = false;
+                        IsDeviceRoutingRulesExpanderExpanded = false;
+                    }
+                }
+            }
+        }
+
+        public bool IsDeviceRoutingRulesExpanderExpanded
+        {
+            get
+            {
+                return isDeviceRoutingRulesExpanderExpanded;
+            }
+            set
+            {
+                if (value != isDeviceRoutingRulesExpanderExpanded)
+                {
+                    isDeviceRoutingRulesExpanderExpanded = value;
+                    RaisePropertyChanged(StringTable.GetString(739826759));
+                    if (value)
+                    {
+                        IsDevicePermissionExpanderExpanded = false;
+                        IsDeviceFirewallExpanderExpanded = false;
+                        IsDeviceRemoteDesktopExpanderExpanded = false;
+                    }
+                }
+            }
+        }
+
+        public bool IsFolderPermissionExpanderExpanded
+        {
+            get
+            {
+                return isFolderPermissionExpanderExpanded;
+            }
+            set
+            {
+                if (isFolderPermissionExpanderExpanded != value)
+                {
+                    isFolderPermissionExpanderExpanded = value;
+                    RaisePropertyChanged(StringTable.GetString(739826706));
+                    if (value)
+                    {
+                        IsDevicePermissionExpanderExpanded = true;
+                        IsFolderFirewallExpanderExpanded = false;
+                    }
+                }
+            }
+        }
+
+        public bool IsFolderFirewallExpanderExpanded
+        {
+            get
+            {
+                return isFolderFirewallExpanderExpanded;
+            }
+            set
+            {
+                if (isFolderFirewallExpanderExpanded != value)
+                {
+                    isFolderFirewallExpanderExpanded = value;
+                    RaisePropertyChanged(StringTable.GetString(739826747));
+                    if (value)
+                    {
+                        IsDeviceFirewallExpanderExpanded = true;
+                        IsFolderPermissionExpanderExpanded = false;
+                    }
+                }
+            }
+        }
+
+        private void OnDevicePermissionExpanderInitialized(object sender, EventArgs e)
+        {
+            var expander = (Expander)sender;
+            var binding = new Binding(StringTable.GetString(739826891));
+            binding.Source = this;
+            expander.SetBinding(Expander.IsExpandedProperty, binding);
+        }
+
+        private void OnDeviceRoutingRulesExpanderInitialized(object sender, EventArgs e)
+        {
+            var expander = (Expander)sender;
+            var binding = new Binding(StringTable.GetString(739826759));
+            binding.Source = this;
+            expander.SetBinding(Expander.IsExpandedProperty, binding);
+        }
+
+        private void OnFolderFirewallExpanderInitialized(object sender, EventArgs e)
+        {
+            var expander = (Expander)sender;
+            var binding = new Binding(StringTable.GetString(739826747));
+            binding.Source = this;
+            expander.SetBinding(Expander.IsExpandedProperty, binding);
+        }
+
+        private void OnGeoViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var propertyName = e.PropertyName;
+            if (propertyName == StringTable.GetString(739827650))
+            {
+                if (GeoViewModel.GeolocationDataUpdatedOnce)
+                {
+                    UpdateMapCenter();
+                }
+            }
+            else if (propertyName == StringTable.GetString(739827683))
+            {
+                if (NoLocationRadio.IsChecked == true)
+                    zoomOnNextUpdate = true;
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void RaisePropertyChanged(string propertyName)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+
+        private void OnFilterTwoVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (FilterTwoToggle.IsChecked.HasValue)
+            {
+                if (FilterTwoToggle.IsChecked.Value)
+                {
+                    if ((sender as ToggleButton).Visibility == Visibility.Collapsed)
+                    {
+                        FilterTwoToggle.IsChecked = false;
+                        filterCriteria ^= DirectoryItem.FilterCriteria.FilterTwo;
+                        ApplyFilter(SearchField.Text, filterCriteria);
+                    }
+                }
+            }
+        }
+
+        private void DeleteSelected(object parameter)
+        {
+            if (DirectoryTree.SelectedItem is DirectoryItem item)
+            {
+                item.DeleteCommand?.Execute(item.ID);
+            }
+        }
+
+        private void RenameSelected(object parameter)
+        {
+            if (DirectoryTree.SelectedItem is DirectoryItem item)
+            {
+                item.RenameCommand?.Execute(item.ID);
+            }
+        }
+
+        private void ConnectSelected(object parameter)
+        {
+            if (DirectoryTree.SelectedItem is DeviceViewModel device)
+            {
+                device.BestConnectCommand.Execute(null);
+            }
+        }
+
+        private void PasteIntoSelected(object parameter)
+        {
+            if (DirectoryTree.SelectedItem is FirewallFolder folder)
+            {
+                folder.PasteCommand.Execute(null);
+            }
+        }
+
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent()
+        {
+            if (contentLoaded)
+            {
+                return;
+            }
+
+            contentLoaded = true;
+
+            var uri = new Uri(StringTable.GetString(739827606), UriKind.Relative);
+            System.Windows.Application.LoadComponent(this, uri);
+        }
+
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        internal System.Delegate CreateEventHandler(System.Type delegateType, string handler)
+        {
+            var delegateInstance = System.Delegate.CreateDelegate(delegateType, this, handler);
+            return delegateInstance;
+        }
+
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+                case 1:
+                    ((System.Windows.Controls.MenuItem)(target)).Click += OnChangePushpinLocationClick;
+                    return;
+                case 3:
+                    SearchTextBox = ((System.Windows.Controls.TextBox)(target));
+                    return;
+                case 4:
+                    NoLocationRadio = ((System.Windows.Controls.RadioButton)(target));
+                    return;
+                case 5:
+                    CurrentLocationRadio = ((System.Windows.Controls.RadioButton)(target));
+                    CurrentLocationRadio.Checked += (sender, e) =>
+                    {
+                        if (GeoViewModel.GeolocationDataUpdatedOnce)
+                        {
+                            UpdateMapCenter();
+                        }
+                        else
+                        {
+                            ShellApplication.Manager.UpdateGeolocation();
+                        }
+                    };
+                    return;
+                case 6:
+                    OptionsGrid = ((System.Windows.Controls.Grid)(target));
+                    return;
+                case 7:
+                    FilterTwoToggle = ((System.Windows.Controls.Primitives.ToggleButton)(target));
+                    FilterTwoToggle.Click += OnFilterTwoClick;
+                    FilterTwoToggle.IsVisibleChanged += OnFilterTwoVisibleChanged;
+                    return;
+                case 8:
+                    FilterOneToggle = ((System.Windows.Controls.Primitives.ToggleButton)(target));
+                    FilterOneToggle.Click += OnFilterOneClick;
+                    return;
+                case 9:
+                    SearchField = ((SearchInput)(target));
+                    return;
+                case 19:
+                    ContentGrid = ((System.Windows.Controls.Grid)(target));
+                    return;
+                case 20:
+                    ((System.Windows.Controls.Button)(target)).Click += OnEditClick;
+                    return;
+                case 21:
+                    ((System.Windows.Controls.Button)(target)).Click += OnRefreshClick;
+                    return;
+                case 22:
+                    DirectoryTree = ((System.Windows.Controls.TreeView)(target));
+                    DirectoryTree.PreviewMouseRightButtonDown += OnTreePreviewRightMouseDown;
+                    DirectoryTree.SelectedItemChanged += OnTreeSelectedItemChanged;
+                    return;
+                case 31:
+                    GeoPanelGrid = ((System.Windows.Controls.Grid)(target));
+                    return;
+                case 32:
+                    ViewCombo = ((System.Windows.Controls.ComboBox)(target));
+                    return;
+                case 33:
+                    GeoMap = ((Microsoft.Maps.MapControl.WPF.Map)(target));
+                    GeoMap.MouseDown += OnMapMouseDown;
+                    return;
+                case 34:
+                    PrimaryLayer = ((Microsoft.Maps.MapControl.WPF.MapLayer)(target));
+                    return;
+                case 35:
+                    ((System.Windows.Controls.StackPanel)(target)).MouseRightButtonDown += OnMapPanelRightClick;
+                    return;
+                case 36:
+                    SecondaryLayer = ((Microsoft.Maps.MapControl.WPF.MapLayer)(target));
+                    return;
+                case 37:
+                    PushpinInfoPanel = ((System.Windows.Controls.Grid)(target));
+                    return;
+                case 38:
+                    PushpinNameText = ((System.Windows.Controls.TextBlock)(target));
+                    return;
+                case 39:
+                    PushpinIspText = ((System.Windows.Controls.TextBlock)(target));
+                    return;
+            }
+
+            contentLoaded = true;
+        }
+
+        [System.Diagnostics.DebuggerNonUserCode()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+                case 2:
+                    ((Microsoft.Maps.MapControl.WPF.Pushpin)(target)).MouseEnter += (sender, e) =>
+                    {
+                        if (sender is FrameworkElement element)
+                        {
+                            MapLayer.SetPosition(PushpinInfoPanel, MapLayer.GetPosition(element));
+                            MapLayer.SetPositionOffset(PushpinInfoPanel, new Point(20, -20));
+                            var device = (PushpinData)element.Tag;
+                            PushpinNameText.Text = device.Name;
+                            PushpinIspText.Text = StringTable.GetString(739827126) + device.ISP;
+                            PushpinInfoPanel.Visibility = Visibility.Visible;
+                        }
+                    };
+                    ((Microsoft.Maps.MapControl.WPF.Pushpin)(target)).MouseLeave += OnPushpinMouseLeave;
+                    return;
+                case 10:
+                    ((System.Windows.Controls.Expander)(target)).Initialized += OnDevicePermissionExpanderInitialized;
+                    return;
+                case 11:
+                    ((System.Windows.Controls.Button)(target)).Click += OnAddPermissionClick;
+                    return;
+                case 12:
+                    ((System.Windows.Controls.Expander)(target)).Initialized += (sender, e) =>
+                    {
+                        var expander = (Expander)sender;
+                        var binding = new Binding(StringTable.GetString(739826876));
+                        binding.Source = this;
+                        expander.SetBinding(Expander.IsExpandedProperty, binding);
+                    };
+                    return;
+                case 13:
+                    ((System.Windows.Controls.Expander)(target)).Initialized += OnDeviceRoutingRulesExpanderInitialized;
+                    return;
+                case 14:
+                    ((System.Windows.Controls.Expander)(target)).Initialized += (sender, e) =>
+                    {
+                        var expander = (Expander)sender;
+                        var binding = new Binding(StringTable.GetString(739826832));
+                        binding.Source = this;
+                        expander.SetBinding(Expander.IsExpandedProperty, binding);
+                    };
+                    return;
+                case 15:
+                    ((System.Windows.Controls.Expander)(target)).Initialized += (sender, e) =>
+                    {
+                        var expander = (Expander)sender;
+                        var binding = new Binding(StringTable.GetString(739826706));
+                        binding.Source = this;
+                        expander.SetBinding(Expander.IsExpandedProperty, binding);
+                    };
+                    return;
+                case 16:
+                    ((System.Windows.Controls.Button)(target)).Click += OnAddPermissionClick;
+                    return;
+                case 17:
+                    ((System.Windows.Controls.Expander)(target)).Initialized += OnFolderFirewallExpanderInitialized;
+                    return;
+                case 18:
+                    ((System.Windows.Controls.Button)(target)).Click += OnAddUserClick;
+                    return;
+                case 23:
+                    ((System.Windows.Controls.MenuItem)(target)).Click += OnEditFolderClick;
+                    return;
+                case 24:
+                    ((System.Windows.Controls.MenuItem)(target)).Click += OnShowStateClick;
+                    return;
+                case 25:
+                    ((System.Windows.Controls.MenuItem)(target)).Click += OnShowOnMapClick;
+                    return;
+                case 26:
+                    ((System.Windows.Controls.MenuItem)(target)).Click += OnEditDeviceClick;
+                    return;
+                case 27:
+                    ((System.Windows.Controls.MenuItem)(target)).Click += OnEditUserClick;
+                    return;
+                case 28:
+                    ((System.Windows.Controls.MenuItem)(target)).Click += OnEditGroupClick;
+                    return;
+                case 29:
+                    ((System.Windows.Controls.MenuItem)(target)).Click += OnEditPolicyClick;
+                    return;
+                case 30:
+                    System.Windows.EventSetter eventSetter = new System.Windows.EventSetter();
+                    eventSetter.Event = System.Windows.Controls.Control.MouseDoubleClickEvent;
+                    eventSetter.Handler = new System.Windows.Input.MouseButtonEventHandler(this.OnTreeItemDoubleClick);
+                    ((System.Windows.Style)(target)).Setters.Add(eventSetter);
+                    return;
+            }
+        }
+    }
+}

@@ -1,0 +1,976 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.ConstrainedExecution;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Input;
+using Microsoft.Win32.SafeHandles;
+using App.Views;
+
+internal sealed class DriverInstaller
+{
+	/// <summary>
+	/// Returns an empty list on anything that is not NT. The only entry is added when major version
+	/// 6 and minor version 1 are reported and the check says that update is not installed.
+	/// </summary>
+	public List<string> GetMissingUpdates()
+	{
+		List<string> list = new List<string>();
+		if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+		{
+			int num = OsVersionInfo2.bgs();
+			if (num == 6 && OsVersionInfo2.bgt() == 1 && !new UpdateChecker2().blh(ResourceStrings.blv(739804186)))
+			{
+				list.Add(ResourceStrings.blv(739804186));
+			}
+		}
+		return list;
+	}
+
+	/// <summary>
+	/// Returns true only when the installer exits with code 0. A missing installer file throws
+	/// FileNotFoundException from EnsureFileExists, which sits outside the try and so reaches the
+	/// caller.
+	/// </summary>
+	public bool InstallDriver()
+	{
+		Logger.fid(ResourceStrings.blv(739891011));
+		string arg = ResourceStrings.blv(739891048);
+		EnsureFileExists(arg);
+		try
+		{
+			int num = RunInstaller(arg, string.Concat(ResourceStrings.blv(739890946), Clock.duq(), ResourceStrings.blv(739807458)));
+			Logger.fid(string.Format(ResourceStrings.blv(739891003), num));
+			return num == 0;
+		}
+		catch
+		{
+			Logger.fif(ResourceStrings.blv(739890932));
+		}
+		return false;
+	}
+
+	public bool UninstallDriver()
+	{
+		Logger.fid(ResourceStrings.blv(739890827));
+		string arg = ResourceStrings.blv(739891048);
+		EnsureFileExists(arg);
+		try
+		{
+			int num = RunInstaller(arg, string.Concat(ResourceStrings.blv(739890774), Clock.duq(), ResourceStrings.blv(739807458)));
+			Logger.fid(string.Format(ResourceStrings.blv(739890810), num));
+			return num == 0;
+		}
+		catch
+		{
+			Logger.fif(ResourceStrings.blv(739890741));
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Blocks until the started process exits; the exit code is the only result. The path is
+	/// wrapped in the same string that also closes the arguments, so it works as a quote around
+	/// paths with spaces.
+	/// </summary>
+	private int RunInstaller(string fileName, string installArguments)
+	{
+		// Takes the first word of the company name, so a name without spaces is used whole.
+		string text = global::LocalizationResources.AppResources.CompanyName.Split(new char[1] { ' ' })[0];
+		Process process = new Process();
+		process.StartInfo.FileName = ResourceStrings.blv(739807458) + Path.Combine(Clock.duq(), fileName) + ResourceStrings.blv(739807458);
+		process.StartInfo.Verb = ResourceStrings.blv(739808678);
+		process.StartInfo.CreateNoWindow = true;
+		process.StartInfo.Arguments = ResourceStrings.blv(739891662) + text + ResourceStrings.blv(739891710) + global::LocalizationResources.AppResources.ProductName + ResourceStrings.blv(739891692) + global::LocalizationResources.AppResources.ProductAppName + ResourceStrings.blv(739808594) + installArguments;
+		process.Start();
+		process.WaitForExit();
+		return process.ExitCode;
+	}
+
+	private void EnsureFileExists(string fileName)
+	{
+		if (!File.Exists(Path.Combine(Clock.duq(), fileName)))
+		{
+			string text = ResourceStrings.blv(739808751) + fileName + ResourceStrings.blv(739891586);
+			Logger.fif(text);
+			throw new FileNotFoundException(text);
+		}
+	}
+}
+internal sealed class ModemProfile : INotifyPropertyChanged
+{
+	private RouterConfigurationViewModel routerConfig;
+
+	private string pin;
+
+	private bool automaticApnConfiguration;
+
+	private string username;
+
+	private string password;
+
+	private string domain;
+
+	private string phoneNumber;
+
+	private string apn;
+
+	private bool dataRoaming;
+
+	private bool useServiceCenter;
+
+	private string serviceCenter;
+
+	/// <summary>
+	/// A USB connection always counts as supported; otherwise the selected router must carry the
+	/// modem flag, and with no router selected the answer is false.
+	/// </summary>
+	public bool IsSupported
+	{
+		get
+		{
+			if (routerConfig.IsUSB)
+			{
+				return true;
+			}
+			if (routerConfig.SelectedRouter == null)
+			{
+				return false;
+			}
+			return (routerConfig.SelectedRouter.dhj() & DeviceFlags.ModemSupported) == DeviceFlags.ModemSupported;
+		}
+	}
+
+	public string PIN
+	{
+		get
+		{
+			return pin;
+		}
+		set
+		{
+			if (!(pin == value))
+			{
+				pin = value;
+				routerConfig.ApplyModem = true;
+				RaisePropertyChanged(ResourceStrings.blv(739899877));
+			}
+		}
+	}
+
+	public string Username
+	{
+		get
+		{
+			return username;
+		}
+		set
+		{
+			if (!(username == value))
+			{
+				username = value;
+				routerConfig.ApplyModem = true;
+				RaisePropertyChanged(ResourceStrings.blv(739823740));
+			}
+		}
+	}
+
+	public string Password
+	{
+		get
+		{
+			return password;
+		}
+		set
+		{
+			if (!(password == value))
+			{
+				password = value;
+				routerConfig.ApplyModem = true;
+				RaisePropertyChanged(ResourceStrings.blv(739823643));
+			}
+		}
+	}
+
+	public string Domain
+	{
+		get
+		{
+			return domain;
+		}
+		set
+		{
+			if (!(domain == value))
+			{
+				domain = value;
+				routerConfig.ApplyModem = true;
+				RaisePropertyChanged(ResourceStrings.blv(739819821));
+			}
+		}
+	}
+
+	public string PhoneNumber
+	{
+		get
+		{
+			return phoneNumber;
+		}
+		set
+		{
+			if (!(phoneNumber == value))
+			{
+				phoneNumber = value;
+				routerConfig.ApplyModem = true;
+				RaisePropertyChanged(ResourceStrings.blv(739899795));
+			}
+		}
+	}
+
+	public bool AutomaticAPNConfiguration
+	{
+		get
+		{
+			return automaticApnConfiguration;
+		}
+		set
+		{
+			if (automaticApnConfiguration != value)
+			{
+				automaticApnConfiguration = value;
+				routerConfig.ApplyModem = true;
+				RaisePropertyChanged(ResourceStrings.blv(739899777));
+			}
+		}
+	}
+
+	public string APN
+	{
+		get
+		{
+			return apn;
+		}
+		set
+		{
+			if (!(apn == value))
+			{
+				apn = value;
+				routerConfig.ApplyModem = true;
+				RaisePropertyChanged(ResourceStrings.blv(739899809));
+			}
+		}
+	}
+
+	public bool DataRoaming
+	{
+		get
+		{
+			return dataRoaming;
+		}
+		set
+		{
+			if (dataRoaming != value)
+			{
+				dataRoaming = value;
+				routerConfig.ApplyModem = true;
+				RaisePropertyChanged(ResourceStrings.blv(739899823));
+			}
+		}
+	}
+
+	public bool UseServiceCenter
+	{
+		get
+		{
+			return useServiceCenter;
+		}
+		set
+		{
+			if (useServiceCenter != value)
+			{
+				useServiceCenter = value;
+				routerConfig.ApplyModem = true;
+				RaisePropertyChanged(ResourceStrings.blv(739899741));
+			}
+		}
+	}
+
+	public string ServiceCenter
+	{
+		get
+		{
+			return serviceCenter;
+		}
+		set
+		{
+			if (!(serviceCenter == value))
+			{
+				serviceCenter = value;
+				routerConfig.ApplyModem = true;
+				RaisePropertyChanged(ResourceStrings.blv(739899764));
+			}
+		}
+	}
+
+	public event PropertyChangedEventHandler PropertyChanged;
+
+	/// <summary>
+	/// Subscribes to the router view model and never unsubscribes, so this profile stays reachable
+	/// for as long as that view model lives.
+	/// </summary>
+	public ModemProfile(RouterConfigurationViewModel routerConfiguration)
+	{
+		routerConfig = routerConfiguration;
+		routerConfig.PropertyChanged += OnRouterPropertyChanged;
+		ResetDefaults();
+	}
+
+	public void ResetDefaults()
+	{
+		PIN = string.Empty;
+		AutomaticAPNConfiguration = false;
+		Username = string.Empty;
+		Password = string.Empty;
+		Domain = string.Empty;
+		PhoneNumber = string.Empty;
+		APN = string.Empty;
+		// Set after the reset to empty on the line above, so this default is the value PhoneNumber
+		// keeps; swapping the order would leave PhoneNumber empty.
+		PhoneNumber = ResourceStrings.blv(739899752);
+		DataRoaming = true;
+		UseServiceCenter = false;
+		ServiceCenter = string.Empty;
+		// Cleared last because every setter called above marks the modem settings as changed; a
+		// freshly defaulted profile must not count as pending changes.
+		routerConfig.ApplyModem = false;
+	}
+
+	/// <summary>
+	/// Only two router property names re-raise a single property of this profile, so bindings on it
+	/// are re-read when the router selection or kind changes.
+	/// </summary>
+	private void OnRouterPropertyChanged(object sender, PropertyChangedEventArgs e)
+	{
+		if (e.PropertyName == ResourceStrings.blv(739885509) || e.PropertyName == ResourceStrings.blv(739885553))
+		{
+			RaisePropertyChanged(ResourceStrings.blv(739885546));
+		}
+	}
+
+	protected void RaisePropertyChanged(string propertyName)
+	{
+		PropertyChangedEventHandler propertyChangedEventHandler = PropertyChanged;
+		if (propertyChangedEventHandler != null)
+		{
+			propertyChangedEventHandler(this, new PropertyChangedEventArgs(propertyName));
+		}
+	}
+}
+internal sealed class ConnectionEvent
+{
+	private int connectionId;
+
+	private int domainId;
+
+	private ConnectionOperation operation;
+
+	private DateTimeOffset timestamp;
+
+	private string description;
+
+	public int ConnectionID
+	{
+		get
+		{
+			return connectionId;
+		}
+		set
+		{
+			connectionId = value;
+		}
+	}
+
+	public int DomainID
+	{
+		get
+		{
+			return domainId;
+		}
+		set
+		{
+			domainId = value;
+		}
+	}
+
+	public ConnectionOperation Operation
+	{
+		get
+		{
+			return operation;
+		}
+		set
+		{
+			operation = value;
+		}
+	}
+
+	public DateTimeOffset Timestamp
+	{
+		get
+		{
+			return timestamp;
+		}
+		set
+		{
+			timestamp = value;
+		}
+	}
+
+	public string TimestampString => Timestamp.ToString();
+
+	public string Description
+	{
+		get
+		{
+			return description;
+		}
+		set
+		{
+			description = value;
+		}
+	}
+}
+internal static class UsbInfoMapper
+{
+	public static PortDeviceInfo BuildDeviceInfo(Package package)
+	{
+		Section section = package.Header;
+		UsbPortInfo usbPortInfo = ToUsbPortInfo(section.Header);
+		MountState status = MountState.NotAvailable;
+		ConnectionStatus connectionStatus = package.Body;
+		// Connected maps to Unmounted just like Disconnected; any status not named here stays
+		// NotAvailable.
+		if (connectionStatus == ConnectionStatus.Disconnected || connectionStatus == ConnectionStatus.Connected)
+		{
+			status = MountState.Unmounted;
+		}
+		else if (connectionStatus == ConnectionStatus.Unavailable)
+		{
+			status = MountState.NotAvailable;
+		}
+		// The device class is carried in the section's Count field as a raw integer;
+		// ToDeviceRecord writes it back the same way, so the two must stay in step.
+		return new PortDeviceInfo(usbPortInfo, section.Title, status, (UsbDeviceClass)section.Count);
+	}
+
+	private static UsbPortInfo ToUsbPortInfo(SectionHeader header)
+	{
+		return new UsbPortInfo(header.hjv, header.hjw);
+	}
+
+	public static Section ToDeviceRecord(PortDeviceInfo deviceInfo)
+	{
+		Section result = default(Section);
+		result.Header = ToSectionHeader(deviceInfo.USBPortInfo);
+		result.Title = deviceInfo.Name;
+		result.Count = (int)deviceInfo.Type;
+		return result;
+	}
+
+	private static SectionHeader ToSectionHeader(UsbPortInfo usbPortInfo)
+	{
+		return new SectionHeader
+		{
+			hjv = usbPortInfo.jta(),
+			hjw = usbPortInfo.jtb()
+		};
+	}
+}
+internal sealed class StateTransitionHandler : StateBase
+{
+	/// <summary>
+	/// Each callback moves straight on to a new confirm state; only a pause reapplies the physical
+	/// config first.
+	/// </summary>
+	public override void OnEnter()
+	{
+		stateMachine.CurrentState = new ConfirmState(stateMachine);
+	}
+
+	public override void OnPause()
+	{
+		stateMachine.ReapplyPhysicalConfig();
+		stateMachine.CurrentState = new ConfirmState(stateMachine);
+	}
+
+	public override void OnResume()
+	{
+		stateMachine.CurrentState = new ConfirmState(stateMachine);
+	}
+}
+internal sealed class UserTapIpViewModel : INotifyPropertyChanged
+{
+	private DeviceModel device;
+
+	private UserTapIpEntry selectedUserTapIp;
+
+	private string currentUserTapIp = string.Empty;
+
+	private string currentUserTapMask = string.Empty;
+
+	private RelayCommand addUserTapIpCommand;
+
+	private RelayCommand removeUserTapIpCommand;
+
+	private ObservableCollection<UserTapIpEntry> userTapIps = new ObservableCollection<UserTapIpEntry>();
+
+	public DeviceModel Device
+	{
+		get
+		{
+			return device;
+		}
+	}
+
+	public ObservableCollection<UserTapIpEntry> UserTapIPs
+	{
+		get
+		{
+			return userTapIps;
+		}
+	}
+
+	public UserTapIpEntry SelectedUserTapIP
+	{
+		get
+		{
+			return selectedUserTapIp;
+		}
+		set
+		{
+			if (selectedUserTapIp != value)
+			{
+				selectedUserTapIp = value;
+				RaisePropertyChanged(ResourceStrings.blv(739835580));
+			}
+		}
+	}
+
+	public string CurrentUserTapIP
+	{
+		get
+		{
+			return currentUserTapIp;
+		}
+		set
+		{
+			// Each edit also raises the name of the pair-validity property, so anything bound to
+			// it is re-evaluated as the user types.
+			if (!(currentUserTapIp == value))
+			{
+				currentUserTapIp = value;
+				RaisePropertyChanged(ResourceStrings.blv(739835476));
+				RaisePropertyChanged(ResourceStrings.blv(739835471));
+			}
+		}
+	}
+
+	public string CurrentUserTapMask
+	{
+		get
+		{
+			return currentUserTapMask;
+		}
+		set
+		{
+			if (!(currentUserTapMask == value))
+			{
+				currentUserTapMask = value;
+				RaisePropertyChanged(ResourceStrings.blv(739835409));
+				RaisePropertyChanged(ResourceStrings.blv(739835471));
+			}
+		}
+	}
+
+	public bool IsCurrentUserTapIPMaskPairValid
+	{
+		get
+		{
+			if (!Clock.dve(CurrentUserTapIP))
+			{
+				return false;
+			}
+			if (!Clock.dve(CurrentUserTapMask))
+			{
+				return false;
+			}
+			return true;
+		}
+	}
+
+	public bool SupportMultipleUserTapIPs
+	{
+		get
+		{
+			if (Device != null)
+			{
+				return Device.SupportMultipleUserTapIPs;
+			}
+			return false;
+		}
+	}
+
+	public ICommand AddUserTapIPCommand
+	{
+		get
+		{
+			if (addUserTapIpCommand == null)
+			{
+				addUserTapIpCommand = new RelayCommand(AddUserTapIp, (object _) => true);
+			}
+			return addUserTapIpCommand;
+		}
+	}
+
+	public ICommand RemoveUserTapIPCommand
+	{
+		get
+		{
+			if (removeUserTapIpCommand == null)
+			{
+				removeUserTapIpCommand = new RelayCommand(RemoveUserTapIp, (object _) => true);
+			}
+			return removeUserTapIpCommand;
+		}
+	}
+
+	public event PropertyChangedEventHandler PropertyChanged;
+
+	public UserTapIpViewModel(DeviceModel deviceModel)
+	{
+		device = deviceModel;
+		device.vpnInitiator.PropertyChanged += OnVpnInitiatorPropertyChanged;
+		LoadUserTapIps();
+	}
+
+	private void OnVpnInitiatorPropertyChanged(object sender, PropertyChangedEventArgs e)
+	{
+		if (e.PropertyName == ResourceStrings.blv(739835620) || e.PropertyName == ResourceStrings.blv(739835540))
+		{
+			LoadUserTapIps();
+		}
+	}
+
+	/// <summary>
+	/// Bails out without clearing the list when either value is null or the two semicolon-separated
+	/// lists differ in length, so the grid keeps its last good contents. Example: "a;b" with "m"
+	/// gives 2 against 1 entries and nothing changes.
+	/// </summary>
+	private void LoadUserTapIps()
+	{
+		if (Device.vpnInitiator.UserTapIP == null || Device.vpnInitiator.UserTapMask == null)
+		{
+			return;
+		}
+		string[] array = Device.vpnInitiator.UserTapIP.Split(new char[1] { ';' });
+		string[] array2 = Device.vpnInitiator.UserTapMask.Split(new char[1] { ';' });
+		if (array.Length != array2.Length)
+		{
+			return;
+		}
+		UserTapIPs.Clear();
+		RaisePropertyChanged(ResourceStrings.blv(739835530));
+		// Splitting an empty string yields one empty element, so this guard keeps a blank pair out
+		// of the list after it has been cleared.
+		if (!string.IsNullOrWhiteSpace(Device.vpnInitiator.UserTapIP) && !string.IsNullOrWhiteSpace(Device.vpnInitiator.UserTapMask))
+		{
+			for (int i = 0; i < array.Length; i++)
+			{
+				UserTapIPs.Add(new UserTapIpEntry(array[i], array2[i]));
+			}
+			RaisePropertyChanged(ResourceStrings.blv(739835530));
+		}
+	}
+
+	protected void RaisePropertyChanged(string propertyName)
+	{
+		if (PropertyChanged != null)
+		{
+			PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+		}
+	}
+
+	/// <summary>
+	/// The add goes through the initiator's strings, and the list is only rebuilt when the
+	/// initiator raises its change event; the inputs are cleared only on success.
+	/// </summary>
+	private void AddUserTapIp(object parameter)
+	{
+		if (!IsCurrentUserTapIPMaskPairValid)
+		{
+			return;
+		}
+		// With a TAP value of 1 only one pair is allowed, whatever the device says about multiple
+		// pairs; this check wins and shows its own message.
+		if (Device.TAP == 1 && UserTapIPs.Count > 0)
+		{
+			MessageBoxes.boj(ResourceStrings.blv(739835406), ShellApplication.AppTitle, MessageBoxImage.Hand);
+		}
+		else if (!SupportMultipleUserTapIPs && UserTapIPs.Count > 0)
+		{
+			MessageBoxes.boj(ResourceStrings.blv(739828163), ShellApplication.AppTitle, MessageBoxImage.Hand);
+		}
+		else
+		{
+			Device.vpnInitiator.UserTapIP = StringListUtil.jis(Device.vpnInitiator.UserTapIP, CurrentUserTapIP);
+			Device.vpnInitiator.UserTapMask = StringListUtil.jis(Device.vpnInitiator.UserTapMask, CurrentUserTapMask);
+			CurrentUserTapIP = string.Empty;
+			CurrentUserTapMask = string.Empty;
+		}
+	}
+
+	/// <summary>
+	/// The selected entry's position in the list is used as the index into both semicolon lists,
+	/// which holds because LoadUserTapIps builds the list from them in order.
+	/// </summary>
+	private void RemoveUserTapIp(object parameter)
+	{
+		if (SelectedUserTapIP != null)
+		{
+			int num = UserTapIPs.IndexOf(SelectedUserTapIP);
+			if (num >= 0)
+			{
+				Device.vpnInitiator.UserTapIP = StringListUtil.jir(Device.vpnInitiator.UserTapIP, num);
+				Device.vpnInitiator.UserTapMask = StringListUtil.jir(Device.vpnInitiator.UserTapMask, num);
+			}
+		}
+	}
+
+	public sealed class UserTapIpEntry
+	{
+		private string ip;
+
+		private string mask;
+
+		public string DisplayText => string.Format(ResourceStrings.blv(739835636), GetIp(), GetMask());
+
+		public UserTapIpEntry(string ip, string mask)
+		{
+			SetIp(ip);
+			SetMask(mask);
+		}
+
+		public string GetIp()
+		{
+			return ip;
+		}
+
+		private void SetIp(string value)
+		{
+			ip = value;
+		}
+
+		public string GetMask()
+		{
+			return mask;
+		}
+
+		private void SetMask(string value)
+		{
+			mask = value;
+		}
+	}
+}
+internal sealed class AsyncResultSource<T>
+{
+	private readonly object syncRoot = new object();
+
+	private TaskCompletionSource<T> completionSource;
+
+	private readonly TaskCreationOptions creationOptions;
+
+	private Task<T> task;
+
+	public AsyncResultSource(TaskCreationOptions options = TaskCreationOptions.None)
+	{
+		creationOptions = options;
+	}
+
+	/// <summary>
+	/// Throws until TryCreateSource has run once; after a reset it still returns the last task, so
+	/// callers can await a result that is already completed.
+	/// </summary>
+	public Task<T> GetTask()
+	{
+		if (task == null)
+		{
+			throw new InvalidOperationException(ResourceStrings.blv(739803144));
+		}
+		return task;
+	}
+
+	private void SetTask(Task<T> value)
+	{
+		task = value;
+	}
+
+	/// <summary>
+	/// Only one completion source exists at a time; returns false while one is still pending, and
+	/// it is cleared again once any result, cancellation or exception is set.
+	/// </summary>
+	public bool TryCreateSource()
+	{
+		object obj = syncRoot;
+		bool lockTaken = false;
+		try
+		{
+			Monitor.Enter(obj, ref lockTaken);
+			if (completionSource != null)
+			{
+				return false;
+			}
+			completionSource = new TaskCompletionSource<T>(creationOptions);
+			SetTask(completionSource.Task);
+			return true;
+		}
+		finally
+		{
+			if (lockTaken)
+			{
+				Monitor.Exit(obj);
+			}
+		}
+	}
+
+	public void EnsureCreated()
+	{
+		if (!TryCreateSource())
+		{
+			throw new InvalidOperationException(ResourceStrings.blv(739803176));
+		}
+	}
+
+	/// <summary>
+	/// The non-Try setters throw when no source is pending, and the source's own Set methods throw
+	/// if it is already completed; the Try variants do nothing when none is pending.
+	/// </summary>
+	public void SetResult2(T result)
+	{
+		GetActiveSource().SetResult(result);
+		Reset();
+	}
+
+	/// <summary>
+	/// The source is read once into a local so that a concurrent Reset cannot turn it null between
+	/// the check and the call.
+	/// </summary>
+	public void TrySetResult(T result)
+	{
+		TaskCompletionSource<T> taskCompletionSource = completionSource;
+		if (taskCompletionSource != null)
+		{
+			taskCompletionSource.TrySetResult(result);
+			Reset();
+		}
+	}
+
+	public void SetCanceled2()
+	{
+		GetActiveSource().SetCanceled();
+		Reset();
+	}
+
+	public void TrySetCanceled()
+	{
+		TaskCompletionSource<T> taskCompletionSource = completionSource;
+		if (taskCompletionSource != null)
+		{
+			taskCompletionSource.TrySetCanceled();
+			Reset();
+		}
+	}
+
+	public void SetException3(Exception exception)
+	{
+		GetActiveSource().SetException(exception);
+		Reset();
+	}
+
+	public void SetException2(IEnumerable<Exception> exceptions)
+	{
+		GetActiveSource().SetException(exceptions);
+		Reset();
+	}
+
+	public void TrySetException3(Exception exception)
+	{
+		if (completionSource != null)
+		{
+			completionSource?.TrySetException(exception);
+			Reset();
+		}
+	}
+
+	public void TrySetException2(IEnumerable<Exception> exceptions)
+	{
+		if (completionSource != null)
+		{
+			completionSource?.TrySetException(exceptions);
+			Reset();
+		}
+	}
+
+	public bool IsActive()
+	{
+		return completionSource != null;
+	}
+
+	private TaskCompletionSource<T> GetActiveSource()
+	{
+		TaskCompletionSource<T> taskCompletionSource = completionSource;
+		if (taskCompletionSource == null)
+		{
+			throw new InvalidOperationException(ResourceStrings.blv(739804155));
+		}
+		return taskCompletionSource;
+	}
+
+	/// <summary>
+	/// Only the field is cleared under the lock; the completion calls above run outside it, so two
+	/// completers racing may both reach a source before either resets.
+	/// </summary>
+	private void Reset()
+	{
+		object obj = syncRoot;
+		bool lockTaken = false;
+		try
+		{
+			Monitor.Enter(obj, ref lockTaken);
+			completionSource = null;
+		}
+		finally
+		{
+			if (lockTaken)
+			{
+				Monitor.Exit(obj);
+			}
+		}
+	}
+}
+/// <summary>
+/// Handle values 0 and -1 are treated as invalid by the base class, so ReleaseHandle runs only for
+/// real handles; it reports success whatever the native close does.
+/// </summary>
+internal sealed class SafeDeviceHandle : SafeHandleZeroOrMinusOneIsInvalid
+{
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.MayFail)]
+	protected override bool ReleaseHandle()
+	{
+		PhmiNative.PHMINative_CloseHandle(handle);
+		return true;
+	}
+}

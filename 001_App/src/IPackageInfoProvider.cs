@@ -1,0 +1,7 @@
+/// <summary>
+/// Contract for supplying package information as a value source on demand.
+/// </summary>
+internal interface IPackageInfoProvider
+{
+    IValueSource GetPackageInfo();
+}

@@ -1,0 +1,6 @@
+[Record]
+internal struct AuthToken
+{
+    [Order(0)]
+    public string Token;
+}

@@ -1,0 +1,5 @@
+internal enum AuthenticationResult
+{
+    AuthenticationFailed = 0,
+    AuthenticationSucceeded = 1,
+}

@@ -1,0 +1,8 @@
+public sealed partial class FirewallSettings
+{
+    /// <summary>
+    /// Plain settable values with no validation on either one.
+    /// </summary>
+    public FirewallAction DefaultFirewallAction { get; set; }
+    public bool InheritFirewall { get; set; }
+}

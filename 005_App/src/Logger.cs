@@ -1,0 +1,214 @@
+using System;
+
+/// <summary>
+/// Static class definition for logger
+/// </summary>
+internal static class Logger
+{
+    /// <summary>
+    /// Delegate definition to support GUI updates (if used)
+    /// </summary>
+    internal delegate void LogMessageHandler(string p0);
+
+    /// <summary>
+    /// A rolling log file that receives exceptions.
+    /// </summary>
+    private static TraceLogFile logFile;
+
+    /// <summary>
+    /// A rolling debug file that receives exceptions.
+    /// </summary>
+    private static TraceLogFile debugFile;
+
+    /// <summary>
+    /// A rolling log file for messages written to the 'passive' output at all times
+    /// </summary>
+    private static TraceLogFile hmiFile;
+
+    /// <summary>
+    /// File path for all trace files
+    /// </summary>
+    public static string logDirectory = null;
+
+    /// <summary>
+    /// Delegate for GUI updates.
+    /// </summary>
+    public static Logger.LogMessageHandler messageCallback = null;
+
+    private static LogLevel currentLevel = LogLevel.Info;
+
+    public static void Initialize(string directory)
+    {
+        Logger.Initialize(directory, string.Empty);
+    }
+
+    public static void Initialize(string directory, string name)
+    {
+        Logger.Initialize(directory, name, "INFO");
+    }
+
+    public static void Initialize(string directory, string name, string level)
+    {
+        // The default limit of 5,000,000 bytes applies to the debug and hmi files; the log file is
+        // always capped at 50,000 bytes.
+        Logger.Initialize(directory, name, level, (string)null, 5000000);
+    }
+
+    public static void Initialize(string directory, string name, string level, string prefix, int maxBytes)
+    {
+        // Creates the directory if missing, so the log files can be opened; an invalid path throws
+        // here.
+        if (!System.IO.Directory.Exists(directory))
+        {
+            System.IO.Directory.CreateDirectory(directory);
+        }
+        // A name "app" gives files based on "app.log", "app.debug" and "app.hmi"; an empty name
+        // gives plain "log", "debug" and "hmi".
+        string str = string.IsNullOrEmpty(name) ? string.Empty : (name + ".");
+        Logger.logDirectory = directory;
+        Logger.logFile = new TraceLogFile(new TraceLogFile.LoggerSettings()
+        {
+            logDirectory = Logger.logDirectory,
+            baseFileName = str,
+            fileNameFormat = str + "log",
+            fileCount = 3,
+            maxFileBytes = 50000,
+            fileNamePrefix = prefix
+        });
+        Logger.debugFile = new TraceLogFile(new TraceLogFile.LoggerSettings()
+        {
+            logDirectory = Logger.logDirectory,
+            baseFileName = str,
+            fileNameFormat = str + "debug",
+            fileCount = 3,
+            maxFileBytes = maxBytes,
+            fileNamePrefix = prefix
+        });
+        Logger.hmiFile = new TraceLogFile(new TraceLogFile.LoggerSettings()
+        {
+            logDirectory = Logger.logDirectory,
+            baseFileName = str,
+            fileNameFormat = str + "hmi",
+            fileCount = 3,
+            maxFileBytes = maxBytes,
+            fileNamePrefix = prefix
+        });
+        // Level is applied last; an unknown level string falls back to Info.
+        Logger.SetLevel(level);
+    }
+    public static void SetLevel(string level)
+    {
+        // Throws when level is null. Comparison is case-insensitive because the input is
+        // upper-cased first.
+        string a = level.ToUpper();
+        if (a == StringResolver.fgm(1213831617))
+        {
+            Logger.currentLevel = LogLevel.None;
+        }
+        else if (a == StringResolver.fgm(1213831674))
+        {
+            Logger.currentLevel = LogLevel.Error;
+        }
+        else if (a == StringResolver.fgm(1213831662))
+        {
+            Logger.currentLevel = LogLevel.Warning;
+        }
+        else if (a == StringResolver.fgm(1213831452))
+        {
+            Logger.currentLevel = LogLevel.Info;
+        }
+        else if (a == StringResolver.fgm(1213831441))
+        {
+            Logger.currentLevel = LogLevel.Debug;
+        }
+        else if (a == StringResolver.fgm(1213831429))
+        {
+            Logger.currentLevel = LogLevel.Verbose;
+        }
+        else
+        {
+            Logger.currentLevel = LogLevel.Info;
+        }
+    }
+    /// <summary>
+    /// Trace calls are accepted and discarded.
+    /// </summary>
+    public static void Trace(string message) { }
+    public static void Trace(Exception exception) { }
+    public static void LogVerbose(string message)
+    {
+        Logger.WriteEntry(LogLevel.Verbose, message);
+    }
+
+    public static void LogInfo(string message)
+    {
+        Logger.WriteEntry(LogLevel.Info, message);
+    }
+    public static void LogWarning(string message)
+    {
+        Logger.WriteEntry(LogLevel.Warning, message);
+    }
+    public static void LogError(string message)
+    {
+        Logger.WriteEntry(LogLevel.Error, message);
+    }
+    public static void LogError(Exception exception)
+    {
+        Logger.WriteEntry(LogLevel.Error, exception.ToString());
+    }
+    public static void WriteEntry(LogLevel level, string message)
+    {
+        // Relies on LogLevel ordering: an entry is written only when its level is not above the
+        // current one, so None suppresses everything above it.
+        if (Logger.currentLevel < level)
+        {
+            return;
+        }
+        // convert local time to UTC for logging
+        if (Logger.hmiFile != null)
+        {
+            string entry = string.Concat(
+                                        new string[] {
+                DateTime.UtcNow.ToString(StringResolver.fgm(1213831483)),
+                StringResolver.fgm(1213831515),
+                level.ToString().ToUpper(),
+                StringResolver.fgm(1213831515),
+                message
+                });
+            string line = entry;
+            Logger.hmiFile.Write(line);
+            if (Logger.messageCallback != null)
+            {
+                // Debug and Verbose entries go to the file but never to the callback.
+                if (level != LogLevel.Debug && level != LogLevel.Verbose)
+                {
+                    Logger.messageCallback(line);
+                }
+            }
+        }
+    }
+    public static void WriteException(Exception exception)
+    {
+        // Exceptions are always written, whatever the current level.
+        string line = string.Concat(new string[] { DateTime.UtcNow.ToString(StringResolver.fgm(1213831483)), StringResolver.fgm(1213831515), LogLevel.Error.ToString().ToUpper(), StringResolver.fgm(1213831515), exception.ToString() });
+        WriteToOutput(line);
+        if (Logger.logFile != null)
+        {
+            Logger.logFile.Write(line);
+        }
+
+        if (Logger.debugFile != null)
+        {
+            Logger.debugFile.Write(line);
+        }
+    }
+    private static void WriteToOutput(string line)
+    {
+        // Throws if Initialize has not run, since hmiFile is still null here.
+        Logger.hmiFile.Write(line);
+        if (Logger.messageCallback != null)
+        {
+            Logger.messageCallback(line);
+        }
+    }
+}

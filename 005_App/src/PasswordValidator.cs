@@ -1,0 +1,76 @@
+internal sealed class PasswordValidator
+{
+    /// <summary>
+    /// Throws NullReferenceException on null; the same holds in HasComplexity.
+    /// </summary>
+    public static bool IsLongEnough(string password)
+    {
+      return password.Length >= 8;
+    }
+    
+    /// <summary>
+    /// Needs 8 or more characters and at least 3 of 4 kinds: upper, lower, digit, symbol. Example:
+    /// "abcdefg1" has only 2 and fails, "Abcdefg1" has 3 and passes.
+    /// </summary>
+    public static bool HasComplexity(string password) 
+    {
+      if (password.Length < 8)
+        return false;
+
+      int categories_approved = 0;
+      bool hasUpper = false;
+      bool hasLower = false;
+      bool hasDigit = false;
+      bool hasSpecial = false;
+
+      foreach (char c in password)
+      {
+        // The else-if chain counts at most one new kind per character, and each kind is counted
+        // only once.
+        if (!hasUpper && char.IsUpper(c))
+        {
+          hasUpper = true;
+          categories_approved++;
+        }
+        else if (!hasLower && char.IsLower(c))
+        {
+          hasLower = true;
+          categories_approved++;
+        }
+        else if (!hasDigit && System.Char.IsDigit(c))
+        {
+          hasDigit = true;
+          categories_approved++;
+        }
+        else if (!hasSpecial && IsSpecialCharacter(c))
+        {
+          hasSpecial = true;
+          categories_approved++;
+        }
+        
+        // Returns as soon as the third kind is seen, without scanning the rest.
+        if (categories_approved >= 3)
+          return true;
+      }
+
+      return false;
+    }
+    
+    /// <summary>
+    /// Spaces and letters of other kinds, such as separators or marks, do not count as symbols.
+    /// </summary>
+    private static bool IsSpecialCharacter(char c)
+    {
+      var category = char.GetUnicodeCategory(c);
+      bool special = category == System.Globalization.UnicodeCategory.ConnectorPunctuation ||
+                     category == System.Globalization.UnicodeCategory.DashPunctuation ||
+                     category == System.Globalization.UnicodeCategory.OpenPunctuation ||
+                     category == System.Globalization.UnicodeCategory.ClosePunctuation ||
+                     category == System.Globalization.UnicodeCategory.OtherPunctuation ||
+                     category == System.Globalization.UnicodeCategory.MathSymbol ||
+                     category == System.Globalization.UnicodeCategory.CurrencySymbol ||
+                     category == System.Globalization.UnicodeCategory.ModifierSymbol ||
+                     category == System.Globalization.UnicodeCategory.OtherSymbol;
+      return special;
+    }
+}

@@ -1,0 +1,7 @@
+internal interface ICursorSource
+{
+    /// <summary>
+    /// Each call should yield a cursor of its own.
+    /// </summary>
+    ISequenceCursor CreateCursor();
+}

@@ -1,0 +1,7 @@
+internal interface IInitializable
+{
+    /// <summary>
+    /// Initialize is one-shot setup, separate from construction.
+    /// </summary>
+    void Initialize();
+}

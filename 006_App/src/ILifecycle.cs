@@ -1,0 +1,9 @@
+/// <summary>
+/// Start and Stop are paired; no return value reports failure.
+/// </summary>
+internal interface ILifecycle
+{
+    void Start();
+
+    void Stop();
+}

@@ -1,0 +1,7 @@
+internal interface IValueResolver
+{
+    /// <summary>
+    /// This yields a ServerOptions instance and takes no input.
+    /// </summary>
+    ServerOptions Resolve();
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+using Newtonsoft.Json;
+
+internal sealed class TokenHttpClient
+{
+  [DllImport("Tools0.dll", EntryPoint = "HttpUrlEncodedPost", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
+  private static extern bool HttpUrlEncodedPost(
+    Int32 _parProto,
+    String _parHost,
+    Int32 _parPort,
+    String _parMethod,
+    String _parUrl,
+    String _parPayload,
+    Int32 _parTimeOut,
+    String _parPath,
+    String _parFormsToPost,
+    String _parSecure2PassCert,
+    out Int32 _retStPostResult,
+    [MarshalAs(UnmanagedType.BStr)] out String _retStBuffer);
+
+  public TokenHttpClient(AuthContext context, string certificateDir, IValueResolver serverOptionsResolver)
+  {
+    context_ = context;
+    certificateDir_ = certificateDir;
+    serverOptionsResolver_ = serverOptionsResolver;
+  }
+
+  public TokenPayload RequestTokenByRefresh(string refreshToken)
+  {
+    string form = StringTable.Get(-74272304) + context_.GetClientId() + StringTable.Get(-74272282) + refreshToken;
+    IReadOnlyDictionary<string, string> response = PostForm_(form);
+
+    string accessToken;
+    string idToken;
+
+    if (response == null || !response.TryGetValue(StringTable.Get(-74272368), out accessToken) || !response.TryGetValue(StringTable.Get(-74272321), out idToken))
+    {
+      return null;
+    }
+
+    string newRefreshToken;
+
+    if (!response.TryGetValue(StringTable.Get(-74272338), out newRefreshToken))
+    {
+      return new TokenPayload(accessToken, idToken, null);
+    }
+
+    return new TokenPayload(accessToken, idToken, newRefreshToken);
+  }
+
+  public TokenPayload RequestTokenByCode(string code, string codeVerifier)
+  {
+    string form = StringTable.Get(-74272422) + code
+                + StringTable.Get(-74272000) + context_.GetClientId()
+                + StringTable.Get(-74272434) + codeVerifier
+                + StringTable.Get(-74271977) + context_.GetRedirectUri()
+                + StringTable.Get(-74272392);
+    IReadOnlyDictionary<string, string> response = PostForm_(form);
+
+    string accessToken;
+    string idToken;
+
+    if (response == null || !response.TryGetValue(StringTable.Get(-74272368), out accessToken) || !response.TryGetValue(StringTable.Get(-74272321), out idToken))
+    {
+      return null;
+    }
+
+    string refreshToken;
+
+    if (!response.TryGetValue(StringTable.Get(-74272338), out refreshToken))
+    {
+      return new TokenPayload(accessToken, idToken, null);
+    }
+
+    return new TokenPayload(accessToken, idToken, refreshToken);
+  }
+
+  private IReadOnlyDictionary<string, string> PostForm_(string form)
+  {
+    Uri tokenUri = new Uri(context_.GetTokenUrl());
+    string host = tokenUri.Host;
+    int port = tokenUri.Port;
+    string path = tokenUri.PathAndQuery;
+    ServerOptions options = serverOptionsResolver_.Resolve();
+
+    int status;
+    string response;
+
+    if (!HttpUrlEncodedPost((int)options.GetProxyType(), options.GetProxyHost(), options.GetProxyPort(), options.GetProxyUser(), options.GetProxyPassword(), host, port, path, form, certificateDir_, out status, out response)
+        || !IsSuccessStatus_(status))
+    {
+      Logger.LogError(StringTable.Get(-74272491) + response);
+      return new Dictionary<string, string>();
+    }
+
+    return JsonConvert.DeserializeObject<Dictionary<string, string>>(response);
+  }
+
+  private bool IsSuccessStatus_(int status)
+  {
+    if (status < 200)
+    {
+      return false;
+    }
+
+    return status <= 299;
+  }
+
+  private readonly AuthContext context_;
+  private readonly string certificateDir_;
+  private readonly IValueResolver serverOptionsResolver_;
+}
