@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 
 /// <summary>
-/// 維護類別/欄位是否符合 <see cref="UIParameterClassAttribute"/> <see cref="FieldIdAttribute"/> 的要求
+/// 維護類別/欄位是否符合 <see cref="BinaryContractAttribute"/> <see cref="FieldIdAttribute"/> 的要求
 /// </summary>
 static class FieldLayoutRegistry
 {
@@ -20,9 +20,9 @@ static class FieldLayoutRegistry
 
     private static Type[] OpenClassesWithNecessaryAttribute(Assembly assembly)
     {
-        // Only types carrying exactly one UIParameterClassAttribute, inherited ones included, are
+        // Only types carrying exactly one BinaryContractAttribute, inherited ones included, are
         // registered.
-        return assembly.GetTypes().Where(type => type.GetCustomAttributes(typeof(UIParameterClassAttribute), true).Length == 1).ToArray();
+        return assembly.GetTypes().Where(type => type.GetCustomAttributes(typeof(BinaryContractAttribute), true).Length == 1).ToArray();
     }
 
     private static bool NecessaryInfoIsOK(Type type)
