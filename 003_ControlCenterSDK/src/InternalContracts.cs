@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using App.ServerMessages;
+using App.Views;
 
 /// <summary>
 /// Each field's FieldId is its position in the binary form, so ids must stay unique within the
@@ -165,7 +167,7 @@ internal interface IDeviceSession : SessionBase, IDisposable
     /// should be checked since a false return means the message was not accepted.
     /// </summary>
     bool Send(byte[] header, byte[] payload, MessageType type, object state, RequestFlags flags);
-    bool Send(SessionMessage message);
+    bool Send(CipherEnvelope message);
 }
 
 [BinaryContract]
@@ -348,7 +350,7 @@ internal struct ServiceEndpoint
 
 internal sealed class ItemEventArgs : EventArgs
 {
-    public SessionMessage Item;
+    public CipherEnvelope Item;
 }
 
 [BinaryContract]

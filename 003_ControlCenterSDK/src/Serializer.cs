@@ -79,6 +79,16 @@ internal sealed class Serializer
         return ValueWriter.ToBytes(value, compress);
     }
 
+    public static byte[] ObjectToByteArray(object value, bool compress)
+    {
+        return Serialize(value, compress);
+    }
+
+    public static T Deserialize<T>(byte[] data)
+    {
+        return ValueReader.Deserialize<T>(data);
+    }
+
     private static class ValueReader
     {
         private static void CheckLength(byte[] data, int offset, int end, int length)

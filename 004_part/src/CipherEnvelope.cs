@@ -47,7 +47,7 @@ internal sealed class CipherEnvelope
         }
     }
 
-    public CipherEnvelope(EnvelopeKind pktType, byte[] data)
+    public CipherEnvelope(MessageType pktType, byte[] data)
     {
         Body = data;
         Header = new PayloadHeader();
@@ -57,7 +57,7 @@ internal sealed class CipherEnvelope
         Header.nextPktLen = Body != null ? Body.Length : 0;
     }
 
-    public CipherEnvelope(byte[] iv, byte[] tag, EnvelopeKind pktType, byte[] data)
+    public CipherEnvelope(byte[] iv, byte[] tag, MessageType pktType, byte[] data)
     {
         Body = data;
         Header = new PayloadHeader();

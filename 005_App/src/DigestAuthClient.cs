@@ -429,7 +429,7 @@ internal sealed class DigestAuthClient
 		else
 		{
 			//hostname, thus execute a DNS lookup
-			IPHostEntry hostEntry = AddressResolver.ResolveHost(this._socket.HostName);
+			IPHostEntry hostEntry = DnsHelper.ResolveHost(this._socket.HostName);
 			if (hostEntry.AddressList.Length == 0)
 			{
 				throw new ProxyException("No address found for " + this._socket.HostName);

@@ -33,7 +33,7 @@ sealed class Socks5Client
             ip = IPAddress.Parse(host);
         }
         catch (FormatException) {
-            ipHost = AddressResolver.ResolveHost(host);
+            ipHost = DnsHelper.ResolveHost(host);
             if (ipHost.AddressList.Length > 0) {
                 ip = ipHost.AddressList[0];
             }

@@ -1,0 +1,120 @@
+using System;
+
+// Types that InternalContracts' records and interfaces name and that no part declares. Each has the
+// members its callers use; the area that brings more callers in adds theirs.
+
+/// <summary>Kind of a server message; carried in <see cref="PayloadHeader.aesKeyID"/>.</summary>
+internal enum MessageType
+{
+}
+
+/// <summary>Licence kinds a device or domain licence record carries.</summary>
+internal enum LicenseKind
+{
+    None,
+    NotApplicable,
+    Trial,
+    Home,
+    Standard,
+    Professional,
+    Business,
+    Education,
+    Subscription,
+    Cloud,
+    CloudProfessional,
+    Bundled,
+    BundledProfessional,
+    SoftwareStandard,
+    SoftwarePremium,
+    InformationManagementUnlimited,
+    UbiquityUnlimited,
+}
+
+/// <summary>Outcome of a NAT probe step (<see cref="TrafficPolicy.Endpoint"/>).</summary>
+internal enum ResultKind
+{
+    Success,
+    Failed,
+}
+
+/// <summary>NAT types the <see cref="NatDetector"/> tells apart.</summary>
+internal enum NatType
+{
+    Failed,
+    Blocked,
+    OpenInternet,
+    FullCone,
+    RestrictedCone,
+    PortRestrictedCone,
+    Symmetric,
+}
+
+internal enum TransportKind
+{
+    Udp,
+    Tcp,
+}
+
+internal enum SettingsField
+{
+    PortSettings,
+    PortStatus,
+}
+
+[Flags]
+internal enum RequestFlags
+{
+    None = 0,
+}
+
+internal enum FileErrorKind
+{
+    None,
+}
+
+internal enum EndpointProtocol
+{
+    Tcp,
+    Udp,
+}
+
+internal enum BackoffMode
+{
+    Fixed,
+    Exponential,
+}
+
+/// <summary>The session a device opens; IDeviceSession builds on it.</summary>
+internal interface SessionBase
+{
+}
+
+internal delegate void Callback(object state);
+
+[BinaryContract] internal struct TaskDefinition { }
+[BinaryContract] internal struct SettingsData { }
+[BinaryContract] internal struct SecretValue { }
+[BinaryContract] internal struct ItemData { }
+[BinaryContract] internal struct QueuedPacket { }
+[BinaryContract] internal struct ReceivedData { }
+[BinaryContract] internal struct MemberEntry { }
+[BinaryContract] internal struct MemberOwner { }
+[BinaryContract] internal struct StatusInfo { }
+[BinaryContract] internal struct LicenseData { }
+[BinaryContract] internal struct RoutingRule { }
+[BinaryContract] internal struct ErrorEvent { }
+[BinaryContract] internal struct RequestEvent { }
+[BinaryContract] internal struct ResponseEvent { }
+
+internal sealed class DeviceSession
+{
+    internal enum OperationStatus
+    {
+        None,
+    }
+}
+
+/// <summary>Kind of the two addresses a <see cref="RecordSerializer.PayloadRecord"/> carries.</summary>
+internal enum AddressKind
+{
+}
