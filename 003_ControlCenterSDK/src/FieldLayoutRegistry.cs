@@ -22,7 +22,23 @@ static class FieldLayoutRegistry
     {
         // Only types carrying exactly one BinaryContractAttribute, inherited ones included, are
         // registered.
-        return assembly.GetTypes().Where(type => type.GetCustomAttributes(typeof(BinaryContractAttribute), true).Length == 1).ToArray();
+        return LoadableTypes(assembly).Where(type => type.GetCustomAttributes(typeof(BinaryContractAttribute), true).Length == 1).ToArray();
+    }
+
+    /// <summary>
+    /// The assembly's types that load; where a type's own dependency is missing (WPF under Mono), the
+    /// others are still registered.
+    /// </summary>
+    private static Type[] LoadableTypes(Assembly assembly)
+    {
+        try
+        {
+            return assembly.GetTypes();
+        }
+        catch (ReflectionTypeLoadException e)
+        {
+            return e.Types.Where(type => type != null).ToArray();
+        }
     }
 
     private static bool NecessaryInfoIsOK(Type type)

@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace ControlCenter.Tests
+{
+    public class SerializerTests
+    {
+        [Fact]
+        public void ContractWithAListAndAStringComesBackByFieldOrder()
+        {
+            var bundle = new CertificateBundle { Certificate = new byte[] { 1, 2, 3 }, Chain = new List<string> { "root", "leaf" } };
+
+            var back = Serializer.Deserialize<CertificateBundle>(Serializer.Serialize(bundle, false));
+
+            Assert.Equal(bundle.Certificate, back.Certificate);
+            Assert.Equal(bundle.Chain, back.Chain);
+        }
+
+        [Fact]
+        public void NestedContractTimeAndEnumFieldsComeBack()
+        {
+            var policy = new RetryPolicy { MaxAttempts = 3, DelayMs = 250, Backoff = BackoffMode.Exponential };
+            var profile = new ConnectionProfile { Host = "host", Port = 8443, Timeout = 30, UseTls = true };
+
+            Assert.Equal(policy, Serializer.Deserialize<RetryPolicy>(Serializer.ObjectToByteArray(policy, false)));
+            var back = Serializer.Deserialize<ConnectionProfile>(Serializer.Serialize(profile, false));
+            Assert.Equal("host", back.Host);
+            Assert.Equal(8443, back.Port);
+            Assert.Equal(30u, back.Timeout);
+            Assert.True(back.UseTls);
+        }
+
+        [Fact]
+        public void AStringLongerThanTheDataIsRefused()
+        {
+            byte[] data = Serializer.Serialize(new ErrorInfo { Message = "truncated" }, false);
+            Array.Resize(ref data, data.Length - 4);
+
+            Assert.Throws<ArgumentOutOfRangeException>(() => Serializer.Deserialize<ErrorInfo>(data));
+        }
+    }
+
+    public class PacketTests
+    {
+        [Fact]
+        public void FramedPacketIsTheHeaderThenThePayload()
+        {
+            var packet = new MessagePacket { Payload = new byte[] { 9, 8, 7 } };
+            packet.Header.MessageId = 42;
+            packet.Header.PayloadLength = packet.Payload.Length;
+
+            byte[] framed = SerializationHelper.SerializeWithPayload(packet);
+
+            Assert.Equal(SerializationHelper.PrefixLength + 3, framed.Length);
+            byte[] head = new byte[SerializationHelper.PrefixLength];
+            Array.Copy(framed, head, head.Length);
+            MessageHeader header = Serializer.Deserialize<MessageHeader>(head);
+            Assert.Equal(42, header.MessageId);
+            Assert.Equal(3, header.PayloadLength);
+            Assert.Equal(new byte[] { 9, 8, 7 }, new ArraySegment<byte>(framed, SerializationHelper.PrefixLength, 3));
+        }
+
+        [Fact]
+        public void EnvelopeCopyOwnsItsArraysAndKeepsTheMagic()
+        {
+            var source = new CipherEnvelope(new byte[] { 1 }, new byte[] { 2 }, default(MessageType), new byte[] { 5, 6 });
+
+            var copy = new CipherEnvelope(source);
+            source.Body[0] = 0;
+            source.Header.iv[0] = 0;
+
+            Assert.Equal(636490665, copy.Header.magicNumber);
+            Assert.Equal(new byte[] { 5, 6 }, copy.Body);
+            Assert.Equal(new byte[] { 1 }, copy.Header.iv);
+            Assert.Equal(2, copy.Header.nextPktLen);
+            Assert.Equal(1, copy.Header.pktType);
+        }
+
+        [Fact]
+        public void RecordRoundTripsAtAnOffset()
+        {
+            var record = new RecordSerializer.PayloadRecord { index = 7 };
+            record.primaryAddress[15] = 1;
+            record.secondaryAddress[0] = 10;
+            byte[] bytes = new byte[3];
+            Array.Resize(ref bytes, 3 + RecordSerializer.Serialize(record).Length);
+            RecordSerializer.Serialize(record).CopyTo(bytes, 3);
+
+            var back = RecordSerializer.Deserialize(bytes, 3);
+
+            Assert.Equal(7, back.index);
+            Assert.Equal(record.primaryAddress, back.primaryAddress);
+            Assert.Equal(record.secondaryAddress, back.secondaryAddress);
+        }
+    }
+
+    public class SocketTests
+    {
+        private static (TcpListener, int) Listen()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            return (listener, ((IPEndPoint)listener.LocalEndpoint).Port);
+        }
+
+        private static Task<byte[]> ProxyAsync(TcpListener listener, byte replyCode)
+        {
+            return Task.Run(() =>
+            {
+                using (Socket peer = listener.AcceptSocket())
+                {
+                    byte[] buffer = new byte[257];
+                    peer.Receive(buffer, 4, SocketFlags.None);
+                    peer.Send(new byte[] { 5, 0 });
+                    int n = peer.Receive(buffer);
+                    peer.Send(new byte[] { 5, replyCode, 0, 1, 0, 0, 0, 0, 0, 0 });
+                    byte[] request = new byte[n];
+                    Array.Copy(buffer, request, n);
+                    return request;
+                }
+            });
+        }
+
+        [Fact]
+        public void Socks5ConnectSendsTheDestinationInNetworkOrder()
+        {
+            var (listener, port) = Listen();
+            Task<byte[]> proxy = ProxyAsync(listener, 0);
+            using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                Assert.Same(socket, Socks5Client.ConnectThroughSocks5(socket, "127.0.0.1", port, "10.1.2.3", 8080));
+            }
+            Assert.Equal(new byte[] { 5, 1, 0, 1, 10, 1, 2, 3, 0x1F, 0x90 }, proxy.Result);
+            listener.Stop();
+        }
+
+        [Fact]
+        public void Socks5RefusalIsAProxyException()
+        {
+            var (listener, port) = Listen();
+            Task<byte[]> proxy = ProxyAsync(listener, 5);
+            using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                var error = Assert.Throws<ProxyException>(() => Socks5Client.ConnectThroughSocks5(socket, "127.0.0.1", port, "example.test", 80));
+                Assert.Equal("Connection refused by destination host", error.Message);
+            }
+            proxy.Wait();
+            listener.Stop();
+        }
+
+        [Fact]
+        public void ConnectorConnectsWithinItsTimeout()
+        {
+            var (listener, port) = Listen();
+            using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                new SocketConnector(socket, new IPEndPoint(IPAddress.Loopback, port), 5000).Connect();
+                Assert.True(socket.Connected);
+            }
+            listener.Stop();
+        }
+
+        [Fact]
+        public void LineReaderSplitsLinesAndSendsCrLf()
+        {
+            var (listener, port) = Listen();
+            using (var client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                client.Connect(IPAddress.Loopback, port);
+                using (Socket server = listener.AcceptSocket())
+                {
+                    var reader = new LineSocketReader(client);
+                    reader.SendFormatted("HELLO {0}", 1);
+                    server.Send(System.Text.Encoding.ASCII.GetBytes("one\r\ntwo\r\n"));
+
+                    Assert.Equal("one", reader.ReadLine());
+                    Assert.Equal("two", reader.ReadLine());
+                    byte[] sent = new byte[9];
+                    server.Receive(sent);
+                    Assert.Equal("HELLO 1\r\n", System.Text.Encoding.ASCII.GetString(sent));
+                }
+            }
+            listener.Stop();
+        }
+    }
+}
