@@ -1,0 +1,24 @@
+/* Shared declarations of the stand-ins for the native libraries ControlCenter0.dll, Tools0.dll and
+ * Runtime0.dll, written from the C# callers' DllImport declarations. Only the entry points marked
+ * EXPORT are visible (the build uses -fvisibility=hidden). */
+#ifndef NATIVE_H
+#define NATIVE_H
+#include <stdint.h>
+#include <stddef.h>
+
+#define EXPORT __attribute__((visibility("default")))
+
+/* HTTP through libcurl. Every HTTP entry point of ControlCenter0 and Tools0 takes the same leading
+ * arguments as the one the code calls (HttpUrlEncodedPost): proxy type (0 auto, 1 none, 2 SOCKS5,
+ * 3 HTTP), proxy host, proxy port, proxy user, proxy password, host, port, path. It returns 1 when the
+ * server answered (*status is its HTTP code) and 0 on a transport failure (*status is 0). *response
+ * receives a BSTR as Mono frees it: the body, or the transport error text. */
+typedef struct {
+    int proxy_type; const char *proxy_host; int proxy_port; const char *proxy_user; const char *proxy_password;
+    const char *host; int port; const char *path;
+    const char *content_type; const char *body; const char *authorization; const char *ca_path;
+} http_request;
+
+int http_perform(const http_request *rq, int *status, uint16_t **response);
+
+#endif
