@@ -47,12 +47,13 @@ static uint16_t *make_bstr(const unsigned char *s, size_t n)
     return w;
 }
 
+/* libcurl's global set-up, once, when the library is loaded (it is not safe to race it later) */
+__attribute__((constructor)) static void http_init(void) { curl_global_init(CURL_GLOBAL_DEFAULT); }
+
 static int has(const char *s) { return s && *s; }
 
 int http_perform(const http_request *rq, int *status, uint16_t **response)
 {
-    static int ready;
-    if (!ready) { curl_global_init(CURL_GLOBAL_DEFAULT); ready = 1; }
     *status = 0;
     CURL *curl = curl_easy_init();
     if (!curl || !has(rq->host)) {
