@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 /// <summary>
 /// Static class definition for logger
@@ -13,17 +14,17 @@ internal static class Logger
     /// <summary>
     /// A rolling log file that receives exceptions.
     /// </summary>
-    private static TraceLogFile logFile;
+    private static RotatingLogWriter logFile;
 
     /// <summary>
     /// A rolling debug file that receives exceptions.
     /// </summary>
-    private static TraceLogFile debugFile;
+    private static RotatingLogWriter debugFile;
 
     /// <summary>
     /// A rolling log file for messages written to the 'passive' output at all times
     /// </summary>
-    private static TraceLogFile hmiFile;
+    private static RotatingLogWriter hmiFile;
 
     /// <summary>
     /// File path for all trace files
@@ -66,36 +67,39 @@ internal static class Logger
         // gives plain "log", "debug" and "hmi".
         string str = string.IsNullOrEmpty(name) ? string.Empty : (name + ".");
         Logger.logDirectory = directory;
-        Logger.logFile = new TraceLogFile(new TraceLogFile.LoggerSettings()
+        Logger.logFile = new RotatingLogWriter(new RotatingLogWriter.LogOptions()
         {
-            logDirectory = Logger.logDirectory,
+            directory = Logger.logDirectory,
             baseFileName = str,
             fileNameFormat = str + "log",
-            fileCount = 3,
-            maxFileBytes = 50000,
+            maxFileCount = 3,
+            maxFileSize = 50000,
             fileNamePrefix = prefix
         });
-        Logger.debugFile = new TraceLogFile(new TraceLogFile.LoggerSettings()
+        Logger.debugFile = new RotatingLogWriter(new RotatingLogWriter.LogOptions()
         {
-            logDirectory = Logger.logDirectory,
+            directory = Logger.logDirectory,
             baseFileName = str,
             fileNameFormat = str + "debug",
-            fileCount = 3,
-            maxFileBytes = maxBytes,
+            maxFileCount = 3,
+            maxFileSize = maxBytes,
             fileNamePrefix = prefix
         });
-        Logger.hmiFile = new TraceLogFile(new TraceLogFile.LoggerSettings()
+        Logger.hmiFile = new RotatingLogWriter(new RotatingLogWriter.LogOptions()
         {
-            logDirectory = Logger.logDirectory,
+            directory = Logger.logDirectory,
             baseFileName = str,
             fileNameFormat = str + "hmi",
-            fileCount = 3,
-            maxFileBytes = maxBytes,
+            maxFileCount = 3,
+            maxFileSize = maxBytes,
             fileNamePrefix = prefix
         });
         // Level is applied last; an unknown level string falls back to Info.
+#if HIDDEN_STRINGS // the level names are hidden strings (StringResolver); until they compile the level stays Info
         Logger.SetLevel(level);
+#endif
     }
+#if HIDDEN_STRINGS // SetLevel, WriteEntry, WriteException and the Log* members that call WriteEntry use hidden strings (StringResolver)
     public static void SetLevel(string level)
     {
         // Throws when level is null. Comparison is case-insensitive because the input is
@@ -130,11 +134,13 @@ internal static class Logger
             Logger.currentLevel = LogLevel.Info;
         }
     }
+#endif
     /// <summary>
     /// Trace calls are accepted and discarded.
     /// </summary>
     public static void Trace(string message) { }
     public static void Trace(Exception exception) { }
+#if HIDDEN_STRINGS
     public static void LogVerbose(string message)
     {
         Logger.WriteEntry(LogLevel.Verbose, message);
@@ -202,6 +208,7 @@ internal static class Logger
             Logger.debugFile.Write(line);
         }
     }
+#endif
     private static void WriteToOutput(string line)
     {
         // Throws if Initialize has not run, since hmiFile is still null here.
@@ -211,4 +218,47 @@ internal static class Logger
             Logger.messageCallback(line);
         }
     }
+    // The names other callers use (001, 003, 005). They write through WriteToOutput with a plain time stamp and
+    // level, and open the log files in the program's data folder on first use when Initialize has not run.
+    private static string Stamp(string level, string text)
+    {
+        if (Logger.hmiFile == null)
+        {
+            Logger.Initialize(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), LocalizationResources.AppResources.RelativeApplicationDataPath), LocalizationResources.AppResources.ControlCenterName);
+        }
+        return DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + level + " " + text;
+    }
+    private static void Put(string level, string text) => Logger.WriteToOutput(Logger.Stamp(level, text));
+    public static void WriteLine(string text) => Logger.Put("INFO", text);
+    public static void WriteMachineGUIDToLocalLog(string version, string label, string machineGuid) => Logger.Put("INFO", version + " " + label + " " + machineGuid);
+    public static void WriteUnknownExceptionToLocalLog(Exception exception) => Logger.Error(exception);
+    public static void Error(Exception exception)
+    {
+        // Like WriteException: exceptions go to the log and debug files as well.
+        string line = Logger.Stamp("ERROR", exception.ToString());
+        Logger.WriteToOutput(line);
+        Logger.logFile.Write(line);
+        Logger.debugFile.Write(line);
+    }
+    public static void ErrorLog(Exception exception) => Logger.Error(exception);
+    public static void WriteError(Exception exception) => Logger.Error(exception);
+    public static void Error(string text) => Logger.Put("ERROR", text);
+    public static void WriteError(string text) => Logger.Put("ERROR", text);
+    public static void WriteErrorLine(string text) => Logger.Put("ERROR", text);
+    public static void fif(string text) => Logger.Put("ERROR", text);
+    public static void cfb(string text) => Logger.Put("ERROR", text);
+    public static void Warning(string text) => Logger.Put("WARNING", text);
+    public static void Warn(string text) => Logger.Put("WARNING", text);
+    public static void fie(string text) => Logger.Put("WARNING", text);
+    public static void Info(string text) => Logger.Put("INFO", text);
+    public static void Log(string text) => Logger.Put("INFO", text);
+    public static void LogMessage(string text) => Logger.Put("INFO", text);
+    public static void WriteInfo(string text) => Logger.Put("INFO", text);
+    public static void Write(string text) => Logger.Put("INFO", text);
+    public static void SaveLogWithSpecifiedLevel(string text) => Logger.Put("ERROR", text);
+    public static void fid(string text) => Logger.Put("INFO", text);
+    public static void cez(string text) => Logger.Put("INFO", text);
+    public static void DebugLog(string text) => Logger.Put("DEBUG", text);
+    public static Logger.LogMessageHandler fhx { get => Logger.messageCallback; set => Logger.messageCallback = value; }
+    public static string fht => Logger.logDirectory;
 }
