@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+
+public class NetworkTests
+{
+    [Fact]
+    public void PeerRegistryHandsBackAFinishedPeerOnce()
+    {
+        var registry = new PeerRegistry();
+        Assert.Null(registry.ApplyMessage(new PeerMessage(7, false)));
+        List<PeerEntry> finished = registry.ApplyMessage(new PeerMessage(7, true));
+        Assert.Single(finished);
+        Assert.Equal((ushort)7, finished[0].GetPeerId());
+        // The finished peer was removed: a new message for id 7 starts a fresh, unfinished entry.
+        Assert.Null(registry.ApplyMessage(new PeerMessage(7, false)));
+    }
+
+    [Fact]
+    public void ClientVersionReadsThePackedFirmwareNumber()
+    {
+        var firmware = new ZENSATIA.Common.ZENSATIAVersion(11091300);
+        var version = new ZENSATIA.Common.ClientVersion(firmware);
+        Assert.Equal(new ZENSATIA.Common.ClientVersion(11091300), version);
+        Assert.Equal("11.9.1300", version.ToString());
+        Assert.Equal(11091300L, firmware.ToNumber());
+    }
+}
