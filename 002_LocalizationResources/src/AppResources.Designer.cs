@@ -206,6 +206,12 @@ namespace LocalizationResources {
             }
         }
         
+        public static string ASC_8846_ADDR_MASK_NOT_SAME {
+            get {
+                return ResourceManager.GetString("ASC_8846_ADDR_MASK_NOT_SAME", resourceCulture);
+            }
+        }
+        
         public static string NTServer1 {
             get {
                 return ResourceManager.GetString("NTServer1", resourceCulture);

@@ -25,4 +25,15 @@ public class NetworkTests
         Assert.Equal("11.9.1300", version.ToString());
         Assert.Equal(11091300L, firmware.ToNumber());
     }
+
+    [Fact]
+    public void IpAddressParserPairsAddressesWithMasksAndRejectsUnevenLists()
+    {
+        List<AddressAndMask> pairs = IpAddressParser.ParseAddressAndMasks("10.0.0.1/255.0.0.0,192.168.1.0/255.255.255.0,bad", ',', '/');
+        Assert.Equal(2, pairs.Count);
+        Assert.Equal(System.Net.IPAddress.Parse("192.168.1.0"), pairs[1].Address);
+        Assert.Equal(System.Net.IPAddress.Parse("255.255.255.0"), pairs[1].Mask);
+        Assert.Empty(IpAddressParser.TryParseAddressAndMasks("10.0.0.1/notamask", ',', '/'));
+        Assert.Throws<ArgumentException>(() => IpAddressParser.PairAddressesAndMasks("10.0.0.1;10.0.0.2", "255.0.0.0", ';'));
+    }
 }
