@@ -36,4 +36,42 @@ public class NetworkTests
         Assert.Empty(IpAddressParser.TryParseAddressAndMasks("10.0.0.1/notamask", ',', '/'));
         Assert.Throws<ArgumentException>(() => IpAddressParser.PairAddressesAndMasks("10.0.0.1;10.0.0.2", "255.0.0.0", ';'));
     }
+
+    [Fact]
+    public void HostMonitorReportsTheListeningHostReachableAndAClosedPortNot()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int open = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        var closedListener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        closedListener.Start();
+        int closed = ((System.Net.IPEndPoint)closedListener.LocalEndpoint).Port;
+        closedListener.Stop();
+        try
+        {
+            var results = new Dictionary<int, HostResult>();
+            var finished = new System.Threading.ManualResetEvent(false);
+            using (var openMonitor = new HostMonitor(new List<string> { "127.0.0.1" }, false, open))
+            using (var closedMonitor = new HostMonitor(new List<string> { "127.0.0.1" }, false, closed))
+            {
+                int count = 0;
+                HostMonitor.CompletedHandler handler = (sender, list) =>
+                {
+                    lock (results) { results[sender.Port] = list[0]; if (++count == 2) finished.Set(); }
+                };
+                openMonitor.AddCompleted(handler);
+                closedMonitor.AddCompleted(handler);
+                openMonitor.Start();
+                closedMonitor.Start();
+                Assert.True(finished.WaitOne(10000));
+            }
+            Assert.True(results[open].Reachable);
+            Assert.True(results[open].ResponseTime >= 0);
+            Assert.False(results[closed].Reachable);
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
 }
