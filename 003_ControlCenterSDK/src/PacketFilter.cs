@@ -1,10 +1,12 @@
+using App.ServerMessages;
+
 /// <summary>
 /// Address and port ranges are start/end pairs read as inclusive, so the full span uses the type's
 /// minimum and maximum values.
 /// </summary>
 internal struct PacketFilter {
-	public ByteFormatter.EthernetType EtherType;
-	public ByteFormatter.IPProtocolType IpProtocol;
+	public MacAddressFormatter.EthernetType EtherType;
+	public MacAddressFormatter.IPProtocolType IpProtocol;
 	public byte[] DestinationMac;
 	public byte[] SourceMac;
 	public uint SourceAddressStart;
@@ -34,8 +36,8 @@ internal struct PacketFilter {
 		DestinationMac = packet.DestinationMac;
 		// Both enum casts copy the numeric value as is, so the two enum types must agree value for
 		// value.
-		EtherType = (ByteFormatter.EthernetType)packet.EtherType;
-		IpProtocol = (ByteFormatter.IPProtocolType)packet.IpProtocol;
+		EtherType = (MacAddressFormatter.EthernetType)packet.EtherType;
+		IpProtocol = (MacAddressFormatter.IPProtocolType)packet.IpProtocol;
 		// Any action other than Deny, including values this branch does not name, becomes Allow.
 		if (packet.Action == FirewallAction.Deny)
 		{
@@ -66,8 +68,8 @@ internal struct PacketFilter {
 		// The IpAddressRange fields keep their default value here; only the numeric start/end
 		// bounds are widened.
 		PacketFilter result = default(PacketFilter);
-		result.EtherType = ByteFormatter.EthernetType.Any;
-		result.IpProtocol = ByteFormatter.IPProtocolType.Any;
+		result.EtherType = MacAddressFormatter.EthernetType.Any;
+		result.IpProtocol = MacAddressFormatter.IPProtocolType.Any;
 		result.DestinationMac = NullBytes;
 		result.SourceAddressStart = MinAddressValue;
 		result.SourceAddressEnd = MaxAddressValue;

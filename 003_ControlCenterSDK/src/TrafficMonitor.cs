@@ -5,9 +5,9 @@ using Timer = System.Timers.Timer;
 
 internal sealed class TrafficMonitor : INotifyPropertyChanged, IDisposable
 {
-	private AddressStats addressStats;
+	private AddressTrafficViewModel addressStats;
 
-	private ProtocolStats protocolStats;
+	private ProtocolStatistics protocolStats;
 
 	private string trafficSend;
 
@@ -25,7 +25,7 @@ internal sealed class TrafficMonitor : INotifyPropertyChanged, IDisposable
 
 	public event PropertyChangedEventHandler PropertyChanged;
 
-	public AddressStats AddressMap
+	public AddressTrafficViewModel AddressMap
 	{
 		get
 		{
@@ -37,7 +37,7 @@ internal sealed class TrafficMonitor : INotifyPropertyChanged, IDisposable
 		}
 	}
 
-	public ProtocolStats ProtocolMap
+	public ProtocolStatistics ProtocolMap
 	{
 		get
 		{
@@ -79,8 +79,8 @@ internal sealed class TrafficMonitor : INotifyPropertyChanged, IDisposable
 	{
 		// Traffic is aggregated every 4000 ms, so the per-second rate divides the byte counts by
 		// 4, e.g. 8000 bytes gives 2000.
-		AddressMap = new AddressStats(5, 4);
-		ProtocolMap = new ProtocolStats(5, 4);
+		AddressMap = new AddressTrafficViewModel(5, 4);
+		ProtocolMap = new ProtocolStatistics(5, 4);
 		aggregationBench = new Timer(4000.0);
 		aggregationBench.AutoReset = true;
 		aggregationBench.Elapsed += trafficAggregationBench_Tick;
@@ -91,7 +91,7 @@ internal sealed class TrafficMonitor : INotifyPropertyChanged, IDisposable
 	/// Called from any thread; the lock keeps counters consistent with the timer tick, which runs
 	/// on a thread-pool thread.
 	/// </summary>
-	public void RecordPacket(byte[] p, int offset, int length, TrafficDirection type)
+	public void RecordPacket(byte[] p, int offset, int length, PacketCountMode type)
 	{
 		object syncRoot = SyncRoot;
 		bool lockTaken = false;
@@ -99,9 +99,9 @@ internal sealed class TrafficMonitor : INotifyPropertyChanged, IDisposable
 		{
 			Monitor.Enter(syncRoot, ref lockTaken);
 			AddressMap.RecordPacket(p, offset, length, type);
-			ProtocolMap.RecordPacket(p, offset, length, type);
+			ProtocolMap.AddPacket(p, offset, length, type);
 			// Receive traffic counts only as received; everything else counts as sent.
-			if (type == TrafficDirection.Recived)
+			if (type == PacketCountMode.Received)
 			{
 				bytesRecived += length;
 				return;
@@ -124,17 +124,17 @@ internal sealed class TrafficMonitor : INotifyPropertyChanged, IDisposable
 		try
 		{
 			Monitor.Enter(syncRoot, ref lockTaken);
-			AddressMap.Aggregate(bytesSend, bytesRecived);
-			ProtocolMap.Aggregate(bytesSend, bytesRecived);
+			AddressMap.RefreshAddressMap(bytesSend, bytesRecived);
+			ProtocolMap.RebuildTopProtocols(bytesSend, bytesRecived);
 			// PropertyChanged is raised under the lock on the timer thread, so UI bindings get it
 			// off the dispatcher.
-			TrafficReceive = ByteFormatter.FormatTraffic(bytesRecived / 4);
-			TrafficSend = ByteFormatter.FormatTraffic(bytesSend / 4);
+			TrafficReceive = MacAddressFormatter.FormatSpeed(bytesRecived / 4);
+			TrafficSend = MacAddressFormatter.FormatSpeed(bytesSend / 4);
 			// Counters reset after each tick, so every value covers one interval only.
 			bytesSend = 0;
 			bytesRecived = 0;
-			AddressMap.ResetCounters();
-			ProtocolMap.ResetCounters();
+			AddressMap.ClearTraffic();
+			ProtocolMap.Reset();
 		}
 		finally
 		{

@@ -74,4 +74,37 @@ public class NetworkTests
             listener.Stop();
         }
     }
+
+    // An Ethernet frame carrying IPv4 TCP from 10.0.0.2:50000 to 10.0.0.1:443, padded to length bytes.
+    private static byte[] TcpFrame(int length, byte[] destMac, byte[] srcMac)
+    {
+        var frame = new byte[length];
+        Buffer.BlockCopy(destMac, 0, frame, 0, 6);
+        Buffer.BlockCopy(srcMac, 0, frame, 6, 6);
+        frame[12] = 0x08; frame[13] = 0x00;
+        frame[14] = 0x45; frame[14 + 9] = 6;
+        new byte[] { 10, 0, 0, 2 }.CopyTo(frame, 14 + 12);
+        new byte[] { 10, 0, 0, 1 }.CopyTo(frame, 14 + 16);
+        frame[34] = 50000 >> 8; frame[35] = 50000 & 0xFF;
+        frame[36] = 443 >> 8; frame[37] = 443 & 0xFF;
+        return frame;
+    }
+
+    [Fact]
+    public void TrafficMonitorCountsPacketsPerPeerAndPerService()
+    {
+        byte[] local = { 2, 0, 0, 0, 0, 2 }, remote = { 2, 0, 0, 0, 0, 1 };
+        using (var monitor = new TrafficMonitor())
+        {
+            monitor.RecordPacket(TcpFrame(100, remote, local), 0, 100, PacketCountMode.Outbound);
+            monitor.RecordPacket(TcpFrame(300, remote, local), 0, 300, PacketCountMode.Outbound);
+            monitor.AddressMap.RefreshAddressMap(400, 0);
+            monitor.ProtocolMap.RebuildTopProtocols(0, 400);
+            var peer = Assert.Single(monitor.AddressMap.AddressMapList);
+            Assert.Equal("10.0.0.1", peer.Item1);
+            Assert.Equal("02:00:00:00:00:01", peer.Item2);
+            var service = Assert.Single(monitor.ProtocolMap.ProtocolMapList);
+            Assert.Equal("TCP.443", service.Item1);
+        }
+    }
 }
