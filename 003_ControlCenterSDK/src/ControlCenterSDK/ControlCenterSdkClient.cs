@@ -4,13 +4,10 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Security.Principal;
 using ControlCenter;
-using UbiquityServices.Common.Resources;
 using Ubiquity.Common;
 using System.Security.Cryptography;
 using System.Runtime.Remoting.Messaging;
-using UbiquityServices.Common.Logging;
 using System.ServiceProcess;
-using UbiquityServices.Common.Xml;
 using System.Security.Cryptography.X509Certificates;
 
 namespace ControlCenterSDK
