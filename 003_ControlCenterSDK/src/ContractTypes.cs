@@ -104,7 +104,12 @@ internal delegate void Callback(object state);
 [BinaryContract] internal struct RoutingRule { }
 [BinaryContract] internal struct ErrorEvent { }
 [BinaryContract] internal struct RequestEvent { }
-[BinaryContract] internal struct ResponseEvent { }
+[BinaryContract] internal struct ResponseEvent { [FieldId(0)] public string session; }
+
+/// <summary>A camera device of a <see cref="DeviceListEventArgs"/> list; its callers only hold it in the list.</summary>
+internal sealed class Camera
+{
+}
 
 internal sealed class DeviceSession
 {

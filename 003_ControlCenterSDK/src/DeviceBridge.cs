@@ -46,19 +46,19 @@ sealed class DeviceBridge : IConfigurationListener
         router.Management.SetAttachedDeviceSecurity(status, kind, name, text);
     }
 
-    public void OnError(DataUsageRequest r)
+    public void OnError(ErrorEvent r)
     {
         router.DataMonitor.NewDataMonitorInfo(r);
     }
 
-    public void OnRequest(DataUsageSetting s)
+    public void OnRequest(RequestEvent s)
     {
         router.DataMonitor.SetsDataMonitorInfo(s);
     }
 
-    public void OnResponse(ConfigSet p)
+    public void OnResponse(ResponseEvent p)
     {
-        // Only the session of the ConfigSet is passed on.
+        // Only the session of the ResponseEvent is passed on.
         router.Management.SetParam(p.session);
     }
 
