@@ -211,6 +211,14 @@ internal sealed class SettingsStore
     #endregion
     #endregion
 
+    // The names other callers use for the same operations.
+    public void Set(string key, string value) => this.SetValue(key, value);
+    public string GetString(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public int GetIntValue(string key, int defaultValue) => this.GetInt(key, defaultValue);
+    public void Load() => this.LoadSettings();
+    public void Save() => this.SaveSettings();
+    public void Flush() => this.SaveSettings();
+
     public void LoadSettings() {
         XmlDocument xmlDoc;
         object syncLockObj;

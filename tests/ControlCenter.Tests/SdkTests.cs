@@ -30,5 +30,14 @@ namespace ControlCenter.Tests
             Assert.Equal("a;b;", Utilities.TrimSegments("a?x;b;"));
             Assert.Equal("h1", Utilities.FirstAddress("h1|p;h2"));
         }
+
+        [Fact]
+        public void SingleInstanceCheckRefusesASecondAcquire()
+        {
+            System.Guid component = System.Guid.NewGuid();
+            Assert.False(ApplicationBootstrap.TryAcquireSingleInstance(component));
+            Assert.True(ApplicationBootstrap.TryAcquireSingleInstance(component));
+            Assert.False(ApplicationBootstrap.TryAcquireSingleInstance(System.Guid.NewGuid()));
+        }
     }
 }
