@@ -100,7 +100,27 @@ internal delegate void Callback(object state);
 [BinaryContract] internal struct MemberEntry { }
 [BinaryContract] internal struct MemberOwner { }
 [BinaryContract] internal struct StatusInfo { }
-[BinaryContract] internal struct LicenseData { }
+/// <summary>
+/// One licence record: kind, key, remaining count and expiry. DomainLicense reads Kind/Key/Expiration,
+/// LicenseInfo reads the same values as mKind/mKey/mCount. The field order is the order the two readers
+/// name them in; no file shows the wire order.
+/// </summary>
+[BinaryContract]
+internal struct LicenseData
+{
+    [FieldId(0)]
+    public LicenseKind Kind;
+    [FieldId(1)]
+    public string Key;
+    [FieldId(2)]
+    public int Count;
+    [FieldId(3)]
+    public DateTime Expiration;
+
+    public LicenseKind mKind => Kind;
+    public string mKey => Key;
+    public int mCount => Count;
+}
 [BinaryContract] internal struct RoutingRule { }
 [BinaryContract] internal struct ErrorEvent { }
 [BinaryContract] internal struct RequestEvent { }

@@ -39,5 +39,14 @@ namespace ControlCenter.Tests
             Assert.True(ApplicationBootstrap.TryAcquireSingleInstance(component));
             Assert.False(ApplicationBootstrap.TryAcquireSingleInstance(System.Guid.NewGuid()));
         }
+
+        [Fact]
+        public void OnlyAnUnactivatedTrialCountsDownAndAnEmptyKeyIsNoKey()
+        {
+            var data = new LicenseData { Kind = LicenseKind.Trial, Key = "", Count = 5 };
+            Assert.Equal(string.Empty, new LicenseInfo(data, 0, 0u, isActivated: true).GetRemainingText());
+            Assert.Equal(string.Empty, new LicenseInfo(LicenseKind.Standard, "K", 5, 0, 0u, false).GetRemainingText());
+            Assert.False(new LicenseInfo(data, 0, 0u, true).HasKey());
+        }
     }
 }
