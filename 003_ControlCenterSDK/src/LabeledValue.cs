@@ -9,9 +9,9 @@ internal sealed class LabeledValue
 {
 	private string label;
 
-	private DataFlowMode source;
+	private ControlCenterSDK.EncapsulationType source;
 
-	public LabeledValue(string label, DataFlowMode source)
+	public LabeledValue(string label, ControlCenterSDK.EncapsulationType source)
 	{
 		this.label = label;
 		this.source = source;
@@ -22,7 +22,7 @@ internal sealed class LabeledValue
 		return label;
 	}
 
-	public DataFlowMode GetSource()
+	public ControlCenterSDK.EncapsulationType GetSource()
 	{
 		return source;
 	}
