@@ -1,0 +1,116 @@
+// Stand-in for FirstFloor.ModernUI's ModernWindow and ModernDialog (FirstFloor.ModernUI.Windows.Controls),
+// written from this project's callers. A ModernWindow shows a logo, its title links and menu link groups (a
+// link click opens the link's page), and a ModernFrame named "ContentFrame" showing ContentSource. A
+// ModernDialog shows its content above its Buttons; OK and Yes close it with DialogResult true, No and Cancel
+// with false, Close without one (the callers record which button was pressed in their own Click handlers).
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using FirstFloor.ModernUI.Presentation;
+
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+[assembly: System.Windows.Markup.XmlnsDefinition("http://firstfloorsoftware.com/ModernUI", "FirstFloor.ModernUI.Windows.Controls")]
+[assembly: System.Windows.Markup.XmlnsDefinition("http://firstfloorsoftware.com/ModernUI", "FirstFloor.ModernUI.Presentation")]
+[assembly: System.Windows.Markup.XmlnsDefinition("http://firstfloor.org/ModernUI", "FirstFloor.ModernUI.Windows.Controls")]
+
+namespace FirstFloor.ModernUI.Windows.Controls
+{
+    public class ModernWindow : Window
+    {
+        public static readonly DependencyProperty ContentSourceProperty = DependencyProperty.Register(
+            nameof(ContentSource), typeof(Uri), typeof(ModernWindow),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty LogoDataProperty = DependencyProperty.Register(
+            nameof(LogoData), typeof(ImageSource), typeof(ModernWindow));
+        public static readonly DependencyProperty ContentLoaderProperty = ModernFrame.ContentLoaderProperty.AddOwner(typeof(ModernWindow));
+
+        /// <summary>The command of the menu's link buttons: it opens the page its parameter names.</summary>
+        public static readonly RoutedCommand OpenLinkCommand = new RoutedCommand(nameof(OpenLinkCommand), typeof(ModernWindow));
+
+        static ModernWindow()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ModernWindow), new FrameworkPropertyMetadata(typeof(ModernWindow)));
+        }
+
+        public ModernWindow()
+        {
+            CommandBindings.Add(new CommandBinding(OpenLinkCommand, (s, e) => ContentSource = e.Parameter as Uri));
+        }
+
+        public LinkGroupCollection MenuLinkGroups { get; } = new LinkGroupCollection();
+
+        public LinkCollection TitleLinks { get; } = new LinkCollection();
+
+        public Uri ContentSource
+        {
+            get { return (Uri)GetValue(ContentSourceProperty); }
+            set { SetValue(ContentSourceProperty, value); }
+        }
+
+        public ImageSource LogoData
+        {
+            get { return (ImageSource)GetValue(LogoDataProperty); }
+            set { SetValue(LogoDataProperty, value); }
+        }
+
+        public IContentLoader ContentLoader
+        {
+            get { return (IContentLoader)GetValue(ContentLoaderProperty); }
+            set { SetValue(ContentLoaderProperty, value); }
+        }
+    }
+
+    public class ModernDialog : Window
+    {
+        public static readonly DependencyProperty ButtonsProperty = DependencyProperty.Register(
+            nameof(Buttons), typeof(IEnumerable<Button>), typeof(ModernDialog));
+
+        static ModernDialog()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ModernDialog), new FrameworkPropertyMetadata(typeof(ModernDialog)));
+        }
+
+        public ModernDialog()
+        {
+            OkButton = MakeButton("OK", true);
+            CancelButton = MakeButton("Cancel", false);
+            YesButton = MakeButton("Yes", true);
+            NoButton = MakeButton("No", false);
+            CloseButton = MakeButton("Close", null);
+            OkButton.IsDefault = true;
+            CancelButton.IsCancel = true;
+            Buttons = new[] { CloseButton };
+        }
+
+        public IEnumerable<Button> Buttons
+        {
+            get { return (IEnumerable<Button>)GetValue(ButtonsProperty); }
+            set { SetValue(ButtonsProperty, value); }
+        }
+
+        public Button OkButton { get; }
+        public Button CancelButton { get; }
+        public Button YesButton { get; }
+        public Button NoButton { get; }
+        public Button CloseButton { get; }
+
+        private Button MakeButton(string text, bool? dialogResult)
+        {
+            var button = new Button { Content = text, MinWidth = 80, Margin = new Thickness(4, 0, 0, 0) };
+            button.Click += (s, e) =>
+            {
+                if (dialogResult.HasValue)
+                {
+                    // Setting DialogResult closes a dialog shown with ShowDialog; a window shown with Show refuses it.
+                    try { DialogResult = dialogResult; return; }
+                    catch (InvalidOperationException) { }
+                }
+                Close();
+            };
+            return button;
+        }
+    }
+}
