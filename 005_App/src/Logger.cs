@@ -218,8 +218,8 @@ internal static class Logger
             Logger.messageCallback(line);
         }
     }
-    // The names other callers use (001, 003, 005). They write through WriteToOutput with a plain time stamp and
-    // level, and open the log files in the program's data folder on first use when Initialize has not run.
+    // The names other callers use (001, 003, 005). They write through WriteToOutput with a plain UTC time stamp
+    // and the level, and open the log files in the program's data folder on first use when Initialize has not run.
     private static string Stamp(string level, string text)
     {
         if (Logger.hmiFile == null)
@@ -228,9 +228,13 @@ internal static class Logger
         }
         return DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + level + " " + text;
     }
-    private static void Put(string level, string text) => Logger.WriteToOutput(Logger.Stamp(level, text));
-    public static void WriteLine(string text) => Logger.Put("INFO", text);
-    public static void WriteMachineGUIDToLocalLog(string version, string label, string machineGuid) => Logger.Put("INFO", version + " " + label + " " + machineGuid);
+    private static void Put(LogLevel level, string text)
+    {
+        // Like WriteEntry: an entry above the current level is dropped.
+        if (Logger.currentLevel >= level) Logger.WriteToOutput(Logger.Stamp(level.ToString().ToUpper(), text));
+    }
+    public static void WriteLine(string text) => Logger.Put(LogLevel.Info, text);
+    public static void WriteMachineGUIDToLocalLog(string version, string label, string machineGuid) => Logger.Put(LogLevel.Info, version + " " + label + " " + machineGuid);
     public static void WriteUnknownExceptionToLocalLog(Exception exception) => Logger.Error(exception);
     public static void Error(Exception exception)
     {
@@ -242,23 +246,23 @@ internal static class Logger
     }
     public static void ErrorLog(Exception exception) => Logger.Error(exception);
     public static void WriteError(Exception exception) => Logger.Error(exception);
-    public static void Error(string text) => Logger.Put("ERROR", text);
-    public static void WriteError(string text) => Logger.Put("ERROR", text);
-    public static void WriteErrorLine(string text) => Logger.Put("ERROR", text);
-    public static void fif(string text) => Logger.Put("ERROR", text);
-    public static void cfb(string text) => Logger.Put("ERROR", text);
-    public static void Warning(string text) => Logger.Put("WARNING", text);
-    public static void Warn(string text) => Logger.Put("WARNING", text);
-    public static void fie(string text) => Logger.Put("WARNING", text);
-    public static void Info(string text) => Logger.Put("INFO", text);
-    public static void Log(string text) => Logger.Put("INFO", text);
-    public static void LogMessage(string text) => Logger.Put("INFO", text);
-    public static void WriteInfo(string text) => Logger.Put("INFO", text);
-    public static void Write(string text) => Logger.Put("INFO", text);
-    public static void SaveLogWithSpecifiedLevel(string text) => Logger.Put("ERROR", text);
-    public static void fid(string text) => Logger.Put("INFO", text);
-    public static void cez(string text) => Logger.Put("INFO", text);
-    public static void DebugLog(string text) => Logger.Put("DEBUG", text);
+    public static void Error(string text) => Logger.Put(LogLevel.Error, text);
+    public static void WriteError(string text) => Logger.Put(LogLevel.Error, text);
+    public static void WriteErrorLine(string text) => Logger.Put(LogLevel.Error, text);
+    public static void fif(string text) => Logger.Put(LogLevel.Error, text);
+    public static void cfb(string text) => Logger.Put(LogLevel.Error, text);
+    public static void Warning(string text) => Logger.Put(LogLevel.Warning, text);
+    public static void Warn(string text) => Logger.Put(LogLevel.Warning, text);
+    public static void fie(string text) => Logger.Put(LogLevel.Warning, text);
+    public static void Info(string text) => Logger.Put(LogLevel.Info, text);
+    public static void Log(string text) => Logger.Put(LogLevel.Info, text);
+    public static void LogMessage(string text) => Logger.Put(LogLevel.Info, text);
+    public static void WriteInfo(string text) => Logger.Put(LogLevel.Info, text);
+    public static void Write(string text) => Logger.Put(LogLevel.Info, text);
+    public static void SaveLogWithSpecifiedLevel(string text) => Logger.Put(LogLevel.Error, text);
+    public static void fid(string text) => Logger.Put(LogLevel.Info, text);
+    public static void cez(string text) => Logger.Put(LogLevel.Info, text);
+    public static void DebugLog(string text) => Logger.Put(LogLevel.Debug, text);
     public static Logger.LogMessageHandler fhx { get => Logger.messageCallback; set => Logger.messageCallback = value; }
     public static string fht => Logger.logDirectory;
 }

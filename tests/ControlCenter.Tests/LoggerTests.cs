@@ -5,11 +5,18 @@ using Xunit;
 namespace ControlCenter.Tests
 {
     // The program's Logger (005_App/src/Logger.cs), called as ShellApplication calls it.
-    public class LoggerTests
+    public class LoggerTests : IDisposable
     {
-        private static string NewLogFolder()
+        private string folder;
+
+        public void Dispose()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "LoggerTests-" + Guid.NewGuid().ToString("N"));
+            if (folder != null && Directory.Exists(folder)) Directory.Delete(folder, true);
+        }
+
+        private string NewLogFolder()
+        {
+            folder = Path.Combine(Path.GetTempPath(), "LoggerTests-" + Guid.NewGuid().ToString("N"));
             Logger.Initialize(folder, "test");
             return folder;
         }
