@@ -95,11 +95,8 @@ internal static class Logger
             fileNamePrefix = prefix
         });
         // Level is applied last; an unknown level string falls back to Info.
-#if HIDDEN_STRINGS // the level names are hidden strings (StringResolver); until they compile the level stays Info
         Logger.SetLevel(level);
-#endif
     }
-#if HIDDEN_STRINGS // SetLevel, WriteEntry, WriteException and the Log* members that call WriteEntry use hidden strings (StringResolver)
     public static void SetLevel(string level)
     {
         // Throws when level is null. Comparison is case-insensitive because the input is
@@ -134,13 +131,11 @@ internal static class Logger
             Logger.currentLevel = LogLevel.Info;
         }
     }
-#endif
     /// <summary>
     /// Trace calls are accepted and discarded.
     /// </summary>
     public static void Trace(string message) { }
     public static void Trace(Exception exception) { }
-#if HIDDEN_STRINGS
     public static void LogVerbose(string message)
     {
         Logger.WriteEntry(LogLevel.Verbose, message);
@@ -208,7 +203,6 @@ internal static class Logger
             Logger.debugFile.Write(line);
         }
     }
-#endif
     private static void WriteToOutput(string line)
     {
         // Throws if Initialize has not run, since hmiFile is still null here.
@@ -218,51 +212,43 @@ internal static class Logger
             Logger.messageCallback(line);
         }
     }
-    // The names other callers use (001, 003, 005). They write through WriteToOutput with a plain UTC time stamp
-    // and the level, and open the log files in the program's data folder on first use when Initialize has not run.
-    private static string Stamp(string level, string text)
+    // The names other callers use (001, 003, 005), each written through WriteEntry or WriteException. Until
+    // Initialize has run, the first of them opens the log in the program's data folder.
+    private static LogLevel Open(LogLevel level)
     {
         if (Logger.hmiFile == null)
         {
             Logger.Initialize(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), LocalizationResources.AppResources.RelativeApplicationDataPath), LocalizationResources.AppResources.ControlCenterName);
         }
-        return DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + level + " " + text;
+        return level;
     }
-    private static void Put(LogLevel level, string text)
-    {
-        // Like WriteEntry: an entry above the current level is dropped.
-        if (Logger.currentLevel >= level) Logger.WriteToOutput(Logger.Stamp(level.ToString().ToUpper(), text));
-    }
-    public static void WriteLine(string text) => Logger.Put(LogLevel.Info, text);
-    public static void WriteMachineGUIDToLocalLog(string version, string label, string machineGuid) => Logger.Put(LogLevel.Info, version + " " + label + " " + machineGuid);
+    public static void WriteLine(string text) => Logger.WriteEntry(Logger.Open(LogLevel.Info), text);
+    public static void WriteMachineGUIDToLocalLog(string version, string label, string machineGuid) => Logger.WriteEntry(Logger.Open(LogLevel.Info), string.Join(" ", version, label, machineGuid));
     public static void WriteUnknownExceptionToLocalLog(Exception exception) => Logger.Error(exception);
     public static void Error(Exception exception)
     {
-        // Like WriteException: exceptions go to the log and debug files as well.
-        string line = Logger.Stamp("ERROR", exception.ToString());
-        Logger.WriteToOutput(line);
-        Logger.logFile.Write(line);
-        Logger.debugFile.Write(line);
+        Logger.Open(LogLevel.Error);
+        Logger.WriteException(exception);
     }
     public static void ErrorLog(Exception exception) => Logger.Error(exception);
     public static void WriteError(Exception exception) => Logger.Error(exception);
-    public static void Error(string text) => Logger.Put(LogLevel.Error, text);
-    public static void WriteError(string text) => Logger.Put(LogLevel.Error, text);
-    public static void WriteErrorLine(string text) => Logger.Put(LogLevel.Error, text);
-    public static void fif(string text) => Logger.Put(LogLevel.Error, text);
-    public static void cfb(string text) => Logger.Put(LogLevel.Error, text);
-    public static void Warning(string text) => Logger.Put(LogLevel.Warning, text);
-    public static void Warn(string text) => Logger.Put(LogLevel.Warning, text);
-    public static void fie(string text) => Logger.Put(LogLevel.Warning, text);
-    public static void Info(string text) => Logger.Put(LogLevel.Info, text);
-    public static void Log(string text) => Logger.Put(LogLevel.Info, text);
-    public static void LogMessage(string text) => Logger.Put(LogLevel.Info, text);
-    public static void WriteInfo(string text) => Logger.Put(LogLevel.Info, text);
-    public static void Write(string text) => Logger.Put(LogLevel.Info, text);
-    public static void SaveLogWithSpecifiedLevel(string text) => Logger.Put(LogLevel.Error, text);
-    public static void fid(string text) => Logger.Put(LogLevel.Info, text);
-    public static void cez(string text) => Logger.Put(LogLevel.Info, text);
-    public static void DebugLog(string text) => Logger.Put(LogLevel.Debug, text);
+    public static void Error(string text) => Logger.WriteEntry(Logger.Open(LogLevel.Error), text);
+    public static void WriteError(string text) => Logger.Error(text);
+    public static void WriteErrorLine(string text) => Logger.Error(text);
+    public static void SaveLogWithSpecifiedLevel(string text) => Logger.Error(text);
+    public static void fif(string text) => Logger.Error(text);
+    public static void cfb(string text) => Logger.Error(text);
+    public static void Warning(string text) => Logger.WriteEntry(Logger.Open(LogLevel.Warning), text);
+    public static void Warn(string text) => Logger.Warning(text);
+    public static void fie(string text) => Logger.Warning(text);
+    public static void Info(string text) => Logger.WriteEntry(Logger.Open(LogLevel.Info), text);
+    public static void Log(string text) => Logger.Info(text);
+    public static void LogMessage(string text) => Logger.Info(text);
+    public static void WriteInfo(string text) => Logger.Info(text);
+    public static void Write(string text) => Logger.Info(text);
+    public static void fid(string text) => Logger.Info(text);
+    public static void cez(string text) => Logger.Info(text);
+    public static void DebugLog(string text) => Logger.WriteEntry(Logger.Open(LogLevel.Debug), text);
     public static Logger.LogMessageHandler fhx { get => Logger.messageCallback; set => Logger.messageCallback = value; }
     public static string fht => Logger.logDirectory;
 }

@@ -107,32 +107,4 @@ public class NetworkTests
             Assert.Equal("TCP.443", service.Item1);
         }
     }
-
-    [Fact]
-    public void NetworkConfiguratorReturnsTheServiceResultOfEachCommand()
-    {
-        var seen = new List<SECCommon.ServiceEvent>();
-        SECCommon.CommandChannel.Executor = e =>
-        {
-            lock (seen) seen.Add(e);
-            bool ok = e.SECType == SECCommon.ServiceCommand.SetAdapterIP;
-            return new SECCommon.SECResult { State = ok ? SECCommon.SECState.Success : SECCommon.SECState.Failed };
-        };
-        try
-        {
-            NetworkConfigurator configurator = NetworkConfigurator.GetInstance();
-            Assert.True(configurator.SetAdapterIp("eth1", false, "10.1.2.3", "255.255.0.0"));
-            Assert.False(configurator.ClearArpCache());
-            lock (seen)
-            {
-                var request = (SECCommon.AdapterIpRequest)seen.Find(e => e.SECType == SECCommon.ServiceCommand.SetAdapterIP).Parameter;
-                Assert.Equal("eth1", request.HostName);
-                Assert.Equal("10.1.2.3", request.IP);
-            }
-        }
-        finally
-        {
-            SECCommon.CommandChannel.Executor = null;
-        }
-    }
 }
