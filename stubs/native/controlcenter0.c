@@ -100,20 +100,22 @@ EXPORT int zlib_uncompress(uint8_t *dest, uint32_t *dest_len, const uint8_t *src
     return r;
 }
 
-/* HttpGet and HttpPost: the same leading arguments as HttpUrlEncodedPost (native.h); contentType is
- * sent as Content-Type. Win32 BOOL results (4 bytes). */
-EXPORT int HttpGet(int proxyType, const char *proxyHost, int proxyPort, const char *proxyUser, const char *proxyPassword,
-                   const char *host, int port, const char *path, const char *contentType, int *status, uint16_t **response)
+/* HttpGet and HttpPost as 001's HttpApiClient declares them: protocol (1 https, otherwise http), host,
+ * port, path, the server's user name and password (basic authentication), timeout in milliseconds, extra
+ * header lines ("Name: value", CR LF between them) and the content type. Win32 BOOL results (4 bytes). */
+EXPORT int HttpGet(int protocol, const char *host, int port, const char *path, const char *userName, const char *password,
+                   int timeout, const char *headers, const char *contentType, int *status, uint16_t **response)
 {
-    http_request rq = { proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, host, port, path, contentType, NULL, NULL, NULL };
+    http_request rq = { 0, NULL, 0, NULL, NULL, NULL, protocol == 1, host, port, path, userName, password, timeout, headers,
+                        contentType, NULL, NULL, NULL };
     return http_perform(&rq, status, response);
 }
 
-EXPORT int HttpPost(int proxyType, const char *proxyHost, int proxyPort, const char *proxyUser, const char *proxyPassword,
-                    const char *host, int port, const char *path, const char *contentType, const char *body,
-                    int *status, uint16_t **response)
+EXPORT int HttpPost(int protocol, const char *host, int port, const char *path, const char *userName, const char *password,
+                    int timeout, const char *headers, const char *contentType, const char *body, int *status, uint16_t **response)
 {
-    http_request rq = { proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, host, port, path, contentType, body ? body : "", NULL, NULL };
+    http_request rq = { 0, NULL, 0, NULL, NULL, NULL, protocol == 1, host, port, path, userName, password, timeout, headers,
+                        contentType, body ? body : "", NULL, NULL };
     return http_perform(&rq, status, response);
 }
 

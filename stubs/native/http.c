@@ -56,20 +56,27 @@ int http_perform(const http_request *rq, int *status, uint16_t **response)
 {
     *status = 0;
     CURL *curl = curl_easy_init();
-    if (!curl || !has(rq->host)) {
+    if (!curl || !(has(rq->url) || has(rq->host))) {
         if (curl) curl_easy_cleanup(curl);
         *response = make_bstr((const unsigned char *)"no host", 7);
         return 0;
     }
-    /* https on port 443, or on any port but 80 when a certificate location is given; http otherwise */
-    int tls = rq->port == 443 || (rq->port != 80 && has(rq->ca_path));
-    const char *path = has(rq->path) ? rq->path : "/";
-    size_t ulen = strlen(rq->host) + strlen(path) + 32;
-    char *url = malloc(ulen);
-    int v6 = strchr(rq->host, ':') != NULL;
-    snprintf(url, ulen, "%s://%s%s%s:%d%s%s", tls ? "https" : "http", v6 ? "[" : "", rq->host, v6 ? "]" : "",
-             rq->port, path[0] == '/' ? "" : "/", path);
+    char *url = NULL;
+    if (has(rq->url)) {
+        url = strdup(rq->url);
+    } else {
+        const char *path = has(rq->path) ? rq->path : "/";
+        size_t ulen = strlen(rq->host) + strlen(path) + 32;
+        url = malloc(ulen);
+        int v6 = strchr(rq->host, ':') != NULL;
+        snprintf(url, ulen, "%s://%s%s%s:%d%s%s", rq->tls ? "https" : "http", v6 ? "[" : "", rq->host, v6 ? "]" : "",
+                 rq->port, path[0] == '/' ? "" : "/", path);
+    }
     curl_easy_setopt(curl, CURLOPT_URL, url);
+    if (has(rq->user)) {
+        curl_easy_setopt(curl, CURLOPT_USERNAME, rq->user);
+        curl_easy_setopt(curl, CURLOPT_PASSWORD, rq->password ? rq->password : "");
+    }
 
     if (rq->proxy_type == 1) curl_easy_setopt(curl, CURLOPT_PROXY, "");
     else if ((rq->proxy_type == 2 || rq->proxy_type == 3) && has(rq->proxy_host)) {
@@ -102,6 +109,13 @@ int http_perform(const http_request *rq, int *status, uint16_t **response)
         headers = curl_slist_append(headers, line);
         free(line);
     }
+    if (has(rq->headers)) {
+        /* "Name: value" lines, separated by CR LF or LF */
+        char *copy = strdup(rq->headers), *save = NULL;
+        for (char *h = strtok_r(copy, "\r\n", &save); h; h = strtok_r(NULL, "\r\n", &save))
+            headers = curl_slist_append(headers, h);
+        free(copy);
+    }
     if (headers) curl_easy_setopt(curl, CURLOPT_HTTPHEADER, headers);
     if (rq->body) {
         curl_easy_setopt(curl, CURLOPT_POST, 1L);
@@ -109,7 +123,7 @@ int http_perform(const http_request *rq, int *status, uint16_t **response)
         curl_easy_setopt(curl, CURLOPT_POSTFIELDSIZE, (long)strlen(rq->body));
     }
     curl_easy_setopt(curl, CURLOPT_CONNECTTIMEOUT, 30L);
-    curl_easy_setopt(curl, CURLOPT_TIMEOUT, 120L);
+    curl_easy_setopt(curl, CURLOPT_TIMEOUT_MS, rq->timeout_ms > 0 ? (long)rq->timeout_ms : 120000L);
     curl_easy_setopt(curl, CURLOPT_NOSIGNAL, 1L);
 
     buffer body = { NULL, 0 };
@@ -139,7 +153,9 @@ EXPORT int HttpUrlEncodedPost(int proxyType, const char *proxyHost, int proxyPor
                               const char *proxyPassword, const char *host, int port, const char *path,
                               const char *form, const char *certificates, int *status, uint16_t **response)
 {
-    http_request rq = { proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, host, port, path,
-                        "application/x-www-form-urlencoded", form ? form : "", NULL, certificates };
+    /* https on port 443, or on any port but 80 when a certificate location is given */
+    int tls = port == 443 || (port != 80 && has(certificates));
+    http_request rq = { proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, NULL, tls, host, port, path,
+                        NULL, NULL, 0, NULL, "application/x-www-form-urlencoded", form ? form : "", NULL, certificates };
     return http_perform(&rq, status, response);
 }

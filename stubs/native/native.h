@@ -8,14 +8,14 @@
 
 #define EXPORT __attribute__((visibility("default")))
 
-/* HTTP through libcurl. Every HTTP entry point of ControlCenter0 and Tools0 takes the same leading
- * arguments as the one the code calls (HttpUrlEncodedPost): proxy type (0 auto, 1 none, 2 SOCKS5,
- * 3 HTTP), proxy host, proxy port, proxy user, proxy password, host, port, path. It returns 1 when the
- * server answered (*status is its HTTP code) and 0 on a transport failure (*status is 0). *response
- * receives a BSTR as Mono frees it: the body, or the transport error text. */
+/* HTTP through libcurl, as each entry point's C# declaration names its arguments. A request goes to url,
+ * or to scheme://host:port/path when url is not given. It returns 1 when the server answered (*status is
+ * its HTTP code) and 0 on a transport failure (*status is 0). *response receives a BSTR as Mono frees it:
+ * the body, or the transport error text. Proxy types: 0 system default, 1 none, 2 SOCKS5, 3 HTTP. */
 typedef struct {
     int proxy_type; const char *proxy_host; int proxy_port; const char *proxy_user; const char *proxy_password;
-    const char *host; int port; const char *path;
+    const char *url; int tls; const char *host; int port; const char *path;
+    const char *user; const char *password; int timeout_ms; const char *headers;
     const char *content_type; const char *body; const char *authorization; const char *ca_path;
 } http_request;
 

@@ -1,38 +1,60 @@
-/* Stand-in for the native library Tools0.dll, written from its C# callers (006 TokenHttpClient and
+/* Stand-in for the native library Tools0.dll, written from its C# declarations (006 TokenHttpClient and
  * AuthenticatedClient). Built as libTools0.so with http.c (which exports HttpUrlEncodedPost); libcurl
- * makes the requests. Every entry point takes the leading arguments of HttpUrlEncodedPost (native.h):
- * proxy type, host, port, user, password, then host, port, path; results are Win32 BOOL (4 bytes). */
+ * makes the requests. HttpGet, HttpPost and the authenticated forms take the request's URL, a timeout in
+ * milliseconds, the server's user name and password and one extra header; results are Win32 BOOL (4 bytes). */
 #include "native.h"
+#include <stdio.h>
 
-EXPORT int HttpGet(int proxyType, const char *proxyHost, int proxyPort, const char *proxyUser, const char *proxyPassword,
-                   const char *host, int port, const char *path, const char *contentType, int *status, uint16_t **response)
+/* One extra header, headerName: headerValue, is sent when headerName is given; headerContent is its
+ * flag and must be non-zero for it. */
+static const char *one_header(char *line, size_t size, const char *name, int on, const char *value)
 {
-    http_request rq = { proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, host, port, path, contentType, NULL, NULL, NULL };
+    if (!on || !name || !*name) return NULL;
+    snprintf(line, size, "%s: %s", name, value ? value : "");
+    return line;
+}
+
+EXPORT int HttpGet(int utf8Flag, const char *url, int timeout, const char *userName, const char *password,
+                   const char *headerName, int headerContent, const char *headerValue, const char *contentType,
+                   int *status, uint16_t **response)
+{
+    char line[1024];
+    http_request rq = { 0, NULL, 0, NULL, NULL, url, 0, NULL, 0, NULL, userName, password, timeout,
+                        one_header(line, sizeof line, headerName, headerContent, headerValue), contentType, NULL, NULL, NULL };
     return http_perform(&rq, status, response);
 }
 
-EXPORT int HttpPost(int proxyType, const char *proxyHost, int proxyPort, const char *proxyUser, const char *proxyPassword,
-                    const char *host, int port, const char *path, const char *contentType, const char *content,
-                    int *status, uint16_t **response)
+EXPORT int HttpPost(int utf8Flag, const char *url, int timeout, const char *userName, const char *password,
+                    const char *headerName, int headerContent, const char *headerValue, const char *contentType,
+                    const char *content, int *status, uint16_t **response)
 {
-    http_request rq = { proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, host, port, path, contentType, content ? content : "", NULL, NULL };
+    char line[1024];
+    http_request rq = { 0, NULL, 0, NULL, NULL, url, 0, NULL, 0, NULL, userName, password, timeout,
+                        one_header(line, sizeof line, headerName, headerContent, headerValue), contentType,
+                        content ? content : "", NULL, NULL };
     return http_perform(&rq, status, response);
 }
 
 /* The authenticated forms add "Authorization: Bearer <authenticationData>" (or the value as it is
  * when it already names its scheme). */
-EXPORT int HttpAuthenticatedGet(int proxyType, const char *proxyHost, int proxyPort, const char *proxyUser, const char *proxyPassword,
-                                const char *host, int port, const char *path, const char *contentType,
+EXPORT int HttpAuthenticatedGet(int utf8Flag, const char *url, int timeout, const char *userName, const char *password,
+                                const char *headerName, int headerContent, const char *headerValue, const char *contentType,
                                 const char *authenticationData, int *status, uint16_t **response)
 {
-    http_request rq = { proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, host, port, path, contentType, NULL, authenticationData, NULL };
+    char line[1024];
+    http_request rq = { 0, NULL, 0, NULL, NULL, url, 0, NULL, 0, NULL, userName, password, timeout,
+                        one_header(line, sizeof line, headerName, headerContent, headerValue), contentType, NULL,
+                        authenticationData, NULL };
     return http_perform(&rq, status, response);
 }
 
-EXPORT int HttpAuthenticatedPost(int proxyType, const char *proxyHost, int proxyPort, const char *proxyUser, const char *proxyPassword,
-                                 const char *host, int port, const char *path, const char *contentType, const char *content,
-                                 const char *authenticationData, int *status, uint16_t **response)
+EXPORT int HttpAuthenticatedPost(int utf8Flag, const char *url, int timeout, const char *userName, const char *password,
+                                 const char *headerName, int headerContent, const char *headerValue, const char *contentType,
+                                 const char *content, const char *authenticationData, int *status, uint16_t **response)
 {
-    http_request rq = { proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, host, port, path, contentType, content ? content : "", authenticationData, NULL };
+    char line[1024];
+    http_request rq = { 0, NULL, 0, NULL, NULL, url, 0, NULL, 0, NULL, userName, password, timeout,
+                        one_header(line, sizeof line, headerName, headerContent, headerValue), contentType,
+                        content ? content : "", authenticationData, NULL };
     return http_perform(&rq, status, response);
 }
