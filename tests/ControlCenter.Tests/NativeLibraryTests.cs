@@ -39,6 +39,46 @@ public class NativeLibraryTests
         finally { AesGcmInterop.CloseEncryptor(ctx); }
     }
 
+    [Fact]
+    public void AesGcmCipherRoundTripsThroughControlCenter0AndRefusesAWrongTag()
+    {
+        byte[] plain = Encoding.UTF8.GetBytes("settings of a remote device");
+        using (AesGcmCipher cipher = new AesGcmCipher())
+        {
+            cipher.SetKey(Key, 0, 32);
+            cipher.SetIv(Iv, 0, 12);
+            byte[] sealed_ = new byte[plain.Length], tag = new byte[16];
+            Assert.True(cipher.Encrypt(plain, 0, plain.Length, ref sealed_, 0, out int n, ref tag, 0, 16));
+            Assert.Equal(plain.Length, n);
+            Assert.NotEqual(plain, sealed_);
+            Assert.Contains(tag, b => b != 0);
+
+            byte[] back = new byte[plain.Length];
+            Assert.True(cipher.Decrypt(sealed_, 0, n, ref back, 0, out int m, tag, 0, 16));
+            Assert.Equal(plain, back.Take(m).ToArray());
+
+            tag[15] ^= 0x80;
+            byte[] refused = new byte[plain.Length];
+            Assert.False(cipher.Decrypt(sealed_, 0, n, ref refused, 0, out _, tag, 0, 16));
+            Assert.All(refused, b => Assert.Equal(0, b)); // nothing is copied back on a refused tag
+        }
+    }
+
+    [Fact]
+    public void ZlibCodecCompressesAndUncompressesABuffer()
+    {
+        byte[] plain = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("device list, folder tree, policy table; ", 50)));
+        byte[] packed = ZlibCodec.Compress(plain);
+        Assert.NotNull(packed);
+        Assert.True(packed.Length < plain.Length / 4);
+        Assert.Equal(0x78, packed[0]); // a zlib stream
+        Assert.Equal(plain, ZlibCodec.Decompress(packed, plain.Length));
+        // too small a destination, or a damaged stream: zlib refuses and the codec gives null
+        Assert.Null(ZlibCodec.Decompress(packed, plain.Length / 2));
+        packed[packed.Length / 2] ^= 0xFF;
+        Assert.Null(ZlibCodec.Decompress(packed, plain.Length));
+    }
+
     [Theory]
     [InlineData(20)]
     [InlineData(16)]
