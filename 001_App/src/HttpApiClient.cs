@@ -130,7 +130,7 @@ internal sealed class HttpApiClient : ComponentHost, va
 		try
 		{
 			uri = new Uri(GetUrl());
-			hostEntry = HostResolver.ResolveHost(uri.Host);
+			hostEntry = DnsHelper.ResolveHost(uri.Host);
 		}
 		catch (Exception ex)
 		{
