@@ -124,9 +124,10 @@ internal sealed class LineSocketReader
                 break;
             }
 
+            // Set before the receive starts, since its callback may run before BeginReceive returns.
+            _asyncReceiveInProgress = true;
             var ar = _socket.BeginReceive(_responseBuffer, 0, _responseBuffer.Length, SocketFlags.None,
                 ReceiveCallback, null);
-            _asyncReceiveInProgress = true;
             // Each receive waits up to 2.5 seconds, so the total wait can pass the 10-second limit
             // by up to one wait.
             var success = _dataReceivedEvent.WaitOne(2500, false);
