@@ -49,7 +49,7 @@ internal sealed class SdkInitializer
             {
                 throw new ControlCenterSDK.SDKException(StringDecoder.DecodeString(1400937858));
             }
-            if (ApplicationBootstrap.TryAcquireSingleInstance(StartupApplication.ComponentGuid))
+            if (ApplicationLifecycle.IsAnotherInstanceRunning(StartupApplication.ComponentGuid))
             {
                 throw new ControlCenterSDK.SDKException(StringDecoder.DecodeString(1400937956));
             }

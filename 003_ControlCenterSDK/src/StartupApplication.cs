@@ -101,6 +101,14 @@ internal sealed class StartupApplication : System.Windows.Application
         appDispatcher = dispatcher;
     }
 
+    // The names the Control Center's files call (as AppDispatcher): the UI dispatcher that MainWindow
+    // hands over, the install folder, and the key of the one running instance.
+    public static Dispatcher bnk() => GetDispatcher();
+    public static Dispatcher Current() => GetDispatcher();
+    public static void bnl(Dispatcher dispatcher) => SetDispatcher(dispatcher);
+    public static string bnm() => GetInstallPath();
+    public static Guid InstanceKey => ComponentGuid;
+
     public static string GetInstallPath()
     {
         if (localPath == null)

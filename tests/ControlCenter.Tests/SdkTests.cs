@@ -32,15 +32,6 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
-        public void SingleInstanceCheckRefusesASecondAcquire()
-        {
-            System.Guid component = System.Guid.NewGuid();
-            Assert.False(ApplicationBootstrap.TryAcquireSingleInstance(component));
-            Assert.True(ApplicationBootstrap.TryAcquireSingleInstance(component));
-            Assert.False(ApplicationBootstrap.TryAcquireSingleInstance(System.Guid.NewGuid()));
-        }
-
-        [Fact]
         public void OnlyAnUnactivatedTrialCountsDownAndAnEmptyKeyIsNoKey()
         {
             var data = new LicenseData { Kind = LicenseKind.Trial, Key = "", Count = 5 };
