@@ -218,6 +218,37 @@ internal sealed class SettingsStore
     public void Load() => this.LoadSettings();
     public void Save() => this.SaveSettings();
     public void Flush() => this.SaveSettings();
+    // ... and the names of the Control Center's files, which call this store AppSettings and AppConfig.
+    public static SettingsStore bts() => GetInstance();
+    public static SettingsStore biu() => GetInstance();
+    public static SettingsStore grw() => GetInstance();
+    public static SettingsStore GetConfiguration() => GetInstance();
+    public string ReadSetting(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public string GetValue(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public string LoadStringFromRegistry(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public string buc(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public string bje(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public string gsg(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public int ReadIntSetting(string key, int defaultValue) => this.GetInt(key, defaultValue);
+    public int LoadIntegerFromRegistry(string key, int defaultValue) => this.GetInt(key, defaultValue);
+    public int bub(string key, int defaultValue) => this.GetInt(key, defaultValue);
+    public int gsf(string key, int defaultValue) => this.GetInt(key, defaultValue);
+    public T Get<T>(string key, T defaultValue) => this.GetValueOr(key, defaultValue);
+    public void SetString(string key, string value) => this.SetValue(key, value);
+    public void SaveToRegistry(string key, string value) => this.SetValue(key, value);
+    public void bud(string key, string value) => this.SetValue(key, value);
+    public void bjf(string key, string value) => this.SetValue(key, value);
+    public void gsh(string key, string value) => this.SetValue(key, value);
+    public void buf() => this.SaveSettings();
+    public void bjh() => this.SaveSettings();
+    public void gsj() => this.SaveSettings();
+    public void MigrateSettingsFromOldLocationToNewLocation() => this.ImportLegacySettings();
+    public string GetVersion() => this.GetAppInfo();
+    public string gsc() => this.GetDataFolder();
+    public string buw(byte[] uniqueId, string key, string defaultValue) => this.GetPageValue(uniqueId, key, defaultValue);
+    public string bjw(byte[] uniqueId, string key, string defaultValue) => this.GetPageValue(uniqueId, key, defaultValue);
+    public void bux(byte[] uniqueId, string key, string value) => this.SetPageValue(uniqueId, key, value);
+    public void bjx(byte[] uniqueId, string key, string value) => this.SetPageValue(uniqueId, key, value);
 
     public void LoadSettings() {
         XmlDocument xmlDoc;
