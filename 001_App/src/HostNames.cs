@@ -1,6 +1,7 @@
 // The names the Control Center's files give to classes that are built under another name: the settings
 // store (003's SettingsStore, called AppSettings and AppConfig) and the holder of the UI dispatcher,
-// the install folder and the instance key (003's StartupApplication, called AppDispatcher).
+// the install folder and the instance key (003's StartupApplication, called AppDispatcher and DispatcherProvider).
 global using AppSettings = SettingsStore;
 global using AppConfig = SettingsStore;
 global using AppDispatcher = StartupApplication;
+global using DispatcherProvider = StartupApplication;
