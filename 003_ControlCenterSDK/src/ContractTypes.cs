@@ -143,3 +143,12 @@ internal sealed class DeviceSession
 internal enum AddressKind
 {
 }
+
+/// <summary>
+/// The side a serial bridge takes (<see cref="RuleSnapshot.Owner"/>). The only member any part names is
+/// Client (VirtualSerialPort's connector request; 001's SerialPortConfig calls the type ConnectionRole),
+/// and no part shows its number; it comes with VirtualSerialPort in the local device tools issue.
+/// </summary>
+internal enum ClientRole
+{
+}

@@ -7,7 +7,7 @@ sealed class RuleSnapshot
     public int Id;
     public ClientRole Owner;
     public string Label;
-    public DataFlowMode Mode;
+    public EncapsulationType Mode;
     public int Weight;
     public int Flags;
     public string Comment;
