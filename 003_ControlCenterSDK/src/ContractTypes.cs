@@ -8,26 +8,36 @@ internal enum MessageType
 {
 }
 
-/// <summary>Licence kinds a device or domain licence record carries.</summary>
+/// <summary>
+/// Licence kinds a device or domain licence record carries. This is 001's App.Views.LicenseEdition under
+/// the names 003's files give its members, so each takes that edition's number: LicenseInfo.GetDisplayName
+/// switches over Standard, Professional, Home, Business, Education, Trial, Subscription, Bundled,
+/// BundledProfessional, Cloud, CloudProfessional where 001's LicenseInfo switches over Free, Pro, Basic,
+/// ProDemo, BasicDemo, Pro20, ProR, Expired, WrongOEM and the two cloud runtime editions 1500 and 1501 (the
+/// trial notice is Trial's here and Pro20's there); RemoteDevice skips None and NotApplicable where 001's skips
+/// 0 and Expired, and counts SoftwarePremium/SoftwareStandard where 001's counts Basic/Pro; the unlimited pair
+/// that LicenseSettings counts (the last two members) is 001's pair of editions 1017/1016. The files named
+/// some editions twice, so some numbers have two names.
+/// </summary>
 internal enum LicenseKind
 {
-    None,
-    NotApplicable,
-    Trial,
-    Home,
-    Standard,
-    Professional,
-    Business,
-    Education,
-    Subscription,
-    Cloud,
-    CloudProfessional,
-    Bundled,
-    BundledProfessional,
-    SoftwareStandard,
-    SoftwarePremium,
-    InformationManagementUnlimited,
-    UbiquityUnlimited,
+    None = 0,
+    NotApplicable = 100,
+    Trial = 6,
+    Home = 3,
+    Standard = 1,
+    Professional = 2,
+    Business = 4,
+    Education = 5,
+    Subscription = 7,
+    Cloud = 1500,
+    CloudProfessional = 1501,
+    Bundled = 100,
+    BundledProfessional = 101,
+    SoftwareStandard = 2,
+    SoftwarePremium = 3,
+    InformationManagementUnlimited = 1016,
+    UbiquityUnlimited = 1017,
 }
 
 /// <summary>Outcome of a NAT probe step (<see cref="TrafficPolicy.Endpoint"/>).</summary>
