@@ -238,7 +238,7 @@ sealed class PortForwardRule : INotifyPropertyChanged
     /// </summary>
     public bool IsInternalIpValid()
     {
-        return AppInfo.IsValid(this.internalIp);
+        return IpValidator.IsValid(this.internalIp);
     }
 
     /// <summary>

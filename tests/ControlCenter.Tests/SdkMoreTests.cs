@@ -73,4 +73,17 @@ namespace ControlCenter.Tests
             Assert.Equal(VersionCodes.IsOlderThan(0, v9_1, 0, v9_2), FirmwareVersionTable.IsCompatibleVersion(0, v9_1, 0, v9_2));
         }
     }
+
+    public class PortForwardRuleTests
+    {
+        [Fact]
+        public void ANewRuleHasNoValidPortsOrInternalAddressYet()
+        {
+            // Its setters announce changes under hidden property names, so only the empty rule runs here.
+            var rule = new PortForwardRule();
+
+            Assert.False(rule.ArePortsValid());
+            Assert.False(rule.IsInternalIpValid());
+        }
+    }
 }
