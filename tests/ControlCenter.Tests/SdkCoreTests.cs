@@ -175,18 +175,10 @@ namespace ControlCenter.Tests
                 {
                     var reader = new LineSocketReader(client);
                     reader.SendFormatted("HELLO {0}", 1);
-                    // Sent once ReadLine has posted its receive: LineSocketReader marks the receive as
-                    // pending only after BeginReceive returns, so data already queued can complete it
-                    // first, be ignored by the callback, and leave ReadLine waiting for nothing.
-                    Task sender = Task.Run(() =>
-                    {
-                        System.Threading.Thread.Sleep(300);
-                        server.Send(System.Text.Encoding.ASCII.GetBytes("one\r\ntwo\r\n"));
-                    });
+                    server.Send(System.Text.Encoding.ASCII.GetBytes("one\r\ntwo\r\n"));
 
                     Assert.Equal("one", reader.ReadLine());
                     Assert.Equal("two", reader.ReadLine());
-                    sender.Wait();
                     byte[] sent = new byte[9];
                     server.Receive(sent);
                     Assert.Equal("HELLO 1\r\n", System.Text.Encoding.ASCII.GetString(sent));
