@@ -10,6 +10,8 @@ internal sealed class RelayCommand : ICommand
     private readonly Action<object> mExecute;
     private readonly Predicate<object> mCanExecute;
 
+    public RelayCommand(Action<object> execute) : this(execute, null) { }
+
     public RelayCommand(Action<object> execute, Predicate<object> canExecute)
     {
         if (execute == null)

@@ -13,11 +13,11 @@ namespace App.Directory
         private bool __isAdministratorViewDomainLogs;
         private readonly ObservableCollection<FirewallRule> __rules;
         private readonly ListCollectionView __rulesView;
-        private DelegateCommand __deleteCommand;
-        private DelegateCommand __renameCommand;
-        private DelegateCommand __addRuleCommand;
-        private DelegateCommand __deleteRuleCommand;
-        private DelegateCommand __editRuleCommand;
+        private RelayCommand __deleteCommand;
+        private RelayCommand __renameCommand;
+        private RelayCommand __addRuleCommand;
+        private RelayCommand __deleteRuleCommand;
+        private RelayCommand __editRuleCommand;
 
         public FirewallRulesFolder(NodeInfo directoryStruct, DomainFolder parent)
             : base(directoryStruct.DirectoryParentID, parent)
@@ -118,7 +118,7 @@ namespace App.Directory
                         return true;
                     };
 
-                    __deleteCommand = new DelegateCommand(execute, canExecute);
+                    __deleteCommand = new RelayCommand(execute, canExecute);
                 }
                 return __deleteCommand;
             }
@@ -141,7 +141,7 @@ namespace App.Directory
                         return true;
                     };
 
-                    __renameCommand = new DelegateCommand(execute, canExecute);
+                    __renameCommand = new RelayCommand(execute, canExecute);
                 }
                 return __renameCommand;
             }
@@ -159,7 +159,7 @@ namespace App.Directory
                         return true;
                     };
 
-                    __addRuleCommand = new DelegateCommand(execute, canExecute);
+                    __addRuleCommand = new RelayCommand(execute, canExecute);
                 }
                 return __addRuleCommand;
             }
@@ -177,7 +177,7 @@ namespace App.Directory
                         return true;
                     };
 
-                    __deleteRuleCommand = new DelegateCommand(execute, canExecute);
+                    __deleteRuleCommand = new RelayCommand(execute, canExecute);
                 }
                 return __deleteRuleCommand;
             }
@@ -195,7 +195,7 @@ namespace App.Directory
                         return true;
                     };
 
-                    __editRuleCommand = new DelegateCommand(execute, canExecute);
+                    __editRuleCommand = new RelayCommand(execute, canExecute);
                 }
                 return __editRuleCommand;
             }

@@ -42,7 +42,7 @@ namespace App.Directory
             {
                 if (deleteCommand == null)
                 {
-                    deleteCommand = new DelegateCommand(obj =>
+                    deleteCommand = new RelayCommand(obj =>
                         {
                             // An AccountID of zero is not treated as a match, so only a signed-in
                             // account whose ID equals this user's ID is blocked from deleting
@@ -76,7 +76,7 @@ namespace App.Directory
             {
                 if (renameCommand == null)
                 {
-                    renameCommand = new DelegateCommand(obj =>
+                    renameCommand = new RelayCommand(obj =>
                         {
                             if (!IsAdministratorWriteUsers)
                             {
@@ -107,7 +107,7 @@ namespace App.Directory
             {
                 if (previewDomainCommand == null)
                 {
-                    previewDomainCommand = new DelegateCommand(obj =>
+                    previewDomainCommand = new RelayCommand(obj =>
                         {
                             UiThread.GetDispatcher().BeginInvoke(new Action(StartPreviewDomainDirectory));
                         }, obj => true);
@@ -135,7 +135,7 @@ namespace App.Directory
             {
                 if (changePasswordCommand == null)
                 {
-                    changePasswordCommand = new DelegateCommand(obj =>
+                    changePasswordCommand = new RelayCommand(obj =>
                         {
                             // A missing or non-string parameter is ignored without feedback.
                             if (obj == null || !(obj is string))

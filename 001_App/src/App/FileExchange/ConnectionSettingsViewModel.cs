@@ -31,10 +31,10 @@ namespace App.FileExchange
 
         #region ImportCACommand
 
-        public DelegateCommand ImportCACommand
+        public RelayCommand ImportCACommand
         {
             // Created once on first access. The command can always execute.
-            get { return kxb ?? (kxb = new DelegateCommand(_ => ImportCA(), _ => true)); }
+            get { return kxb ?? (kxb = new RelayCommand(_ => ImportCA(), _ => true)); }
         }
 
         private void ImportCA()
