@@ -91,6 +91,15 @@ namespace FirstFloor.ModernUI.Windows.Controls
             set { SetValue(ButtonsProperty, value); }
         }
 
+        /// <summary>The dialog's answer, under the name the callers read and set it by: the DialogResult of
+        /// the button pressed (true for OK and Yes, false for No and Cancel, null when closed another way);
+        /// setting it closes a dialog shown with ShowDialog.</summary>
+        public bool? FinalResult
+        {
+            get { return DialogResult; }
+            set { DialogResult = value; }
+        }
+
         public Button OkButton { get; }
         public Button CancelButton { get; }
         public Button YesButton { get; }

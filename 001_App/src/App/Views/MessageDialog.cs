@@ -18,7 +18,7 @@ using System.Windows.Markup;
 /// <summary>
 /// Button clicks record the choice in Result, so the caller reads Result after the dialog closes.
 /// </summary>
-internal sealed class MessageDialog : ModernDialog, IComponentConnector
+internal sealed partial class MessageDialog : ModernDialog
 {
 	public MessageDialog()
 	{
@@ -240,43 +240,7 @@ internal sealed class MessageDialog : ModernDialog, IComponentConnector
 		Process.Start(new ProcessStartInfo(link.NavigateUri.ToString()));
 	}
 
-	[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	public void InitializeComponent()
-	{
-		if (this.contentLoaded)
-		{
-			return;
-		}
-		this.contentLoaded = true;
-		Uri resourceLocator = new Uri(ResourceStrings.Get(739791755), UriKind.Relative);
-		Application.LoadComponent(this, resourceLocator);
-	}
-
-	[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-	void IComponentConnector.Connect(int connectionId, object target)
-	{
-		// Id 1 is the icon image, id 2 the message text block; any other id only sets the loaded
-		// flag.
-		if (connectionId == 1)
-		{
-			this.iconImage = (Image)target;
-			return;
-		}
-		if (connectionId != 2)
-		{
-			this.contentLoaded = true;
-			return;
-		}
-		this.messageText = (TextBlock)target;
-	}
-
 	public ModalResult Result;
 
 	private MessageBoxImage imageKind;
-
-	internal Image iconImage;
-
-	internal TextBlock messageText;
-
-	private bool contentLoaded;
 }
