@@ -408,9 +408,9 @@ internal sealed partial class AccountViewModel : INotifyPropertyChanged
             // answers and the request is sent later.
             AppDispatcher.GetDispatcher().BeginInvoke(new Action(() =>
             {
-                if (MessageDialogs.PromptForPassword(
-                    "user_sign_in_prompt_message",
+                if (MainWindow.PromptForPassword(
                     "user_sign_in_prompt_title",
+                    "user_sign_in_prompt_message",
                     ShellApplication.shellWindow,
                     ref currentPassword))
                 {

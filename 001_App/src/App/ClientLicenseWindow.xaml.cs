@@ -63,7 +63,7 @@ namespace App
                 //Install the update, subject to confirmation
                 //We could write confirmation prompt into the user app, but I thought it'd would be better to centralise it here
 
-                if (ControlCenterApp.MessageBoxes.Confirm(StringResources.Get(-2001909099), StringResources.Get(-2001871077), MessageBoxImage.Question))
+                if (MessageBoxes.Confirm(StringResources.Get(-2001909099), StringResources.Get(-2001871077), MessageBoxImage.Question))
                 {
                     installBatch = new DeviceIdBatch { DeviceIds = new List<int>() };
 
@@ -80,7 +80,7 @@ namespace App
                 //Install the update, subject to confirmation
                 //We could write confirmation prompt into the user app, but I thought it'd would be better to centralise it here
 
-                if (ControlCenterApp.MessageBoxes.Confirm(StringResources.Get(-2001909099), StringResources.Get(-2001871024), MessageBoxImage.Question))
+                if (MessageBoxes.Confirm(StringResources.Get(-2001909099), StringResources.Get(-2001871024), MessageBoxImage.Question))
                 {
                     scheduledBatch = new DeviceIdBatch { DeviceIds = new List<int>() };
 

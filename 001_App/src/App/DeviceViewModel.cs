@@ -73,7 +73,7 @@ namespace App
                                 // applies to it.
                                 if (!DeviceInfo.IsBehindSameLAN && ControlCenterApp.Manager.CurrentDomainProperties.UbiquityExpired)
                                 {
-                                    ControlCenterApp.MessageBoxes.ShowMessageBoxError(Resources.CannotConnectMessageExpired);
+                                    MessageBoxes.ShowMessageBoxError(Resources.CannotConnectMessageExpired);
                                     return;
                                 }
 
@@ -82,7 +82,7 @@ namespace App
                                 if ((DeviceInfo.ProtocolFlags & 0x100000u) > 0u &&
                                      ControlCenterApp.Manager.CurrentDomainProperties.UbiquityXLite)
                                 {
-                                    ControlCenterApp.MessageBoxes.ShowMessageBoxError(Resources.CannotConnectMessageRemoteAccessInvalid);
+                                    MessageBoxes.ShowMessageBoxError(Resources.CannotConnectMessageRemoteAccessInvalid);
                                     return;
                                 }
 
@@ -94,7 +94,7 @@ namespace App
                                     !ControlCenterApp.Manager.CurrentDomainProperties.HasDomainBasicConcurrentRuntimeAccess &&
                                     !DeviceInfo.IsMobileRuntime)
                                 {
-                                    ControlCenterApp.MessageBoxes.ShowMessageBoxError(Resources.CannotConnectMessageUnregistered);
+                                    MessageBoxes.ShowMessageBoxError(Resources.CannotConnectMessageUnregistered);
                                     return;
                                 }
 
@@ -263,7 +263,7 @@ namespace App
             }
             else if (DeviceInfo.UpdateStatus == DeviceEnums.UpdateStatusKind.Pending)
             {//rollback
-                if (ControlCenterApp.MessageBoxes.ShowMessageBoxAnswer(Resources.RollbackUpdateTitle, Resources.RollbackUpdateText, MessageBoxImage.Question))
+                if (MessageBoxes.ShowMessageBoxAnswer(Resources.RollbackUpdateTitle, Resources.RollbackUpdateText, MessageBoxImage.Question))
                 {          
                     var rollbackDetails = new DeviceIdBatch() { Devices = new List<int> { DeviceInfo.ID } };
                     ControlCenterApp.Manager.CreateTask(MessageType.RollbackUpdate, rollbackDetails);
@@ -273,7 +273,7 @@ namespace App
             }
             else if (DeviceInfo.UpdateStatus == DeviceEnums.UpdateStatusKind.PendingReboot)
             {
-                if (ControlCenterApp.MessageBoxes.ShowMessageBoxAnswer(Resources.RollbackUpdateTitle, Resources.RebootToRestoreText, MessageBoxImage.Question))
+                if (MessageBoxes.ShowMessageBoxAnswer(Resources.RollbackUpdateTitle, Resources.RebootToRestoreText, MessageBoxImage.Question))
                 {
                     var updateDetails = new DeviceIdBatch() { Devices = new List<int> { DeviceInfo.ID } };
                     ControlCenterApp.Manager.CreateTask(MessageType.RollbackUpdate, updateDetails);
@@ -317,7 +317,7 @@ namespace App
                     message = message + StringResources.GetString(-2001890835) + license.GetRemainingActivations();
                     message += license.GetRemainingActivations() == 1 ? StringResources.GetString(-2001891033) : StringResources.GetString(-2001891062);
                     message += StringResources.GetString(-2001891019);
-                    if (ControlCenterApp.MessageBoxes.ShowMessageBoxAnswer(StringResources.GetString(-2001890988), message, MessageBoxImage.Question))
+                    if (MessageBoxes.ShowMessageBoxAnswer(StringResources.GetString(-2001890988), message, MessageBoxImage.Question))
                     {
                         ControlCenterApp.Manager.UnregisterLicense(DeviceInfo.GUID, license.SerialNumber);
                     }
@@ -326,7 +326,7 @@ namespace App
                 {
                     string error = StringResources.GetString(-2001890962);
                     error += StringResources.GetString(-2001891117);
-                    ControlCenterApp.MessageBoxes.ShowMessageBoxError(error);
+                    MessageBoxes.ShowMessageBoxError(error);
                 }
             }
             else
@@ -405,7 +405,7 @@ namespace App
                 question = StringResources.GetString(-2001887927);
             }
 
-            if (ControlCenterApp.MessageBoxes.ShowMessageBoxAnswer(title, question, MessageBoxImage.Question))
+            if (MessageBoxes.ShowMessageBoxAnswer(title, question, MessageBoxImage.Question))
             {
                 ControlCenterApp.Manager.DeleteDevice(ID);
             }
@@ -488,7 +488,7 @@ namespace App
                     return;
                 }
 
-                if (ControlCenterApp.MessageBoxes.ShowMessageBoxAnswer(Resources.DeleteRoutingRuleTitle,
+                if (MessageBoxes.ShowMessageBoxAnswer(Resources.DeleteRoutingRuleTitle,
                     Resources.DeleteRoutingRuleQuestion, MessageBoxImage.Question))
                 {
                     ControlCenterApp.Manager.DeleteRoutingRule(model.ID);
@@ -649,14 +649,14 @@ namespace App
                             {
                                 if (OperationCoordinationCanSetPermission(node.GetUserId()))
                                 {
-                                    ControlCenterApp.MessageBoxes.ShowMessageBox(Resources.UserAlreadyHasPermissionGroup, MessageBoxImage.Asterisk);
+                                    MessageBoxes.ShowMessageBox(Resources.UserAlreadyHasPermissionGroup, MessageBoxImage.Asterisk);
                                     return;
                                 }  
                             }
 
                             if (node.GetGroupId() != 0 && OperationCoordinationCanSetGroupPermission(node.GetGroupId()))
                             {
-                                ControlCenterApp.MessageBoxes.ShowMessageBox(Resources.UserAlreadyHasPermissionObject, MessageBoxImage.Asterisk);
+                                MessageBoxes.ShowMessageBox(Resources.UserAlreadyHasPermissionObject, MessageBoxImage.Asterisk);
                                 return;
                             }
 
@@ -1041,7 +1041,7 @@ namespace App
         {
             if (!DeviceInfo.IsBehindSameLAN && ControlCenterApp.Manager.CurrentDomainProperties.UbiquityExpired)
             {
-                ControlCenterApp.MessageBoxes.ShowMessageBoxError(Resources.CannotConnectMessageExpired);
+                MessageBoxes.ShowMessageBoxError(Resources.CannotConnectMessageExpired);
                 return;
             }
 
@@ -1049,7 +1049,7 @@ namespace App
                 !ControlCenterApp.Manager.CurrentDomainProperties.HasDomainBasicConcurrentRuntimeAccess &&
                 !ControlCenterApp.Manager.CurrentDomainProperties.HasUbiquityXUnlimited)
             {
-                ControlCenterApp.MessageBoxes.ShowMessageBoxError(Resources.CannotConnectMessageUnregistered);
+                MessageBoxes.ShowMessageBoxError(Resources.CannotConnectMessageUnregistered);
                 return;
             }
 
@@ -1058,7 +1058,7 @@ namespace App
             if (string.IsNullOrEmpty(DeviceInfo.PrivateBridgeIPDisplay) &&
                 (DeviceInfo.ClientVersion >= ClientVersions.FirstVersionWithNewTapFeature) && !DeviceInfo.IsRouter)
             {
-                ControlCenterApp.MessageBoxes.ShowMessageBoxError(Resources.WarningNeedStretch);
+                MessageBoxes.ShowMessageBoxError(Resources.WarningNeedStretch);
                 return;
             }
 

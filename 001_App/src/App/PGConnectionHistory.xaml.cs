@@ -52,7 +52,7 @@ namespace App
             // This cast assumes ItemsSource is an ObservableCollection<ConnectionRecord>.
             if (((ObservableCollection<ConnectionRecord>)ConnectionsGrid.ItemsSource).Count == 0)
             {
-                ControlCenterApp.MessageBoxes.ShowMessageBox("No history found to export", MessageBoxImage.Hand);
+                MessageBoxes.ShowMessageBox("No history found to export", MessageBoxImage.Hand);
                 return;
             }
 
@@ -113,7 +113,7 @@ namespace App
                 catch (Exception ex)
                 {
                     Logger.Error("Export error: " + ex.Message);
-                    ControlCenterApp.MessageBoxes.ShowMessageBox("Export error. Please contact Control Center distributor for support", MessageBoxImage.Hand);
+                    MessageBoxes.ShowMessageBox("Export error. Please contact Control Center distributor for support", MessageBoxImage.Hand);
                 }
             }
         }

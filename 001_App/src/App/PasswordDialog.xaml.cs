@@ -69,16 +69,16 @@ namespace App
                     }
                     else if (result.Status == RequestStatus.NoInternetConnection)
                     {
-                        ControlCenterApp.MessageBoxes.lgx(StringResources.Get(-2001881835), System.Windows.MessageBoxImage.Error);
+                        MessageBoxes.lgx(StringResources.Get(-2001881835), System.Windows.MessageBoxImage.Error);
                     }
                     else if (result.Status == RequestStatus.UnknownServerError)
                     {
-                        ControlCenterApp.MessageBoxes.lgx(StringResources.Get(-2001881801) + SupportInfo.GetContactText()
+                        MessageBoxes.lgx(StringResources.Get(-2001881801) + SupportInfo.GetContactText()
                             , System.Windows.MessageBoxImage.Error);
                     }
                     else
                     {
-                        ControlCenterApp.MessageBoxes.lgx(StringResources.Get(-2001881776), System.Windows.MessageBoxImage.Error);
+                        MessageBoxes.lgx(StringResources.Get(-2001881776), System.Windows.MessageBoxImage.Error);
                     }
                     break;
                 default:

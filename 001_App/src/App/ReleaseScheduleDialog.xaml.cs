@@ -76,7 +76,7 @@ namespace App
             {
                 case ValidationResult.Valid:
                     {
-                        bool result = ControlCenterApp.MessageBoxes.Confirm(
+                        bool result = MessageBoxes.Confirm(
                             this.Title, "Patch with provided schedule already exists.",
                             System.Windows.MessageBoxImage.Question);
                         // FinalResult is set even when the confirmation is declined, in which case
@@ -89,13 +89,13 @@ namespace App
                         break;
                     }
                 case ValidationResult.InValidDatetime:
-                    ControlCenterApp.MessageBoxes.Show("Invalid datetime format. Please provide proper date and time.", System.Windows.MessageBoxImage.Error);
+                    MessageBoxes.Show("Invalid datetime format. Please provide proper date and time.", System.Windows.MessageBoxImage.Error);
                     break;
                 case ValidationResult.InValidEndDateRange:
-                    ControlCenterApp.MessageBoxes.Show("Patch End time must be later than the patch start time.", System.Windows.MessageBoxImage.Error);
+                    MessageBoxes.Show("Patch End time must be later than the patch start time.", System.Windows.MessageBoxImage.Error);
                     break;
                 case ValidationResult.InValidTimeWindow:
-                    ControlCenterApp.MessageBoxes.Show("Patch start and end time window must be at least 30 minutes apart.", System.Windows.MessageBoxImage.Error);
+                    MessageBoxes.Show("Patch start and end time window must be at least 30 minutes apart.", System.Windows.MessageBoxImage.Error);
                     break;
                 default:
                     break;

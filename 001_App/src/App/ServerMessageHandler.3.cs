@@ -308,12 +308,12 @@ namespace App
                     default:
                         title = StringResources.inz(-2001876783);
                         message = StringResources.inz(-2001876746) + (int)kind;
-                        ControlCenterApp.MessageBoxes.lgy(title + StringResources.inz(-2001926943) + message, MessageBoxImage.Asterisk);
+                        MessageBoxes.lgy(title + StringResources.inz(-2001926943) + message, MessageBoxImage.Asterisk);
                         return;
                 }
                 // The result of lgz is kept in isBusy. lpr(true) is called only when that result
                 // is true.
-                Owner.isBusy = ControlCenterApp.MessageBoxes.lgz(title, message, MessageBoxImage.Exclamation);
+                Owner.isBusy = MessageBoxes.lgz(title, message, MessageBoxImage.Exclamation);
                 if (Owner.isBusy)
                 {
                     Owner.lpr(true);
@@ -510,7 +510,7 @@ namespace App
             {
                 // The message is shown before the device window is closed. The null-conditional
                 // call skips the close when no window exists.
-                ControlCenterApp.MessageBoxes.lgx(ConfigValue);
+                MessageBoxes.lgx(ConfigValue);
                 Owner.DeviceWindow?.Close();
             }
         }

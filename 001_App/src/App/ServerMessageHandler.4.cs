@@ -470,7 +470,7 @@ namespace App
                 // Runs whether or not the license type above was reset, and the message box is
                 // always shown afterward.
                 device.DeviceInfo.gfd(Source.dcc);
-                ControlCenterApp.MessageBoxes.lgx(StringResources.inz(-2001876947));
+                MessageBoxes.lgx(StringResources.inz(-2001876947));
             }
 
             internal bool IsSameDevice(ManagedDevice device)

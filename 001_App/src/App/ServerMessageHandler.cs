@@ -24,10 +24,10 @@ namespace App {
                 // Result 1 means the policy was saved. Any other value shows the failure text.
                 case MessageType.DomainPolicySaved: {
                     if (Serializer.Deserialize<ResultReply>(envelope.Body).Result == 1) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001872679));
+                        MessageBoxes.Show(StringResources.Get(-2001872679));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001872883));
+                    MessageBoxes.Show(StringResources.Get(-2001872883));
                     break;
                 }
                 case MessageType.AccountUpdated: {
@@ -97,7 +97,7 @@ namespace App {
                                 UserName = account.Name;
                             }
                         }
-                        ControlCenterApp.MessageBoxes.Show(details.ToString());
+                        MessageBoxes.Show(details.ToString());
                         break;
                     }
                     // On any failure, pending edits are discarded before the error is shown, so
@@ -107,45 +107,45 @@ namespace App {
                     // Failed and any status not listed share the generic error text.
                     switch (reply.Status) {
                         case AccountUpdateStatus.NameInUse:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001868894), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001868894), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.EmailInUse:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001868822), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001868822), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.ServerError:
                             // ServerError appends the support contact text to its message.
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869024) + SupportText.ContactInfo(), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001869024) + SupportText.ContactInfo(), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.InvalidName:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001868982), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001868982), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.InvalidPassword:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869184), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001869184), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.InvalidEmail:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869113), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001869113), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.InvalidPhone:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869306), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001869306), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.WeakPassword:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869237), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001869237), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.InvalidExpiration:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869403), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001869403), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.AccessDenied:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869557), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001869557), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.LastAdministrator:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869504), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001869504), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.NotFound:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869619), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001869619), MessageBoxImage.Hand);
                             break;
                         case AccountUpdateStatus.Failed:
                         default:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869732), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001869732), MessageBoxImage.Hand);
                             break;
                     }
                     break;
@@ -155,17 +155,17 @@ namespace App {
                     // outcomes are shown as errors.
                     switch (Serializer.Deserialize<SupportRequestReply>(envelope.Body).Outcome) {
                         case RequestOutcome.Sent:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869702));
+                            MessageBoxes.Show(StringResources.Get(-2001869702));
                             break;
                         case RequestOutcome.Queued:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870014));
+                            MessageBoxes.Show(StringResources.Get(-2001870014));
                             break;
                         case RequestOutcome.Refused:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001869965), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001869965), MessageBoxImage.Hand);
                             break;
                         case RequestOutcome.Failed:
                         default:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870180), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001870180), MessageBoxImage.Hand);
                             break;
                     }
                     break;
@@ -178,7 +178,7 @@ namespace App {
                     // the end is skipped. Any other result queues the domain removal on the
                     // dispatcher.
                     if (action.Reply.Result == 0) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870445));
+                        MessageBoxes.Show(StringResources.Get(-2001870445));
                         return;
                     }
                     // BeginInvoke queues the work and returns at once. The action keeps the reply
@@ -207,7 +207,7 @@ namespace App {
                         AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001866787));
+                    MessageBoxes.Show(StringResources.Get(-2001866787));
                     break;
                 }
                 case MessageType.ImportResult: {
@@ -229,7 +229,7 @@ namespace App {
                         AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001867501));
+                    MessageBoxes.Show(StringResources.Get(-2001867501));
                     break;
                 }
                 case MessageType.LicenseInfo: {
@@ -334,53 +334,53 @@ namespace App {
                     // to PasswordChangeError, so the numbers in this reply must match that enum.
                     // Values outside it fall to the default branch.
                     if (reply.Result == 1) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001864795));
+                        MessageBoxes.Show(StringResources.Get(-2001864795));
                         RefreshSettings();
                         break;
                     }
                     switch ((PasswordChangeError)reply.Result) {
                         case PasswordChangeError.PasswordsDoNotMatch:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001864759), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001864759), MessageBoxImage.Hand);
                             break;
                         case PasswordChangeError.InvalidPattern:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001864899), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001864899), MessageBoxImage.Hand);
                             break;
                         case PasswordChangeError.WrongPassword:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001864835), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001864835), MessageBoxImage.Hand);
                             break;
                         case PasswordChangeError.LicenseRequired:
                             // LicenseRequired appends the product web address to its text.
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871625) + LocalizationResources.AppResources.ProductWeb, MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001871625) + LocalizationResources.AppResources.ProductWeb, MessageBoxImage.Hand);
                             break;
                         case PasswordChangeError.TooShort:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865038), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001865038), MessageBoxImage.Hand);
                             break;
                         case PasswordChangeError.TooLong:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865190), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001865190), MessageBoxImage.Hand);
                             break;
                         case PasswordChangeError.Unchanged:
                             // Unchanged, Expired, Pending, AlreadyUsed and NotAllowed are shown
                             // without the error icon.
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865133));
+                            MessageBoxes.Show(StringResources.Get(-2001865133));
                             break;
                         case PasswordChangeError.AccessDenied:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865094), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001865094), MessageBoxImage.Hand);
                             break;
                         case PasswordChangeError.Expired:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865293));
+                            MessageBoxes.Show(StringResources.Get(-2001865293));
                             break;
                         case PasswordChangeError.Pending:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865251));
+                            MessageBoxes.Show(StringResources.Get(-2001865251));
                             break;
                         case PasswordChangeError.AlreadyUsed:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865470));
+                            MessageBoxes.Show(StringResources.Get(-2001865470));
                             break;
                         case PasswordChangeError.NotAllowed:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865428));
+                            MessageBoxes.Show(StringResources.Get(-2001865428));
                             break;
                         case PasswordChangeError.Unknown:
                         default:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865578), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001865578), MessageBoxImage.Hand);
                             break;
                     }
                     break;
@@ -406,10 +406,10 @@ namespace App {
                     // Only MailStatus.Failed is reported as a failure. Every other status shows
                     // the success text.
                     if (Serializer.Deserialize<TestMailReply>(envelope.Body).Status == MailStatus.Failed) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865844));
+                        MessageBoxes.Show(StringResources.Get(-2001865844));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865815));
+                    MessageBoxes.Show(StringResources.Get(-2001865815));
                     break;
                 }
                 case MessageType.SessionState: {
@@ -446,49 +446,49 @@ namespace App {
                     }
                     switch (action.Reply.Error) {
                         case AddDeviceError.AlreadyRegistered:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871224), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001871224), MessageBoxImage.Hand);
                             break;
                         case AddDeviceError.Pending:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871108));
+                            MessageBoxes.Show(StringResources.Get(-2001871108));
                             break;
                         case AddDeviceError.InvalidKey:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871284), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001871284), MessageBoxImage.Hand);
                             break;
                         case AddDeviceError.KeyExpired:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871483), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001871483), MessageBoxImage.Hand);
                             break;
                         case AddDeviceError.KeyInUse:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871380), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001871380), MessageBoxImage.Hand);
                             break;
                         case AddDeviceError.NotFound:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871559), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001871559), MessageBoxImage.Hand);
                             break;
                         case AddDeviceError.AccessDenied:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871502), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001871502), MessageBoxImage.Hand);
                             break;
                         case AddDeviceError.Offline:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871694), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001871694), MessageBoxImage.Hand);
                             break;
                         case AddDeviceError.LicenseLimit:
                             // The same license text and product web address are used here as for
                             // PasswordChangeError.LicenseRequired.
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871625) + LocalizationResources.AppResources.ProductWeb, MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001871625) + LocalizationResources.AppResources.ProductWeb, MessageBoxImage.Hand);
                             break;
                         case AddDeviceError.InvalidName:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871934), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001871934), MessageBoxImage.Hand);
                             break;
                         case AddDeviceError.VersionNotSupported:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001871878), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001871878), MessageBoxImage.Hand);
                             break;
                         case AddDeviceError.Timeout:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001872030), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001872030), MessageBoxImage.Hand);
                             break;
                         // None is grouped with Unknown, because a reply that adds nothing but
                         // reports no error is still a failure.
                         case AddDeviceError.None:
                         case AddDeviceError.Unknown:
                         default:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001872197), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001872197), MessageBoxImage.Hand);
                             break;
                     }
                     break;
@@ -508,17 +508,17 @@ namespace App {
                 }
                 case MessageType.PasswordChanged: {
                     if (PayloadReader.Read<PasswordChangedReply>(envelope.Body).Result == 1) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001872156), MessageBoxImage.Asterisk);
+                        MessageBoxes.Show(StringResources.Get(-2001872156), MessageBoxImage.Asterisk);
                         RefreshSettings();
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001872365), MessageBoxImage.Exclamation);
+                    MessageBoxes.Show(StringResources.Get(-2001872365), MessageBoxImage.Exclamation);
                     break;
                 }
                 case MessageType.ServerMessage: {
                     ServerMessageReply reply = PayloadReader.Read<ServerMessageReply>(envelope.Body);
                     // Level 1 shows a warning icon. Every other level shows the information icon.
-                    ControlCenterApp.MessageBoxes.Show(reply.Text, reply.Level == 1 ? MessageBoxImage.Exclamation : MessageBoxImage.Asterisk);
+                    MessageBoxes.Show(reply.Text, reply.Level == 1 ? MessageBoxImage.Exclamation : MessageBoxImage.Asterisk);
                     break;
                 }
                 case MessageType.ScheduleUpdated: {
@@ -545,7 +545,7 @@ namespace App {
                     if (reply.Result != 2) {
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001872299), MessageBoxImage.Exclamation);
+                    MessageBoxes.Show(StringResources.Get(-2001872299), MessageBoxImage.Exclamation);
                     break;
                 }
                 case MessageType.DomainSaved: {
@@ -559,7 +559,7 @@ namespace App {
                             details.AppendLine();
                             details.AppendLine(StringResources.Get(-2001872467));
                             details.AppendLine(StringResources.Get(-2001872395));
-                            ControlCenterApp.MessageBoxes.Show(details.ToString());
+                            MessageBoxes.Show(details.ToString());
                             AppEnvironment.GetDispatcher().BeginInvoke(new Action(() => {
                                 ControlCenterApp.ActiveMainView.NavigateTo(NavigationTarget.Start);
                             }));
@@ -570,20 +570,20 @@ namespace App {
                         }
                         // On a normal save, the edited domain values become the current ones.
                         Domain = DomainEdit;
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001872563));
+                        MessageBoxes.Show(StringResources.Get(-2001872563));
                         break;
                     }
                     // Result 2 and Result 3 have their own texts. All other failures share one
                     // message.
                     if (reply.Result == 2) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001872534));
+                        MessageBoxes.Show(StringResources.Get(-2001872534));
                         break;
                     }
                     if (reply.Result == 3) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001872747));
+                        MessageBoxes.Show(StringResources.Get(-2001872747));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001872708));
+                    MessageBoxes.Show(StringResources.Get(-2001872708));
                     break;
                 }
                 case MessageType.UserUpdated: {
@@ -594,7 +594,7 @@ namespace App {
                         AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870108), MessageBoxImage.Exclamation);
+                    MessageBoxes.Show(StringResources.Get(-2001870108), MessageBoxImage.Exclamation);
                     break;
                 }
                 case MessageType.UserCreated: {
@@ -605,7 +605,7 @@ namespace App {
                         AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870301), MessageBoxImage.Exclamation);
+                    MessageBoxes.Show(StringResources.Get(-2001870301), MessageBoxImage.Exclamation);
                     break;
                 }
                 case MessageType.ZoneRemoved: {
@@ -625,7 +625,7 @@ namespace App {
                     action.Reply = PayloadReader.Read<DeviceRenamedReply>(envelope.Body);
                     // Result 0 shows a message and returns, which skips the forwarding at the end.
                     if (action.Reply.Result == 0) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870236));
+                        MessageBoxes.Show(StringResources.Get(-2001870236));
                         return;
                     }
                     // The view update is queued, but the protocol's device record is renamed right
@@ -649,23 +649,23 @@ namespace App {
                             AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
                             break;
                         case ActivationStatus.ServerError:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870388) + SupportText.ContactInfo(), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001870388) + SupportText.ContactInfo(), MessageBoxImage.Hand);
                             break;
                         case ActivationStatus.InvalidKey:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870359), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001870359), MessageBoxImage.Hand);
                             break;
                         case ActivationStatus.AlreadyActivated:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870558), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001870558), MessageBoxImage.Hand);
                             break;
                         case ActivationStatus.LimitReached:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870492), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001870492), MessageBoxImage.Hand);
                             break;
                         case ActivationStatus.KeyExpired:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870621), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001870621), MessageBoxImage.Hand);
                             break;
                         case ActivationStatus.Failed:
                         default:
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870824), MessageBoxImage.Hand);
+                            MessageBoxes.Show(StringResources.Get(-2001870824), MessageBoxImage.Hand);
                             break;
                     }
                     break;
@@ -689,7 +689,7 @@ namespace App {
                         AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001870791));
+                    MessageBoxes.Show(StringResources.Get(-2001870791));
                     break;
                 }
                 case MessageType.NetworkUpdated: {
@@ -700,7 +700,7 @@ namespace App {
                         AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001866872));
+                    MessageBoxes.Show(StringResources.Get(-2001866872));
                     break;
                 }
                 case MessageType.MembershipRemoved: {
@@ -783,7 +783,7 @@ namespace App {
                     // Result 0 shows a message, Result 1 applies the removal, and any other value
                     // is ignored.
                     if (action.Reply.Result == 0) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001866961));
+                        MessageBoxes.Show(StringResources.Get(-2001866961));
                         break;
                     }
                     if (action.Reply.Result != 1) {
@@ -799,11 +799,11 @@ namespace App {
                     // Result 0 and Result -1 have separate messages. Any other value, including
                     // values above 1, applies the move.
                     if (action.Reply.Result == 0) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001866900));
+                        MessageBoxes.Show(StringResources.Get(-2001866900));
                         break;
                     }
                     if (action.Reply.Result == -1) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001867118));
+                        MessageBoxes.Show(StringResources.Get(-2001867118));
                         break;
                     }
                     AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
@@ -816,7 +816,7 @@ namespace App {
                     // Result 0 returns rather than breaks, so the forwarding at the end is
                     // skipped.
                     if (action.Reply.Result == 0) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001867259));
+                        MessageBoxes.Show(StringResources.Get(-2001867259));
                         return;
                     }
                     AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
@@ -827,7 +827,7 @@ namespace App {
                     action.Handler = this;
                     action.Reply = PayloadReader.Read<RuleUpdatedReply>(envelope.Body);
                     if (action.Reply.Result == 0) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001867223));
+                        MessageBoxes.Show(StringResources.Get(-2001867223));
                         break;
                     }
                     AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
@@ -841,7 +841,7 @@ namespace App {
                         AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001867170));
+                    MessageBoxes.Show(StringResources.Get(-2001867170));
                     break;
                 }
                 case MessageType.UserRemoved: {
@@ -852,7 +852,7 @@ namespace App {
                         AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001867373));
+                    MessageBoxes.Show(StringResources.Get(-2001867373));
                     break;
                 }
                 case MessageType.ApplicationUpdated: {
@@ -863,7 +863,7 @@ namespace App {
                         AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001867318));
+                    MessageBoxes.Show(StringResources.Get(-2001867318));
                     break;
                 }
                 case MessageType.GroupUpdated: {
@@ -893,7 +893,7 @@ namespace App {
                     if (reply.Result != 2) {
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001867445), MessageBoxImage.Exclamation);
+                    MessageBoxes.Show(StringResources.Get(-2001867445), MessageBoxImage.Exclamation);
                     break;
                 }
                 case MessageType.GroupCreated: {
@@ -907,10 +907,10 @@ namespace App {
                         // shown. Both paths return, which skips the forwarding at the end.
                         if (action.Reply.LimitReached != 0) {
                             string message = string.Format(StringResources.Get(-2001867631), action.Reply.Count.ToString(), action.Reply.Limit.ToString());
-                            ControlCenterApp.MessageBoxes.Show(message);
+                            MessageBoxes.Show(message);
                             return;
                         }
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001867536));
+                        MessageBoxes.Show(StringResources.Get(-2001867536));
                         return;
                     }
                     AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
@@ -925,10 +925,10 @@ namespace App {
                         // Limit.
                         if (action.Reply.LimitReached != 0) {
                             string message = string.Format(StringResources.Get(-2001867748), action.Reply.Count.ToString(), action.Reply.Limit.ToString());
-                            ControlCenterApp.MessageBoxes.Show(message);
+                            MessageBoxes.Show(message);
                             return;
                         }
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001867654));
+                        MessageBoxes.Show(StringResources.Get(-2001867654));
                         return;
                     }
                     AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
@@ -943,10 +943,10 @@ namespace App {
                         // Limit.
                         if (action.Reply.LimitReached != 0) {
                             string message = string.Format(StringResources.Get(-2001867867), action.Reply.Count.ToString(), action.Reply.Limit.ToString());
-                            ControlCenterApp.MessageBoxes.Show(message);
+                            MessageBoxes.Show(message);
                             return;
                         }
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001868031));
+                        MessageBoxes.Show(StringResources.Get(-2001868031));
                         return;
                     }
                     AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
@@ -961,10 +961,10 @@ namespace App {
                         // Limit.
                         if (action.Reply.LimitReached != 0) {
                             string message = string.Format(StringResources.Get(-2001867989), action.Reply.Count.ToString(), action.Reply.Limit.ToString());
-                            ControlCenterApp.MessageBoxes.Show(message);
+                            MessageBoxes.Show(message);
                             return;
                         }
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001868083));
+                        MessageBoxes.Show(StringResources.Get(-2001868083));
                         return;
                     }
                     AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
@@ -979,10 +979,10 @@ namespace App {
                         // Limit.
                         if (action.Reply.LimitReached != 0) {
                             string message = string.Format(StringResources.Get(-2001868041), action.Reply.Count.ToString(), action.Reply.Limit.ToString());
-                            ControlCenterApp.MessageBoxes.Show(message);
+                            MessageBoxes.Show(message);
                             return;
                         }
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001868197));
+                        MessageBoxes.Show(StringResources.Get(-2001868197));
                         return;
                     }
                     AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
@@ -1037,9 +1037,9 @@ namespace App {
                             device.IsOwn = true;
                         }
                         if (device == null || string.IsNullOrEmpty(device.DeviceName)) {
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001868488) + ControlCenterApp.Manager.Domain + StringResources.Get(-2001868446));
+                            MessageBoxes.Show(StringResources.Get(-2001868488) + ControlCenterApp.Manager.Domain + StringResources.Get(-2001868446));
                         } else {
-                            ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001868430) + device.DeviceName + StringResources.Get(-2001868657) + ControlCenterApp.Manager.Domain + StringResources.Get(-2001868638));
+                            MessageBoxes.Show(StringResources.Get(-2001868430) + device.DeviceName + StringResources.Get(-2001868657) + ControlCenterApp.Manager.Domain + StringResources.Get(-2001868638));
                         }
                         AppEnvironment.GetDispatcher().BeginInvoke(new Action(action.Apply));
                         break;
@@ -1048,7 +1048,7 @@ namespace App {
                     if (action.Reply.Status == RegistrationStatus.Rejected) {
                         string message = StringResources.Get(-2001868621);
                         message += StringResources.Get(-2001868557);
-                        ControlCenterApp.MessageBoxes.Show(message, MessageBoxImage.Hand);
+                        MessageBoxes.Show(message, MessageBoxImage.Hand);
                         break;
                     }
                     // For any other status on a private server, the key and the code are shown
@@ -1060,7 +1060,7 @@ namespace App {
                         ShowServerConnection(action.Reply.RegistrationKey, action.Reply.RegistrationCode, firstServer, secondServer);
                         break;
                     }
-                    ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001868702), MessageBoxImage.Hand);
+                    MessageBoxes.Show(StringResources.Get(-2001868702), MessageBoxImage.Hand);
                     break;
                 }
                 case MessageType.SignInResult: {
@@ -1081,19 +1081,19 @@ namespace App {
                     // Some failures show a message box. Others only set LastServerError for the
                     // sign-in form. Every failure then disconnects.
                     if (reply.Status == ServerStatus.AccountDisabled) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865537));
+                        MessageBoxes.Show(StringResources.Get(-2001865537));
                     } else if (reply.Status == ServerStatus.InvalidCredentials) {
                         LastServerError = StringResources.Get(-2001865504);
                     } else if (reply.Status == ServerStatus.AccountLocked) {
                         LastServerError = StringResources.Get(-2001865476);
                     } else if (reply.Status == ServerStatus.ServerError) {
-                        ControlCenterApp.MessageBoxes.Show(SupportText.ContactInfo(), MessageBoxImage.Hand);
+                        MessageBoxes.Show(SupportText.ContactInfo(), MessageBoxImage.Hand);
                     } else if (reply.Status == ServerStatus.VersionNotSupported) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865708), MessageBoxImage.Hand);
+                        MessageBoxes.Show(StringResources.Get(-2001865708), MessageBoxImage.Hand);
                     } else if (reply.Status == ServerStatus.LicenseExpired) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865680), MessageBoxImage.Hand);
+                        MessageBoxes.Show(StringResources.Get(-2001865680), MessageBoxImage.Hand);
                     } else if (reply.Status == ServerStatus.TwoFactorRequired) {
-                        ControlCenterApp.MessageBoxes.Show(StringResources.Get(-2001865647), MessageBoxImage.Hand);
+                        MessageBoxes.Show(StringResources.Get(-2001865647), MessageBoxImage.Hand);
                     } else {
                         LastServerError = StringResources.Get(-2001865615);
                     }

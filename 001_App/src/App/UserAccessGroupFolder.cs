@@ -187,7 +187,7 @@ namespace App
 
 		private void ConfirmDeleteGroup()
 		{
-			if (ControlCenterApp.MessageBoxes.lgz(ControlCenterResources.Language.strDeleteGroupTitle, ControlCenterResources.Language.strDeleteGroupText, MessageBoxImage.Question))
+			if (MessageBoxes.lgz(ControlCenterResources.Language.strDeleteGroupTitle, ControlCenterResources.Language.strDeleteGroupText, MessageBoxImage.Question))
 			{
 				ControlCenterApp.Manager.lnn(this.ID);
 			}

@@ -721,7 +721,7 @@ namespace App
             if (ControlCenterApp.Manager.AccountID != 0)
                 if (ID == ControlCenterApp.Manager.AccountID)
                 {
-                    ControlCenterApp.MessageBoxes.ShowWarning(Properties.Resources.SentenceCannotDeleteCurrentUser);
+                    MessageBoxes.ShowWarning(Properties.Resources.SentenceCannotDeleteCurrentUser);
                     return;
                 }
             
@@ -736,7 +736,7 @@ namespace App
 
         private void DeleteCommandExecuteCB()
         {
-            if (ControlCenterApp.MessageBoxes.Confirm(Properties.Resources.SentenceDeleteUser, Properties.Resources.SentenceRevokeUserConfirmation, MessageBoxImage.Question))
+            if (MessageBoxes.Confirm(Properties.Resources.SentenceDeleteUser, Properties.Resources.SentenceRevokeUserConfirmation, MessageBoxImage.Question))
             {
                 ControlCenterApp.Manager.DeleteUser(ID);
             }
@@ -797,7 +797,7 @@ namespace App
                 
                 // The item exists in the user's view but not in the administrator's own tree.
                 if (targetItem == null)
-                    ControlCenterApp.MessageBoxes.ShowMessage(Properties.Resources.SentenceNoTreeElementInCurrentDomainGroup, MessageBoxImage.Information);
+                    MessageBoxes.ShowMessage(Properties.Resources.SentenceNoTreeElementInCurrentDomainGroup, MessageBoxImage.Information);
                 else
                 {
                     ControlCenterApp.ActiveMainView.ExplorerPanel.Activate();
@@ -823,7 +823,7 @@ namespace App
                 {
                     if (InputValidators.PasswordsMatch(Password, ConfirmPassword) == false)
                     {
-                        ControlCenterApp.MessageBoxes.ShowMessage(Properties.Resources.SentenceConfirmPasswordMismatch, MessageBoxImage.Error);
+                        MessageBoxes.ShowMessage(Properties.Resources.SentenceConfirmPasswordMismatch, MessageBoxImage.Error);
                         return;
                     }
                     else
@@ -849,7 +849,7 @@ namespace App
             {
                 if (InputValidators.IsValidEmail(EMail) == false)
                 {
-                    ControlCenterApp.MessageBoxes.ShowMessage(Properties.Resources.SentenceInvalidEmailAddress, MessageBoxImage.Error);
+                    MessageBoxes.ShowMessage(Properties.Resources.SentenceInvalidEmailAddress, MessageBoxImage.Error);
                     return;
                 }
             }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows;
-using ConfirmDialog = App.FileExchange.Shell.ConfirmDialog;
+using ConfirmDialog = MessageBoxes;
 
 namespace App.FileExchange
 {

@@ -57,7 +57,7 @@ namespace App.FileExchange
                     // the extension is checked again here. The comparison is case-sensitive.
                     if (Path.GetExtension(openDialog.FileName) != ".ova")
                     {
-                        MessageBoxHost.ConfirmDialog.ShowMessageBox("Only files with an .ova extension are eligible.", MessageBoxImage.Error);
+                        MessageBoxes.ShowMessageBox("Only files with an .ova extension are eligible.", MessageBoxImage.Error);
 
                         return;
                     }
@@ -71,11 +71,11 @@ namespace App.FileExchange
                     if (connected)
                     {
                         AppDataLocator.GetinstanceOfUI().ReloadConnections();
-                        MessageBoxHost.ConfirmDialog.ShowMessageBox(Resources.ConnectionFilesImportSuccess, MessageBoxImage.Asterisk);
+                        MessageBoxes.ShowMessageBox(Resources.ConnectionFilesImportSuccess, MessageBoxImage.Asterisk);
                     }
                     else
                     {
-                        MessageBoxHost.ConfirmDialog.ShowMessageBox(Resources.ConnectionFilesImportEmpty, MessageBoxImage.Error);
+                        MessageBoxes.ShowMessageBox(Resources.ConnectionFilesImportEmpty, MessageBoxImage.Error);
                     }
 
 
@@ -83,12 +83,12 @@ namespace App.FileExchange
                 catch (FileNotFoundException fnfe)
                 {
                     Logger.Error("ControlCenterViewModel.Import: " + fnfe.Message);
-                    MessageBoxHost.ConfirmDialog.ShowMessageBox(fnfe.Message, MessageBoxImage.Error);
+                    MessageBoxes.ShowMessageBox(fnfe.Message, MessageBoxImage.Error);
                 }
                 catch (Exception ex)
                 {
                     Logger.Error("ControlCenterViewModel.Import: " + ex.Message);
-                    MessageBoxHost.ConfirmDialog.ShowMessageBox("An error occured while trying to import connection files.", MessageBoxImage.Error);
+                    MessageBoxes.ShowMessageBox("An error occured while trying to import connection files.", MessageBoxImage.Error);
                 }
                 
         }
