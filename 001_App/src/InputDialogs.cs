@@ -6,11 +6,11 @@ internal sealed class InputDialogs
     /// <summary>
     /// The title and prompt are empty, the field is single-line, and the dialog has no owner.
     /// </summary>
-    internal static IToggleSetting PromptText(string value, int max_length)
+    internal static FlagLabel PromptText(string value, int max_length)
     {
         return InputDialogs.ShowInputDialog("", "", false, value, max_length, null);
     }
-    internal static IToggleSetting PromptWithPrompt(string title, string prompt, int max_length)
+    internal static FlagLabel PromptWithPrompt(string title, string prompt, int max_length)
     {
         return InputDialogs.ShowInputDialog(title, prompt, false, string.Empty, max_length, null);
     }
@@ -23,7 +23,7 @@ internal sealed class InputDialogs
     //　value  : 入力欄にデフォルト入力されている値
     //　max_length : 入力欄に入力できる最大の文字数
     //----------------------------------------------------
-    internal static IToggleSetting ShowInputDialog(string title, string prompt, bool multi, string value, int max_length, Window owner)
+    internal static FlagLabel ShowInputDialog(string title, string prompt, bool multi, string value, int max_length, Window owner)
     {
         InputDialog box = new InputDialog();
         box.Title = title;
@@ -43,11 +43,8 @@ internal sealed class InputDialogs
 
         // The entered text is returned even when the dialog is cancelled; callers must check the
         // enabled flag.
-        InputResultBuilder result = new InputResultBuilder();
         // FinalResult is nullable, so closing without a choice (null) counts as not enabled, the
         // same as false.
-        result.SetEnabled(box.FinalResult == true);
-        result.SetLabel(box.HostView.InputTextValue);
-        return result;
+        return new FlagLabel(box.FinalResult == true, box.HostView.InputTextValue);
     }
 }

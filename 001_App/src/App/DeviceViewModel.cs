@@ -376,10 +376,10 @@ namespace App
                 return;
             }
 
-            InputResult result = InputDialogs.ShowRenameBox(Name, 90);
-            if (result.IsAccepted())
+            FlagLabel result = InputDialogs.PromptText(Name, 90);
+            if (result.IsEnabled())
             {
-                ControlCenterApp.Manager.ServerProtocol.DeviceNameSetting(DeviceInfo.GUID, result.GetValue(), false, false, false, PolicyDecision.Allow);
+                ControlCenterApp.Manager.ServerProtocol.DeviceNameSetting(DeviceInfo.GUID, result.GetLabel(), false, false, false, PolicyDecision.Allow);
             }
         }
 
@@ -1075,12 +1075,12 @@ namespace App
             string message = Resources.MessageToStopAssistanceMessage + DeviceInfo.Name + Resources.MessageToStopAssistanceMessageEnd;
 
             // The text the user enters is sent to the server as the reason for closing.
-            InputResult result = InputDialogs.ShowInputBox(buttonOkShort, message, true, null, 0, null);
-            if (result.IsAccepted())
+            FlagLabel result = InputDialogs.ShowInputDialog(buttonOkShort, message, true, null, 0, null);
+            if (result.IsEnabled())
             {
                 AssistanceClosing assistanceClosing = new AssistanceClosing();
                 assistanceClosing.DeviceGuid = DeviceInfo.GUID;
-                assistanceClosing.Reason = result.GetValue();
+                assistanceClosing.Reason = result.GetLabel();
                 ControlCenterApp.Manager.CreateTask(MessageType.CloseAssistance, assistanceClosing);
 
                 ErrorReporter.Debug(Resources.ClosedAssistanceTitle + DeviceInfo.Name);

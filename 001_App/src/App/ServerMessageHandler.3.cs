@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using App.Management;
 
 namespace App
 {
@@ -74,7 +75,7 @@ namespace App
             {
                 TextInputDialog dialog = new TextInputDialog();
                 // The text is placed in the box before the modal dialog opens.
-                dialog.kvi.Text = TextValue;
+                dialog.InputTextBox.Text = TextValue;
                 dialog.ShowDialog();
             }
         }

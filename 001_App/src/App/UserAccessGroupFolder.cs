@@ -200,10 +200,10 @@ namespace App
 				return;
 			}
 			// 90 is passed along with the current name as the dialog's initial text.
-			InputResult inputBox = InputDialogs.cfy(this.Name, 90);
-			if (inputBox.__n63b05f2c211b7d42c6bddee1())
+			FlagLabel inputBox = InputDialogs.PromptText(this.Name, 90);
+			if (inputBox.IsEnabled())
 			{
-				ControlCenterApp.Manager.lnu(this.ID, inputBox.__n8861417af404dfbbc0ee662f());
+				ControlCenterApp.Manager.lnu(this.ID, inputBox.GetLabel());
 			}
 		}
 

@@ -114,11 +114,11 @@ namespace App
                         if (!IsAdministratorWriteUsers) return;
 
                         // 弹出修改名称窗口
-                        InputResult dialog = InputDialogs.ShowTextInput(Name, 90);
-                        if (dialog.IsAccepted())
+                        FlagLabel dialog = InputDialogs.PromptText(Name, 90);
+                        if (dialog.IsEnabled())
                         {
                             // 发送重命名账户操作
-                            AppContext.Manager.RenameUser(ID, dialog.GetText());
+                            AppContext.Manager.RenameUser(ID, dialog.GetLabel());
                         }
                     },
                      arg => { return (true); });

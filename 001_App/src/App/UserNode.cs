@@ -749,9 +749,9 @@ namespace App
 
             // The limit passed to the name prompt is 90 characters. The rename goes to the server
             // only when the prompt is confirmed.
-            InputResult groupNameData = InputDialogs.AskForName(Name, 90);
-            if (groupNameData.IsConfirmed() == true)
-                ControlCenterApp.Manager.RenameUser(ID, groupNameData.GetText());
+            FlagLabel groupNameData = InputDialogs.PromptText(Name, 90);
+            if (groupNameData.IsEnabled() == true)
+                ControlCenterApp.Manager.RenameUser(ID, groupNameData.GetLabel());
         }
 
         private void ShowPreviewDomainDialog()

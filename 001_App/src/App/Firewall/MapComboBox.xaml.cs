@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Windows;
+using App.Views;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
@@ -260,10 +261,10 @@ namespace App.Firewall
 
         private void OnClearButtonClick(object sender, RoutedEventArgs e)
         {
-            ConfirmDialog yes_No = new ConfirmDialog();
+            MessageDialog yes_No = new MessageDialog();
             yes_No.Title = StringTable.Get(884203660);
             yes_No.Message = StringTable.Get(884203619);
-            yes_No.SetIcon(MessageBoxImage.Question);
+            yes_No.SetImageKind(MessageBoxImage.Question);
             yes_No.Buttons = new List<Button> { yes_No.YesButton, yes_No.NoButton };
             yes_No.ShowDialog();
 

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows;
+using App.Management;
 using System.Windows.Data;
 using System.Windows.Threading;
 using LocalizationResources;
@@ -434,7 +435,7 @@ namespace App.Firewall
             if (dialog.FinalResult.GetValueOrDefault(false))
             {
                 TextPacket packet = default(TextPacket);
-                packet.Text = dialog.InputBox.Text;
+                packet.Text = dialog.InputTextBox.Text;
                 SendMessage(MessageKind.AddAccount, packet);
                 return;
             }

@@ -168,18 +168,18 @@ namespace App.Firewall
             /// </summary>
             internal void ShowDialogAndNotify()
             {
-                ConfirmDialog dialog = ConfirmDialog.khm(this.Args.das, this.Args.dat, this.Args.dau, this.Args.dav);
+                App.Views.MessageDialog dialog = App.Views.MessageDialog.Show(this.Args.das, this.Args.dat, this.Args.dau, this.Args.dav);
                 // ShowDialog is modal, so the reply below is built only after the user has
                 // answered.
                 dialog.ShowDialog();
-                // This value is read and discarded; only khd goes into the reply.
+                // This value is read and discarded; only Result goes into the reply.
                 _ = dialog.FinalResult;
 
                 // The reply carries the original request arguments together with the answer.
                 kv response = new kv()
                 {
                     dgd = this.Args,
-                    dge = dialog.khd
+                    dge = dialog.Result
                 };
 
                 this.Owner.SendMessage((MessageKind)252, response);

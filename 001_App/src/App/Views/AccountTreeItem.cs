@@ -831,8 +831,8 @@ namespace App.Views
                 return;
 
             // Prefills the prompt with the current name. 90 is passed as given to PromptText.
-            InputResult renameUI = Dialogs.PromptText(Name, 90);
-            if (renameUI.GetEnabled())
+            FlagLabel renameUI = InputDialogs.PromptText(Name, 90);
+            if (renameUI.IsEnabled())
                 ShellApplication.Manager.RenameAccount(ID, renameUI.GetLabel());
         }
 

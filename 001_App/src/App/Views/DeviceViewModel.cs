@@ -194,10 +194,10 @@ namespace App.Views
                         {
                             string title = ResourceStrings.Get(739821077);
                             string message = ResourceStrings.Get(739784163) + DeviceInfo.Name + ResourceStrings.Get(739784096);
-                            IToggleSetting result = InputDialogs.ShowInputDialog(title, message, true, null, 0, null);
+                            FlagLabel result = InputDialogs.ShowInputDialog(title, message, true, null, 0, null);
 
                             // Nothing is sent or logged if the dialog is cancelled.
-                            if (result.GetEnabled())
+                            if (result.IsEnabled())
                             {
                                 //--------------------------------------------------
 
@@ -332,9 +332,9 @@ namespace App.Views
 
                             //rename machine
 
-                            IToggleSetting inputResult = InputDialogs.PromptText(Name, 90);
+                            FlagLabel inputResult = InputDialogs.PromptText(Name, 90);
 
-                            if (inputResult.GetEnabled())
+                            if (inputResult.IsEnabled())
                             {
                                 // The name is sent to the server; Name here is only changed when
                                 // an update comes back.

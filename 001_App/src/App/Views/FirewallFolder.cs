@@ -380,8 +380,8 @@ namespace App.Views
                         // 90 is passed as the prompt's limit. The rename goes to the server only
                         // when the prompt reports enabled, and the local Name changes later when
                         // the record reloads.
-                        IToggleSetting result = InputDialogs.PromptText(Name, 90);
-                        if (result.GetEnabled()) {
+                        FlagLabel result = InputDialogs.PromptText(Name, 90);
+                        if (result.IsEnabled()) {
                             ShellApplication.Manager.nuf(ID, result.GetLabel(), false, false, false, AccessDecision.Allow);
                         }
                     } , CanRename);

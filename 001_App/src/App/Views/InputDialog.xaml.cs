@@ -35,8 +35,8 @@ namespace App.Views
             InitializeComponent();
 
             // setup up the OK button to be enabled/disable based on the validity of the hosted input view
-            Binding binding = new Binding("isReportValid");
-            // The OK button tracks isReportValid on the hosted PromptDialog, which replaces the
+            Binding binding = new Binding("IsValid");
+            // The OK button tracks IsValid on the hosted PromptInputControl, which replaces the
             // IsEnabled = false set above.
             binding.Source = HostView;
             OkButton.SetBinding(Button.IsEnabledProperty, binding);
@@ -44,13 +44,13 @@ namespace App.Views
             ////////////////////
             // Change the tab order so the input text box is selected first
             ////////////////////
-            HostView.InputTextBox.TabIndex = 1;
+            HostView.ValueTextBox.TabIndex = 1;
             // Tab order is input box 1, OK 2, Cancel 3, so typing starts in the box and Tab moves
             // on to OK.
             OkButton.TabIndex = 2;
             CancelButton.TabIndex = 3;
 
-            HostView.InputTextBox.Focus();
+            HostView.ValueTextBox.Focus();
         }
     }
 }

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using App.Management;
 
 namespace App.Views
 {
@@ -538,7 +539,7 @@ namespace App.Views
             if (dialog.FinalResult.GetValueOrDefault(false))
             {
                 afu request = default(afu);
-                request.hjc = dialog.InputBox.Text;
+                request.hjc = dialog.InputTextBox.Text;
                 lbd(ResultCode.SetAccountName, request);
                 return;
             }

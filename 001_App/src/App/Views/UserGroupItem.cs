@@ -158,10 +158,10 @@ namespace App.Views
             if (!this.IsAdministratorWriteUsers)
                 return;
             // 90 is the same name limit the user dialog puts on its name box.
-            InputResult nameDialog = Dialogs.PromptText(this.Name, 90);
-            if (!nameDialog.IsConfirmed())
+            FlagLabel nameDialog = InputDialogs.PromptText(this.Name, 90);
+            if (!nameDialog.IsEnabled())
                 return;
-            ShellApplication.Manager.RenameGroup(this.ID, nameDialog.GetText());
+            ShellApplication.Manager.RenameGroup(this.ID, nameDialog.GetLabel());
         }
 
         private void OnRemoveUser(object parameter)

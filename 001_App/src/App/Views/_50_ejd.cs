@@ -222,7 +222,7 @@ namespace App.Views
         private void PromptRename()
         {
             var window = InputDialogs.PromptText(this.Name, 90);
-            if (window.GetEnabled())
+            if (window.IsEnabled())
                 ShellApplication.Manager.RenameFirewallRuleGroup(this.ID, window.GetLabel(), true);
         }
 
