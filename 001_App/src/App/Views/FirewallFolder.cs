@@ -410,12 +410,12 @@ namespace App.Views
             folderPicker.MinWidth = 400d;
             folderPicker.Title = ResourceStrings.blv(739784707);
             // OK stays disabled until the group list arrives.
-            folderPicker.nov(false);
+            folderPicker.SetBusy(false);
             ShellApplication.Manager.nwp(ID);
             folderPicker.ShowDialog();
             if (folderPicker.FinalResult.GetValueOrDefault(false)) {
                 // The selected value is a SessionInfo built in ShowPermissionPicker.
-                SessionInfo selected = (SessionInfo)folderPicker.now().SelectedValue;
+                SessionInfo selected = (SessionInfo)folderPicker.GetItemList().SelectedValue;
                 ShellApplication.Manager.nws(selected.ID, ID, GridCellInfo.folder);
             }
             folderPicker = null;
@@ -707,12 +707,12 @@ namespace App.Views
             if (picker == null) {
                 return;
             }
-            ListBox list = picker.now();
+            ListBox list = picker.GetItemList();
             IOrderedEnumerable<VersionPair> ordered = System.Linq.Enumerable.OrderBy(groups, group => group.Tag);
             list.ItemsSource = System.Linq.Enumerable.Select(ordered, group => new SessionInfo { ID = group.Major, Name = group.Tag });
-            picker.now().DisplayMemberPath = ResourceStrings.blv(739809185);
-            picker.now().SelectedValue = ResourceStrings.blv(739784764);
-            picker.nov(true);
+            picker.GetItemList().DisplayMemberPath = ResourceStrings.blv(739809185);
+            picker.GetItemList().SelectedValue = ResourceStrings.blv(739784764);
+            picker.SetBusy(true);
         }
         /// <summary>
         /// Merges server lists into this subtree. Each item that matches a node here is applied and

@@ -539,13 +539,13 @@ namespace App.Views
 
                 var picker = new FolderPickerDialog();
                 picker.Title = StringTable.GetString(739826904);
-                picker.PickerGrid.ItemsSource = users;
-                picker.PickerGrid.DisplayMemberPath = StringTable.GetString(739809185);
+                picker.GetItemList().ItemsSource = users;
+                picker.GetItemList().DisplayMemberPath = StringTable.GetString(739809185);
                 picker.ShowDialog();
 
                 if (picker.FinalResult == true)
                 {
-                    if (picker.PickerGrid.SelectedItem is DirectoryUser user)
+                    if (picker.GetItemList().SelectedItem is DirectoryUser user)
                     {
                         group.AddUserCommand.Execute(user.ID);
                     }
