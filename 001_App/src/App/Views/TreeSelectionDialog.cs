@@ -61,10 +61,10 @@ namespace App.Views
             OkButton.Command = new RelayCommand(_ => { FinalResult = true; Close(); }, _ => true);
             OkButton.IsEnabled = false;
 
-            // Enablement follows SelectedItem through the Theme instance used as the binding
+            // Enablement follows SelectedItem through NotNullToBoolConverter used as the binding
             // converter, so the button is clickable only when that converter maps the current
             // selection to true; the false set just above holds until the binding first evaluates.
-            OkButton.SetBinding(IsEnabledProperty, new Binding("SelectedItem") { Source = this, Converter = SharedInstances.Theme });
+            OkButton.SetBinding(IsEnabledProperty, new Binding("SelectedItem") { Source = this, Converter = new NotNullToBoolConverter() });
 
             // OK is listed before the dialog's own close button, which fixes their left-to-right
             // order.
