@@ -2,6 +2,7 @@ using FirstFloor.ModernUI.Windows.Controls;
 using System;
 using System.ComponentModel;
 using System.Windows.Controls;
+using App.Views;
 
 namespace App
 {

@@ -31,7 +31,7 @@ namespace App.Views
                 {
                     macString += control.Text;
                 }
-                return GuidComparer.gkf(macString);
+                return FeatureFlags.MacFromHex(macString);
             }
             set
             {
@@ -45,7 +45,7 @@ namespace App.Views
                     }
                     return;
                 }
-                var macString = GuidComparer.gke(value);
+                var macString = FeatureFlags.MacToHex(value);
                 var position = 0;
                 foreach (var control in this.octets)
                 {
