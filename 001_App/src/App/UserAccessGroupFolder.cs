@@ -187,7 +187,7 @@ namespace App
 
 		private void ConfirmDeleteGroup()
 		{
-			if (ControlCenterApp.MessageBoxes.lgz(ControlCenterResources.Language.strDeleteGroupTitle, ControlCenterResources.Language.strDeleteGroupText, MessageBoxImage.Question))
+			if (MessageBoxes.lgz(ControlCenterResources.Language.strDeleteGroupTitle, ControlCenterResources.Language.strDeleteGroupText, MessageBoxImage.Question))
 			{
 				ControlCenterApp.Manager.lnn(this.ID);
 			}
@@ -200,10 +200,10 @@ namespace App
 				return;
 			}
 			// 90 is passed along with the current name as the dialog's initial text.
-			InputResult inputBox = InputDialogs.cfy(this.Name, 90);
-			if (inputBox.__n63b05f2c211b7d42c6bddee1())
+			FlagLabel inputBox = InputDialogs.PromptText(this.Name, 90);
+			if (inputBox.IsEnabled())
 			{
-				ControlCenterApp.Manager.lnu(this.ID, inputBox.__n8861417af404dfbbc0ee662f());
+				ControlCenterApp.Manager.lnu(this.ID, inputBox.GetLabel());
 			}
 		}
 
