@@ -44,7 +44,6 @@ internal enum LicenseKind
 internal enum ResultKind
 {
     Success,
-    Failed,
 }
 
 /// <summary>NAT types the <see cref="NatDetector"/> tells apart.</summary>
@@ -61,8 +60,6 @@ internal enum NatType
 
 internal enum TransportKind
 {
-    Udp,
-    Tcp,
 }
 
 internal enum SettingsField
@@ -79,19 +76,14 @@ internal enum RequestFlags
 
 internal enum FileErrorKind
 {
-    None,
 }
 
 internal enum EndpointProtocol
 {
-    Tcp,
-    Udp,
 }
 
 internal enum BackoffMode
 {
-    Fixed,
-    Exponential,
 }
 
 /// <summary>The session a device opens; IDeviceSession builds on it.</summary>
@@ -145,7 +137,6 @@ internal sealed class DeviceSession
 {
     internal enum OperationStatus
     {
-        None,
     }
 }
 

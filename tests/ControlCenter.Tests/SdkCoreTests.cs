@@ -23,7 +23,7 @@ namespace ControlCenter.Tests
         [Fact]
         public void NestedContractTimeAndEnumFieldsComeBack()
         {
-            var policy = new RetryPolicy { MaxAttempts = 3, DelayMs = 250, Backoff = BackoffMode.Exponential };
+            var policy = new RetryPolicy { MaxAttempts = 3, DelayMs = 250, Backoff = (BackoffMode)2 };
             var profile = new ConnectionProfile { Host = "host", Port = 8443, Timeout = 30, UseTls = true };
 
             Assert.Equal(policy, Serializer.Deserialize<RetryPolicy>(Serializer.ObjectToByteArray(policy, false)));
