@@ -132,9 +132,9 @@ namespace ControlCenter.Tests
             Task<byte[]> proxy = ProxyAsync(listener, 0);
             using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
             {
-                Assert.Same(socket, Socks5Client.ConnectThroughSocks5(socket, "127.0.0.1", port, "10.1.2.3", 8080));
+                Assert.Same(socket, Socks5Client.ConnectThroughSocks5(socket, "127.0.0.1", port, "127.0.0.1", 8080));
             }
-            Assert.Equal(new byte[] { 5, 1, 0, 1, 10, 1, 2, 3, 0x1F, 0x90 }, proxy.Result);
+            Assert.Equal(new byte[] { 5, 1, 0, 1, 127, 0, 0, 1, 0x1F, 0x90 }, proxy.Result);
             listener.Stop();
         }
 
