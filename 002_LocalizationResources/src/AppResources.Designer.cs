@@ -212,6 +212,12 @@ namespace LocalizationResources {
             }
         }
         
+        public static string MachineGuid {
+            get {
+                return ResourceManager.GetString("MachineGuid", resourceCulture);
+            }
+        }
+        
         public static string NTServer1 {
             get {
                 return ResourceManager.GetString("NTServer1", resourceCulture);
@@ -320,9 +326,21 @@ namespace LocalizationResources {
             }
         }
         
+        public static string Started {
+            get {
+                return ResourceManager.GetString("Started", resourceCulture);
+            }
+        }
+        
         public static string TrustedDomains {
             get {
                 return ResourceManager.GetString("TrustedDomains", resourceCulture);
+            }
+        }
+        
+        public static string VersionStringFormat {
+            get {
+                return ResourceManager.GetString("VersionStringFormat", resourceCulture);
             }
         }
     }
