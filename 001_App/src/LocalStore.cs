@@ -43,4 +43,9 @@ internal sealed class LocalStore
             Directory.CreateDirectory(this.folder);
         }
     }
+
+    // The names the proxy settings program calls (as ke), which puts the imported CA certificate here.
+    public static LocalStore bop() => GetInstance();
+    public string bos() => GetFolderPath();
+    public void box() => EnsureLoaded();
 }

@@ -212,6 +212,36 @@ namespace LocalizationResources {
             }
         }
         
+        public static string MessageBoxButton1Content_Allow {
+            get {
+                return ResourceManager.GetString("MessageBoxButton1Content_Allow", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxButton2Content_Yes {
+            get {
+                return ResourceManager.GetString("MessageBoxButton2Content_Yes", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxButton3Content_Deny {
+            get {
+                return ResourceManager.GetString("MessageBoxButton3Content_Deny", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxCancelButtonContent {
+            get {
+                return ResourceManager.GetString("MessageBoxCancelButtonContent", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxOtherButtonContent_No {
+            get {
+                return ResourceManager.GetString("MessageBoxOtherButtonContent_No", resourceCulture);
+            }
+        }
+        
         public static string NTServer1 {
             get {
                 return ResourceManager.GetString("NTServer1", resourceCulture);
@@ -323,6 +353,120 @@ namespace LocalizationResources {
         public static string TrustedDomains {
             get {
                 return ResourceManager.GetString("TrustedDomains", resourceCulture);
+            }
+        }
+        
+        public static string cj_certificate_import_done_message {
+            get {
+                return ResourceManager.GetString("cj_certificate_import_done_message", resourceCulture);
+            }
+        }
+        
+        public static string cj_certificate_import_done_title {
+            get {
+                return ResourceManager.GetString("cj_certificate_import_done_title", resourceCulture);
+            }
+        }
+        
+        public static string cj_connection_port_443 {
+            get {
+                return ResourceManager.GetString("cj_connection_port_443", resourceCulture);
+            }
+        }
+        
+        public static string cj_connection_port_5935 {
+            get {
+                return ResourceManager.GetString("cj_connection_port_5935", resourceCulture);
+            }
+        }
+        
+        public static string cj_connection_port_80 {
+            get {
+                return ResourceManager.GetString("cj_connection_port_80", resourceCulture);
+            }
+        }
+        
+        public static string cj_connection_port_8888 {
+            get {
+                return ResourceManager.GetString("cj_connection_port_8888", resourceCulture);
+            }
+        }
+        
+        public static string cj_connection_port_automatic {
+            get {
+                return ResourceManager.GetString("cj_connection_port_automatic", resourceCulture);
+            }
+        }
+        
+        public static string cj_failed_to_update_settings_message {
+            get {
+                return ResourceManager.GetString("cj_failed_to_update_settings_message", resourceCulture);
+            }
+        }
+        
+        public static string cj_failed_to_update_settings_title {
+            get {
+                return ResourceManager.GetString("cj_failed_to_update_settings_title", resourceCulture);
+            }
+        }
+        
+        public static string cj_invalid_certificate_file_message {
+            get {
+                return ResourceManager.GetString("cj_invalid_certificate_file_message", resourceCulture);
+            }
+        }
+        
+        public static string cj_invalid_certificate_file_title {
+            get {
+                return ResourceManager.GetString("cj_invalid_certificate_file_title", resourceCulture);
+            }
+        }
+        
+        public static string cj_mc_ok_caption {
+            get {
+                return ResourceManager.GetString("cj_mc_ok_caption", resourceCulture);
+            }
+        }
+        
+        public static string cj_proxy_type_http {
+            get {
+                return ResourceManager.GetString("cj_proxy_type_http", resourceCulture);
+            }
+        }
+        
+        public static string cj_proxy_type_none {
+            get {
+                return ResourceManager.GetString("cj_proxy_type_none", resourceCulture);
+            }
+        }
+        
+        public static string cj_proxy_type_socks5 {
+            get {
+                return ResourceManager.GetString("cj_proxy_type_socks5", resourceCulture);
+            }
+        }
+        
+        public static string cj_restart_required_message {
+            get {
+                return ResourceManager.GetString("cj_restart_required_message", resourceCulture);
+            }
+        }
+        
+        public static string cj_restart_required_title {
+            get {
+                return ResourceManager.GetString("cj_restart_required_title", resourceCulture);
+            }
+        }
+        
+        public static string cj_unable_to_import_certificate_message {
+            get {
+                return ResourceManager.GetString("cj_unable_to_import_certificate_message", resourceCulture);
+            }
+        }
+        
+        public static string cj_unable_to_import_certificate_title {
+            get {
+                return ResourceManager.GetString("cj_unable_to_import_certificate_title", resourceCulture);
             }
         }
     }

@@ -249,6 +249,13 @@ internal sealed class SettingsStore
     public string bjw(byte[] uniqueId, string key, string defaultValue) => this.GetPageValue(uniqueId, key, defaultValue);
     public void bux(byte[] uniqueId, string key, string value) => this.SetPageValue(uniqueId, key, value);
     public void bjx(byte[] uniqueId, string key, string value) => this.SetPageValue(uniqueId, key, value);
+    // ... and the proxy settings program's, which calls this store yo and EnvironmentInfo.
+    public static SettingsStore dqs() => GetInstance();
+    public string dqy() => this.GetDataFolder();
+    public int drb(string key, int defaultValue) => this.GetInt(key, defaultValue);
+    public string drc(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public void drd(string key, string value) => this.SetValue(key, value);
+    public void drf() => this.SaveSettings();
 
     public void LoadSettings() {
         XmlDocument xmlDoc;

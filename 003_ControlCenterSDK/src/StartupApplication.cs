@@ -106,6 +106,7 @@ internal sealed class StartupApplication : System.Windows.Application
     public static Dispatcher bnk() => GetDispatcher();
     public static Dispatcher Current() => GetDispatcher();
     public static void bnl(Dispatcher dispatcher) => SetDispatcher(dispatcher);
+    public static void bat(Dispatcher dispatcher) => SetDispatcher(dispatcher);
     public static string bnm() => GetInstallPath();
     public static Guid InstanceKey => ComponentGuid;
 

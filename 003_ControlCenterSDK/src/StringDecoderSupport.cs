@@ -23,6 +23,11 @@ internal interface INotifyingSource
     void efn();
 }
 
+internal interface IValueProvider<T> : IDataSource, INotifyingSource
+{
+    T GetValue();
+}
+
 internal interface ISequenceSource<T>
 {
     IValueProvider<T> GetEnumerator();

@@ -249,6 +249,12 @@ internal static class Logger
     public static void fid(string text) => Logger.Info(text);
     public static void cez(string text) => Logger.Info(text);
     public static void DebugLog(string text) => Logger.WriteEntry(Logger.Open(LogLevel.Debug), text);
+    // ... and the proxy settings program's (which also calls this class ho).
+    public static void bia(string directory, string name, string level) => Logger.Initialize(directory, name, level);
+    public static void bie(string text) => Logger.Info(text);
+    public static void bii(Exception exception) => Logger.Error(exception);
+    public static void big(Exception exception) => Logger.Error(exception);
+    public static void big(string text) => Logger.Error(text);
     public static Logger.LogMessageHandler fhx { get => Logger.messageCallback; set => Logger.messageCallback = value; }
     public static string fht => Logger.logDirectory;
 }

@@ -1,7 +1,7 @@
 using System.Windows;
 using App.Network;
 
-public static partial class MessageDialogs
+internal static partial class MessageDialogs
 {
 	/// <summary>
 	/// Each overload builds a fresh modal dialog, blocks until it closes, then reads its result;

@@ -1,13 +1,11 @@
 using System;
 using System.CodeDom.Compiler;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows;
-using System.Windows.Markup;
 
 namespace App.Network
 {
-    public sealed class MainWindow : Window, IComponentConnector
+    public sealed partial class MainWindow : Window
     {
         public MainWindow()
         {
@@ -40,34 +38,9 @@ namespace App.Network
 
         [DebuggerNonUserCode]
         [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (contentLoaded)
-            {
-                return;
-            }
-            contentLoaded = true;
-            Application.LoadComponent(this, new Uri(StringDecoder.eai(-1160711916), UriKind.Relative));
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
         internal Delegate CreateHandler(Type delegateType, string handler)
         {
             return Delegate.CreateDelegate(delegateType, this, handler);
-        }
-
-        [DebuggerNonUserCode]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            if (connectionId != 1)
-            {
-                contentLoaded = true;
-                return;
-            }
-            ((MainWindow)target).SourceInitialized += MainWindow_SourceInitialized;
         }
 
         private void ActivateWindow()
@@ -84,7 +57,5 @@ namespace App.Network
         }
 
         private ProxySettingsViewModel viewModel;
-
-        private bool contentLoaded;
     }
 }

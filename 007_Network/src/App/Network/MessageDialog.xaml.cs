@@ -1,15 +1,25 @@
-using System;
-using System.CodeDom.Compiler;
-using System.ComponentModel;
-using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Markup;
 
 namespace App.Network
 {
-    internal sealed class MessageDialog : Window, IComponentConnector
+    internal sealed partial class MessageDialog : Window
     {
+        internal MessageDialog(string message, bool showOkButton)
+            : this(string.Empty, message, showOkButton)
+        {
+        }
+
+        internal MessageDialog(string caption, string message, bool showOkButton)
+            : this(caption, message, DialogButtons.OK, showOkButton)
+        {
+        }
+
+        internal MessageDialog(string caption, string message, DialogButtons buttons, bool showOkButton)
+            : this(caption, message, buttons, MessageBoxImage.None, showOkButton)
+        {
+        }
+
         internal MessageDialog(string caption, string message, DialogButtons buttons, MessageBoxImage icon, bool showOkButton = false)
         {
             InitializeComponent();
@@ -55,6 +65,16 @@ namespace App.Network
             return dialogResult;
         }
 
+        public DialogResultCode GetResultCode() => GetDialogResult();
+
+        // The three buttons of a layout, by the names MessageDialogs gives them (the first answers Yes, the
+        // second No, the third Cancel).
+        internal Button OkButton => yesButton;
+
+        internal Button OtherButton => noButton;
+
+        internal Button CancelButton => cancelButton;
+
         public void SetDialogResult(DialogResultCode value)
         {
             dialogResult = value;
@@ -64,9 +84,10 @@ namespace App.Network
         {
             switch (buttons)
             {
-            case DialogButtons.Ok:
+            case DialogButtons.OK:
                 yesButton.Visibility = Visibility.Visible;
                 return;
+            case DialogButtons.OKCancel:
             case DialogButtons.YesNo:
                 yesButton.Visibility = Visibility.Visible;
                 noButton.Visibility = Visibility.Visible;
@@ -149,100 +170,20 @@ namespace App.Network
             Close();
         }
 
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
+        private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (contentLoaded)
-            {
-                return;
-            }
-            contentLoaded = true;
-            Application.LoadComponent(this, new Uri(StringDecoder.eai(-1160711846), UriKind.Relative));
+            SetDialogResult(DialogResultCode.OK);
+            Close();
         }
 
-        [DebuggerNonUserCode]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void IComponentConnector.Connect(int connectionId, object target)
+        private void YesButton_Click(object sender, RoutedEventArgs e)
         {
-            switch (connectionId)
-            {
-            case 1:
-                buttonPanel = (StackPanel)target;
-                return;
-            case 2:
-                okButton = (Button)target;
-                okButton.Click += delegate(object sender, RoutedEventArgs e)
-                {
-                    SetDialogResult(DialogResultCode.Ok);
-                    Close();
-                };
-                return;
-            case 3:
-                questionIcon = (Control)target;
-                return;
-            case 4:
-                handIcon = (Control)target;
-                return;
-            case 5:
-                asteriskIcon = (Control)target;
-                return;
-            case 6:
-                exclamationIcon = (Control)target;
-                return;
-            case 7:
-                messageText = (TextBlock)target;
-                return;
-            case 8:
-                titleText = (TextBlock)target;
-                return;
-            case 9:
-                yesButton = (Button)target;
-                yesButton.Click += delegate(object sender, RoutedEventArgs e)
-                {
-                    SetDialogResult(DialogResultCode.Yes);
-                    Close();
-                };
-                return;
-            case 10:
-                noButton = (Button)target;
-                noButton.Click += NoButton_Click;
-                return;
-            case 11:
-                cancelButton = (Button)target;
-                cancelButton.Click += CancelButton_Click;
-                return;
-            }
-            contentLoaded = true;
+            SetDialogResult(DialogResultCode.Yes);
+            Close();
         }
 
         private MessageBoxResult result;
 
         private DialogResultCode dialogResult;
-
-        internal StackPanel buttonPanel;
-
-        internal Button okButton;
-
-        internal Control questionIcon;
-
-        internal Control handIcon;
-
-        internal Control asteriskIcon;
-
-        internal Control exclamationIcon;
-
-        internal TextBlock messageText;
-
-        internal TextBlock titleText;
-
-        internal Button yesButton;
-
-        internal Button noButton;
-
-        internal Button cancelButton;
-
-        private bool contentLoaded;
     }
 }
