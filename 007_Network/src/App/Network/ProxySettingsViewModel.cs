@@ -211,7 +211,7 @@ namespace App.Network {
             // still becomes ProxyType, and IsManualProxy then reports false for it. The default of
             // 1 is used only when nothing is stored.
             ProxyType = (ProxyScheme)yo.dqs().drb("ProxyType",1);
-            ProxyAddress = yo.dqs().drc("ProxyAddr",String.Empty);
+            ProxyAddress = yo.dqs().drc("ProxyAddress",String.Empty);
             ProxyPort = yo.dqs().drb("ProxyPort", 80);
             ProxyUserName = yo.dqs().drc("ProxyUserName",String.Empty);
             ProxyPassword = yo.dqs().drc("ProxyPassword",String.Empty);
@@ -230,7 +230,7 @@ namespace App.Network {
             yo.dqs().drd("ProxyType", ((int)ProxyType).ToString());
             // With no proxy, address and port are saved as empty strings rather than the values
             // still held in memory, so stale proxy details are not kept.
-            yo.dqs().drd("ProxyAddr", ProxyType != ProxyScheme.None ? ProxyAddress : string.Empty);
+            yo.dqs().drd("ProxyAddress", ProxyType != ProxyScheme.None ? ProxyAddress : string.Empty);
             yo.dqs().drd("ProxyPort",ProxyType != ProxyScheme.None ? ProxyPort.ToString() : string.Empty);
             // Credentials are kept only for HTTP, the one scheme that supports authentication; for
             // SOCKS5 or no proxy they are saved empty.
@@ -282,7 +282,7 @@ namespace App.Network {
                     // The comparison is exact and case-sensitive, so a file named "ca.PEM" is
                     // rejected even though the dialog filter shows it.
                     if (System.IO.Path.GetExtension(ofdinCert.FileName) != ".pem") {
-                        MessageDialogs.ShowConfirm(loc.cj_invalid_certificate_file_message, loc.cj_invalid_certificate_file_title, DialogStyle.Error, false, loc.cj_mc_ok_caption);
+                        MessageDialogs.ShowConfirm(loc.cj_invalid_certificate_file_title, loc.cj_invalid_certificate_file_message, DialogStyle.Error, false, loc.cj_mc_ok_caption);
                         return;
                     }
                     // Every import writes to the same fixed file name, so a new import takes the
@@ -292,18 +292,18 @@ namespace App.Network {
                     // message; false shows the generic failure dialog.
                     if (tc.dac().daf(ofdinCert.FileName, path)) {
                         ke.bop().box();
-                        MessageDialogs.ShowConfirm(loc.cj_certificate_import_done_message, loc.cj_certificate_import_done_title, DialogStyle.Information, false, loc.cj_mc_ok_caption);
+                        MessageDialogs.ShowConfirm(loc.cj_certificate_import_done_title, loc.cj_certificate_import_done_message, DialogStyle.Information, false, loc.cj_mc_ok_caption);
                     } else {
-                        MessageDialogs.ShowConfirm(loc.cj_unable_to_import_certificate_message, loc.cj_unable_to_import_certificate_title, DialogStyle.Error, false, loc.cj_mc_ok_caption);
+                        MessageDialogs.ShowConfirm(loc.cj_unable_to_import_certificate_title, loc.cj_unable_to_import_certificate_message, DialogStyle.Error, false, loc.cj_mc_ok_caption);
                     }
                 }
                 catch (FileNotFoundException e) {
                     ho.big("unable to import CA certificate. Error: " + e.Message);
-                    MessageDialogs.ShowConfirm(e.Message, loc.cj_unable_to_import_certificate_title, DialogStyle.Error, false, loc.cj_mc_ok_caption);
+                    MessageDialogs.ShowConfirm(loc.cj_unable_to_import_certificate_title, e.Message, DialogStyle.Error, false, loc.cj_mc_ok_caption);
                 }
                 catch (Exception ex) {
                     ho.big("unable to import CA certificate. Error: " + ex.Message);
-                    MessageDialogs.ShowConfirm(loc.cj_unable_to_import_certificate_message, loc.cj_unable_to_import_certificate_title, DialogStyle.Error, false, loc.cj_mc_ok_caption);
+                    MessageDialogs.ShowConfirm(loc.cj_unable_to_import_certificate_title, loc.cj_unable_to_import_certificate_message, DialogStyle.Error, false, loc.cj_mc_ok_caption);
                 }
             }
         }
