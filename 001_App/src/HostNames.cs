@@ -5,3 +5,7 @@ global using AppSettings = SettingsStore;
 global using AppConfig = SettingsStore;
 global using AppDispatcher = StartupApplication;
 global using DispatcherProvider = StartupApplication;
+// The server hub, App.Firewall.ServerManager: MainWindow creates it as DeviceManager, and MainView,
+// AccountViewModel and DomainSettingsViewModel take it as DomainManager.
+global using DeviceManager = App.Firewall.ServerManager;
+global using DomainManager = App.Firewall.ServerManager;

@@ -1235,7 +1235,7 @@ namespace App.Firewall
         {
           DomainInfo info = MessageDecoder.Decode<DomainInfo>(envelope.Body);
           // Domain details are copied field by field, and then listeners are told through
-          // viewChanged that the domain info was updated.
+          // StatusEvents that the domain info was updated.
           this.Domain = info.Domain;
           this.CurrentDomainProperties.City = info.City;
           this.CurrentDomainProperties.CompanyName = info.CompanyName;
@@ -1247,7 +1247,7 @@ namespace App.Firewall
           this.CurrentDomainProperties.DomainExpirationTime = info.ExpirationTime;
           // Features go through SetFeatures rather than a plain assignment.
           this.CurrentDomainProperties.SetFeatures(info.Features);
-          this.viewChanged.Invoke(ViewEvent.DomainInfoUpdated, (object) null);
+          this.StatusEvents.Invoke(NotificationKind.DomainInfoUpdated, (object) null);
           break;
         }
         case MessageKind.DomainOptions:

@@ -304,31 +304,31 @@ namespace App.Firewall
                 }
             }
         }
-        private sealed class UserInfoUpdater
+        private sealed class UserInfoHandler
         {
-            public UserInfo User;
+            public UserInfo Message;
             public ServerManager Owner;
 
-            internal void Execute()
+            internal void Apply()
             {
                 if (this.Owner.DirectoryViewModel.Count == 0)
                     return;
-                UserEditor user = this.Owner.DirectoryViewModel[0].FindDescendant<UserEditor>(this.User.Id);
+                UserEditor user = this.Owner.DirectoryViewModel[0].FindDescendant<UserEditor>(this.Message.Id);
                 if (user == null)
                     return;
-                user.LoadFrom(this.User);
+                user.LoadFrom(this.Message);
             }
         }
-        private sealed class RuleDeleter
+        private sealed class RuleDeleteHandler
         {
-            public RuleDeleteNotice Notice;
+            public RuleDeleteNotice Message;
             public ServerManager Owner;
 
-            internal void Execute()
+            internal void Apply()
             {
                 if (this.Owner.DirectoryViewModel.Count == 0)
                     return;
-                FirewallRulesFolder rulesFolder = this.Owner.DirectoryViewModel[0].FindDescendant<FirewallRulesFolder>(this.Notice.RuleId);
+                FirewallRulesFolder rulesFolder = this.Owner.DirectoryViewModel[0].FindDescendant<FirewallRulesFolder>(this.Message.RuleId);
                 if (rulesFolder == null)
                     return;
                 FolderItem parentFolder = rulesFolder.ParentFolder;

@@ -492,24 +492,24 @@ namespace App.Firewall
             }
         }
 
-        private sealed class TunnelRefresher
+        private sealed class GroupAssignmentHandler
         {
-            public GroupAssignment Args;
+            public GroupAssignment Message;
 
             public ServerManager Owner;
 
-            internal void RefreshTunnel()
+            internal void Apply()
             {
                 if (this.Owner.DirectoryViewModel.Count == 0)
                 {
                     return;
                 }
 
-                DeviceLeaf leaf = this.Owner.DirectoryViewModel[0].gcn<DeviceLeaf>(this.Args.dqz);
+                DeviceLeaf leaf = this.Owner.DirectoryViewModel[0].gcn<DeviceLeaf>(this.Message.dqz);
                 // A missing leaf is ignored silently and nothing is sent back.
                 if (leaf != null)
                 {
-                    leaf.mfx(this.Args);
+                    leaf.mfx(this.Message);
                 }
             }
         }

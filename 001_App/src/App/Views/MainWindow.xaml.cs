@@ -92,24 +92,24 @@ namespace App.Views {
 
             // Messages raised while IsSendingMessagesBeforeLogin is set are dropped. No menu or
             // logo changes happen until that flag clears.
-            ShellApplication.Manager.nqd += (kind, data) => {
+            ShellApplication.Manager.StatusEvents += (kind, data) => {
                 if (ShellApplication.Manager.IsSendingMessagesBeforeLogin) {
                     return;
                 }
                 switch (kind) {
-                    case MessageKind.PolicyChanged:
+                    case NotificationKind.SessionReset:
                         OnPolicyChanged();
                         break;
-                    case MessageKind.PolicyDetached:
+                    case NotificationKind.ConnectionLost:
                         OnPolicyDetached();
                         break;
-                    case MessageKind.PolicyStateChanged:
+                    case NotificationKind.PolicyStateChanged:
                         // The payload for PolicyStateChanged must be a boxed bool, or this
                         // unboxing cast throws inside the handler.
                         bool result = (bool)data;
                         SetLogoAnimation(result);
                         break;
-                    case MessageKind.UbiquityStateChanged:
+                    case NotificationKind.DomainInfoUpdated:
                         OnUbiquityStateChanged();
                         break;
                 }
@@ -117,7 +117,7 @@ namespace App.Views {
 
             // Added after CreateLinks and CreatePages, so the manager's load handler sees the
             // finished menus and pages.
-            this.Loaded += manager.nxh;
+            this.Loaded += manager.StartUpdateCheck;
         }
 
         /// <summary>
@@ -472,7 +472,7 @@ namespace App.Views {
             st.bud(ResourceStrings.blv(739789828), this.Width.ToString());
             st.bud(ResourceStrings.blv(739789933), this.Height.ToString());
 
-            manager.nvy();
+            manager.Shutdown();
             Environment.Exit(1);
         }
 
