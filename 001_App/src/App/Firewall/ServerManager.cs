@@ -145,11 +145,11 @@ private VPNTransportProtocolEnum LoadVpnTransportProtocol()
 }
 public void AddStatusHandler(MessageHandler handler)
 {
-    networkSettings += handler;
+    messageReceived += handler;
 }
 public void RemoveStatusHandler(MessageHandler handler)
 {
-    networkSettings -= handler;
+    messageReceived -= handler;
 }
 public ProtocolClient ServerProtocol
 {
