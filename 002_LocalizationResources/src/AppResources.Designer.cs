@@ -188,6 +188,12 @@ namespace LocalizationResources {
             }
         }
         
+        public static string DefaultLegacyRouterConfiguratorTheme {
+            get {
+                return ResourceManager.GetString("DefaultLegacyRouterConfiguratorTheme", resourceCulture);
+            }
+        }
+        
         public static string DeviceConnectionAppletProtocol {
             get {
                 return ResourceManager.GetString("DeviceConnectionAppletProtocol", resourceCulture);
@@ -209,6 +215,18 @@ namespace LocalizationResources {
         public static string ASC_8846_ADDR_MASK_NOT_SAME {
             get {
                 return ResourceManager.GetString("ASC_8846_ADDR_MASK_NOT_SAME", resourceCulture);
+            }
+        }
+        
+        public static string LegacyRouterConfiguratorName {
+            get {
+                return ResourceManager.GetString("LegacyRouterConfiguratorName", resourceCulture);
+            }
+        }
+        
+        public static string No {
+            get {
+                return ResourceManager.GetString("No", resourceCulture);
             }
         }
         
@@ -323,6 +341,18 @@ namespace LocalizationResources {
         public static string TrustedDomains {
             get {
                 return ResourceManager.GetString("TrustedDomains", resourceCulture);
+            }
+        }
+        
+        public static string UserSelectedAccentColor {
+            get {
+                return ResourceManager.GetString("UserSelectedAccentColor", resourceCulture);
+            }
+        }
+        
+        public static string WebApiURL {
+            get {
+                return ResourceManager.GetString("WebApiURL", resourceCulture);
             }
         }
     }

@@ -445,11 +445,6 @@ internal interface IConfigurationListener
     void OnWarning(string warning);
 }
 
-internal interface IValueProvider<T> : IDataSource, INotifyingSource
-{
-    T GetValue();
-}
-
 [BinaryContract]
 internal struct ItemHolder
 {

@@ -29,7 +29,7 @@ internal sealed class BinaryRecord : PacketHeader
         return 1450;
     }
 
-    public override int Serialize(ref byte[] data, int startIndex, int count)
+    public override int SerializeRange(ref byte[] data, int startIndex, int count)
     {
         try
         {
@@ -70,7 +70,7 @@ internal sealed class BinaryRecord : PacketHeader
         return index - originIndex;
     }
 
-    public override int Deserialize(byte[] data, int startIndex, int count)
+    public override int DeserializeRange(byte[] data, int startIndex, int count)
     {
         int index = startIndex;
         int fieldCount = base.DeserializeRange(data, index, count);

@@ -7,7 +7,7 @@ using System.Net.Sockets;
 /// <summary>
 /// IP utility class
 /// </summary>
-internal static class IpAddressHelper
+internal static partial class NetworkHelper
 {
     /// <summary>
     /// Indicates whether the specified IP is valid.
