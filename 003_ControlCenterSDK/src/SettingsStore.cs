@@ -227,6 +227,10 @@ internal sealed class SettingsStore
     public string GetValue(string key, string defaultValue) => this.GetText(key, defaultValue);
     public string LoadStringFromRegistry(string key, string defaultValue) => this.GetText(key, defaultValue);
     public string buc(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public static SettingsStore ayh() => GetInstance();
+    public string ayp(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public int ayo(string key, int defaultValue) => this.GetInt(key, defaultValue);
+    public void ayq(string key, string value) => this.SetValue(key, value);
     public string bje(string key, string defaultValue) => this.GetText(key, defaultValue);
     public string gsg(string key, string defaultValue) => this.GetText(key, defaultValue);
     public int ReadIntSetting(string key, int defaultValue) => this.GetInt(key, defaultValue);

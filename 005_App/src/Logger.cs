@@ -238,11 +238,13 @@ internal static class Logger
     public static void SaveLogWithSpecifiedLevel(string text) => Logger.Error(text);
     public static void fif(string text) => Logger.Error(text);
     public static void cfb(string text) => Logger.Error(text);
+    public static void afi(string text) => Logger.Error(text);
     public static void Warning(string text) => Logger.WriteEntry(Logger.Open(LogLevel.Warning), text);
     public static void Warn(string text) => Logger.Warning(text);
     public static void fie(string text) => Logger.Warning(text);
     public static void Info(string text) => Logger.WriteEntry(Logger.Open(LogLevel.Info), text);
     public static void Log(string text) => Logger.Info(text);
+    public static void afg(string text) => Logger.Info(text);
     public static void LogMessage(string text) => Logger.Info(text);
     public static void WriteInfo(string text) => Logger.Info(text);
     public static void Write(string text) => Logger.Info(text);

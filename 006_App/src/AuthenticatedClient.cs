@@ -6,12 +6,12 @@ using System.Runtime.InteropServices;
 /// A client service to send and receive commands to and from a router
 /// This implements an http request/response interface
 /// </summary>
-internal sealed class AuthenticatedClient : ITokenStore, IEntityFactory
+internal sealed partial class AuthenticatedClient : ITokenStore, IEntityFactory
 {
     private readonly string _RouterHttpAddress;
     private readonly IValueResolver _IependentFactory;
     private string _token;
-    private LegacyRouterConfigurator.Login.JwtToken _jwtToken;
+    private JwtToken _jwtToken;
 
     /// <summary>
     /// The native library returns the body as a BSTR, which the marshaller frees. o1 is taken as
@@ -59,7 +59,7 @@ internal sealed class AuthenticatedClient : ITokenStore, IEntityFactory
         _token = authenticationBearerToken;
     }
 
-    public void SetJwtToken(LegacyRouterConfigurator.Login.JwtToken token)
+    public void SetJwtToken(JwtToken token)
     {
         _jwtToken = token;
     }

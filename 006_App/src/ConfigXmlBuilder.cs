@@ -57,7 +57,7 @@ internal sealed partial class ConfigXmlBuilder {
 				rule.SetAttribute( StringTable.Get( -74283173 ), StringTable.Get( -74259120 ) );
 				rule.SetAttribute( StringTable.Get( -74252786 ), name );
 			}
-			rule.SetAttribute( StringTable.Get( -74252737 ), settings.Level.ToString() );
+			rule.SetAttribute( StringTable.Get( -74252737 ), settings.Code.ToString() );
 			if ( !addFlags )
 				return;
 			
@@ -155,12 +155,12 @@ internal sealed partial class ConfigXmlBuilder {
 				if ( mode == AccessMode.Password )
 				{
 					filter.SetAttribute( StringTable.Get( -74253160 ), ((int)scope).ToString() );
-					filter.SetAttribute( StringTable.Get( -74253177 ), encoder.Encode( key, secret ) );
+					filter.SetAttribute( StringTable.Get( -74253177 ), encoder.ComputeDigest( key, secret ) );
 					if ( scope == FilterScope.Custom )
 						filter.SetAttribute( StringTable.Get( -74253131 ), scopeValue );
 				}
 				if ( mode == AccessMode.Certificate )
-					filter.SetAttribute( StringTable.Get( -74253220 ), encoder.Encode( key, secondSecret ) );
+					filter.SetAttribute( StringTable.Get( -74253220 ), encoder.ComputeDigest( key, secondSecret ) );
 			}
 			
 			XmlElement config = (XmlElement)filter.AppendChild( this._config.CreateElement( StringTable.Get( -74252829 ) ) );
@@ -298,7 +298,7 @@ internal sealed partial class ConfigXmlBuilder {
 			string schedString = string.Empty;
 			foreach (IpPoolEntry interval in intervals )
 			{
-				schedString = schedString + interval.Begin + "," + interval.End + "," + interval.DayOfWeek + ",";
+				schedString = schedString + interval.Destination + "," + interval.Source + "," + interval.Mask + ",";
 			}
 			if (schedString.Length > 0)
 				schedString = schedString.Substring(0, schedString.Length - 1);

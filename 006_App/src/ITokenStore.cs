@@ -1,9 +1,8 @@
-using LegacyRouterConfigurator.Login;
 
 /// <summary>
 /// StoreToken takes a raw string and SaveToken a parsed JwtToken, so there are two entry points.
 /// </summary>
-public interface ITokenStore
+internal interface ITokenStore
 {
     void StoreToken(string token);
 

@@ -8,6 +8,10 @@ using PacketHeader = router::PacketHeader;
 using BinaryRecord = router::BinaryRecord;
 using StreamWrapper = router::StreamWrapper;
 using NetworkHelper = router::NetworkHelper;
+using ConfigXmlBuilder = router::ConfigXmlBuilder;
+using PoolEntry = router::RouteEntry;
+using System.Linq;
+using System.Xml.Linq;
 
 public class RouterConfiguratorTests
 {
@@ -96,5 +100,47 @@ public class RouterConfiguratorTests
         Assert.True(NetworkHelper.InSameSubnet("192.0.2.1", "255.255.255.0", "192.0.2.200", "255.255.255.0"));
         Assert.False(NetworkHelper.InSameSubnet("192.0.2.1", "255.255.255.0", "192.0.3.1", "255.255.255.0"));
         Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", NetworkHelper.ToHexString(NetworkHelper.ComputeSha1("abc")));
+    }
+
+    [Fact]
+    public void ConfigXmlBuilderWritesTheUsbStickSections()
+    {
+        var builder = new ConfigXmlBuilder("admin", "secret");
+        builder.AddTripleList(true, new List<PoolEntry>
+        {
+            new PoolEntry("192.0.2.10", "192.0.2.20", "255.255.255.0"),
+            new PoolEntry("192.0.2.30", "192.0.2.40", "255.255.255.0")
+        });
+        builder.AddStringList(true, false, true, new List<string> { "aa", "bb" });
+        builder.AddPasswordEntry("admin", "new");
+        string xml = builder.ToXmlString();
+
+        Assert.StartsWith("<?xml version=\"1.0\" encoding=\"utf-8\"?>", xml);
+        XElement root = XDocument.Parse(xml).Root;
+        Assert.Equal("pfsense", root.Name.LocalName);
+        Assert.Equal(new[] { "version", "calendar", "authentication", "system" }, root.Elements().Select(e => e.Name.LocalName));
+        XElement version = root.Element("version");
+        Assert.Equal("admin", (string)version.Attribute("description"));
+        Assert.Equal(NetworkHelper.ToHexString(NetworkHelper.ComputeSha1("secret")), (string)version.Attribute("version"));
+        Assert.Equal("true", (string)root.Element("calendar").Attribute("active"));
+        Assert.Equal("192.0.2.10,192.0.2.20,255.255.255.0,192.0.2.30,192.0.2.40,255.255.255.0", root.Element("calendar").Element("calendarInterval").Value);
+        XElement authentication = root.Element("authentication");
+        Assert.Equal(new[] { "true", "false", "true" }, new[] { "active", "useAD", "useLDAP" }.Select(a => (string)authentication.Attribute(a)));
+        Assert.Equal("aa,bb", authentication.Element("secret").Value);
+        XElement user = root.Element("system").Element("user");
+        Assert.Equal("admin", (string)user.Attribute("name"));
+        Assert.Equal(NetworkHelper.ToHexString(NetworkHelper.ComputeSha1("new")), (string)user.Attribute("password"));
+    }
+
+    [Fact]
+    public void ConfigXmlBuilderRefusesASecondPoolOrServerSection()
+    {
+        var builder = new ConfigXmlBuilder("admin", "secret");
+        builder.AddTripleList(false, new List<PoolEntry>());
+        builder.AddStringList(false, false, false, new List<string>());
+        Assert.Throws<ApplicationException>(() => builder.AddTripleList(true, new List<PoolEntry>()));
+        Assert.Throws<ApplicationException>(() => builder.AddStringList(true, true, true, new List<string>()));
+        // An empty pool list writes an empty interval.
+        Assert.Equal("", XDocument.Parse(builder.ToXmlString()).Root.Element("calendar").Element("calendarInterval").Value);
     }
 }

@@ -1,5 +1,4 @@
 using LegacyRouterConfigurator;
-using LegacyRouterConfigurator.Login;
 using LocalizationResources;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -439,7 +438,7 @@ namespace App.Network
 		{
 			this.currentToken = token;
 			this.ScheduleExpiryCheck(token);
-			this.apiClient.__n30044dbe15c9debff35ab2e8(token);
+			this.apiClient.SaveToken(token);
 		}
 
 		private void ClearSession()

@@ -1,0 +1,83 @@
+using System;
+using System.Net;
+using Newtonsoft.Json;
+
+/// <summary>
+/// The requests of IEntityFactory, through Tools0's HTTP entry points: the path is taken below the
+/// server URL that StoreToken keeps, parameters go as a JSON body, and the reply's JSON is read into T.
+/// Fetch and Lookup carry the signed-in JWT as the bearer token (HttpAuthenticatedPost/Get); Load and
+/// Query go without it (HttpPost/Get). Each request first checks the server URL (ValidateTokenHost).
+/// </summary>
+internal sealed partial class AuthenticatedClient
+{
+    private const int RequestTimeout = 30000;
+    private const string JsonContentType = "application/json";
+
+    public void SaveToken(JwtToken token)
+    {
+        SetJwtToken(token);
+    }
+
+    public Result<T> Fetch<T>(string path, object parameters) => Send<T>(path, JsonConvert.SerializeObject(parameters), true);
+
+    public Result<T> Lookup<T>(string path) => Send<T>(path, null, true);
+
+    public Result<T> Load<T>(string path, object parameters) => Send<T>(path, JsonConvert.SerializeObject(parameters), false);
+
+    public Result<T> Query<T>(string path) => Send<T>(path, null, false);
+
+    private Result<T> Send<T>(string path, string content, bool authenticated)
+    {
+        if (!ValidateTokenHost(path))
+        {
+            return CreateResult<T>(false, 0, null, default(T));
+        }
+        if (authenticated && _jwtToken == null)
+        {
+            return CreateResult<T>(false, (int)HttpStatusCode.Unauthorized, null, default(T));
+        }
+        string url = _token.TrimEnd('/') + "/" + path.TrimStart('/');
+        int status;
+        string reply;
+        bool sent;
+        if (content == null)
+        {
+            sent = authenticated
+                ? HttpAuthenticatedGet(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, _jwtToken.Token, out status, out reply)
+                : HttpGet(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, out status, out reply);
+        }
+        else
+        {
+            sent = authenticated
+                ? HttpAuthenticatedPost(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, content, _jwtToken.Token, out status, out reply)
+                : HttpPost(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, content, out status, out reply);
+        }
+        if (!sent || !IsSuccessCode(status))
+        {
+            return CreateResult<T>(false, status, reply, default(T));
+        }
+        return CreateResult(true, status, null, string.IsNullOrEmpty(reply) ? default(T) : JsonConvert.DeserializeObject<T>(reply));
+    }
+}
+
+/// <summary>
+/// The answer of one web API request: Success with Data, or the HTTP code and the error text.
+/// </summary>
+public sealed class Result<T>
+{
+    public bool Success { get; set; }
+
+    public T Data { get; set; }
+
+    public int HttpCode { get; set; }
+
+    public string ErrorMessage { get; set; }
+}
+
+internal static class DnsResolver
+{
+    public static IPHostEntry ResolveHost(string host)
+    {
+        return Dns.GetHostEntry(host);
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Windows;
+using FirstFloor.ModernUI.Windows.Controls;
+
+/// <summary>
+/// The router configurator's main window, written from what its callers ask of it: message boxes,
+/// questions and notifications on the UI thread, and navigation back to the page it started on.
+/// </summary>
+internal sealed class MainWindow : ModernWindow
+{
+    public MainWindow()
+    {
+        Title = LocalizationResources.AppResources.LegacyRouterConfiguratorName;
+        Navigation = new WindowNavigation(this);
+    }
+
+    public WindowNavigation Navigation { get; }
+
+    public void ShowMessage(string text, MessageBoxImage icon)
+    {
+        Dispatcher.Invoke(new Action(() => MessageBox.Show(this, text, Title, MessageBoxButton.OK, icon)));
+    }
+
+    public bool AskQuestion(string text, string caption, MessageBoxImage icon)
+    {
+        return Dispatcher.Invoke(() => MessageBox.Show(this, text, caption, MessageBoxButton.YesNo, icon)) == MessageBoxResult.Yes;
+    }
+
+    public void ShowNotification(string text)
+    {
+        ShowMessage(text, MessageBoxImage.Asterisk);
+    }
+
+    /// <summary>Shows the message later on the UI thread, without waiting for it.</summary>
+    public void PostMessage(string text, MessageBoxImage icon)
+    {
+        Dispatcher.BeginInvoke(new Action(() => MessageBox.Show(this, text, Title, MessageBoxButton.OK, icon)));
+    }
+
+    public void PostInfo(string text)
+    {
+        PostMessage(text, MessageBoxImage.Asterisk);
+    }
+
+    // The names App.Network.SettingsViewModel calls ShowMessage and AskQuestion by.
+    public void ble(string text, MessageBoxImage icon) => ShowMessage(text, icon);
+
+    public bool blg(string text, string caption, MessageBoxImage icon) => AskQuestion(text, caption, icon);
+
+    /// <summary>The window's page navigation: HomePage is the page shown when the window was made.</summary>
+    internal sealed class WindowNavigation
+    {
+        private readonly ModernWindow window;
+
+        public WindowNavigation(ModernWindow window)
+        {
+            this.window = window;
+            HomePage = window.ContentSource;
+        }
+
+        public Uri HomePage { get; }
+
+        public void Navigate(Uri page)
+        {
+            window.ContentSource = page;
+        }
+    }
+}
