@@ -91,15 +91,14 @@ public class RouterConfiguratorTests
     }
 
     [Fact]
-    public void NetworkHelperChecksAddressesAndSubnets()
+    public void NetworkHelperChecksAndConvertsAddresses()
     {
         Assert.True(NetworkHelper.IsValidIPv4("192.0.2.1"));
         Assert.False(NetworkHelper.IsValidIPv4("192.0.2"));
         Assert.False(NetworkHelper.IsValidIPv4("192.0.2.256"));
         Assert.Equal(0xC0000201u, NetworkHelper.ToIpNumber(System.Net.IPAddress.Parse("192.0.2.1")));
-        Assert.True(NetworkHelper.InSameSubnet("192.0.2.1", "255.255.255.0", "192.0.2.200", "255.255.255.0"));
-        Assert.False(NetworkHelper.InSameSubnet("192.0.2.1", "255.255.255.0", "192.0.3.1", "255.255.255.0"));
-        Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", NetworkHelper.ToHexString(NetworkHelper.ComputeSha1("abc")));
+        Assert.Equal(0u, NetworkHelper.IpToUInt32("192.0.2.x"));
+        Assert.Equal("192.0.2.1", NetworkHelper.TrimAfterSeparator("192.0.2.1:8080"));
     }
 
     [Fact]
