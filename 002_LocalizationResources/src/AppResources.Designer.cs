@@ -188,6 +188,12 @@ namespace LocalizationResources {
             }
         }
         
+        public static string DefaultLegacyRouterConfiguratorTheme {
+            get {
+                return ResourceManager.GetString("DefaultLegacyRouterConfiguratorTheme", resourceCulture);
+            }
+        }
+        
         public static string DeviceConnectionAppletProtocol {
             get {
                 return ResourceManager.GetString("DeviceConnectionAppletProtocol", resourceCulture);
@@ -245,6 +251,18 @@ namespace LocalizationResources {
         public static string MessageBoxOtherButtonContent_No {
             get {
                 return ResourceManager.GetString("MessageBoxOtherButtonContent_No", resourceCulture);
+            }
+        }
+        
+        public static string LegacyRouterConfiguratorName {
+            get {
+                return ResourceManager.GetString("LegacyRouterConfiguratorName", resourceCulture);
+            }
+        }
+        
+        public static string No {
+            get {
+                return ResourceManager.GetString("No", resourceCulture);
             }
         }
         
@@ -485,6 +503,18 @@ namespace LocalizationResources {
         public static string cj_unable_to_import_certificate_title {
             get {
                 return ResourceManager.GetString("cj_unable_to_import_certificate_title", resourceCulture);
+            }
+        }
+        
+        public static string UserSelectedAccentColor {
+            get {
+                return ResourceManager.GetString("UserSelectedAccentColor", resourceCulture);
+            }
+        }
+        
+        public static string WebApiURL {
+            get {
+                return ResourceManager.GetString("WebApiURL", resourceCulture);
             }
         }
     }

@@ -1,0 +1,145 @@
+extern alias router;
+
+using System;
+using System.Collections.Generic;
+using Xunit;
+using RouterMessage = router::RouterMessage;
+using PacketHeader = router::PacketHeader;
+using BinaryRecord = router::BinaryRecord;
+using StreamWrapper = router::StreamWrapper;
+using NetworkHelper = router::NetworkHelper;
+using ConfigXmlBuilder = router::ConfigXmlBuilder;
+using PoolEntry = router::RouteEntry;
+using System.Linq;
+using System.Xml.Linq;
+
+public class RouterConfiguratorTests
+{
+    [Fact]
+    public void RouterMessageTreeSurvivesARoundTrip()
+    {
+        var message = new RouterMessage();
+        message.Objects.AddRange(new object[] { true, (sbyte)-1, (short)-2, -3, (byte)4, (ushort)5, 6u, "ab", new byte[] { 7, 8 } });
+        var child = new RouterMessage();
+        child.Objects.Add("child");
+        message.Children.Add(child);
+
+        byte[] buffer = new byte[0];
+        int written = message.Serialize(ref buffer, 0, 0);
+        Assert.Equal(buffer.Length, written);
+
+        var read = new RouterMessage();
+        Assert.Equal(written, read.Deserialize(buffer, 0, buffer.Length));
+        Assert.Equal(message.Objects, read.Objects);
+        Assert.Equal("child", Assert.Single(read.Children).Objects[0]);
+        // The string is written as tag 8, a 2-byte character count and UTF-16.
+        int at = Array.IndexOf(buffer, (byte)8);
+        Assert.Equal(new byte[] { 8, 2, 0, (byte)'a', 0, (byte)'b', 0 }, new ArraySegment<byte>(buffer, at, 7));
+    }
+
+    [Fact]
+    public void RouterMessageUnicodeFormatCarriesFourByteLengths()
+    {
+        var message = new RouterMessage();
+        message.Objects.Add("xyz");
+        message.Objects.Add((ushort)9);
+        byte[] buffer = new byte[0];
+        int written = message.SerializeUnicode(ref buffer, 0, 0);
+        Assert.Equal(2 + 2 + 1 + 4 + 6 + 1 + 2, written);
+
+        var read = new RouterMessage();
+        Assert.Equal(written, read.DeserializeUnicode(buffer, 0, buffer.Length));
+        Assert.Equal(message.Objects, read.Objects);
+    }
+
+    [Fact]
+    public void StreamWrapperReportsAnUnknownTagAsNothingRead()
+    {
+        // One value (count 1, no children) whose tag 42 is not a known type.
+        byte[] data = { 0, 0, 1, 0, 42, 0 };
+        var wrapper = new StreamWrapper();
+        Assert.Equal(0, wrapper.Write(data, 0));
+    }
+
+    [Fact]
+    public void PacketHeaderAndBinaryRecordRoundTrip()
+    {
+        var record = new BinaryRecord
+        {
+            Version = 32800, Flags = 1003, SourceId = Guid.NewGuid(), TargetId = Guid.NewGuid(),
+            Signature = new byte[] { 1, 2, 3, 4 }, Length = 17, Checksum = 300, Tag = 5,
+            Version2 = 7, Sequence = 2, Checksum2 = 3
+        };
+        byte[] buffer = new byte[0];
+        Assert.Equal(58, record.Serialize(ref buffer, 0));
+        Assert.Equal(58, buffer.Length);
+        Assert.Equal((ushort)32800, PacketHeader.ReadHeaderStart(buffer, buffer.Length));
+        Assert.Equal((ushort)1003, PacketHeader.ReadAtOffset2(buffer, buffer.Length));
+        Assert.Equal((ushort)17, PacketHeader.ReadAtOffset40(buffer, buffer.Length));
+
+        var read = new BinaryRecord();
+        Assert.Equal(58, read.Deserialize(buffer, 0));
+        Assert.Equal(record.SourceId, read.SourceId);
+        Assert.Equal(record.TargetId, read.TargetId);
+        Assert.Equal(record.Signature, read.Signature);
+        Assert.Equal(new uint[] { 7, 2, 3 }, new[] { read.Version2, read.Sequence, read.Checksum2 });
+
+        // The plain header reads its 46 bytes and leaves the rest.
+        Assert.Equal(46, new PacketHeader().Deserialize(buffer, 0));
+        // A short buffer reads as 0.
+        Assert.Equal(0, new PacketHeader().Deserialize(new byte[40], 0));
+    }
+
+    [Fact]
+    public void NetworkHelperChecksAndConvertsAddresses()
+    {
+        Assert.True(NetworkHelper.IsValidIPv4("192.0.2.1"));
+        Assert.False(NetworkHelper.IsValidIPv4("192.0.2"));
+        Assert.False(NetworkHelper.IsValidIPv4("192.0.2.256"));
+        Assert.Equal(0xC0000201u, NetworkHelper.ToIpNumber(System.Net.IPAddress.Parse("192.0.2.1")));
+        Assert.Equal(0u, NetworkHelper.IpToUInt32("192.0.2.x"));
+        Assert.Equal("192.0.2.1", NetworkHelper.TrimAfterSeparator("192.0.2.1:8080"));
+    }
+
+    [Fact]
+    public void ConfigXmlBuilderWritesTheUsbStickSections()
+    {
+        var builder = new ConfigXmlBuilder("admin", "secret");
+        builder.AddTripleList(true, new List<PoolEntry>
+        {
+            new PoolEntry("192.0.2.10", "192.0.2.20", "255.255.255.0"),
+            new PoolEntry("192.0.2.30", "192.0.2.40", "255.255.255.0")
+        });
+        builder.AddStringList(true, false, true, new List<string> { "aa", "bb" });
+        builder.AddPasswordEntry("admin", "new");
+        string xml = builder.ToXmlString();
+
+        Assert.StartsWith("<?xml version=\"1.0\" encoding=\"utf-8\"?>", xml);
+        XElement root = XDocument.Parse(xml).Root;
+        Assert.Equal("pfsense", root.Name.LocalName);
+        Assert.Equal(new[] { "version", "calendar", "authentication", "system" }, root.Elements().Select(e => e.Name.LocalName));
+        XElement version = root.Element("version");
+        Assert.Equal("admin", (string)version.Attribute("description"));
+        Assert.Equal(NetworkHelper.ToHexString(NetworkHelper.ComputeSha1("secret")), (string)version.Attribute("version"));
+        Assert.Equal("true", (string)root.Element("calendar").Attribute("active"));
+        Assert.Equal("192.0.2.10,192.0.2.20,255.255.255.0,192.0.2.30,192.0.2.40,255.255.255.0", root.Element("calendar").Element("calendarInterval").Value);
+        XElement authentication = root.Element("authentication");
+        Assert.Equal(new[] { "true", "false", "true" }, new[] { "active", "useAD", "useLDAP" }.Select(a => (string)authentication.Attribute(a)));
+        Assert.Equal("aa,bb", authentication.Element("secret").Value);
+        XElement user = root.Element("system").Element("user");
+        Assert.Equal("admin", (string)user.Attribute("name"));
+        Assert.Equal(NetworkHelper.ToHexString(NetworkHelper.ComputeSha1("new")), (string)user.Attribute("password"));
+    }
+
+    [Fact]
+    public void ConfigXmlBuilderRefusesASecondPoolOrServerSection()
+    {
+        var builder = new ConfigXmlBuilder("admin", "secret");
+        builder.AddTripleList(false, new List<PoolEntry>());
+        builder.AddStringList(false, false, false, new List<string>());
+        Assert.Throws<ApplicationException>(() => builder.AddTripleList(true, new List<PoolEntry>()));
+        Assert.Throws<ApplicationException>(() => builder.AddStringList(true, true, true, new List<string>()));
+        // An empty pool list writes an empty interval.
+        Assert.Equal("", XDocument.Parse(builder.ToXmlString()).Root.Element("calendar").Element("calendarInterval").Value);
+    }
+}
