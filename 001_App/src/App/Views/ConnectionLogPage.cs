@@ -151,7 +151,7 @@ internal sealed class ConnectionLogPage : PageBase, IComponentConnector, IStyleC
 		tmp.SupervisorPublicIP = selectedItem.SupervisorPublicIP;
 		sc.CurrentConnectionList.Add(tmp);
 		ShellApplication.shellWindow.SetDetailsLinkVisible(true);
-		ShellApplication.shellWindow.NavigateTo(ShellWindow.PageTarget.ConnectionDetails);
+		ShellApplication.shellWindow.NavigateTo(PageTarget.ConnectionDetails);
 		// Logs are requested after navigating, so the details page is already showing when they
 		// arrive.
 		sc.RequestLogs();

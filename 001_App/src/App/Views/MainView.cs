@@ -174,7 +174,7 @@ namespace App.Views
                 SelectionDataGrid grid = ShellApplication.shellWindow.statePanel.DevicesGrid;
                 grid.SelectedItem = device;
                 grid.ScrollIntoView(device);
-                ShellApplication.shellWindow.NavigateTo(ShellWindow.PageTarget.DeviceStatus);
+                ShellApplication.shellWindow.NavigateTo(PageTarget.DeviceStatus);
             }
         }
 

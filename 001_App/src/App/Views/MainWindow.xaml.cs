@@ -605,32 +605,32 @@ namespace App.Views {
         }
 
         public static bool PromptForInputOwned(string title, string message, Window owner, ref string resultString) {
-            return ShowInputDialog(title, message, owner, ref resultString, PasswordDialog.InputKind.TextBoxDialogSimple);
+            return ShowInputDialog(title, message, owner, ref resultString, FieldMode.PlainText);
         }
 
         public static bool PromptForPassword(string title, string message, Window owner, ref string resultString) {
-            return ShowInputDialog(title, message, owner, ref resultString, PasswordDialog.InputKind.SearchDialogSimple);
+            return ShowInputDialog(title, message, owner, ref resultString, FieldMode.Password);
         }
 
         /// <summary>
         /// resultString is written only when the dialog ends with true. On cancel, the caller's
         /// value is left untouched. Existing non-blank text is preselected so typing replaces it.
         /// </summary>
-        private static bool ShowInputDialog(string title, string message, Window owner, ref string resultString, PasswordDialog.InputKind searchDialogSimple) {
-            PasswordDialog textBoxDialog = new PasswordDialog(searchDialogSimple) {
+        private static bool ShowInputDialog(string title, string message, Window owner, ref string resultString, FieldMode searchDialogSimple) {
+            SecretInputDialog textBoxDialog = new SecretInputDialog(searchDialogSimple) {
                 Title = title
             };
-            textBoxDialog.GetMessageBlock().Text = message;
-            textBoxDialog.SetValue(resultString);
+            textBoxDialog.GetPromptLabel().Text = message;
+            textBoxDialog.SetEnteredSecret(resultString);
             if (!string.IsNullOrWhiteSpace(resultString)) {
-                textBoxDialog.SelectInput();
+                textBoxDialog.SelectAllText();
             }
             textBoxDialog.Owner = owner;
             textBoxDialog.ShowDialog();
 
             bool result = textBoxDialog.FinalResult == true;
             if (result) {
-                resultString = textBoxDialog.GetValue();
+                resultString = textBoxDialog.GetEnteredSecret();
             }
             return result;
         }
