@@ -171,7 +171,7 @@ namespace App.Views
             if (DirectoryTree.SelectedItem is DeviceViewModel device)
             {
                 ShellApplication.shellWindow.statePanel.ShowDevices();
-                SelectionDataGrid grid = ShellApplication.shellWindow.statePanel.DevicesGrid;
+                Accounts.Passwords.SelectionAwareDataGrid grid = ShellApplication.shellWindow.statePanel.DevicesGrid;
                 grid.SelectedItem = device;
                 grid.ScrollIntoView(device);
                 ShellApplication.shellWindow.NavigateTo(PageTarget.DeviceStatus);

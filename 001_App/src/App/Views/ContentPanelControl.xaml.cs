@@ -1,0 +1,16 @@
+namespace App.Views
+{
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// A pane of the shell that MainWindow builds once in CreatePages; no caller gives it content
+    /// or reads anything from it.
+    /// </summary>
+    internal sealed partial class ContentPanelControl : UserControl
+    {
+        public ContentPanelControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
