@@ -206,6 +206,66 @@ namespace LocalizationResources {
             }
         }
         
+        public static string Csv {
+            get {
+                return ResourceManager.GetString("Csv", resourceCulture);
+            }
+        }
+        
+        public static string Description {
+            get {
+                return ResourceManager.GetString("Description", resourceCulture);
+            }
+        }
+        
+        public static string DiaglogViewerFailedIOCause {
+            get {
+                return ResourceManager.GetString("DiaglogViewerFailedIOCause", resourceCulture);
+            }
+        }
+        
+        public static string FilterCsv {
+            get {
+                return ResourceManager.GetString("FilterCsv", resourceCulture);
+            }
+        }
+        
+        public static string GuiControlCenterRecentActivities {
+            get {
+                return ResourceManager.GetString("GuiControlCenterRecentActivities", resourceCulture);
+            }
+        }
+        
+        public static string NoInformationToSave {
+            get {
+                return ResourceManager.GetString("NoInformationToSave", resourceCulture);
+            }
+        }
+        
+        public static string NotificationsSaveIOFailure {
+            get {
+                return ResourceManager.GetString("NotificationsSaveIOFailure", resourceCulture);
+            }
+        }
+        
+        public static string ResourceNameString {
+            get {
+                return ResourceManager.GetString("ResourceNameString", resourceCulture);
+            }
+        }
+        
+        public static string Timestamp {
+            get {
+                return ResourceManager.GetString("Timestamp", resourceCulture);
+            }
+        }
+        
+        public static string Utf8BOM {
+            get {
+                return ResourceManager.GetString("Utf8BOM", resourceCulture);
+            }
+        }
+        
         public static string ASC_8846_ADDR_MASK_NOT_SAME {
             get {
                 return ResourceManager.GetString("ASC_8846_ADDR_MASK_NOT_SAME", resourceCulture);

@@ -15,7 +15,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 
-internal sealed class ConnectionLogPage : PageBase, IComponentConnector, IStyleConnector
+internal sealed partial class ConnectionLogPage : PageBase
 {
 	public ConnectionLogPage()
 	{
@@ -156,89 +156,4 @@ internal sealed class ConnectionLogPage : PageBase, IComponentConnector, IStyleC
 		// arrive.
 		sc.RequestLogs();
 	}
-
-	[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	public void InitializeComponent()
-	{
-		if (this.contentLoaded)
-		{
-			return;
-		}
-		this.contentLoaded = true;
-		Uri resourceLocator = new Uri(ResourceStrings.Get(739829120), UriKind.Relative);
-		Application.LoadComponent(this, resourceLocator);
-	}
-
-	[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	internal Delegate CreateEventDelegate(Type delegateType, string handler)
-	{
-		return Delegate.CreateDelegate(delegateType, this, handler);
-	}
-
-	[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-	void IComponentConnector.Connect(int connectionId, object target)
-	{
-		switch (connectionId)
-		{
-		case 1:
-			this.connectionGrid = (DataGrid)target;
-			break;
-		case 4:
-			((Button)target).Click += this.OnSearchClick;
-			break;
-		case 5:
-			((Button)target).Click += this.OnExportClick;
-			break;
-		case 6:
-			this.userNameBox = (TextBox)target;
-			break;
-		case 7:
-			this.deviceNameBox = (TextBox)target;
-			break;
-		case 8:
-			this.fromDatePicker = (DatePicker)target;
-			break;
-		case 9:
-			this.toDatePicker = (DatePicker)target;
-			break;
-		case 10:
-			((Button)target).Click += ((object s, RoutedEventArgs v) => this.ShowConnectionDetails());
-			break;
-		default:
-			this.contentLoaded = true;
-			break;
-		}
-	}
-
-	[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-	void IStyleConnector.Connect(int connectionId, object target)
-	{
-		// Id 2 is the row style, which gets a double-click handler for details; id 3 is the
-		// per-row comment button.
-		if (connectionId == 2)
-		{
-			EventSetter eventSetter = new EventSetter();
-			eventSetter.Event = Control.MouseDoubleClickEvent;
-			eventSetter.Handler = new MouseButtonEventHandler(this.OnRowDoubleClick);
-			((Style)target).Setters.Add(eventSetter);
-			return;
-		}
-		if (connectionId != 3)
-		{
-			return;
-		}
-		((Button)target).Click += this.OnCommentClick;
-	}
-
-	internal DataGrid connectionGrid;
-
-	internal TextBox userNameBox;
-
-	internal TextBox deviceNameBox;
-
-	internal DatePicker fromDatePicker;
-
-	internal DatePicker toDatePicker;
-
-	private bool contentLoaded;
 }

@@ -10,14 +10,9 @@ using Microsoft.Win32;
 
 namespace App.Views
 {
-    internal sealed class DiagnosticLogViewerView : PageBase, System.Windows.Markup.IComponentConnector
+    internal sealed partial class DiagnosticLogViewerView : PageBase
     {
         private ConnectionLogViewModel viewModel;
-        internal DataGrid SummaryGrid;
-        internal ComboBox CategoryBox;
-        internal TextBox SearchBox;
-        internal DataGrid EntriesGrid;
-        private bool _contentLoaded;
 
         public DiagnosticLogViewerView(ConnectionLogViewModel model)
         {
@@ -95,44 +90,6 @@ namespace App.Views
                 Logger.WriteErrorLine(LocalizationResources.AppResources.DiaglogViewerFailedIOCause + ex.Message);
                 ShellApplication.shellWindow.ShowMessage(LocalizationResources.AppResources.NotificationsSaveIOFailure, MessageBoxImage.Error);
             }
-        }
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/ControlCenter;component/views/diagnosticlogviewerview.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.SummaryGrid = ((System.Windows.Controls.DataGrid)(target));
-            return;
-            case 2:
-            ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.ExportButton_Click);
-            return;
-            case 3:
-            this.CategoryBox = ((System.Windows.Controls.ComboBox)(target));
-            return;
-            case 4:
-            this.SearchBox = ((System.Windows.Controls.TextBox)(target));
-            return;
-            case 5:
-            this.EntriesGrid = ((System.Windows.Controls.DataGrid)(target));
-            return;
-            }
-            this._contentLoaded = true;
         }
     }
 }

@@ -31,7 +31,7 @@ namespace App.Views {
         public StatePanel statePanel;
         public SearchPage servicePanel;
         public SplashControl helpPanel;
-        public dje_z5EDXCMH6BQ7HU2Z9PECA3_ejd filterPanel;
+        public DiagnosticLogViewerView filterPanel;
         public DeviceDetailsPage recordPanel;
         public ViewModelPage reportPanel;
         public DeviceOverviewPage exportPanel;
@@ -193,7 +193,7 @@ namespace App.Views {
             this.statePanel.DataContext = this.manager;
 
             this.servicePanel = new SearchPage(new DomainOperationLogViewModel());
-            this.filterPanel = new dje_z5EDXCMH6BQ7HU2Z9PECA3_ejd(new ConnectionLogViewModel());
+            this.filterPanel = new DiagnosticLogViewerView(new ConnectionLogViewModel());
             this.helpPanel = new SplashControl();
 
             AccountViewModel dataManager = new AccountViewModel(manager);
