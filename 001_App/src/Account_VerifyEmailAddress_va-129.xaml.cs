@@ -397,7 +397,7 @@ internal sealed partial class AccountViewModel : INotifyPropertyChanged
         {
             if (!this.IsValidEmailAddress)
             {
-                ShellApplication.shellWindow.ShowMessageBox("Email address is not valid", MessageBoxImage.Exclamation);
+                ShellApplication.shellWindow.ShowMessage("Email address is not valid", MessageBoxImage.Exclamation);
                 return;
             }
 
@@ -425,7 +425,7 @@ internal sealed partial class AccountViewModel : INotifyPropertyChanged
                     }
                     else
                     {
-                        ShellApplication.shellWindow.ShowMessageBox("WRONG_PASSWORD", MessageBoxImage.Asterisk);
+                        ShellApplication.shellWindow.ShowMessage("WRONG_PASSWORD", MessageBoxImage.Asterisk);
                     }
                 }
             }));

@@ -45,7 +45,7 @@ namespace App.Views
         internal TextBlock PushpinIspText;
         private bool contentLoaded;
 
-        public MainView(DomainManager manager, GeolocationMapViewModel geoViewModel)
+        public MainView(DomainManager manager, MapViewModel geoViewModel)
         {
             DataContext = manager;
             InitializeComponent();
@@ -273,7 +273,7 @@ namespace App.Views
             }
         }
 
-        public GeolocationMapViewModel GeoViewModel { get; private set; }
+        public MapViewModel GeoViewModel { get; private set; }
 
         private void OnPushpinMouseLeave(object sender, MouseEventArgs e)
         {

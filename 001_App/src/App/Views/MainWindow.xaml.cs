@@ -158,7 +158,7 @@ namespace App.Views {
             this.sidebarPanel = new StartPage();
             this.sidebarPanel.DataContext = this.manager;
 
-            GeolocationMapViewModel eventManager = new GeolocationMapViewModel(manager);
+            MapViewModel eventManager = new MapViewModel(manager);
 
             this.toolbarPanel = new MainView(manager,eventManager);
             this.toolbarPanel.DataContext = this.manager;

@@ -19,7 +19,7 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
     /// </summary>
     private string _authorName = null;
     private IList<TargetTypeEntry> _targetTypeEntries = null;
-    private LogTargetType _targetType;
+    private AuditTargetType _targetType;
     private string _targetName = null;
     private IList<ProductOption> _operationEntries = null;
     private AuditActionType _operation;
@@ -45,18 +45,18 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
     /// values into display text. Every map needs a NoValue entry, because HandleLoadResponse
     /// indexes it directly for unknown values.
     /// </summary>
-    private Dictionary<LogTargetType, string> _targetTypeToDisplayNameMap = new Dictionary<LogTargetType, string>
+    private Dictionary<AuditTargetType, string> _targetTypeToDisplayNameMap = new Dictionary<AuditTargetType, string>
     {
-        { LogTargetType.NoValue, string.Empty },
-        { LogTargetType.All, UIText.Founded_String },
-        { LogTargetType.Machine, UIText.Machine_String },
-        { LogTargetType.Domain, UIText.Domain_String },
-        { LogTargetType.FirewallPolicy, UIText.FirewallPolicy_String },
-        { LogTargetType.FirewallRule, UIText.FirewallRule_String },
-        { LogTargetType.Folder, UIText.Folder_String },
-        { LogTargetType.Group, UIText.Group_String },
-        { LogTargetType.User, UIText.User_String },
-        { LogTargetType.RoutingRule, UIText.RoutingRule_String }
+        { AuditTargetType.NoValue, string.Empty },
+        { AuditTargetType.All, UIText.Founded_String },
+        { AuditTargetType.Machine, UIText.Machine_String },
+        { AuditTargetType.Domain, UIText.Domain_String },
+        { AuditTargetType.FirewallPolicy, UIText.FirewallPolicy_String },
+        { AuditTargetType.FirewallRule, UIText.FirewallRule_String },
+        { AuditTargetType.Folder, UIText.Folder_String },
+        { AuditTargetType.Group, UIText.Group_String },
+        { AuditTargetType.User, UIText.User_String },
+        { AuditTargetType.RoutingRule, UIText.RoutingRule_String }
     };
     private Dictionary<AuditActionType, string> _operationToDisplayNameMap = new Dictionary<AuditActionType, string>
     {
@@ -171,7 +171,7 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
                 {
                     // NoValue is only a fallback label for unknown server values, so it is kept
                     // out of the selectable list.
-                    if (item.Key == LogTargetType.NoValue)
+                    if (item.Key == AuditTargetType.NoValue)
                     {
                         continue;
                     }
@@ -187,7 +187,7 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
     /// <summary>
     /// 선택된 검색 대상 유형
     /// </summary>
-    public LogTargetType TargetType
+    public AuditTargetType TargetType
     {
         get { return _targetType; }
         set
@@ -555,7 +555,7 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
     {
         // The author's history is always requested as a User target, whatever type the selected
         // row's target has.
-        ShowHistory(SelectedDomainOperationLog.AuthorId, LogTargetType.User);
+        ShowHistory(SelectedDomainOperationLog.AuthorId, AuditTargetType.User);
     }
 
     private void OnShowTargetHistoryCommand(object o)
@@ -565,7 +565,7 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
         ShowHistory(SelectedDomainOperationLog.TargetId, SelectedDomainOperationLog.TargetType.Type);
     }
 
-    private void ShowHistory(int id, LogTargetType targetType)
+    private void ShowHistory(int id, AuditTargetType targetType)
     {
         // The upper bound is one day minus one second after the current moment, so entries stamped
         // a little in the future still match.
@@ -610,7 +610,7 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
         // enums, today for both dates.
         AuthorName = string.Empty; // Author Name의 경우 따로 조회 조건의 데이터를 받지 않기 때문에 default값을 넣어준다.
         Operation = AuditActionType.All;
-        TargetType = LogTargetType.All;
+        TargetType = AuditTargetType.All;
         TargetName = string.Empty; // Target Name의 경우 따로 조회 조건의 데이터를 받지 않기 때문에 default값을 넣어준다.
         Result = AuditResult.All;
 
@@ -699,7 +699,7 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
             }
             else
             {
-                var key = LogTargetType.NoValue;
+                var key = AuditTargetType.NoValue;
 
                 itemTargetType = new TargetTypeEntry(key, _targetTypeToDisplayNameMap[key]);
             }
