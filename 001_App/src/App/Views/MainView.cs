@@ -45,7 +45,7 @@ namespace App.Views
         internal TextBlock PushpinIspText;
         private bool contentLoaded;
 
-        public MainView(DomainManager manager, GeolocationMapViewModel geoViewModel)
+        public MainView(DomainManager manager, MapViewModel geoViewModel)
         {
             DataContext = manager;
             InitializeComponent();
@@ -171,10 +171,10 @@ namespace App.Views
             if (DirectoryTree.SelectedItem is DeviceViewModel device)
             {
                 ShellApplication.shellWindow.statePanel.ShowDevices();
-                SelectionDataGrid grid = ShellApplication.shellWindow.statePanel.DevicesGrid;
+                Accounts.Passwords.SelectionAwareDataGrid grid = ShellApplication.shellWindow.statePanel.DevicesGrid;
                 grid.SelectedItem = device;
                 grid.ScrollIntoView(device);
-                ShellApplication.shellWindow.NavigateTo(ShellWindow.PageTarget.DeviceStatus);
+                ShellApplication.shellWindow.NavigateTo(PageTarget.DeviceStatus);
             }
         }
 
@@ -273,7 +273,7 @@ namespace App.Views
             }
         }
 
-        public GeolocationMapViewModel GeoViewModel { get; private set; }
+        public MapViewModel GeoViewModel { get; private set; }
 
         private void OnPushpinMouseLeave(object sender, MouseEventArgs e)
         {
