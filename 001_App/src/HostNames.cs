@@ -9,3 +9,7 @@ global using DispatcherProvider = StartupApplication;
 // AccountViewModel and DomainSettingsViewModel take it as DomainManager.
 global using DeviceManager = App.Firewall.ServerManager;
 global using DomainManager = App.Firewall.ServerManager;
+// The application, App.Views.ShellApplication, and its main window, App.Views.MainWindow, under the names
+// older files give them.
+global using ControlCenterView = App.Views.MainWindow;
+global using MainApplication = App.Views.ShellApplication;
