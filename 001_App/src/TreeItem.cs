@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
+using App.Firewall;
 using App.Views;
 
 internal partial class TreeItem : TreeNodeViewModel, INotifyPropertyChanged
@@ -53,15 +54,15 @@ internal partial class TreeItem : TreeNodeViewModel, INotifyPropertyChanged
 
 	public ItemKind ItemType
 	{
-		// Each type is checked in this order and the first match wins. FolderItem maps to
+		// Each type is checked in this order and the first match wins. DeviceNode maps to
 		// Patchdescription and FirewallFolder maps to Root.
 		get
 		{
-			if (this is GroupViewModel)
+			if (this is DeviceLeaf)
 			{
 				return ItemKind.Group;
 			}
-			if (this is UserViewModel)
+			if (this is UserEditor)
 			{
 				return ItemKind.User;
 			}
@@ -69,11 +70,11 @@ internal partial class TreeItem : TreeNodeViewModel, INotifyPropertyChanged
 			{
 				return ItemKind.Device;
 			}
-			if (this is ScriptViewModel)
+			if (this is FirewallRulesFolder)
 			{
 				return ItemKind.Script;
 			}
-			if (this is FolderItem)
+			if (this is DeviceNode)
 			{
 				return ItemKind.Patchdescription;
 			}
@@ -158,18 +159,18 @@ internal partial class TreeItem : TreeNodeViewModel, INotifyPropertyChanged
 		}
 	}
 
-	public void CollectMatches(List<VersionPair> versionPairs)
+	public void CollectMatches(List<FirewallNodeInfo> versionPairs)
 	{
 		// Only versionPairs is marked as set. The other lists are fresh and empty and flagged
 		// unset.
-		CollectMatchesInChildren(new List<CatalogItem>(), false, new List<CatalogEntry2>(), false, new List<CatalogLink>(), false, new List<LabelItem>(), false, versionPairs, true, false);
+		CollectMatchesInChildren(new List<DeviceEntry>(), false, new List<DeviceRecord>(), false, new List<GroupAssignment>(), false, new List<UserInfo>(), false, versionPairs, true, false);
 	}
 
 	/// <summary>
 	/// The base version only recurses. Every child receives onlyConfiguredFiltering as true,
 	/// whatever this call was given.
 	/// </summary>
-	public virtual void CollectMatchesInChildren(List<CatalogItem> catalogItems, bool catalogItemsSet, List<CatalogEntry2> catalogEntries, bool catalogEntriesSet, List<CatalogLink> catalogLinks, bool catalogLinksSet, List<LabelItem> labels, bool labelsSet, List<VersionPair> versionPairs, bool versionPairsSet, bool onlyConfiguredFiltering)
+	public virtual void CollectMatchesInChildren(List<DeviceEntry> catalogItems, bool catalogItemsSet, List<DeviceRecord> catalogEntries, bool catalogEntriesSet, List<GroupAssignment> catalogLinks, bool catalogLinksSet, List<UserInfo> labels, bool labelsSet, List<FirewallNodeInfo> versionPairs, bool versionPairsSet, bool onlyConfiguredFiltering)
 	{
 		foreach (TreeNodeViewModel child in base.Children)
 		{
@@ -193,21 +194,21 @@ internal partial class TreeItem : TreeNodeViewModel, INotifyPropertyChanged
 		return fullString.IndexOf(stringToCheck, StringComparison.CurrentCultureIgnoreCase) >= 0;
 	}
 
-	private static bool FilterDataInternalForUser(UserViewModel userTreeViewItem, string filter, bool searchInNames, bool searchInGroups)
+	private static bool FilterDataInternalForUser(UserEditor userTreeViewItem, string filter, bool searchInNames, bool searchInGroups)
 	{
 		if (searchInNames && ContainsIgnoreCase(userTreeViewItem.Name, filter))
 		{
 			return true;
 		}
 		// Matches if any group name contains the filter.
-		if (searchInGroups && userTreeViewItem.Groups.Where((GroupViewModel group) => ContainsIgnoreCase(group.Name, filter)).Count() > 0)
+		if (searchInGroups && userTreeViewItem.Groups.Where((DeviceLeaf group) => ContainsIgnoreCase(group.Name, filter)).Count() > 0)
 		{
 			return true;
 		}
 		return false;
 	}
 
-	private static bool FilterDataInternalForUser(UserViewModel userTreeViewItem, string filter, OrganizationScope searchAttribute)
+	private static bool FilterDataInternalForUser(UserEditor userTreeViewItem, string filter, OrganizationScope searchAttribute)
 	{
 		bool searchInNames = false;
 		bool searchInGroups = false;
@@ -235,20 +236,20 @@ internal partial class TreeItem : TreeNodeViewModel, INotifyPropertyChanged
 		return FilterDataInternalForUser(userTreeViewItem, filter, searchInNames, searchInGroups);
 	}
 
-	private static bool FilterDataInternalForGroup(GroupViewModel groupTreeViewItem, string filter, bool searchInNames, bool searchInUsers)
+	private static bool FilterDataInternalForGroup(DeviceLeaf groupTreeViewItem, string filter, bool searchInNames, bool searchInUsers)
 	{
 		if (searchInNames && ContainsIgnoreCase(groupTreeViewItem.Name, filter))
 		{
 			return true;
 		}
-		if (searchInUsers && groupTreeViewItem.Users.Where((UserViewModel user) => ContainsIgnoreCase(user.Name, filter)).Count() > 0)
+		if (searchInUsers && groupTreeViewItem.Users.Where((UserEditor user) => ContainsIgnoreCase(user.Name, filter)).Count() > 0)
 		{
 			return true;
 		}
 		return false;
 	}
 
-	private static bool FilterDataInternalForGroup(GroupViewModel groupTreeViewItem, string filter, GroupScope searchAttribute)
+	private static bool FilterDataInternalForGroup(DeviceLeaf groupTreeViewItem, string filter, GroupScope searchAttribute)
 	{
 		bool searchInNames = false;
 		bool searchInUsers = false;
@@ -406,7 +407,7 @@ internal partial class TreeItem : TreeNodeViewModel, INotifyPropertyChanged
 		return false;
 	}
 
-	private static bool FilterDataInternalForScript(ScriptViewModel scriptTreeViewItem, string filter, bool searchInNames)
+	private static bool FilterDataInternalForScript(FirewallRulesFolder scriptTreeViewItem, string filter, bool searchInNames)
 	{
 		if (searchInNames && !string.IsNullOrEmpty(scriptTreeViewItem.Name))
 		{
@@ -415,7 +416,7 @@ internal partial class TreeItem : TreeNodeViewModel, INotifyPropertyChanged
 		return false;
 	}
 
-	private static bool FilterDataInternalForScript(ScriptViewModel scriptTreeViewItem, string filter, UserFilterMode searchAttribute)
+	private static bool FilterDataInternalForScript(FirewallRulesFolder scriptTreeViewItem, string filter, UserFilterMode searchAttribute)
 	{
 		bool searchInNames = false;
 		// Only All and Names search script names. Any other mode hides every script.
@@ -462,23 +463,23 @@ internal partial class TreeItem : TreeNodeViewModel, INotifyPropertyChanged
 			return FilterDataInternalForDevice(currentTreeViewItem as DeviceViewModel, filter, deviceSearchAttribute, deviceFilterOptions);
 		}
 		// When any device flag is set, users, groups and scripts are always filtered out.
-		if (currentTreeViewItem is UserViewModel && deviceFilterOptions == DeviceFilterFlags.None)
+		if (currentTreeViewItem is UserEditor && deviceFilterOptions == DeviceFilterFlags.None)
 		{
-			return FilterDataInternalForUser(currentTreeViewItem as UserViewModel, filter, userSearchAttribute);
+			return FilterDataInternalForUser(currentTreeViewItem as UserEditor, filter, userSearchAttribute);
 		}
-		if (currentTreeViewItem is GroupViewModel && deviceFilterOptions == DeviceFilterFlags.None)
+		if (currentTreeViewItem is DeviceLeaf && deviceFilterOptions == DeviceFilterFlags.None)
 		{
-			return FilterDataInternalForGroup(currentTreeViewItem as GroupViewModel, filter, groupSearchAttribute);
+			return FilterDataInternalForGroup(currentTreeViewItem as DeviceLeaf, filter, groupSearchAttribute);
 		}
-		if (currentTreeViewItem is ScriptViewModel && deviceFilterOptions == DeviceFilterFlags.None)
+		if (currentTreeViewItem is FirewallRulesFolder && deviceFilterOptions == DeviceFilterFlags.None)
 		{
-			return FilterDataInternalForScript(currentTreeViewItem as ScriptViewModel, filter, scriptSearchAttribute);
+			return FilterDataInternalForScript(currentTreeViewItem as FirewallRulesFolder, filter, scriptSearchAttribute);
 		}
-		if (currentTreeViewItem is FolderItem)
+		if (currentTreeViewItem is DeviceNode)
 		{
 			// This depends on the folder's ChildrenView already reflecting the filter, so children
 			// must be filtered before their folder.
-			return (currentTreeViewItem as FolderItem).ChildrenView.Count > 0;
+			return (currentTreeViewItem as DeviceNode).ChildrenView.Count > 0;
 		}
 		return false;
 	}

@@ -75,7 +75,7 @@ internal partial class TreeNodeViewModel : INotifyPropertyChanged
 		OnContentChanged(text, kind);
 	}
 
-	public virtual bool IsSpecial()
+	public virtual bool HasAssistanceRequest()
 	{
 		return false;
 	}

@@ -326,6 +326,18 @@ namespace LocalizationResources {
             }
         }
         
+        public static string MapModeAerial {
+            get {
+                return ResourceManager.GetString("MapModeAerial", resourceCulture);
+            }
+        }
+        
+        public static string MapModeRoad {
+            get {
+                return ResourceManager.GetString("MapModeRoad", resourceCulture);
+            }
+        }
+        
         public static string NTServer1 {
             get {
                 return ResourceManager.GetString("NTServer1", resourceCulture);

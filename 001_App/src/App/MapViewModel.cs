@@ -338,14 +338,14 @@ namespace App
             MessageEnvelope lastServerNotification = serverNotification.LastServerNotification;
             if (lastServerNotification.Header.ServerRequest == MessageType.GUIEventMessage)
             {
-                ProtocolMessage serverNotificationEventMessage = Serializer.DeserializeObject<ProtocolMessage>(lastServerNotification.Message);
+                ProtocolMessage serverNotificationEventMessage = Serializer.Deserialize<ProtocolMessage>(lastServerNotification.Message);
                 DoGuiEventMessage(serverNotificationEventMessage);
             }
         }
 
         private void DoGuiEventMessage(ProtocolMessage notificationEvent)
         {
-            AppEnvironment.GetDispatcher().Invoke(new Action(() =>
+            AppDispatcher.GetDispatcher().Invoke(new Action(() =>
             {
                 UpdateDevices(notificationEvent.Devices);
                 if (SelectedItem != null)
@@ -362,7 +362,7 @@ namespace App
             PushpinCollection.Clear();
             foreach (DeviceRecord cliqueId in cliques)
             {
-                IGeolocalizable iGeolocalizable = _devicesVM.DeviceViewModel.FirstOrDefault((IGeolocalizable x) => ByteArrayComparer.BytesEquals(x.DeviceInfo.GUID, cliqueId.DeviceId));
+                IGeolocalizable iGeolocalizable = _devicesVM.DeviceViewModel.FirstOrDefault((IGeolocalizable x) => new ByteArrayComparer().Equals(x.DeviceInfo.GUID, cliqueId.Guid));
                 GeoLocation location = new GeoLocation(cliqueId.Latitude / 1e7, cliqueId.Longitude / 1e7, cliqueId.Accuracy);
                 CreatePushpinSetDevice(iGeolocalizable, location, cliqueId.ISP);
             }
@@ -378,14 +378,14 @@ namespace App
             {
                 setDevice.DeviceInfo.DevLocation = loc;
             }
-            if (loc.Latitude == 0.0 && loc.Longitude == 0.0)
+            if (loc.GetX() == 0.0 && loc.GetY() == 0.0)
             {
                 return;
             }
-            Pushpin pushpin = PushpinCollection.FirstOrDefault((Pushpin x) => x.Location.Longitude == loc.Longitude && x.Location.Latitude == loc.Latitude);
+            Pushpin pushpin = PushpinCollection.FirstOrDefault((Pushpin x) => x.Location.Longitude == loc.GetY() && x.Location.Latitude == loc.GetX());
             if (pushpin == null)
             {
-                Pushpin pushpin2 = new Pushpin(setDevice, loc.Latitude, loc.Longitude, isp);
+                Pushpin pushpin2 = new Pushpin(setDevice, loc.GetX(), loc.GetY(), isp);
                 PushpinCollection.Add(pushpin2);
             }
             else
@@ -477,7 +477,7 @@ namespace App
                 GeoLocation selectedLocation = dialog.SelectedLocation;
                 if (SelectedPushpin != null)
                 {
-                    if (SelectedPushpin.Location.Latitude != selectedLocation.Latitude || SelectedPushpin.Location.Longitude != selectedLocation.Longitude)
+                    if (SelectedPushpin.Location.Latitude != selectedLocation.GetX() || SelectedPushpin.Location.Longitude != selectedLocation.GetY())
                     {
                         Pushpin pushpin = SelectedPushpin;
                         while (pushpin.DirectoryDeviceVMs.Count() != 0)

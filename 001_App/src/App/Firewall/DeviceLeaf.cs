@@ -90,12 +90,12 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Sets the status text first, then sends the two requests for this group's ID in this
-        /// order.
+        /// Notifies the view of the changed rights first, then sends the two requests for this
+        /// group's ID in this order.
         /// </summary>
-        public override void RemoveFromServer()
+        public override void RefreshAdministratorRights()
         {
-            base.__na6192cb49039fa555e6896d7(Resources2.ehy(884085262));
+            base.OnPropertyChanged(Resources2.ehy(884085262));
             MainApplication.Manager.jux(base.ID);
             MainApplication.Manager.juz(base.ID);
         }
@@ -112,10 +112,12 @@ namespace App.Firewall
             }
         }
 
+        internal void mfx(GroupAssignment assignment) => Apply(assignment);
+
         internal void Apply(GroupAssignment assignment)
         {
             base.Name = assignment.drb;
-            base.__na6192cb49039fa555e6896d7(Resources2.ehy(884142722));
+            base.OnPropertyChanged(Resources2.ehy(884142722));
         }
 
         /// <summary>
@@ -126,7 +128,7 @@ namespace App.Firewall
         {
             FolderItem parent;
             this.users.Clear();
-            if ((parent = this.ffc() as FolderItem) != null)
+            if ((parent = this.Root() as FolderItem) != null)
             {
                 UserEditor item;
                 FolderItem folder;
@@ -134,20 +136,20 @@ namespace App.Firewall
                 {
                     // A user already in the tree is reused and refreshed, so the same UserEditor
                     // can appear under several groups.
-                    item = parent.gcn<UserEditor>(info.czf);
+                    item = parent.FindDescendant<UserEditor>(info.Id);
                     if (item == null)
                     {
                         // The user's folder is looked up only to create a missing user; if it is
                         // not in the tree either, session state 0 is sent and the loop stops,
                         // leaving the users added so far.
-                        folder = parent.gcn<FolderItem>(info.czg);
+                        folder = parent.FindDescendant<FolderItem>(info.FolderId);
                         if (folder == null)
                         {
                             MainApplication.Manager.SendSessionState(0);
                             return;
                         }
-                        item = new UserEditor(info, folder.myi);
-                        folder.nad(item);
+                        item = new UserEditor(info, folder.PolicyCategory);
+                        folder.AddChildNode(item);
                     }
                     else
                     {
@@ -190,10 +192,10 @@ namespace App.Firewall
             {
                 // 90 is passed with the current name to the selection dialog; the rename goes out
                 // only when that dialog reports success.
-                DeviceSelection selection = DeviceProvider.hmf(base.Name, 90);
-                if (selection.__n0b9f01bdc4aab80b5d1f806c())
+                FlagLabel selection = InputDialogs.PromptText(base.Name, 90);
+                if (selection.IsEnabled())
                 {
-                    MainApplication.Manager.SendAdminCode(base.ID, selection.__n52d26bcf4fb66c01ac0938ca());
+                    MainApplication.Manager.SendAdminCode(base.ID, selection.GetLabel());
                 }
             }
         }

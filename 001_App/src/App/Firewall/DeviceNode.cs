@@ -77,11 +77,11 @@ namespace App.Firewall
         /// <summary>
         /// True as soon as any child reports true; a node with no children returns false.
         /// </summary>
-        public override bool __ncad67f82d86f6d9ccede6f0b()
+        public override bool HasAssistanceRequest()
         {
             foreach (DirectoryView child in base.Children)
             {
-                if (child.__ncad67f82d86f6d9ccede6f0b())
+                if (child.HasAssistanceRequest())
                 {
                     return true;
                 }
@@ -93,24 +93,24 @@ namespace App.Firewall
         /// Children are filtered before this node's view so their own state is set before the view
         /// filters them.
         /// </summary>
-        protected override void __n6f9e38b489e765c599475a5c(string text, ClipboardItem.FilterKind kind)
+        protected override void OnContentChanged(string text, ClipboardItem.DeviceFilterFlags kind)
         {
             foreach (DirectoryView child in base.Children)
             {
-                child.fez(text, kind);
+                child.SetContent(text, kind);
             }
-            base.ChildrenView.Filter = ClipboardItem.gcw(text, kind);
+            base.ChildrenView.Filter = ClipboardItem.CreateFilter(text, kind);
         }
 
         /// <summary>
         /// Restores the expansion state saved before filtering and removes the view filter so every
         /// child shows again.
         /// </summary>
-        protected override void __n717a2755d4b36ccca08b2552()
+        protected override void OnCleared()
         {
             foreach (DirectoryView child in base.Children)
             {
-                child.ffa();
+                child.Clear();
             }
             base.IsExpanded = base.WasExpandedBeforeFiltered;
             base.ChildrenView.Filter = null;

@@ -13,9 +13,9 @@ namespace App.Firewall
     /// permission, firewall association and routing rule commands, and keeps three sorted
     /// collection views in step with server notifications.
     /// </summary>
-    internal sealed class DeviceViewModel : ClipboardItem
+    internal sealed class DeviceViewModel : ClipboardItem, IGeolocalizable
     {
-        private Device deviceInfo;
+        private DeviceDetails deviceInfo;
 
         private FirewallPolicyAssociationWindow _firewallPolicyAssociationWindow;
 
@@ -59,9 +59,9 @@ namespace App.Firewall
 
         private RelayCommand _remoteControlRequestAssistanceExpirationDateCommand;
 
-        private ObservableCollection<Permission> _permissions;
+        private ObservableCollection<PermissionEntry> _permissions;
 
-        private Permission _selectedPermission;
+        private PermissionEntry _selectedPermission;
 
         private ListCollectionView _permissionsView;
 
@@ -73,25 +73,25 @@ namespace App.Firewall
 
         private ListCollectionView _routingRulesView;
 
-        public DeviceViewModel(Folder parent, DeviceNode node)
-          : base(parent.ID, node)
+        public DeviceViewModel(DeviceRecord parent, DeviceNode node)
+          : base(parent.DeviceId, node)
         {
             // The views are built over the collections once, and the collections are never
             // replaced, so bindings to the views stay valid for the object's lifetime.
             this._firewallPolicyAssociations = new ObservableCollection<FirewallRule>();
             this._firewallPolicyAssociationsView = new ListCollectionView(_firewallPolicyAssociations);
             _firewallPolicyAssociationsView.CustomSort = new FirewallPolicyAssociation_ByInheritedAndUsername_Comparer();
-            this._permissions = new ObservableCollection<Permission>();
+            this._permissions = new ObservableCollection<PermissionEntry>();
             this._permissionsView = new ListCollectionView(_permissions);
             this._permissionsView.CustomSort = new PermissionsComparer();
             this._routingRules = new ObservableCollection<RoutingRule>();
             this._routingRulesView = new ListCollectionView(_routingRules);
-            this.deviceInfo = new Device(MainApplication.Manager.ServerProtocol);
+            this.deviceInfo = new DeviceDetails(MainApplication.Manager.ServerProtocol);
             // Runs after deviceInfo is created because TryApplyRename writes into DeviceInfo.
             this.TryApplyRename(parent);
         }
 
-        public Device DeviceInfo
+        public DeviceDetails DeviceInfo
         {
             get { return this.deviceInfo; }
             private set { this.deviceInfo = value; }
@@ -196,12 +196,12 @@ namespace App.Firewall
                     {
                         string message = "Are you sure you want to close the current request assistance session for device '" + this.DeviceInfo.Name + "' ?";
 
-                        DeviceSelection res = DeviceProvider.ShowInformationMessageYesNo("Close request assistance", message, true, null, 0, null);
-                        if (res.IsConfirmed())
+                        FlagLabel res = InputDialogs.ShowInputDialog("Close request assistance", message, true, null, 0, null);
+                        if (res.IsEnabled())
                         {
                             CloseDeviceRequestAssistance cdar = default(CloseDeviceRequestAssistance);
                             cdar.DeviceID = this.DeviceInfo.GUID;
-                            cdar.RequestType = res.GetValue();
+                            cdar.RequestType = res.GetLabel();
                             MainApplication.Manager.Publish(MessageKind.CloseDeviceRequestAssistance, cdar);
 
                             Logger.DebugLog("Closed assistance request for device " + this.DeviceInfo.Name);
@@ -307,10 +307,10 @@ namespace App.Firewall
                         string name = Name;
 
                         // 90 is passed to the name dialog along with the current name.
-                        DeviceSelection results = DeviceProvider.ShowNameEditDialog(name, 90);
-                        if (results.IsConfirmed())
+                        FlagLabel results = InputDialogs.PromptText(name, 90);
+                        if (results.IsEnabled())
                         {
-                            MainApplication.Manager.ServerProtocol.Device_Rename(this.DeviceInfo.GUID, results.GetValue(), false, false, false, PolicyAction.Allow);
+                            MainApplication.Manager.ServerProtocol.Device_Rename(this.DeviceInfo.GUID, results.GetLabel(), false, false, false, PolicyAction.Allow);
                         }
                     }
                     );
@@ -385,7 +385,7 @@ namespace App.Firewall
                     MainApplication.Manager.Publish(MessageKind.TaskOperationCreate, createOperation);
                     // The device is re-synced after publishing so the new update status reaches
                     // the view.
-                    RefreshDevice();
+                    OnRefresh();
                 }
             }
             else if (DeviceInfo.UpdateStatus == Devices.Update_Statuses.PATCH)
@@ -397,7 +397,7 @@ namespace App.Firewall
                         DeviceIDs = new List<int> { DeviceInfo.ID }
                     };
                     MainApplication.Manager.Publish(MessageKind.TaskOperationInstallPatch, installPatch);
-                    RefreshDevice();
+                    OnRefresh();
                 }
             }
             else if (DeviceInfo.UpdateStatus == Devices.Update_Statuses.UPDATE)
@@ -409,7 +409,7 @@ namespace App.Firewall
                         DeviceIDs = new List<int> { DeviceInfo.ID }
                     };
                     MainApplication.Manager.Publish(MessageKind.TaskOperationInstallPatch, installUpdate);
-                    RefreshDevice();
+                    OnRefresh();
                 }
             }
         }
@@ -475,7 +475,7 @@ namespace App.Firewall
         /// </summary>
         private bool isPermissionExists(int userID)
         {
-            Func<Permission, bool> queryLocals = delegate(Permission permission)
+            Func<PermissionEntry, bool> queryLocals = delegate(PermissionEntry permission)
             {
                 return permission.PreservedUserID == userID && !permission.Inherited;
             };
@@ -485,7 +485,7 @@ namespace App.Firewall
 
         private bool isPermissionExistsGroup(int groupID)
         {
-            Func<Permission, bool> queryLocals = delegate(Permission permission)
+            Func<PermissionEntry, bool> queryLocals = delegate(PermissionEntry permission)
             {
                 return permission.GroupID == groupID && !permission.Inherited;
             };
@@ -511,10 +511,10 @@ namespace App.Firewall
 
             if (_firewallPolicyAssociationWindow.FinalResult == true)
             {
-                int policyID = _firewallPolicyAssociationWindow.SelectedPolicyID;
-                int userID = _firewallPolicyAssociationWindow.SelectedUserID;
-                int groupID = _firewallPolicyAssociationWindow.SelectedGroupID;
-                bool allow = _firewallPolicyAssociationWindow.SelectedAction == FirewallPolicyAssociationWindow.Actions.Allow;
+                int policyID = _firewallPolicyAssociationWindow.GetSelectedFirewallPolicyId();
+                int userID = _firewallPolicyAssociationWindow.GetSelectedUserId();
+                int groupID = _firewallPolicyAssociationWindow.GetSelectedGroupId();
+                bool allow = _firewallPolicyAssociationWindow.SelectedAction == FirewallPolicyAssociationWindow.PolicyAction.Allow;
 
                 if (fpa == null)
                 {
@@ -637,7 +637,7 @@ namespace App.Firewall
                         {
                             // A direct cast, so a parameter of the wrong type throws instead of
                             // being ignored.
-                            Permission p = (Permission)param;
+                            PermissionEntry p = (PermissionEntry)param;
                             if (p != null)
                             {
                                 MainApplication.Manager.SendHostCode(p.ID);
@@ -736,7 +736,7 @@ namespace App.Firewall
             get { return Parent is DeviceNode ? (Parent as DeviceNode).ParentFolder : null; }
         }
 
-        public ObservableCollection<Permission> Permissions
+        public ObservableCollection<PermissionEntry> Permissions
         {
             get { return _permissions; }
         }
@@ -762,7 +762,7 @@ namespace App.Firewall
             }
         }
 
-        public Permission SelectedPermission
+        public PermissionEntry SelectedPermission
         {
             get { return _selectedPermission; }
             set
@@ -808,9 +808,9 @@ namespace App.Firewall
             }
         }
 
-        internal void ApplyDeviceUpdate(DeviceInformation devInfo)
+        internal void ApplyDeviceUpdate(ku devInfo)
         {
-            if (AddressHelper.AreBinaryEqual(devInfo.GUID, DeviceInfo.GUID) == true)
+            if (AddressHelper.AreBinaryEqual(devInfo.dfr, DeviceInfo.GUID) == true)
             {
                 DeviceInfo.UpdateParameters(devInfo);
             }
@@ -820,9 +820,9 @@ namespace App.Firewall
         /// Applies the folder data only when the folder's ID matches this device. Returns this on a
         /// match and null otherwise, so callers can tell whether it applied.
         /// </summary>
-        public DeviceViewModel TryApplyRename(Folder parent)
+        public DeviceViewModel TryApplyRename(DeviceRecord parent)
         {
-            if (parent.ID == ID)
+            if (parent.DeviceId == ID)
             {
                 Name = parent.Name;
                 DeviceInfo.UpdateParameters(parent);
@@ -865,7 +865,7 @@ namespace App.Firewall
         /// Sync is always requested; user permissions are fetched only with write-users rights, and
         /// group permissions plus firewall associations only with network-security rights.
         /// </summary>
-        public override void RefreshDevice()
+        public override void OnRefresh()
         {
             ServerProtocolClient sp = MainApplication.Manager.ServerProtocol;
             sp.Device_Sync(DeviceInfo.ID);
@@ -896,14 +896,14 @@ namespace App.Firewall
             for (FolderItem fvm = ParentFolder; fvm != null; fvm = fvm.ParentFolder)
             {
                 // Update association dynamic lists.
-                fvm.UpdateAssociations(nodes);
+                fvm.CollectMatches(nodes);
                 // For each folder
-                firewallFolders.AddRange(from item in fvm.ReflectionFrames.Children where item is FirewallRulesFolder select item as FirewallRulesFolder);
+                firewallFolders.AddRange(from item in fvm.PermissionCategory.Children where item is FirewallRulesFolder select item as FirewallRulesFolder);
             }
 
             if (_firewallPolicyAssociationWindow != null)
             {
-                _firewallPolicyAssociationWindow.RefreshAssociations(firewallFolders);
+                _firewallPolicyAssociationWindow.SetFirewallPolicies(firewallFolders);
             }
         }
 
@@ -917,17 +917,17 @@ namespace App.Firewall
             for (FolderItem fvm = ParentFolder; fvm != null; fvm = fvm.ParentFolder)
             {
                 // Update association dynamic lists.
-                fvm.UpdateAssociations(new List<DeviceEntry>(), false, new List<Folder>(), false, groups, true, users, true, new List<FirewallNodeInfo>(), false, false);
+                fvm.CollectMatchesInChildren(new List<DeviceEntry>(), false, new List<DeviceRecord>(), false, groups, true, users, true, new List<FirewallNodeInfo>(), false, false);
                 // For each user
-                userItems.AddRange(from item in fvm.ReflectionUsers.Children where item is UserEditor select item as UserEditor);
+                userItems.AddRange(from item in fvm.PolicyCategory.Children where item is UserEditor select item as UserEditor);
 
                 // For each device
-                deviceItems.AddRange(from item in fvm.ReflectionDevices.Children where item is DeviceLeaf select item as DeviceLeaf);
+                deviceItems.AddRange(from item in fvm.AssociationCategory.Children where item is DeviceLeaf select item as DeviceLeaf);
             }
 
             if (_firewallPolicyAssociationWindow != null)
             {
-                _firewallPolicyAssociationWindow.RefreshAssociations(userItems, deviceItems);
+                _firewallPolicyAssociationWindow.SetUserGroups(userItems, deviceItems);
             }
         }
 
@@ -984,7 +984,7 @@ namespace App.Firewall
                 {
                     // ParentFolder is dereferenced here, so a notification holding new permissions
                     // needs the view model to sit under a DeviceNode with a parent folder.
-                    _permissions.Add(new Permission(receivedPermission, notify.ParentFolderIsRootFolder, notify.ParentFolderIsDefaultFolder, ParentFolder.ID == 0, false));
+                    _permissions.Add(new PermissionEntry(receivedPermission, notify.ParentFolderIsRootFolder, notify.ParentFolderIsDefaultFolder, ParentFolder.ID == 0, false));
                 }
                 else if (toUpdate.Contains(receivedPermission.ID))
                 {
@@ -994,7 +994,7 @@ namespace App.Firewall
 
             // Iterates over a ToList copy because removing from the ObservableCollection while
             // enumerating it directly would throw.
-            foreach (Permission p in _permissions.ToList())
+            foreach (PermissionEntry p in _permissions.ToList())
             {
                 if (toRemove.Contains(p.ID))
                 {
@@ -1018,12 +1018,12 @@ namespace App.Firewall
         {
             DeviceLocationEdit locationEdit = default(DeviceLocationEdit);
             locationEdit.DeviceID = DeviceInfo.ID;
-            locationEdit.Address = DeviceInfo.DevLocation.GetAddress();
+            locationEdit.Address = DeviceInfo.DevLocation.GetCaption();
             // Coordinates are sent as whole numbers in units of 1e-7 degrees, for example
             // 48.8583701 becomes 488583701. The cast truncates toward zero, and the range of ±180
             // degrees times 1e7 still fits in an int.
-            locationEdit.Latitude = (int)(DeviceInfo.DevLocation.GetLatitude() * 1e+07);
-            locationEdit.Longitude = (int)(DeviceInfo.DevLocation.GetLongitude() * 1e+07);
+            locationEdit.Latitude = (int)(DeviceInfo.DevLocation.GetX() * 1e+07);
+            locationEdit.Longitude = (int)(DeviceInfo.DevLocation.GetY() * 1e+07);
 
             MainApplication.Manager.Publish(MessageKind.DeviceLocationEdit, locationEdit);
         }

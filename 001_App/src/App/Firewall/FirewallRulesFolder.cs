@@ -251,7 +251,7 @@ namespace App.Firewall
         /// The permissions are copied from the parent folder before the rules are requested. The
         /// setters raise change notifications only when a value actually differs.
         /// </summary>
-        public override void SyncStateWithManager()
+        public override void OnRefresh()
         {
             this.IsNetworkSecurity = this.GetParentNetworkSecurity();
             this.IsAdministratorViewDomainLogs = this.GetParentAdministratorViewDomainLogs();
@@ -299,11 +299,11 @@ namespace App.Firewall
         private void ShowRenameDialog()
         {
             // The input dialog starts with the current name.
-            DeviceSelection selection = DeviceProvider.ShowInputDialog(this.Name, 0x5a);
-            if (selection.Confirm())
+            FlagLabel selection = InputDialogs.PromptText(this.Name, 0x5a);
+            if (selection.IsEnabled())
             {
                 // A confirmed rename is sent through SendGroupFlag with the new text and true.
-                MainApplication.Manager.SendGroupFlag(this.ID, selection.GetText(), true);
+                MainApplication.Manager.SendGroupFlag(this.ID, selection.GetLabel(), true);
             }
         }
 

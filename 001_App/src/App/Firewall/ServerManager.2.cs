@@ -502,10 +502,10 @@ namespace App.Firewall
         /// </summary>
         public void SendDeviceSelection(int deviceId)
         {
-            DeviceSelection selection = DeviceProvider.PromptForDevice(StringTable.GetString(884134062), StringTable.GetString(884134018), 90);
-            if (selection.IsConfirmed())
+            FlagLabel selection = InputDialogs.PromptWithPrompt(StringTable.GetString(884134062), StringTable.GetString(884134018), 90);
+            if (selection.IsEnabled())
             {
-                protocolClient.SelectDevice(deviceId, selection.GetValue());
+                protocolClient.SelectDevice(deviceId, selection.GetLabel());
             }
         }
 
@@ -537,12 +537,12 @@ namespace App.Firewall
         /// </summary>
         public void SendDeviceOwner(int deviceId)
         {
-            DeviceSelection selection = DeviceProvider.PromptForDevice(StringTable.GetString(884104103), StringTable.GetString(884104088), 90);
-            if (selection.IsConfirmed())
+            FlagLabel selection = InputDialogs.PromptWithPrompt(StringTable.GetString(884104103), StringTable.GetString(884104088), 90);
+            if (selection.IsEnabled())
             {
                 DeviceTimeoutRequest message = new DeviceTimeoutRequest()
                 {
-                    Timeout = selection.GetValue(),
+                    Timeout = selection.GetLabel(),
                     DeviceId = deviceId
                 };
                 SendMessage(null, CommandCode.DeviceOwner, message);
@@ -554,10 +554,10 @@ namespace App.Firewall
         /// </summary>
         public void SendDeviceGroup(int deviceId)
         {
-            DeviceSelection selection = DeviceProvider.PromptForDevice(StringTable.GetString(884104052), StringTable.GetString(884104040), 90);
-            if (selection.IsConfirmed())
+            FlagLabel selection = InputDialogs.PromptWithPrompt(StringTable.GetString(884104052), StringTable.GetString(884104040), 90);
+            if (selection.IsEnabled())
             {
-                ServerProtocol.AssignDeviceGroup(selection.GetValue(), deviceId);
+                ServerProtocol.AssignDeviceGroup(selection.GetLabel(), deviceId);
             }
         }
 

@@ -608,9 +608,9 @@ namespace App.Firewall
 
             public static Predicate<DeviceEntry> EntryMatcher1;
 
-            public static DirectoryItem.aad<DirectoryItem> ItemHandler1;
+            public static DirectoryItem.NodeAction<DirectoryItem> ItemHandler1;
 
-            public static DirectoryItem.aad<DirectoryItem> ItemHandler2;
+            public static DirectoryItem.NodeAction<DirectoryItem> ItemHandler2;
 
             public static Action Callback1;
 
@@ -640,7 +640,7 @@ namespace App.Firewall
 
             public static Predicate<DeviceEntry> EntryMatcher2;
 
-            public static DirectoryItem.aad<DirectoryItem> ItemHandler3;
+            public static DirectoryItem.NodeAction<DirectoryItem> ItemHandler3;
 
             /// <summary>
             /// Created once when the type is initialized.

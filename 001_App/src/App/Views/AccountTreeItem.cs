@@ -4,6 +4,7 @@ using System.Windows;
 using System.Collections.ObjectModel;
 using System.Windows.Threading;
 using System.Windows.Input;
+using App.Firewall;
 
 namespace App.Views
 {
@@ -12,10 +13,10 @@ namespace App.Views
         /// <summary>
         /// Groups must exist before LoadFrom runs, because LoadFrom raises property notifications.
         /// </summary>
-        public AccountTreeItem(UserData account, FolderItem parent)
+        public AccountTreeItem(UserInfo account, DeviceNode parent)
             : base(account.Id, parent)
         {
-            groups = new ObservableCollection<GroupItem>();
+            groups = new ObservableCollection<DeviceLeaf>();
 
             LoadFrom(account);
         }
@@ -84,7 +85,7 @@ namespace App.Views
             }
         }
 
-        public ObservableCollection<GroupItem> Groups
+        public ObservableCollection<DeviceLeaf> Groups
         {
             get
             {
@@ -711,7 +712,7 @@ namespace App.Views
         }
 
         /// <summary>
-        /// The rights come from the folder above the parent FolderItem. Without such a folder, no
+        /// The rights come from the folder above the parent category (DeviceNode). Without such a folder, no
         /// write rights are assumed.
         /// </summary>
         public bool IsAdministratorWriteUsers
@@ -727,15 +728,15 @@ namespace App.Views
 
 
         /// <summary>
-        /// Null when the parent is not a FolderItem.
+        /// Null when the parent is not a category (DeviceNode).
         /// </summary>
         public FirewallFolder ParentFolder
         {
             get
             {
-                if (Parent is FolderItem)
+                if (Parent is DeviceNode)
                 {
-                    return (Parent as FolderItem).ParentFolder;
+                    return (Parent as DeviceNode).ParentFolder;
                 }
 
                 return null;
@@ -762,23 +763,23 @@ namespace App.Views
         /// nothing counts as changed and EditUserApplyEnable is false unless a password is typed.
         /// Password and ConfirmPassword are not reset here.
         /// </summary>
-        public void LoadFrom(UserData account)
+        public void LoadFrom(UserInfo account)
         {
             Name = account.Name;
-            CurrentExpirationTime = account.Timestamp;
+            CurrentExpirationTime = account.ExpirationTime;
             // Copied after the current setter has run, so both hold the already normalised value.
             ExpirationTime = CurrentExpirationTime;
-            EMail = CurrentEmail = account.Category;
-            IsEmailActivated = account.IsEnabled;
-            FirstName = CurrentFirstName = account.Tag;
-            LastName = CurrentLastName = account.Note;
-            Phone = CurrentPhone = account.Source;
-            CurrentMustChangePasswordNextLogin = MustChangePasswordNextLogin = account.IsReadOnly;
-            CurrentForceTwoFactorActivation = ForceTwoFactorActivation = account.IsPinned;
-            CurrentCanReceiveAssistanceRequest = CanReceiveAssistanceRequest = account.IsArchived;
+            EMail = CurrentEmail = account.EMail;
+            IsEmailActivated = account.IsEmailActivated;
+            FirstName = CurrentFirstName = account.FirstName;
+            LastName = CurrentLastName = account.LastName;
+            Phone = CurrentPhone = account.Phone;
+            CurrentMustChangePasswordNextLogin = MustChangePasswordNextLogin = account.MustChangePasswordNextLogin;
+            CurrentForceTwoFactorActivation = ForceTwoFactorActivation = account.ForceTwoFactorActivation;
+            CurrentCanReceiveAssistanceRequest = CanReceiveAssistanceRequest = account.CanReceiveAssistanceRequest;
             // The current value is assigned first because of right-to-left chained assignment. The
             // edited value then gets the same value, raising its own notification.
-            CurrentUseExternalIdentityProvider = UseExternalIdentityProvider = account.IsDefault;
+            CurrentUseExternalIdentityProvider = UseExternalIdentityProvider = account.UseExternalIdentityProvider;
 
             OnPropertyChanged(StringTable.GetString(739776822));
         }
@@ -846,10 +847,10 @@ namespace App.Views
             editAccount();
         }
 
-        ObservableCollection<GroupItem> groups;
+        ObservableCollection<DeviceLeaf> groups;
         ICommand deleteAccount;
         ICommand renameAccount;
-        TreeViewControl groupMembershipsList;
+        TreeSelectionDialog groupMembershipsList;
         ICommand previewDomain;
         ICommand editUser;
         bool isReference;

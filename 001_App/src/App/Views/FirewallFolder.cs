@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using App.Firewall;
 namespace App.Views
 {
     /// <summary>
@@ -13,15 +14,15 @@ namespace App.Views
     /// public groups, firewall policies, logical groups), and CompositeCollection is the flattened
     /// view a tree binds to.
     /// </summary>
-    internal sealed class FirewallFolder : TreeItem
+    internal sealed partial class FirewallFolder : TreeItem
     {
-        private ObservableCollection<FolderItem> groupedCategories;
+        private ObservableCollection<DeviceNode> groupedCategories;
         private ListCollectionView groupedCategoriesView;
-        public FolderItem FolderCategory;
-        public FolderItem DeviceCategory;
-        public FolderItem PermissionCategory;
-        public FolderItem PolicyCategory;
-        public FolderItem AssociationCategory;
+        public DeviceNode FolderCategory;
+        public DeviceNode DeviceCategory;
+        public DeviceNode PermissionCategory;
+        public DeviceNode PolicyCategory;
+        public DeviceNode AssociationCategory;
         /// <summary>
         /// One container per category. A category is shown either inline through its container in
         /// compositeCollection, or as a nested node in groupedCategories, never both;
@@ -33,7 +34,7 @@ namespace App.Views
         private CollectionContainer policyContainer;
         private CollectionContainer associationContainer;
         private CompositeCollection compositeCollection;
-        private PolicySelectionDialog policyDialog;
+        private FirewallPolicyAssociationWindow policyDialog;
         private FolderPickerDialog folderPicker;
         private bool dontInheritFirewallPolicies;
         private readonly Dictionary<AccessDecision, string> defaultFirewallActionOptions;
@@ -55,36 +56,36 @@ namespace App.Views
         private RelayCommand removePermissionCommand;
         private RelayCommand collapseAllCommand;
         private RelayCommand expandAllCommand;
-        private ObservableCollection<AccessEntry> permissions;
-        private AccessEntry selectedPermission;
+        private ObservableCollection<PermissionEntry> permissions;
+        private PermissionEntry selectedPermission;
         private ListCollectionView permissionsView;
-        private readonly ObservableCollection<RuleRequest> firewallPolicyAssociations;
+        private readonly ObservableCollection<FirewallRule> firewallPolicyAssociations;
         private readonly ListCollectionView firewallPolicyAssociationsView;
         private AccessDecision defaultFirewallAction = AccessDecision.Allow;
         /// <summary>
-        /// The base takes record.hrp as the node ID. The sort views must exist before
+        /// The base takes record.fwe as the node ID. The sort views must exist before
         /// LoadFromRecord runs, because its setters raise change notifications.
         /// </summary>
-        public FirewallFolder(CatalogItem record, FolderItem parent) : base(record.hrp, parent) {
+        public FirewallFolder(DeviceEntry record, DeviceNode parent) : base(record.fwe, parent) {
             defaultFirewallActionOptions = new Dictionary<AccessDecision, string>();
             defaultFirewallActionOptions.Add(AccessDecision.Allow, ResourceStrings.blv(739776991));
             defaultFirewallActionOptions.Add(AccessDecision.Deny, ResourceStrings.blv(739776971));
-            permissions = new ObservableCollection<AccessEntry>();
+            permissions = new ObservableCollection<PermissionEntry>();
             permissionsView = new ListCollectionView(permissions);
-            permissionsView.CustomSort = new ss();
-            firewallPolicyAssociations = new ObservableCollection<RuleRequest>();
+            permissionsView.CustomSort = new PermissionsComparer();
+            firewallPolicyAssociations = new ObservableCollection<FirewallRule>();
             firewallPolicyAssociationsView = new ListCollectionView(firewallPolicyAssociations);
-            firewallPolicyAssociationsView.CustomSort = new ItemComparer();
+            firewallPolicyAssociationsView.CustomSort = new FirewallPolicyAssociation_ByInheritedAndUsername_Comparer();
             // This runs before the categories are created, so LoadFromRecord must not touch
             // FolderCategory or the other categories.
             LoadFromRecord(record);
-            groupedCategories = new ObservableCollection<FolderItem>();
+            groupedCategories = new ObservableCollection<DeviceNode>();
             groupedCategoriesView = new ListCollectionView(groupedCategories);
-            FolderCategory = new FolderItem(FolderItem.auz.Folder, this);
-            DeviceCategory = new FolderItem(FolderItem.auz.Machines, this);
-            PermissionCategory = new FolderItem(FolderItem.auz.IPPublicGroups, this);
-            PolicyCategory = new FolderItem(FolderItem.auz.FirewallPolicies, this);
-            AssociationCategory = new FolderItem(FolderItem.auz.LogicalGroups, this);
+            FolderCategory = new DeviceNode(LogCategory.Servers, this);
+            DeviceCategory = new DeviceNode(LogCategory.Computers, this);
+            PermissionCategory = new DeviceNode(LogCategory.Policies, this);
+            PolicyCategory = new DeviceNode(LogCategory.Users, this);
+            AssociationCategory = new DeviceNode(LogCategory.Groups, this);
             Children.Add(FolderCategory);
             Children.Add(DeviceCategory);
             Children.Add(PermissionCategory);
@@ -145,7 +146,7 @@ namespace App.Views
                 // inherit flag is sent, and the name and action are passed through unchanged.
                 ShellApplication.Manager.nuf(ID, Name, true, value, false, AccessDecision.Allow);
                 if (IsNetworkSecurity) {
-                    ShellApplication.Manager.ServerProtocol.guh(ID, 0);
+                    ShellApplication.Manager.ServerProtocol.SharedResources_DevicePermissions_Group(ID, 0);
                 }
             }
         }
@@ -286,13 +287,13 @@ namespace App.Views
         /// Also used to refresh existing nodes during sync, so every assignment goes through a
         /// change-checking setter and raises events only for real changes.
         /// </summary>
-        public void LoadFromRecord(CatalogItem record) {
-            Name = record.hrq;
-            PermissionMask = record.hrs;
-            DontInheritFirewallPolicies = record.hrt;
+        public void LoadFromRecord(DeviceEntry record) {
+            Name = record.fwf;
+            PermissionMask = record.fwh;
+            DontInheritFirewallPolicies = record.fwi;
             // A parent ID of 0 marks a top-level folder.
-            IsDomainRoot = record.hrr == 0;
-            DefaultFirewallAction = record.hru;
+            IsDomainRoot = record.fwg == 0;
+            DefaultFirewallAction = record.fwj;
         }
         public ICommand RegisterAnonymousDevice {
             get {
@@ -356,7 +357,7 @@ namespace App.Views
             get {
                 if (pasteCommand == null) {
                     pasteCommand = new RelayCommand(delegate (object parameter) {
-                        dje_z86MD7FTAZCR7Y3DWWYMEX_ejd.Instance.SendItemRules(ID);
+                        ClipboardItemViewModel.Instance.ApplyRules(ID);
                     } , (object parameter) => true);
                 }
                 return pasteCommand;
@@ -416,7 +417,7 @@ namespace App.Views
             if (folderPicker.FinalResult.GetValueOrDefault(false)) {
                 // The selected value is a SessionInfo built in ShowPermissionPicker.
                 SessionInfo selected = (SessionInfo)folderPicker.GetItemList().SelectedValue;
-                ShellApplication.Manager.nws(selected.ID, ID, GridCellInfo.folder);
+                ShellApplication.Manager.nws(selected.ID, ID, BoolFlag.folder);
             }
             folderPicker = null;
         }
@@ -432,29 +433,29 @@ namespace App.Views
         }
         /// <summary>
         /// A null association means create. Otherwise it edits, and only the changed parts are
-        /// flagged to the server. The dialog is held in policyDialog so PopulateFolderPath and
-        /// PopulatePolicyCandidates can fill it with the server replies that the two requests below
+        /// flagged to the server. The dialog is held in policyDialog so CollectFirewallPolicies and
+        /// CollectRoutingRules can fill it with the server replies that the two requests below
         /// trigger.
         /// </summary>
-        private void EditFirewallPolicyAssociation(RuleRequest association) {
-            policyDialog = new PolicySelectionDialog(association);
-            ShellApplication.Manager.nwq(ID, 0);
-            ShellApplication.Manager.nwr(ID, 0);
+        private void EditFirewallPolicyAssociation(FirewallRule association) {
+            policyDialog = new FirewallPolicyAssociationWindow(association);
+            ShellApplication.Manager.GetUserPolicies(ID, 0);
+            ShellApplication.Manager.GetUserGroupPolicies(ID, 0);
             policyDialog.ShowDialog();
             if (policyDialog.FinalResult.GetValueOrDefault(false)) {
-                int policyId = policyDialog.GetChosenPolicyId();
-                int userId = policyDialog.GetChosenUserId();
-                int groupId = policyDialog.GetChosenGroupId();
-                bool allow = policyDialog.SelectedAction == PolicySelectionDialog.FirewallAction.Allow;
+                int policyId = policyDialog.GetSelectedFirewallPolicyId();
+                int userId = policyDialog.GetSelectedUserId();
+                int groupId = policyDialog.GetSelectedGroupId();
+                bool allow = policyDialog.SelectedAction == FirewallPolicyAssociationWindow.PolicyAction.Allow;
                 if (association == null) {
-                    ShellApplication.Manager.nus(policyId, ID, 0, userId, groupId, allow);
+                    ShellApplication.Manager.SendRemoteOptions(policyId, ID, 0, userId, groupId, allow);
                 } else {
                     bool policyChanged = !(association.FirewallPolicyID == policyId);
                     // User and group are sent together: if either one changes, both IDs are
                     // resent.
                     bool userGroupChanged = association.UserID != userId || !(association.GroupID == groupId);
                     bool actionChanged = !(association.Allow == allow);
-                    ShellApplication.Manager.nut(association.ID, ID, 0, policyChanged, policyId, userGroupChanged, userId, groupId, actionChanged, allow);
+                    ShellApplication.Manager.SendDisplayOptions(association.ID, ID, 0, policyChanged, policyId, userGroupChanged, userId, groupId, actionChanged, allow);
                 }
             }
             policyDialog = null;
@@ -480,9 +481,9 @@ namespace App.Views
                 if (deleteAssociationCommand == null) {
                     deleteAssociationCommand = new RelayCommand(delegate (object parameter) {
                         // A parameter of any other type is silently ignored.
-                        if (parameter is RuleRequest) {
-                            RuleRequest association = parameter as RuleRequest;
-                            ShellApplication.Manager.ntz(association.ID, ID, 0);
+                        if (parameter is FirewallRule) {
+                            FirewallRule association = parameter as FirewallRule;
+                            ShellApplication.Manager.SendPolicyFlags(association.ID, ID, 0);
                         }
                     } , (object parameter) => true);
                 }
@@ -501,11 +502,11 @@ namespace App.Views
             get {
                 if (removePermissionCommand == null) {
                     removePermissionCommand = new RelayCommand(delegate (object parameter) {
-                        // This is a hard cast. A non-AccessEntry parameter throws, while null is
+                        // This is a hard cast. A non-PermissionEntry parameter throws, while null is
                         // skipped.
-                        AccessEntry entry = (AccessEntry)parameter;
+                        PermissionEntry entry = (PermissionEntry)parameter;
                         if (entry != null) {
-                            ShellApplication.Manager.nuv(entry.ObjectId);
+                            ShellApplication.Manager.SendHostCode(entry.ObjectId);
                         }
                     } , (object parameter) => true);
                 }
@@ -528,12 +529,12 @@ namespace App.Views
                 return expandAllCommand;
             }
         }
-        public ObservableCollection<AccessEntry> Permissions {
+        public ObservableCollection<PermissionEntry> Permissions {
             get {
                 return permissions;
             }
         }
-        public AccessEntry SelectedPermission {
+        public PermissionEntry SelectedPermission {
             get {
                 return selectedPermission;
             }
@@ -549,7 +550,7 @@ namespace App.Views
                 return permissionsView;
             }
         }
-        public ObservableCollection<RuleRequest> FirewallPolicyAssociations {
+        public ObservableCollection<FirewallRule> FirewallPolicyAssociations {
             get {
                 return firewallPolicyAssociations;
             }
@@ -565,18 +566,18 @@ namespace App.Views
         }
         public void SyncPermissions() {
             if (IsAdministratorWriteUsers) {
-                ShellApplication.Manager.nuy(ID, 0);
+                ShellApplication.Manager.SendPairValue(ID, 0);
             }
             if (IsNetworkSecurity) {
-                ShellApplication.Manager.ServerProtocol.guh(ID, 0);
+                ShellApplication.Manager.ServerProtocol.SharedResources_DevicePermissions_Group(ID, 0);
             }
         }
         /// <summary>
         /// True as soon as any category child reports true; the evaluation stops at the first one.
         /// </summary>
-        public override bool __n113081341692f78fdadce991() {
+        public override bool HasAssistanceRequest() {
             foreach (TreeNodeViewModel child in Children) {
-                if (child.__n113081341692f78fdadce991()) {
+                if (child.HasAssistanceRequest()) {
                     return true;
                 }
             }
@@ -617,13 +618,13 @@ namespace App.Views
             }
         }
         /// <summary>
-        /// A folder's Parent is a category FolderItem, so the owning folder is two levels up.
+        /// A folder's Parent is a category DeviceNode, so the owning folder is two levels up.
         /// Returns null at the root.
         /// </summary>
         public FirewallFolder ParentFolder {
             get {
-                if (Parent is FolderItem) {
-                    return ((FolderItem)Parent).Parent as FirewallFolder;
+                if (Parent is DeviceNode) {
+                    return ((DeviceNode)Parent).Parent as FirewallFolder;
                 }
                 return null;
             }
@@ -633,29 +634,29 @@ namespace App.Views
         /// level (nearest first) and feeds them to the open policy dialog. The results are dropped
         /// when no dialog is open.
         /// </summary>
-        public void PopulateFolderPath(List<VersionPair> groups) {
-            List<dje_zYLGCA9TQ67LYAS5SSAKE9AT83W7Q_ejd> candidates = new List<dje_zYLGCA9TQ67LYAS5SSAKE9AT83W7Q_ejd>();
+        public void CollectFirewallPolicies(List<FirewallNodeInfo> groups) {
+            List<FirewallRulesFolder> candidates = new List<FirewallRulesFolder>();
             for (FirewallFolder folder = this; folder != null; folder = folder.ParentFolder) {
                 folder.CollectMatches(groups);
                 ObservableCollection<TreeNodeViewModel> children = folder.PermissionCategory.Children;
-                candidates.AddRange(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(children, node => node is dje_zYLGCA9TQ67LYAS5SSAKE9AT83W7Q_ejd), node => node as dje_zYLGCA9TQ67LYAS5SSAKE9AT83W7Q_ejd));
+                candidates.AddRange(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(children, node => node is FirewallRulesFolder), node => node as FirewallRulesFolder));
             }
             if (policyDialog != null) {
-                policyDialog.LoadPolicies(candidates);
+                policyDialog.SetFirewallPolicies(candidates);
             }
         }
-        public void PopulatePolicyCandidates(List<LabelItem> policies, List<CatalogLink> links) {
-            List<dje_zAUCL8UNF962RH538AZLCE_ejd> policyNodes = new List<dje_zAUCL8UNF962RH538AZLCE_ejd>();
-            List<dje_z4KF6ATGASAN54N74BPTL4_ejd> groupNodes = new List<dje_z4KF6ATGASAN54N74BPTL4_ejd>();
+        public void CollectRoutingRules(List<UserInfo> policies, List<GroupAssignment> links) {
+            List<UserEditor> policyNodes = new List<UserEditor>();
+            List<DeviceLeaf> groupNodes = new List<DeviceLeaf>();
             for (FirewallFolder folder = this; folder != null; folder = folder.ParentFolder) {
                 // Only the links and policies lists are merged here (removal enabled). The other
                 // kinds get empty lists, and recursion is off.
-                folder.CollectMatchesInChildren(new List<CatalogItem>(), false, new List<CatalogEntry2>(), false, links, true, policies, true, new List<VersionPair>(), false, false);
-                policyNodes.AddRange(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(folder.PolicyCategory.Children, node => node is dje_zAUCL8UNF962RH538AZLCE_ejd), node => node as dje_zAUCL8UNF962RH538AZLCE_ejd));
-                groupNodes.AddRange(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(folder.AssociationCategory.Children, node => node is dje_z4KF6ATGASAN54N74BPTL4_ejd), node => node as dje_z4KF6ATGASAN54N74BPTL4_ejd));
+                folder.CollectMatchesInChildren(new List<DeviceEntry>(), false, new List<DeviceRecord>(), false, links, true, policies, true, new List<FirewallNodeInfo>(), false, false);
+                policyNodes.AddRange(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(folder.PolicyCategory.Children, node => node is UserEditor), node => node as UserEditor));
+                groupNodes.AddRange(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(folder.AssociationCategory.Children, node => node is DeviceLeaf), node => node as DeviceLeaf));
             }
             if (policyDialog != null) {
-                policyDialog.LoadUserGroups(policyNodes, groupNodes);
+                policyDialog.SetUserGroups(policyNodes, groupNodes);
             }
         }
         /// <summary>
@@ -663,10 +664,10 @@ namespace App.Views
         /// to this folder. The subject is a user or a group depending on ghc; the other ID is left
         /// at 0.
         /// </summary>
-        public void LoadPolicyAssociations(List<xa> rows) {
+        public void LoadFirewallPolicyAssociations(List<FirewallPolicyAssociationInfo> rows) {
             firewallPolicyAssociations.Clear();
-            foreach (xa row in rows) {
-                firewallPolicyAssociations.Add(new RuleRequest(row.ggw){UserID = row.ghc == GridCellInfo.user ? row.ghb : 0, GroupID = row.ghc == GridCellInfo.group ? row.ghb : 0, FolderID = row.gha == GridCellInfo.folder ? row.ggz : 0, MachineID = row.gha == GridCellInfo.machine ? row.ggz : 0, FirewallPolicyID = row.ggx, FirewallPolicyName = row.ggy, UserGroupDisplay = row.ghd, Inherited = !(row.gha == GridCellInfo.folder && row.ggz == ID), Allow = row.ghe == AccessDecision.Allow});
+            foreach (FirewallPolicyAssociationInfo row in rows) {
+                firewallPolicyAssociations.Add(new FirewallRule(row.ID){UserID = row.UOwner == BoolFlag.user ? row.OwnerID : 0, GroupID = row.UOwner == BoolFlag.group ? row.OwnerID : 0, FolderID = row.TargetType == BoolFlag.folder ? row.TargetID : 0, MachineID = row.TargetType == BoolFlag.machine ? row.TargetID : 0, FirewallPolicyID = row.FirewallPolicyID, FirewallPolicyName = row.FirewallPolicyName, UserGroupDisplay = row.UsernameDomain, Inherited = !(row.TargetType == BoolFlag.folder && row.TargetID == ID), Allow = row.Allow == PolicyAction.Allow});
             }
             firewallPolicyAssociationsView.Refresh();
         }
@@ -686,14 +687,14 @@ namespace App.Views
             IEnumerable<int> updatedIds = System.Linq.Enumerable.Except(serverIds, addedIds);
             foreach (AccessEntryData item in sheet.Items) {
                 if (System.Linq.Enumerable.Contains(addedIds, item.hvk)) {
-                    permissions.Add(new AccessEntry(item, sheet.Row, sheet.Column, IsDomainRoot, true));
+                    permissions.Add(new PermissionEntry(item, sheet.Row, sheet.Column, IsDomainRoot, true));
                 } else if (System.Linq.Enumerable.Contains(updatedIds, item.hvk)) {
                     System.Linq.Enumerable.First(permissions, entry => entry.ObjectId == item.hvk).LoadFromData(item);
                 }
             }
             // The loop iterates over a snapshot, because entries are removed from the live
             // collection.
-            foreach (AccessEntry entry in System.Linq.Enumerable.ToList(permissions)) {
+            foreach (PermissionEntry entry in System.Linq.Enumerable.ToList(permissions)) {
                 if (System.Linq.Enumerable.Contains(removedIds, entry.ObjectId)) {
                     permissions.Remove(entry);
                 }
@@ -702,14 +703,14 @@ namespace App.Views
         /// <summary>
         /// The reply handler for ImportFirewallPolicy. It returns when no picker is open.
         /// </summary>
-        public void ShowPermissionPicker(List<VersionPair> groups) {
+        public void ShowPermissionPicker(List<FirewallNodeInfo> groups) {
             FolderPickerDialog picker = folderPicker;
             if (picker == null) {
                 return;
             }
             ListBox list = picker.GetItemList();
-            IOrderedEnumerable<VersionPair> ordered = System.Linq.Enumerable.OrderBy(groups, group => group.Tag);
-            list.ItemsSource = System.Linq.Enumerable.Select(ordered, group => new SessionInfo { ID = group.Major, Name = group.Tag });
+            IOrderedEnumerable<FirewallNodeInfo> ordered = System.Linq.Enumerable.OrderBy(groups, group => group.Name);
+            list.ItemsSource = System.Linq.Enumerable.Select(ordered, group => new SessionInfo { ID = group.Id, Name = group.Name });
             picker.GetItemList().DisplayMemberPath = ResourceStrings.blv(739809185);
             picker.GetItemList().SelectedValue = ResourceStrings.blv(739784764);
             picker.SetBusy(true);
@@ -719,11 +720,11 @@ namespace App.Views
         /// removed from the input list, so the lists left over shrink as they pass down. Nodes
         /// whose record now names another parent are removed, so the new parent can add them.
         /// </summary>
-        public override void __nb2cd3646d782ea416fcc94d0(List<CatalogItem> folders, bool removeMissingFolders, List<CatalogEntry2> devices, bool removeMissingDevices, List<CatalogLink> links, bool removeMissingLinks, List<LabelItem> policies, bool removeMissingPolicies, List<VersionPair> groups, bool removeMissingGroups, bool recurse = true) {
+        public override void CollectMatchesInChildren(List<DeviceEntry> folders, bool removeMissingFolders, List<DeviceRecord> devices, bool removeMissingDevices, List<GroupAssignment> links, bool removeMissingLinks, List<UserInfo> policies, bool removeMissingPolicies, List<FirewallNodeInfo> groups, bool removeMissingGroups, bool recurse = true) {
             // The folder's own record is applied and consumed first, so it cannot be taken as a
             // child.
             if (System.Linq.Enumerable.Count(folders, IsOwnRecord) > 0) {
-                CatalogItem ownRecord = System.Linq.Enumerable.First(folders, IsOwnRecordMatch);
+                DeviceEntry ownRecord = System.Linq.Enumerable.First(folders, IsOwnRecordMatch);
                 LoadFromRecord(ownRecord);
                 folders.Remove(ownRecord);
             }
@@ -731,15 +732,15 @@ namespace App.Views
             foreach (TreeNodeViewModel node in DeviceCategory.Children) {
                 if (node is DeviceViewModel) {
                     DeviceViewModel device = node as DeviceViewModel;
-                    int index = devices.FindIndex(candidate => candidate.fpj == device.DeviceInfo.ID);
+                    int index = devices.FindIndex(candidate => candidate.DeviceId == device.DeviceInfo.ID);
                     // Found, but with a different parent, means the device moved. It is dropped
                     // here and left in the list for its new folder to add.
                     if (index >= 0) {
-                        CatalogEntry2 deviceEntry = System.Linq.Enumerable.ElementAt(devices, index);
-                        if (deviceEntry.fpl != ID) {
+                        DeviceRecord deviceEntry = System.Linq.Enumerable.ElementAt(devices, index);
+                        if (deviceEntry.FolderId != ID) {
                             staleDevices.Add(device);
                         } else {
-                            device.ApplyUpdate(deviceEntry);
+                            device.TryApplyRename(deviceEntry);
                             devices.RemoveAt(index);
                         }
                     } else if (removeMissingDevices) {
@@ -753,15 +754,15 @@ namespace App.Views
             }
             List<TreeNodeViewModel> staleLogicalGroups = new List<TreeNodeViewModel>();
             foreach (TreeNodeViewModel node in AssociationCategory.Children) {
-                if (node is dje_z4KF6ATGASAN54N74BPTL4_ejd) {
-                    dje_z4KF6ATGASAN54N74BPTL4_ejd logicalGroup = node as dje_z4KF6ATGASAN54N74BPTL4_ejd;
-                    int index = links.FindIndex(candidate => candidate.bkm == logicalGroup.ID);
+                if (node is DeviceLeaf) {
+                    DeviceLeaf logicalGroup = node as DeviceLeaf;
+                    int index = links.FindIndex(candidate => candidate.dqz == logicalGroup.ID);
                     if (index >= 0) {
-                        CatalogLink link = System.Linq.Enumerable.ElementAt(links, index);
-                        if (link.bkn != ID) {
+                        GroupAssignment link = System.Linq.Enumerable.ElementAt(links, index);
+                        if (link.FolderId != ID) {
                             staleLogicalGroups.Add(logicalGroup);
                         } else {
-                            logicalGroup.InitializeFrom(link);
+                            logicalGroup.Apply(link);
                             links.RemoveAt(index);
                         }
                     } else if (removeMissingLinks) {
@@ -774,12 +775,12 @@ namespace App.Views
             }
             List<TreeNodeViewModel> stalePolicies = new List<TreeNodeViewModel>();
             foreach (TreeNodeViewModel node in PolicyCategory.Children) {
-                if (node is dje_zAUCL8UNF962RH538AZLCE_ejd) {
-                    dje_zAUCL8UNF962RH538AZLCE_ejd policy = node as dje_zAUCL8UNF962RH538AZLCE_ejd;
+                if (node is UserEditor) {
+                    UserEditor policy = node as UserEditor;
                     int index = policies.FindIndex(candidate => candidate.Id == policy.ID);
                     if (index >= 0) {
-                        LabelItem policyItem = System.Linq.Enumerable.ElementAt(policies, index);
-                        if (policyItem.Rank != ID) {
+                        UserInfo policyItem = System.Linq.Enumerable.ElementAt(policies, index);
+                        if (policyItem.FolderId != ID) {
                             stalePolicies.Add(policy);
                         } else {
                             policy.LoadFrom(policyItem);
@@ -795,15 +796,15 @@ namespace App.Views
             }
             List<TreeNodeViewModel> staleGroups = new List<TreeNodeViewModel>();
             foreach (TreeNodeViewModel node in PermissionCategory.Children) {
-                if (node is dje_zYLGCA9TQ67LYAS5SSAKE9AT83W7Q_ejd) {
-                    dje_zYLGCA9TQ67LYAS5SSAKE9AT83W7Q_ejd group = node as dje_zYLGCA9TQ67LYAS5SSAKE9AT83W7Q_ejd;
-                    int index = groups.FindIndex(candidate => candidate.Major == group.ID);
+                if (node is FirewallRulesFolder) {
+                    FirewallRulesFolder group = node as FirewallRulesFolder;
+                    int index = groups.FindIndex(candidate => candidate.Id == group.ID);
                     if (index >= 0) {
-                        VersionPair groupEntry = System.Linq.Enumerable.ElementAt(groups, index);
-                        if (groupEntry.Minor != ID) {
+                        FirewallNodeInfo groupEntry = System.Linq.Enumerable.ElementAt(groups, index);
+                        if (groupEntry.FolderId != ID) {
                             staleGroups.Add(group);
                         } else {
-                            group.LoadFromSource(groupEntry);
+                            group.Initialize(groupEntry);
                             groups.RemoveAt(index);
                         }
                     } else if (removeMissingFolders) {
@@ -818,10 +819,10 @@ namespace App.Views
             foreach (TreeNodeViewModel node in FolderCategory.Children) {
                 if (node is FirewallFolder) {
                     FirewallFolder folder = node as FirewallFolder;
-                    int index = folders.FindIndex(candidate => candidate.hrp == folder.ID);
+                    int index = folders.FindIndex(candidate => candidate.fwe == folder.ID);
                     if (index >= 0) {
-                        CatalogItem folderRecord = System.Linq.Enumerable.ElementAt(folders, index);
-                        if (folderRecord.hrr != ID) {
+                        DeviceEntry folderRecord = System.Linq.Enumerable.ElementAt(folders, index);
+                        if (folderRecord.fwg != ID) {
                             staleFolders.Add(folder);
                         } else {
                             folder.LoadFromRecord(folderRecord);
@@ -837,53 +838,53 @@ namespace App.Views
             }
             // Whatever is left in each list and names this folder as parent becomes a new child.
             // Consumed entries are then removed, so deeper folders do not create them twice.
-            List<CatalogEntry2> addedDevices = new List<CatalogEntry2>();
-            foreach (CatalogEntry2 deviceEntry in devices) {
-                if (deviceEntry.fpl == ID) {
+            List<DeviceRecord> addedDevices = new List<DeviceRecord>();
+            foreach (DeviceRecord deviceEntry in devices) {
+                if (deviceEntry.FolderId == ID) {
                     DeviceViewModel device = new DeviceViewModel(deviceEntry, DeviceCategory);
                     DeviceCategory.Children.Add(device);
                     addedDevices.Add(deviceEntry);
                 }
             }
-            foreach (CatalogEntry2 added in addedDevices) {
+            foreach (DeviceRecord added in addedDevices) {
                 devices.Remove(added);
             }
-            List<CatalogLink> addedLinks = new List<CatalogLink>();
-            foreach (CatalogLink link in links) {
-                if (link.bkn == ID) {
-                    dje_z4KF6ATGASAN54N74BPTL4_ejd logicalGroup = new dje_z4KF6ATGASAN54N74BPTL4_ejd(link, AssociationCategory);
+            List<GroupAssignment> addedLinks = new List<GroupAssignment>();
+            foreach (GroupAssignment link in links) {
+                if (link.FolderId == ID) {
+                    DeviceLeaf logicalGroup = new DeviceLeaf(link, AssociationCategory);
                     AssociationCategory.Children.Add(logicalGroup);
                     addedLinks.Add(link);
                 }
             }
-            foreach (CatalogLink added in addedLinks) {
+            foreach (GroupAssignment added in addedLinks) {
                 links.Remove(added);
             }
-            List<LabelItem> addedPolicies = new List<LabelItem>();
-            foreach (LabelItem policyItem in policies) {
-                if (policyItem.Rank == ID) {
-                    dje_zAUCL8UNF962RH538AZLCE_ejd policy = new dje_zAUCL8UNF962RH538AZLCE_ejd(policyItem, PolicyCategory);
+            List<UserInfo> addedPolicies = new List<UserInfo>();
+            foreach (UserInfo policyItem in policies) {
+                if (policyItem.FolderId == ID) {
+                    UserEditor policy = new UserEditor(policyItem, PolicyCategory);
                     PolicyCategory.Children.Add(policy);
                     addedPolicies.Add(policyItem);
                 }
             }
-            foreach (LabelItem added in addedPolicies) {
+            foreach (UserInfo added in addedPolicies) {
                 policies.Remove(added);
             }
-            List<VersionPair> addedGroups = new List<VersionPair>();
-            foreach (VersionPair groupEntry in groups) {
-                if (groupEntry.Minor == ID) {
-                    dje_zYLGCA9TQ67LYAS5SSAKE9AT83W7Q_ejd group = new dje_zYLGCA9TQ67LYAS5SSAKE9AT83W7Q_ejd(groupEntry, PermissionCategory);
+            List<FirewallNodeInfo> addedGroups = new List<FirewallNodeInfo>();
+            foreach (FirewallNodeInfo groupEntry in groups) {
+                if (groupEntry.FolderId == ID) {
+                    FirewallRulesFolder group = new FirewallRulesFolder(groupEntry, PermissionCategory);
                     PermissionCategory.Children.Add(group);
                     addedGroups.Add(groupEntry);
                 }
             }
-            foreach (VersionPair added in addedGroups) {
+            foreach (FirewallNodeInfo added in addedGroups) {
                 groups.Remove(added);
             }
-            List<CatalogItem> addedFolders = new List<CatalogItem>();
-            foreach (CatalogItem folderRecord in folders) {
-                if (folderRecord.hrr == ID) {
+            List<DeviceEntry> addedFolders = new List<DeviceEntry>();
+            foreach (DeviceEntry folderRecord in folders) {
+                if (folderRecord.fwg == ID) {
                     // A new subfolder loads only its own record here. Its contents come from the
                     // recursion below, because the subfolder is in FolderCategory by then.
                     FirewallFolder folder = new FirewallFolder(folderRecord, FolderCategory);
@@ -891,7 +892,7 @@ namespace App.Views
                     addedFolders.Add(folderRecord);
                 }
             }
-            foreach (CatalogItem added in addedFolders) {
+            foreach (DeviceEntry added in addedFolders) {
                 folders.Remove(added);
             }
             // Grouping runs before recursing, so it reflects this folder's final direct children.
@@ -904,7 +905,7 @@ namespace App.Views
         /// An item of an unmapped kind is ignored, but grouping is still re-evaluated.
         /// </summary>
         public void AddChildNode(TreeItem item) {
-            FolderItem category = null;
+            DeviceNode category = null;
             CollectionContainer container = null;
             if (TryGetCategory(item.ItemType, out category, out container)) {
                 if (item.Parent != category) {
@@ -915,7 +916,7 @@ namespace App.Views
             UpdateCategoryGrouping();
         }
         public void RemoveChildNode(TreeItem item) {
-            FolderItem category = null;
+            DeviceNode category = null;
             CollectionContainer container = null;
             if (TryGetCategory(item.ItemType, out category, out container)) {
                 // Deselects before detaching, so selection state does not point at a node outside
@@ -946,12 +947,12 @@ namespace App.Views
         /// current list. For example, with 2 grouped entries, Count - 1 = 1, so a type value of 3
         /// inserts at 1. An empty list gives 0.
         /// </summary>
-        private int GetGroupedInsertIndex(FolderItem category) {
+        private int GetGroupedInsertIndex(DeviceNode category) {
             int index = groupedCategories.Count - 1;
             index = index < 0 ? 0 : index;
             return System.Math.Min((int)category.ContainedType, index);
         }
-        private int GetCompositeInsertIndex(FolderItem category) {
+        private int GetCompositeInsertIndex(DeviceNode category) {
             int index = compositeCollection.Count - 1;
             index = index < 0 ? 0 : index;
             return System.Math.Min((int)category.ContainedType, index);
@@ -969,7 +970,7 @@ namespace App.Views
         /// example, 3 machines and 1 policy: machines are grouped, and the policy is inline.
         /// Folders are always inline.
         /// </summary>
-        private bool UpdateCategoryPlacement(FolderItem category, CollectionContainer container) {
+        private bool UpdateCategoryPlacement(DeviceNode category, CollectionContainer container) {
             if (category == FolderCategory) {
                 return false;
             }
@@ -1001,27 +1002,27 @@ namespace App.Views
             }
             return changed;
         }
-        private bool TryGetCategory(TreeItem.ItemKind kind, out FolderItem category, out CollectionContainer container) {
+        private bool TryGetCategory(TreeItem.ItemKind kind, out DeviceNode category, out CollectionContainer container) {
             category = null;
             container = null;
             switch (kind) {
-            case TreeItem.ItemKind.Machine:
+            case TreeItem.ItemKind.Device:
                 category = DeviceCategory;
                 container = deviceContainer;
                 return true;
-            case TreeItem.ItemKind.Folder:
+            case TreeItem.ItemKind.Root:
                 category = FolderCategory;
                 container = folderContainer;
                 return true;
-            case TreeItem.ItemKind.LogicalGroup:
+            case TreeItem.ItemKind.Group:
                 category = AssociationCategory;
                 container = associationContainer;
                 return true;
-            case TreeItem.ItemKind.FirewallPolicy:
+            case TreeItem.ItemKind.User:
                 category = PolicyCategory;
                 container = policyContainer;
                 return true;
-            case TreeItem.ItemKind.IpPublicGroup:
+            case TreeItem.ItemKind.Script:
                 category = PermissionCategory;
                 container = permissionContainer;
                 return true;
@@ -1076,28 +1077,28 @@ namespace App.Views
             EditFirewallPolicyAssociation(null);
         }
         private void EditFirewallPolicyAssociationExecute(object parameter) {
-            if (parameter is RuleRequest) {
-                RuleRequest association = parameter as RuleRequest;
+            if (parameter is FirewallRule) {
+                FirewallRule association = parameter as FirewallRule;
                 EditFirewallPolicyAssociation(association);
             }
         }
         /// <summary>
-        /// Duplicate direct grants are refused on the client with a message. A hyi or hyk value of
+        /// Duplicate direct grants are refused on the client with a message. A UserID or GroupID value of
         /// 0 means that side is unset, and it is not checked.
         /// </summary>
         private void AddPermissionExecute(object parameter) {
             // The as cast gives null for another parameter type, and entry is then used without a
             // check.
-            ListEntry entry = parameter as ListEntry;
-            if (entry.hyi() != 0 && HasOwnUserPermission(entry.hyi())) {
+            ViewItem entry = parameter as ViewItem;
+            if (entry.UserID != 0 && HasOwnUserPermission(entry.UserID)) {
                 ShellApplication.Messages.nch(ResourceStrings.blv(739783776), MessageBoxImage.Asterisk);
                 return;
             }
-            if (entry.hyk() != 0 && HasOwnGroupPermission(entry.hyk())) {
+            if (entry.GroupID != 0 && HasOwnGroupPermission(entry.GroupID)) {
                 ShellApplication.Messages.nch(ResourceStrings.blv(739783738), MessageBoxImage.Asterisk);
                 return;
             }
-            ShellApplication.Manager.nuu(ID, 0, entry.hyi(), entry.hyk(), 0, 0);
+            ShellApplication.Manager.SendDisplayRectangle(ID, 0, entry.UserID, entry.GroupID, 0, 0);
         }
         private void CollapseAllExecute(object parameter) {
             CollapseAll();
@@ -1105,11 +1106,11 @@ namespace App.Views
         private void ExpandAllExecute(object parameter) {
             ExpandDescendants();
         }
-        private bool IsOwnRecord(CatalogItem record) {
-            return record.hrp == ID;
+        private bool IsOwnRecord(DeviceEntry record) {
+            return record.fwe == ID;
         }
-        private bool IsOwnRecordMatch(CatalogItem record) {
-            return record.hrp == ID;
+        private bool IsOwnRecordMatch(DeviceEntry record) {
+            return record.fwe == ID;
         }
     }
 }

@@ -13,12 +13,19 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Interactivity;
 using System.Windows.Media;
+using DeviceViewModel = App.Firewall.DeviceViewModel;
+using DirectoryGroup = App.Firewall.DeviceLeaf;
+using DirectoryObjectType = App.Views.AuditTargetType;
+using DirectoryUser = App.Views.AccountTreeItem;
+using FirewallPolicyItem = App.Firewall.FirewallRulesFolder;
+using ITreeNode = TreeNodeViewModel;
+using PushpinData = App.Pushpin;
 
 namespace App.Views
 {
     internal sealed partial class MainView : PageBase, INotifyPropertyChanged, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
     {
-        private DirectoryItem.FilterCriteria filterCriteria;
+        private DirectoryItem.DeviceFilterFlags filterCriteria;
         private bool zoomOnNextUpdate = true;
         private bool isDevicePermissionExpanderExpanded;
         private bool isDeviceRemoteDesktopExpanderExpanded;
@@ -74,7 +81,7 @@ namespace App.Views
         {
             if (e.Key == Key.Return)
             {
-                if (string.IsNullOrWhiteSpace(SearchField.Text) && filterCriteria == DirectoryItem.FilterCriteria.None)
+                if (string.IsNullOrWhiteSpace(SearchField.Text) && filterCriteria == DirectoryItem.DeviceFilterFlags.None)
                 {
                     ResetSearch();
                     return;
@@ -84,9 +91,9 @@ namespace App.Views
             }
         }
 
-        private void ApplyFilter(string text, DirectoryItem.FilterCriteria criteria)
+        private void ApplyFilter(string text, DirectoryItem.DeviceFilterFlags criteria)
         {
-            if (string.IsNullOrWhiteSpace(text) && criteria == DirectoryItem.FilterCriteria.None)
+            if (string.IsNullOrWhiteSpace(text) && criteria == DirectoryItem.DeviceFilterFlags.None)
             {
                 ResetSearch();
                 return;
@@ -118,7 +125,7 @@ namespace App.Views
                 if (DirectoryTree.SelectedItem is DirectoryItem item)
                     item.IsSelected = false;
                 ShellApplication.Manager.DirectoryViewModel[0].Clear();
-                filterCriteria = DirectoryItem.FilterCriteria.None;
+                filterCriteria = DirectoryItem.DeviceFilterFlags.None;
                 if (FilterTwoToggle.IsChecked.HasValue)
                 {
                     if (FilterTwoToggle.IsChecked.Value)
@@ -341,7 +348,7 @@ namespace App.Views
                 fElements = StringTable.GetString(739809775);
             }
 
-            AppHost.GetInstance().SetValue(StringTable.GetString(739827106), fElements);
+            AppSettings.GetInstance().SetValue(StringTable.GetString(739827106), fElements);
 
             var dElements = StringTable.GetString(739809767);
             if (IsDeviceRemoteDesktopExpanderExpanded)
@@ -361,14 +368,14 @@ namespace App.Views
                 dElements = StringTable.GetString(739827015);
             }
 
-            AppHost.GetInstance().SetValue(StringTable.GetString(739827023), dElements);
+            AppSettings.GetInstance().SetValue(StringTable.GetString(739827023), dElements);
         }
 
         public void LoadExpanderState()
         {
             try
             {
-                var fElements = AppHost.GetInstance().GetValue(StringTable.GetString(739827106), StringTable.GetString(739809767));
+                var fElements = AppSettings.GetInstance().GetValue(StringTable.GetString(739827106), StringTable.GetString(739809767));
                 if (fElements == StringTable.GetString(739809767))
                 {
                     IsFolderPermissionExpanderExpanded = true;
@@ -382,7 +389,7 @@ namespace App.Views
 
             try
             {
-                var dElements = AppHost.GetInstance().GetValue(StringTable.GetString(739827023), StringTable.GetString(739809775));
+                var dElements = AppSettings.GetInstance().GetValue(StringTable.GetString(739827023), StringTable.GetString(739809775));
                 if (dElements == StringTable.GetString(739809767))
                 {
                     IsDeviceRemoteDesktopExpanderExpanded = true;
@@ -454,11 +461,11 @@ namespace App.Views
         {
             if (FilterOneToggle.IsChecked.HasValue && FilterOneToggle.IsChecked.Value)
             {
-                filterCriteria |= DirectoryItem.FilterCriteria.FilterOne;
+                filterCriteria |= DirectoryItem.DeviceFilterFlags.Online;
             }
             else
             {
-                filterCriteria ^= DirectoryItem.FilterCriteria.FilterOne;
+                filterCriteria ^= DirectoryItem.DeviceFilterFlags.Online;
             }
 
             ApplyFilter(SearchField.Text, filterCriteria);
@@ -468,11 +475,11 @@ namespace App.Views
         {
             if (FilterTwoToggle.IsChecked.HasValue && FilterTwoToggle.IsChecked.Value)
             {
-                filterCriteria |= DirectoryItem.FilterCriteria.FilterTwo;
+                filterCriteria |= DirectoryItem.DeviceFilterFlags.Unattended;
             }
             else
             {
-                filterCriteria ^= DirectoryItem.FilterCriteria.FilterTwo;
+                filterCriteria ^= DirectoryItem.DeviceFilterFlags.Unattended;
             }
 
             ApplyFilter(SearchField.Text, filterCriteria);
@@ -521,7 +528,7 @@ namespace App.Views
         {
             if (DirectoryTree.SelectedItem is DirectoryItem item)
             {
-                item.Refresh();
+                item.OnRefresh();
             }
             else
             {
@@ -552,6 +559,55 @@ namespace App.Views
                 }
             }
 
+        }
+
+        private void OnAddPermissionClick(object sender, RoutedEventArgs e)
+        {
+            DeviceViewModel device = null;
+            FirewallFolder folder;
+            if (DirectoryTree.SelectedItem is FirewallFolder selectedFolder)
+            {
+                folder = selectedFolder;
+            }
+            else if (DirectoryTree.SelectedItem is DeviceViewModel selectedDevice)
+            {
+                device = selectedDevice;
+                folder = device.ParentFolder;
+            }
+            else
+            {
+                return;
+            }
+
+            folder = ShellApplication.Manager.DirectoryViewModel[0].FindDescendant<FirewallFolder>(folder.ID);
+            if (folder == null)
+            {
+                return;
+            }
+
+            CollectUsersAndGroups(folder, out List<DirectoryUser> users, out List<DirectoryGroup> groups);
+            var groupEntries = groups.Select(group => new App.Firewall.ViewItem { Name = group.Name, GroupID = group.ID, UserID = 0 })
+                .OrderBy(entry => entry.Name);
+            var userEntries = users.Select(user => new App.Firewall.ViewItem { Name = user.Name, GroupID = 0, UserID = user.ID })
+                .Where(entry => entry.Name != ShellApplication.Manager.UserName)
+                .OrderBy(entry => entry.Name);
+
+            var picker = new FolderPickerDialog();
+            picker.Title = "Select Computer";
+            picker.GetItemList().ItemsSource = groupEntries.Union(userEntries).ToList();
+            picker.GetItemList().DisplayMemberPath = StringTable.GetString(739809185);
+            picker.ShowDialog();
+
+            if (picker.FinalResult == true)
+            {
+                if (device != null)
+                {
+                    device.AddPermissionCommand.Execute(picker.GetItemList().SelectedItem);
+                    return;
+                }
+
+                folder.AddPermissionCommand.Execute(picker.GetItemList().SelectedItem);
+            }
         }
 
         private void OnMapMouseDown(object sender, MouseButtonEventArgs e)
@@ -754,7 +810,7 @@ namespace App.Views
                     if ((sender as ToggleButton).Visibility == Visibility.Collapsed)
                     {
                         FilterTwoToggle.IsChecked = false;
-                        filterCriteria ^= DirectoryItem.FilterCriteria.FilterTwo;
+                        filterCriteria ^= DirectoryItem.DeviceFilterFlags.Unattended;
                         ApplyFilter(SearchField.Text, filterCriteria);
                     }
                 }

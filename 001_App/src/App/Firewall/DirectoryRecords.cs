@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+
+// The directory records the server sends the hub (App.Firewall.ServerManager) and the tree items read:
+// folders, devices, firewall policies, the change notice that carries them, a new folder's notice and
+// a device's connection state. Written like the SDK's records, each field in the order the code reads
+// it; the other passes name the same records CatalogItem (folder), CatalogEntry2 (device) and
+// VersionPair (policy), and their folder record's fields hrp..hru are fwe..fwj here.
+
+/// <summary>A folder of the domain: fwe its ID, fwf its name, fwg its parent folder's ID (0 at the root),
+/// fwh the permission mask the signed-in account holds on it, fwi whether it stops inheriting firewall
+/// policies, fwj its default firewall action; the hub stamps the domain's entry with the domain name.</summary>
+[BinaryContract]
+internal struct DeviceEntry
+{
+    [FieldId(0)]
+    public int fwe;
+    [FieldId(1)]
+    public string fwf;
+    [FieldId(2)]
+    public int fwg;
+    [FieldId(3)]
+    public int fwh;
+    [FieldId(4)]
+    public bool fwi;
+    [FieldId(5)]
+    public PolicyAction fwj;
+    [FieldId(6)]
+    public string Domain;
+}
+
+/// <summary>A device of the domain, with the folder that holds it and the last location reported for it
+/// (latitude and longitude in units of 1e-7 degrees, the place's text and the provider it was seen
+/// through).</summary>
+[BinaryContract]
+internal struct DeviceRecord
+{
+    [FieldId(0)]
+    public int DeviceId;
+    [FieldId(1)]
+    public int FolderId;
+    [FieldId(2)]
+    public string Name;
+    [FieldId(3)]
+    public byte[] Guid;
+    [FieldId(4)]
+    public int Latitude;
+    [FieldId(5)]
+    public int Longitude;
+    [FieldId(6)]
+    public string Accuracy;
+    [FieldId(7)]
+    public string ISP;
+}
+
+/// <summary>A firewall policy (the tree's FirewallRulesFolder) and the folder that holds it.</summary>
+[BinaryContract]
+internal struct FirewallNodeInfo
+{
+    [FieldId(0)]
+    public int Id;
+    [FieldId(1)]
+    public int FolderId;
+    [FieldId(2)]
+    public string Name;
+}
+
+/// <summary>
+/// The contents of one folder as the server sends them: the folder records (its own among them), and
+/// the devices, groups, users and firewall policies under it. ChangeMask says which lists are complete,
+/// so that what they miss is removed from the tree: 1 devices, 2 users, 4 groups, 8 firewall policies.
+/// </summary>
+[BinaryContract]
+internal struct DeviceChangeArgs
+{
+    [FieldId(0)]
+    public int FolderId;
+    [FieldId(1)]
+    public int ChangeMask;
+    [FieldId(2)]
+    public List<DeviceEntry> Entries;
+    [FieldId(3)]
+    public List<DeviceRecord> Devices;
+    [FieldId(4)]
+    public List<GroupAssignment> Groups;
+    [FieldId(5)]
+    public List<UserInfo> Users;
+    [FieldId(6)]
+    public List<FirewallNodeInfo> FirewallNodes;
+
+    /// <summary>The name the hub's folder matcher reads FolderId by.</summary>
+    public int ikn => FolderId;
+}
+
+/// <summary>A folder the server created: hao its ID, hap its parent folder's ID, haq its name.</summary>
+[BinaryContract]
+internal struct ConnectionUpdateArgs
+{
+    [FieldId(0)]
+    public int hao;
+    [FieldId(1)]
+    public int hap;
+    [FieldId(2)]
+    public string haq;
+}
+
+/// <summary>A device whose connection changed, and its new state.</summary>
+[BinaryContract]
+internal struct DeviceStatus
+{
+    [FieldId(0)]
+    public int DeviceId;
+    [FieldId(1)]
+    public DeviceState State;
+}
+
+/// <summary>The connection states a DeviceStatus reports.</summary>
+internal enum DeviceState
+{
+    Connected,
+    Disconnected,
+    Failed
+}

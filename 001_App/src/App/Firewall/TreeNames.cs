@@ -1,0 +1,18 @@
+// The directory tree that the server hub (App.Firewall.ServerManager) keeps and MainView shows, under the
+// names the passes give its classes. The node base is TreeNodeViewModel (the hub's DirectoryView) and the
+// item base TreeItem (the hub's DirectoryItem, the Firewall items' ClipboardItem); the folder node is
+// App.Views.FirewallFolder, which the hub and the Firewall items call FolderItem, and the user node
+// App.Views.AccountTreeItem, which they call UserEditor. A device's location is
+// LabeledPoint (GeoLocation), an allow/deny choice App.Views.AccessDecision (PolicyAction), the kind of a
+// directory object App.Views.AuditTargetType (ObjectKind). The device session is DeviceModel, which the
+// hub also calls ChatDevice and DeviceInfo.
+global using DirectoryView = TreeNodeViewModel;
+global using DirectoryItem = TreeItem;
+global using ClipboardItem = TreeItem;
+global using FolderItem = App.Views.FirewallFolder;
+global using UserEditor = App.Views.AccountTreeItem;
+global using GeoLocation = LabeledPoint;
+global using PolicyAction = App.Views.AccessDecision;
+global using ObjectKind = App.Views.AuditTargetType;
+global using ChatDevice = DeviceModel;
+global using DeviceInfo = DeviceModel;

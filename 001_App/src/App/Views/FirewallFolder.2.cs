@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Data;
+using App.Firewall;
+
+namespace App.Views
+{
+    /// <summary>
+    /// The folder node's members that the server hub calls and no part holds, and the names the hub
+    /// (which calls this class FolderItem) gives the others.
+    /// </summary>
+    internal sealed partial class FirewallFolder
+    {
+        /// <summary>The category that holds the subfolders, where the hub adds a new one.</summary>
+        public DeviceNode myf => FolderCategory;
+
+        public void nad(TreeItem item) => AddChildNode(item);
+
+        public void nae(TreeItem item) => RemoveChildNode(item);
+
+        public void RemoveChild(TreeItem item) => RemoveChildNode(item);
+
+        public void ApplyChanges(List<DeviceEntry> folders, bool removeMissingFolders, List<DeviceRecord> devices, bool removeMissingDevices, List<GroupAssignment> groups, bool removeMissingGroups, List<UserInfo> users, bool removeMissingUsers, List<FirewallNodeInfo> policies, bool removeMissingPolicies, bool recurse) =>
+            CollectMatchesInChildren(folders, removeMissingFolders, devices, removeMissingDevices, groups, removeMissingGroups, users, removeMissingUsers, policies, removeMissingPolicies, recurse);
+
+        /// <summary>Asks the server for the folder's contents and permissions, as a refresh does.</summary>
+        public void LoadChildren() => OnRefresh();
+
+        /// <summary>True when any category of the folder holds a node.</summary>
+        public bool HasChildNodes()
+        {
+            return Children.Any(category => category.Children.Count > 0);
+        }
+
+        /// <summary>
+        /// A node whose place changed is put back in order: the category of its kind sorts its view
+        /// again.
+        /// </summary>
+        public void ReorderChild(TreeItem item)
+        {
+            if (TryGetCategory(item.ItemType, out DeviceNode category, out CollectionContainer container))
+            {
+                category.ChildrenView.Refresh();
+            }
+        }
+
+        /// <summary>
+        /// The property the nodes of a category are finally sorted by (the last of its sort
+        /// descriptions: a category sorts by kind, then by name).
+        /// </summary>
+        public string GetSortProperty()
+        {
+            return LastSort().PropertyName;
+        }
+
+        public ListSortDirection GetSortDirection()
+        {
+            return LastSort().Direction;
+        }
+
+        /// <summary>
+        /// Sorts the nodes of every category of this folder and of the folders below it by the
+        /// property in the direction given: the sort description on that property takes the
+        /// direction, and each view sorts again.
+        /// </summary>
+        public void SortChildren(string property, ListSortDirection direction)
+        {
+            foreach (TreeNodeViewModel category in Children)
+            {
+                SortDescriptionCollection sorts = category.ChildrenView.SortDescriptions;
+                for (int i = 0; i < sorts.Count; i++)
+                {
+                    if (sorts[i].PropertyName == property)
+                    {
+                        sorts[i] = new SortDescription(property, direction);
+                    }
+                }
+                category.ChildrenView.Refresh();
+            }
+            foreach (TreeNodeViewModel node in FolderCategory.Children)
+            {
+                if (node is FirewallFolder folder)
+                {
+                    folder.SortChildren(property, direction);
+                }
+            }
+        }
+
+        private SortDescription LastSort()
+        {
+            SortDescriptionCollection sorts = FolderCategory.ChildrenView.SortDescriptions;
+            return sorts.Count > 0 ? sorts[sorts.Count - 1] : default(SortDescription);
+        }
+    }
+}
