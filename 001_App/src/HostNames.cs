@@ -13,3 +13,6 @@ global using DomainManager = App.Firewall.ServerManager;
 // older files give them.
 global using ControlCenterView = App.Views.MainWindow;
 global using MainApplication = App.Views.ShellApplication;
+// The base of the hub's tree items (DeviceLeaf, DeviceViewModel, UserEditor, FirewallRulesFolder): the hub
+// holds its tree as DirectoryItems and its dispatcher and ClipboardItemViewModel take them as ClipboardItem.
+global using ClipboardItem = DirectoryItem;

@@ -19,8 +19,8 @@ namespace App.Firewall
                                 break;
                             RuleSetResponse response = MessageDecoder.duc<RuleSetResponse>(message.bwr);
                             CachedItemID = null;
-                            if (response.hel == 1)
-                                CachedItemID = response.hem;
+                            if (response.Result == 1)
+                                CachedItemID = response.RuleSetId;
                             waitingForResult.Set();
                         }
                         break;

@@ -1182,9 +1182,9 @@ namespace App.Firewall
           handler.Device = this.FindDevice(handler.Message.DeviceId);
           if (handler.Device == null)
             return;
-          // Opened.Time equal to MessageParser.EmptyTime means no open time, and it becomes null.
+          // Opened.Moment equal to MessageParser.EmptyTime means no open time, and it becomes null.
           // Otherwise the time and offset are combined into a DateTimeOffset.
-          handler.Device.DeviceInfo.RequestAssistanceDateOpen = ((handler.Message.Opened.Time == MessageParser.EmptyTime ? new Nullable<DateTimeOffset>() : new Nullable<DateTimeOffset>(new DateTimeOffset(handler.Message.Opened.Time, handler.Message.Opened.Offset))));
+          handler.Device.DeviceInfo.RequestAssistanceDateOpen = ((handler.Message.Opened.Moment == MessageParser.EmptyTime ? new Nullable<DateTimeOffset>() : new Nullable<DateTimeOffset>(new DateTimeOffset(handler.Message.Opened.Moment, handler.Message.Opened.Offset))));
           handler.Device.DeviceInfo.RequestAssistanceName = handler.Message.Name;
           handler.Device.DeviceInfo.RequestAssistanceContactInformation = handler.Message.Contact;
           handler.Device.DeviceInfo.RequestAssistanceDescription = handler.Message.Description;
@@ -1254,13 +1254,13 @@ namespace App.Firewall
         {
           DomainOptions options = MessageDecoder.Decode<DomainOptions>(envelope.Body);
           // Domain options are copied on the calling thread, with no change event raised here.
-          CurrentDomainProperties.ConnectionCommentEnabled = options.CommentEnabled;
-          CurrentDomainProperties.ConnectionLogEnabled = options.LogEnabled;
-          CurrentDomainProperties.StrongPasswordPolicyEnabled = options.StrongPassword;
-          CurrentDomainProperties.MustChangePasswordNextLogin = options.MustChangePassword;
-          CurrentDomainProperties.AssistanceRequestNotificationEmail = options.AssistanceEmail;
-          CurrentDomainProperties.RequireInfoForAssistanceRequest = options.RequireAssistanceInfo;
-          CurrentDomainProperties.AccountingNotificationEmail = options.AccountingEmail;
+          CurrentDomainProperties.ConnectionCommentEnabled = options.ConnectionCommentEnabled;
+          CurrentDomainProperties.ConnectionLogEnabled = options.ConnectionLogEnabled;
+          CurrentDomainProperties.StrongPasswordPolicyEnabled = options.StrongPasswordPolicyEnabled;
+          CurrentDomainProperties.MustChangePasswordNextLogin = options.MustChangePasswordNextLogin;
+          CurrentDomainProperties.AssistanceRequestNotificationEmail = options.AssistanceRequestNotificationEmail;
+          CurrentDomainProperties.RequireInfoForAssistanceRequest = options.RequireInfoForAssistanceRequest;
+          CurrentDomainProperties.AccountingNotificationEmail = options.AccountingNotificationEmail;
           break;
         }
         case MessageKind.RegisterDomain:
