@@ -446,6 +446,17 @@ internal sealed partial class AccountViewModel : INotifyPropertyChanged
         this.TwoFactorViewModel?.SubmitOtp();
     }
 
+    /// <summary>
+    /// The hub calls it with the server's answers to the account's requests (Request_User_Info and
+    /// AccountRequest), whose body is the account as the server now holds it. They arrive on the
+    /// connection's thread, so the fields the pages bind are set on the UI thread.
+    /// </summary>
+    private void HandleAccountRequestResult(object sender, MessageReceivedArgs args)
+    {
+        UserProfile profile = Serializer.Deserialize<UserProfile>(args.Envelope.Body);
+        AppDispatcher.GetDispatcher().BeginInvoke(new Action(() => this.OnAccountRequestResult(profile)));
+    }
+
     private void OnAccountRequestResult(UserProfile requestResult)
     {
         this.UserName = this._CT_ClientDataManager.UserName;

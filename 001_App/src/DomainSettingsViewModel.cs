@@ -718,6 +718,36 @@ internal sealed partial class DomainSettingsViewModel : INotifyPropertyChanged
         }
     }
 
+    /// <summary>
+    /// The server's messages that the hub passes on after handling them. The answer to a domain
+    /// creation ends the wait for it. Domain info and options have been copied into
+    /// CurrentDomainProperties by the hub, so they become the snapshot edits are compared with, and
+    /// a notification switch is on when its address is set.
+    /// </summary>
+    private void OnServerMessage(object sender, MessageReceivedArgs args)
+    {
+        switch (args.Envelope.Header.Kind)
+        {
+            case MessageKind.CreateDomain:
+                serverRestartCancellationTokenSource?.Cancel();
+                break;
+            case MessageKind.DomainOptions:
+                IsAssistanceRequestNotificationEmailEnabled =
+                    !string.IsNullOrEmpty(Manager.CurrentDomainProperties.AssistanceRequestNotificationEmail);
+                IsAccountingNotificationEmailEnabled =
+                    !string.IsNullOrEmpty(Manager.CurrentDomainProperties.AccountingNotificationEmail);
+                CopyCurrentDomainProperties();
+                RaisePropertyChanged(nameof(CanSaveDomain));
+                RaisePropertyChanged(nameof(CanSaveDomainOptions));
+                break;
+            case MessageKind.DomainInfo:
+                CopyCurrentDomainProperties();
+                RaisePropertyChanged(nameof(CanSaveDomain));
+                RaisePropertyChanged(nameof(CanSaveDomainOptions));
+                break;
+        }
+    }
+
     private void OnCurrentDomainPropertiesPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         switch (e.PropertyName)

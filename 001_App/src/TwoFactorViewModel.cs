@@ -246,6 +246,23 @@ internal sealed partial class TwoFactorViewModel : INotifyPropertyChanged, IDisp
 		this.OTPKeyVisible = false;
 	}
 	
+	/// <summary>
+	/// The server's answer to the activation request (ActivateCommand; the hub passes every message
+	/// on, and the answer comes under the request's kind): the text of the QR code the authenticator
+	/// app reads and the key to type in by hand. The activation then waits for the first code
+	/// (SubmitOtp).
+	/// </summary>
+	private void TwoFactorAuthenticationInitializeResponseReceived(object sender, MessageReceivedArgs args)
+	{
+		if (args.Envelope.Header.Kind != RequestKind.ActivateTwoFactorAuthenticationRequest)
+			return;
+
+		TwoFactorInitializeResponse response = Serializer.Deserialize<TwoFactorInitializeResponse>(args.Envelope.Body);
+		this.Status = TwoFactorStatus.ToBeActivated;
+		this.SetQRCode(response.QRCodeText);
+		this.OTPKey = response.OTPKey;
+	}
+
 	private void SetQRCode(string text)
 	{
 		QRCodeGenerator qrGenerator = new QRCodeGenerator();

@@ -6,6 +6,34 @@ using System;
 /// <summary>Kind of a server message; carried in <see cref="PayloadHeader.aesKeyID"/>.</summary>
 internal enum MessageType
 {
+    // the kinds the pages, the account and device views send under the name RequestKind (PageNames.cs)
+    EditUserRequestV2,
+    ActivateTwoFactorAuthenticationRequest,
+    DeactivateTwoFactorAuthenticationRequest,
+    VerifyOTPRequest,
+    ChangePassword,
+    DomainLicense,
+    DomainOperationLogsRequest,
+    AccountRecoveryRequest,
+    Modify_Domain_Account,
+    CloseRequestedAssistance,
+    ScheduleUpdate,
+    AbortScheduledUpdate,
+    CreateRoutingRuleRequest,
+    EditDeviceNotesRequest,
+    EditMachineGeolocation,
+    GenerateRuntimeIndentityRequest,
+    ChatMessage,
+    SerialPortConfig,
+    USBPortListRequest,
+    USBPortListReply,
+    USBShareRequest,
+    USBShareReply,
+    USBUnshareRequest,
+    USBUnshareReply,
+    GetPHMIWebPagesListRequest,
+    GetPHMILogListRequest,
+    ExportPHMILogsRequest,
 }
 
 /// <summary>

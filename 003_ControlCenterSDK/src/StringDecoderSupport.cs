@@ -33,7 +33,7 @@ internal interface ISequenceSource<T>
     IValueProvider<T> GetEnumerator();
 }
 
-internal static class Clock
+internal static partial class Clock
 {
     public static long bzu()
     {

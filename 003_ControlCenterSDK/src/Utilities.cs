@@ -133,6 +133,12 @@ internal static class Utilities
 		return false;
 	}
 
+	/// <summary>The pages' name for IsValidEmail (DomainSettingsViewModel's admin e-mail).</summary>
+	public static bool IsEmailValid(string text) => IsValidEmail(text);
+
+	/// <summary>The pages' name for AreValidEmails: a notification field holds addresses separated by ';'.</summary>
+	public static bool IsValidNotificationEmail(string notificationMail) => AreValidEmails(notificationMail);
+
 	public static bool AreValidEmails(string notificationMail)
 	{
 		// Null input throws here. Empty entries, such as those from a trailing ';', pass through

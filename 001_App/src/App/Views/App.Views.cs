@@ -158,6 +158,10 @@ namespace App.Views {
         VendorSpecific = 0xFF,
     }
     internal enum ActivationState {
+        /// <summary>
+        /// The two-factor state before the server has told it (TwoFactorViewModel.StatusInitialized).
+        /// </summary>
+        NotInitialized = -1,
         Deactivated = 0,
         ToBeActivated = 1,
         Activated = 2,

@@ -6,11 +6,9 @@ using System.Windows.Navigation;
 
 namespace App.Views
 {
-    internal sealed class NewsPanel : UserControl, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    internal sealed partial class NewsPanel : UserControl
     {
         private NewsViewModel viewModel;
-        internal ListView NewsList;
-        private bool _contentLoaded;
 
         public NewsPanel()
         {
@@ -51,46 +49,6 @@ namespace App.Views
             {
                 /* render the news created. */
                 viewModel.RefreshNewsIndicators();
-            }
-        }
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/ControlCenter;component/controls/productnews/productnewscontrol.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            if (connectionId == 1)
-            {
-                this.NewsList = ((System.Windows.Controls.ListView)(target));
-                return;
-            }
-            this._contentLoaded = true;
-        }
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 2:
-                    ((System.Windows.Documents.Hyperlink)(target)).RequestNavigate +=
-                            new System.Windows.Navigation.RequestNavigateEventHandler(this.OnNavigate);
-                    break;
             }
         }
     }

@@ -726,7 +726,7 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
                     TargetId = entity.End,
                     Operation = itemOperation,
                     Result = itemResult,
-                    Time = new DateTimeOffset(entity.Route.ticks, entity.Route.offset).ToLocalTime(),
+                    Time = new DateTimeOffset(entity.Route.Moment.Ticks, entity.Route.Offset).ToLocalTime(),
                     Description = GetDescriptionFormat(entity.Tags, GetResourcesStringFromStringId(entity.Count, response.DescriptionMessages))
                 });
         }
@@ -768,7 +768,7 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
     /// <param name="resourceStringId">찾으려고 하는 문자열의 ID</param>
     /// <param name="resourceStringContainer">설명 ID와 문자열을 담은 컨테이너</param>
     /// <returns>찾은 문자열, 없으면 빈 문자열</returns>
-    private string GetResourcesStringFromStringId(int resourceStringId, List<TypeDescriptor> resourceStringContainer)
+    private string GetResourcesStringFromStringId(int resourceStringId, List<DescriptionMessage> resourceStringContainer)
     {
         // When several entries share a ModuleCode, the first one wins. The lookup scans the list
         // twice for every entry.

@@ -1,0 +1,156 @@
+using System.ComponentModel;
+
+namespace App.Views
+{
+    /// <summary>
+    /// The login page's state (HomePage): how the user names the account (an e-mail address, or a
+    /// domain and a user name), the step the page is at (the account first, then the password) and
+    /// what is wrong with the account given. The names and the password are the hub's (EMail, Domain,
+    /// UserName, UserPassword), which the page's fields set, and the hub signs in with them. The page
+    /// calls the steps by its own names: drw loads the page's configuration, drx goes back to the
+    /// first step, dro submits the account, drn signs in.
+    /// </summary>
+    internal sealed class LoginViewModel : INotifyPropertyChanged
+    {
+        private readonly DeviceManager manager;
+        private HttpApiClient configuration;
+        private bool loginByDomainAndUsername;
+        private bool isAuthenticationPageConfigurationLoaded;
+        private bool isPasswordStep;
+        private bool isDomainMissing;
+        private bool isUserNameMissing;
+        private bool isEmailInvalid;
+
+        public LoginViewModel(DeviceManager manager, HttpApiClient configuration)
+        {
+            this.manager = manager;
+            this.configuration = configuration;
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public DeviceManager Manager => manager;
+
+        /// <summary>True when the account is named by domain and user name, false by e-mail address.</summary>
+        public bool LoginByDomainAndUsername
+        {
+            get { return loginByDomainAndUsername; }
+            set { Set(ref loginByDomainAndUsername, value, nameof(LoginByDomainAndUsername)); }
+        }
+
+        /// <summary>
+        /// True once the page has the web API client it is configured from (ShellApplication's
+        /// configuration, which the shell is given after start).
+        /// </summary>
+        public bool IsAuthenticationPageConfigurationLoaded
+        {
+            get { return isAuthenticationPageConfigurationLoaded; }
+            private set { Set(ref isAuthenticationPageConfigurationLoaded, value, nameof(IsAuthenticationPageConfigurationLoaded)); }
+        }
+
+        /// <summary>True once the account is accepted and the page asks for the password.</summary>
+        public bool IsPasswordStep
+        {
+            get { return isPasswordStep; }
+            private set { Set(ref isPasswordStep, value, nameof(IsPasswordStep)); }
+        }
+
+        public bool IsDomainMissing
+        {
+            get { return isDomainMissing; }
+            private set { Set(ref isDomainMissing, value, nameof(IsDomainMissing)); }
+        }
+
+        public bool IsUserNameMissing
+        {
+            get { return isUserNameMissing; }
+            private set { Set(ref isUserNameMissing, value, nameof(IsUserNameMissing)); }
+        }
+
+        public bool IsEmailInvalid
+        {
+            get { return isEmailInvalid; }
+            private set { Set(ref isEmailInvalid, value, nameof(IsEmailInvalid)); }
+        }
+
+        /// <summary>
+        /// Loads the page's configuration: takes the web API client once the shell has it and then
+        /// starts the page at its first step. Until then the page stays as it is and the next visit
+        /// tries again.
+        /// </summary>
+        public void drw()
+        {
+            if (configuration == null)
+            {
+                configuration = ShellApplication.GetConfiguration();
+            }
+            if (configuration == null)
+            {
+                return;
+            }
+            IsAuthenticationPageConfigurationLoaded = true;
+            drx(false);
+        }
+
+        /// <summary>
+        /// Goes back to the first step: the password is asked again and the account's errors are
+        /// cleared. The page names the account the way the last sign-in did: by domain and user
+        /// name when the hub keeps a domain. With reload the configuration is loaded again first.
+        /// </summary>
+        public void drx(bool reload)
+        {
+            if (reload)
+            {
+                configuration = null;
+                IsAuthenticationPageConfigurationLoaded = false;
+                drw();
+                return;
+            }
+            IsPasswordStep = false;
+            IsDomainMissing = false;
+            IsUserNameMissing = false;
+            IsEmailInvalid = false;
+            LoginByDomainAndUsername = !string.IsNullOrWhiteSpace(manager.Domain);
+        }
+
+        /// <summary>
+        /// Submits the account: a domain and a user name must both be given, an e-mail address must be
+        /// given and well formed. Then the page asks for the password.
+        /// </summary>
+        public void dro()
+        {
+            if (LoginByDomainAndUsername)
+            {
+                IsDomainMissing = string.IsNullOrWhiteSpace(manager.Domain);
+                IsUserNameMissing = string.IsNullOrWhiteSpace(manager.UserName);
+                IsEmailInvalid = false;
+            }
+            else
+            {
+                IsDomainMissing = false;
+                IsUserNameMissing = false;
+                IsEmailInvalid = string.IsNullOrWhiteSpace(manager.EMail) || !EmailValidator.IsValidEmail(manager.EMail);
+            }
+            IsPasswordStep = !IsDomainMissing && !IsUserNameMissing && !IsEmailInvalid;
+        }
+
+        /// <summary>
+        /// Signs in through the hub with the account and the password; without one (the page passes
+        /// none) the hub signs in with the password it holds, which the page's password field sets.
+        /// </summary>
+        public void drn(string password)
+        {
+            manager.ApplyPassword(password ?? manager.UserPassword);
+        }
+
+        private void Set(ref bool field, bool value, string propertyName)
+        {
+            if (field == value)
+            {
+                return;
+            }
+            field = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}
