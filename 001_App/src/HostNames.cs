@@ -13,3 +13,9 @@ global using DomainManager = App.Firewall.ServerManager;
 // older files give them.
 global using ControlCenterView = App.Views.MainWindow;
 global using MainApplication = App.Views.ShellApplication;
+// The device window's pieces under the names other passes give them: its full-screen window
+// (CommandPlayerWindow), its device session (DeviceInfo2) and the device's record (DeviceDetails, the
+// record the device tree calls DeviceInfo).
+global using RemoteDisplayWindow = App.Views.CommandPlayerWindow;
+global using DeviceInfo2 = DeviceModel;
+global using DeviceDetails = DeviceInfo;

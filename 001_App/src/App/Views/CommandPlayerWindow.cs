@@ -17,17 +17,9 @@ namespace App.Views
     /// <summary>
     /// CommandPlayerWindow
     /// </summary>
-    internal sealed class CommandPlayerWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector
+    internal sealed partial class CommandPlayerWindow : System.Windows.Window
     {
         private System.Timers.Timer hoverTimer;
-        
-        internal System.Windows.Controls.Grid ContentGrid;
-        
-        internal System.Windows.Controls.Label HoverLabel;
-        
-        internal DevicePage PanelHost;
-        
-        private bool contentLoaded;
         
         public CommandPlayerWindow() {
             this.hoverTimer = new System.Timers.Timer();
@@ -60,50 +52,10 @@ namespace App.Views
 
         #endregion
         
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (this.contentLoaded) {
-                return;
-            }
-            this.contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri(StringTable.Get(739819919), System.UriKind.Relative);
-            
-            #line 1 "..\..\Devices\CommandPlayerWindow.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        /// <summary>
-        /// Connect
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-                ((CommandPlayerWindow)(target)).Closing += new System.ComponentModel.CancelEventHandler((object sender, CancelEventArgs e) => { this.PanelHost.Device.DeviceWindow.CommandPlayer = null; this.PanelHost.Device.DeviceWindow.Show(); });
-                return;
-            case 2:
-                this.ContentGrid = ((System.Windows.Controls.Grid)(target));
-                return;
-            case 3:
-                this.HoverLabel = ((System.Windows.Controls.Label)(target));
-                this.HoverLabel.MouseEnter += new System.Windows.Input.MouseEventHandler(this.OnHoverLabelMouseEnter);
-                this.HoverLabel.MouseLeave += new System.Windows.Input.MouseEventHandler(this.OnHoverLabelMouseLeave);
-                return;
-            case 4:
-                this.PanelHost = ((DevicePage)(target));
-                return;
-            }
-            this.contentLoaded = true;
+        private void OnWindowClosing(object sender, CancelEventArgs e)
+        {
+            this.PanelHost.Device.DeviceWindow.RemoteWindow = null;
+            this.PanelHost.Device.DeviceWindow.Show();
         }
 
         private void ShowControlRow()

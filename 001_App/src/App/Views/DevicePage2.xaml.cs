@@ -11,7 +11,7 @@ using System.Windows.Markup;
 
 namespace App.Views
 {
-	internal sealed class DevicePage2 : UserControl, IContent, IComponentConnector
+	internal sealed partial class DevicePage2 : UserControl, IContent
 	{
 		public DevicePage2()
 		{
@@ -54,41 +54,5 @@ namespace App.Views
 		public void OnNavigatingFrom(NavigatingCancelEventArgs e)
 		{
 		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (_contentLoaded)
-			{
-				return;
-			}
-			_contentLoaded = true;
-			var resourceLocater = new System.Uri(StringTable.blv(739832961), System.UriKind.Relative);
-			Application.LoadComponent(this, resourceLocater);
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				((System.Windows.Controls.TextBox)(target)).KeyDown += new System.Windows.Input.KeyEventHandler(this.OnInputKeyDown);
-				return;
-			case 2:
-				this.InputBox = ((System.Windows.Controls.TextBox)(target));
-				return;
-			default:
-				this._contentLoaded = true;
-				return;
-			}
-		}
-
-		internal System.Windows.Controls.TextBox InputBox;
-
-		private bool _contentLoaded;
 	}
 }

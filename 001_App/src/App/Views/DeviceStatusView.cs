@@ -11,59 +11,9 @@ using System.Windows.Shapes;
 
 namespace App.Views
 {
-	internal sealed class DeviceStatusView : UserControl, IComponentConnector
+	internal sealed partial class DeviceStatusView : UserControl
 	{
 		private DeviceInfo2 _device;
-
-		internal Rectangle StatusRectangle1;
-
-		internal Rectangle StatusRectangle2;
-
-		internal Rectangle StatusRectangle3;
-
-		internal Rectangle StatusRectangle4;
-
-		internal Canvas StatusCanvas1;
-
-		internal Canvas StatusCanvas2;
-
-		internal Canvas StatusCanvas3;
-
-		internal ProgressBar ConnectingProgressBar;
-
-		internal Canvas ProgressCanvas;
-
-		internal TextBlock DeviceNameText;
-
-		internal TextBlock HostNameText;
-
-		internal ProgressBar StandbyProgressBar;
-
-		internal TextBlock StatusPrimaryText;
-
-		internal TextBlock RoundTripText;
-
-		internal TextBlock LocalIpText;
-
-		internal TextBlock NonReachableIpText;
-
-		internal TextBlock VersionText;
-
-		internal TextBlock ModelText;
-
-		internal TextBlock SerialText;
-
-		internal DataGrid PortGrid;
-
-		internal Canvas VpnSection;
-
-		internal DataGrid RouteGrid;
-
-		internal DataGrid DnsGrid;
-
-		internal ListBox LogList;
-
-		private bool _contentLoaded;
 
 		public DeviceStatusView(DeviceInfo2 device)
 		{
@@ -176,102 +126,6 @@ namespace App.Views
 				foreground = NetworkQuality.BadBrush;
 			}
 			this.RoundTripText.Foreground = foreground;
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			Uri uri = new Uri(StringTable.GetString(739835683), UriKind.Relative);
-			Application.LoadComponent(this, uri);
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				this.StatusRectangle1 = (Rectangle)target;
-				return;
-			case 2:
-				this.StatusRectangle2 = (Rectangle)target;
-				return;
-			case 3:
-				this.StatusRectangle3 = (Rectangle)target;
-				return;
-			case 4:
-				this.StatusRectangle4 = (Rectangle)target;
-				return;
-			case 5:
-				this.StatusCanvas1 = (Canvas)target;
-				return;
-			case 6:
-				this.StatusCanvas2 = (Canvas)target;
-				return;
-			case 7:
-				this.StatusCanvas3 = (Canvas)target;
-				return;
-			case 8:
-				this.ConnectingProgressBar = (ProgressBar)target;
-				return;
-			case 9:
-				this.ProgressCanvas = (Canvas)target;
-				return;
-			case 10:
-				this.DeviceNameText = (TextBlock)target;
-				return;
-			case 11:
-				this.HostNameText = (TextBlock)target;
-				return;
-			case 12:
-				this.StandbyProgressBar = (ProgressBar)target;
-				return;
-			case 13:
-				this.StatusPrimaryText = (TextBlock)target;
-				return;
-			case 14:
-				this.RoundTripText = (TextBlock)target;
-				return;
-			case 15:
-				this.LocalIpText = (TextBlock)target;
-				return;
-			case 16:
-				this.NonReachableIpText = (TextBlock)target;
-				return;
-			case 17:
-				this.VersionText = (TextBlock)target;
-				return;
-			case 18:
-				this.ModelText = (TextBlock)target;
-				return;
-			case 19:
-				this.SerialText = (TextBlock)target;
-				return;
-			case 20:
-				this.PortGrid = (DataGrid)target;
-				return;
-			case 21:
-				this.VpnSection = (Canvas)target;
-				return;
-			case 22:
-				this.RouteGrid = (DataGrid)target;
-				return;
-			case 23:
-				this.DnsGrid = (DataGrid)target;
-				return;
-			case 24:
-				this.LogList = (ListBox)target;
-				return;
-			}
-			this._contentLoaded = true;
 		}
 
 		private void RefreshVpnMode()

@@ -257,45 +257,4 @@ namespace App.Views
                 }
         }
     }
-
-
-    sealed class FirewallRuleGroupPage : System.Windows.Controls.UserControl, FirstFloor.ModernUI.Windows.IContent, System.Windows.Markup.IComponentConnector
-    {
-        public FirewallRuleGroupPage()
-        {
-            this.InitializeComponent();
-        }
-
-        public void OnNavigatedTo(FirstFloor.ModernUI.Windows.Navigation.NavigationEventArgs e)
-        {
-            (this.DataContext as RemoteUsbViewModel).RequestPortList();
-        }
-
-        public void OnFragmentNavigation(FirstFloor.ModernUI.Windows.Navigation.FragmentNavigationEventArgs e) { }
-        public void OnNavigatedFrom(FirstFloor.ModernUI.Windows.Navigation.NavigationEventArgs e) { }
-        public void OnNavigatingFrom(FirstFloor.ModernUI.Windows.Navigation.NavigatingCancelEventArgs e) { }
-
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-                return;
-
-            this._contentLoaded = true;
-            var resourceLocater = new Uri("/ControlCenter;component/Pages/NetworkAndDomainPages/SecurityEntityRulePage.xaml", UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) => this._contentLoaded = true;
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate CreateEventHandler(Type delegateType, string handler) => System.Delegate.CreateDelegate(delegateType, this, handler);
-        private bool _contentLoaded;
-    }
 }

@@ -124,6 +124,24 @@ namespace App.Views
         }
 
         /// <summary>
+        /// The bounds the last device window saved are restored, each falling back to this window's own
+        /// and kept on a visible screen. The focus timer starts only now, when the window handle it
+        /// compares against exists.
+        /// </summary>
+        private void OnDeviceWindowLoaded(object sender, RoutedEventArgs e) {
+            int left = (int)AppSettings.GetInstance().Get<double>("DeviceWindowLeft", Left);
+            int top = (int)AppSettings.GetInstance().Get<double>("DeviceWindowTop", Top);
+            int width = (int)AppSettings.GetInstance().Get<double>("DeviceWindowWidth", Width);
+            int height = (int)AppSettings.GetInstance().Get<double>("DeviceWindowHeight", Height);
+            MainWindow.CenterOnScreen(ref left, ref top, ref width, ref height);
+            Left = left;
+            Top = top;
+            Width = width;
+            Height = height;
+            updateTimer.Start();
+        }
+
+        /// <summary>
         /// The final bounds are saved for the next window before the device is detached. Values are
         /// stored with ToString() in the current culture, so whoever reads them back must parse
         /// them in the same culture.

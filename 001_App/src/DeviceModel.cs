@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Concurrent;
+using System.ComponentModel;
+using App.Views;
+
+/// <summary>
+/// A chat line from the device: the sender's name and the text.
+/// </summary>
+internal delegate void MessageReceivedHandler(string DeviceName, string szString);
+
+/// <summary>
+/// The view models and pages the device window builds over one device session.
+/// </summary>
+internal interface IDeviceView
+{
+    DeviceModel Device { get; }
+}
+
+/// <summary>
+/// One device session as the device window sees it (the hub calls it ChatDevice, the older passes
+/// DeviceInfo2 and Device): the device's record (DeviceInfo), the state of its two links (to the device
+/// through the server, Status, and peer to peer, ConnectionState), the session's tools (remote display,
+/// VPN client, serial port, PHMI pages, data logger) and the control messages the window sends to the
+/// device. The hub fills the state; the window's pages read it and send through SendControlMessage,
+/// which queues the message and hands the device to the hub (SendPackage) for its protocol client.
+/// </summary>
+internal sealed class DeviceModel : INotifyPropertyChanged
+{
+    private readonly DeviceManager manager;
+    private readonly ConcurrentQueue<ControlMessage> outbox = new ConcurrentQueue<ControlMessage>();
+    private string deviceName;
+    private App.ConnectionState status = App.ConnectionState.Disconnected;
+    private App.ConnectionState connectionState = App.ConnectionState.Disconnected;
+    private long roundTripTime;
+    private VpnMode mode;
+    private bool enableMemoryPolling;
+
+    public DeviceModel(DeviceManager manager, DeviceDetails deviceInfo)
+    {
+        this.manager = manager;
+        DeviceInfo = deviceInfo;
+        deviceName = deviceInfo.Name;
+        RemoteDisplay = new RemoteDisplay();
+    }
+
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    /// <summary>
+    /// Every control message the device sends (its replies), for the pages to pick theirs.
+    /// </summary>
+    public event EventHandler<ControlMessageReceivedEventArgs> ControlMessageReceived;
+
+    /// <summary>
+    /// The device's link to its VPN changed (the USB page unmounts every shared device then).
+    /// </summary>
+    public event Action VpnConnectionStateChanged;
+
+    /// <summary>
+    /// A chat line came from the device (ChatPanel).
+    /// </summary>
+    public event MessageReceivedHandler cdp;
+
+    public DeviceDetails DeviceInfo { get; }
+
+    /// <summary>
+    /// The window showing this session; the window sets it when it is built and clears it when it is
+    /// closed.
+    /// </summary>
+    public DeviceWindow DeviceWindow { get; set; }
+
+    public byte[] DeviceID => DeviceInfo.GUID;
+
+    public string DeviceName
+    {
+        get { return deviceName; }
+        set
+        {
+            if (deviceName == value)
+                return;
+            deviceName = value;
+            OnPropertyChanged(nameof(DeviceName));
+        }
+    }
+
+    public bool IsRouter => DeviceInfo.IsRouter;
+
+    public bool SupportsVPN => DeviceInfo.SupportsVPN;
+
+    public int TAP => DeviceInfo.TAP;
+
+    public string PrivateBridgeIP => DeviceInfo.PrivateBridgeIP;
+
+    /// <summary>
+    /// The device's link through the server: Connected, Waiting (for the device to answer) or
+    /// Disconnected.
+    /// </summary>
+    public App.ConnectionState Status
+    {
+        get { return status; }
+        set
+        {
+            if (status == value)
+                return;
+            status = value;
+            OnPropertyChanged(nameof(Status));
+        }
+    }
+
+    /// <summary>
+    /// The peer-to-peer link to the device.
+    /// </summary>
+    public App.ConnectionState ConnectionState
+    {
+        get { return connectionState; }
+        set
+        {
+            if (connectionState == value)
+                return;
+            connectionState = value;
+            OnPropertyChanged(nameof(ConnectionState));
+        }
+    }
+
+    public bool IsDeviceConnected => Status == App.ConnectionState.Connected;
+
+    public bool IsDeviceWaiting => Status == App.ConnectionState.Waiting;
+
+    public bool IsDeviceDisconnected => Status == App.ConnectionState.Disconnected;
+
+    public bool IsP2PConnected => ConnectionState == App.ConnectionState.Connected;
+
+    /// <summary>
+    /// The device is on this computer's network, so its replies need not name it.
+    /// </summary>
+    public bool IsLocalConnection { get; set; }
+
+    /// <summary>
+    /// The server's id of this connection, which the end-of-connection comment names.
+    /// </summary>
+    public int ConnectionID { get; set; }
+
+    /// <summary>
+    /// The domain asks for a comment when a connection ends.
+    /// </summary>
+    public bool ConnectionEndCommentEnabled { get; set; }
+
+    /// <summary>
+    /// The session was opened to set up the VPN: the window starts the VPN client once both links are up.
+    /// </summary>
+    public bool VPNSetupFlag { get; set; }
+
+    /// <summary>
+    /// The device's client version (1015 and later name the sender of a chat line; 1005 and later
+    /// report UDP problems).
+    /// </summary>
+    public uint cey { get; set; }
+
+    /// <summary>
+    /// The device's firmware version, which decides whether the serial page asks for its status.
+    /// </summary>
+    public uint cex { get; set; }
+
+    public bool IsPro { get; set; }
+
+    public bool SupportsRemoteUSB { get; set; }
+
+    public bool SupportMultipleUserTapIPs { get; set; }
+
+    /// <summary>
+    /// The round-trip time to the device in milliseconds.
+    /// </summary>
+    public long RoundTripTime
+    {
+        get { return roundTripTime; }
+        set
+        {
+            if (roundTripTime == value)
+                return;
+            roundTripTime = value;
+            OnPropertyChanged(nameof(RoundTripTime));
+        }
+    }
+
+    public VpnMode vpnMode
+    {
+        get { return mode; }
+        set
+        {
+            if (mode == value)
+                return;
+            mode = value;
+            OnPropertyChanged(nameof(vpnMode));
+        }
+    }
+
+    /// <summary>
+    /// The system info page polls the device's memory only while it is shown.
+    /// </summary>
+    public bool EnableMemoryPolling
+    {
+        get { return enableMemoryPolling; }
+        set
+        {
+            if (enableMemoryPolling == value)
+                return;
+            enableMemoryPolling = value;
+            OnPropertyChanged(nameof(EnableMemoryPolling));
+        }
+    }
+
+    public RemoteDisplay RemoteDisplay { get; }
+
+    public VpnClientBase vpnInitiator { get; set; }
+
+    public SerialPortBase serialCtrl { get; set; }
+
+    public PhmiScreenViewModel PhmiPagesViewModel { get; set; }
+
+    public LogExportViewModel DataloggerViewModel { get; set; }
+
+    /// <summary>
+    /// Queues a control message to the device and hands the session to the hub, whose protocol client
+    /// sends what is queued. The payload is serialized here; a message without one has an empty body.
+    /// </summary>
+    public void SendControlMessage(RequestKind kind, object payload, CommandOptions options)
+    {
+        ControlMessage message = new ControlMessage
+        {
+            MessageHeader = new ControlMessageHeader { AgentID = DeviceID, MessageType = kind },
+            Body = payload == null ? new byte[0] : Serializer.Serialize(payload, false),
+            Options = options,
+        };
+        outbox.Enqueue(message);
+        manager.SendPackage(this);
+    }
+
+    public void clh(RequestKind kind, object payload, CommandOptions options) => SendControlMessage(kind, payload, options);
+
+    public void SendRequest(RequestKind kind, object payload, CommandOptions options) => SendControlMessage(kind, payload, options);
+
+    public void WriteMessage(RequestKind kind, object payload, CommandOptions options) => SendControlMessage(kind, payload, options);
+
+    /// <summary>
+    /// The next queued control message, for the protocol client that sends the session's package.
+    /// </summary>
+    public bool TryTakeControlMessage(out ControlMessage message)
+    {
+        return outbox.TryDequeue(out message);
+    }
+
+    private void OnPropertyChanged(string propertyName)
+    {
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+    }
+}
