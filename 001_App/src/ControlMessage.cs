@@ -37,3 +37,13 @@ internal sealed class ControlMessageReceivedEventArgs : EventArgs
 
     public ControlMessage ControlMessage { get; }
 }
+
+/// <summary>
+/// The body of a ChatMessage control message: the line typed.
+/// </summary>
+[BinaryContract]
+internal struct ChatPayload
+{
+    [FieldId(0)]
+    public string hue;
+}

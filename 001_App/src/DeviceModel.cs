@@ -34,6 +34,7 @@ internal sealed class DeviceModel : INotifyPropertyChanged
     private long roundTripTime;
     private VpnMode mode;
     private bool enableMemoryPolling;
+    private string busyMessage;
 
     public DeviceModel(DeviceManager manager, DeviceDetails deviceInfo)
     {
@@ -83,6 +84,27 @@ internal sealed class DeviceModel : INotifyPropertyChanged
     }
 
     public bool IsRouter => DeviceInfo.IsRouter;
+
+    /// <summary>
+    /// The device belongs to this domain (the hub sets it when the device joins).
+    /// </summary>
+    public bool IsOwn
+    {
+        get { return DeviceInfo.IsOwn; }
+        set { DeviceInfo.IsOwn = value; }
+    }
+
+    /// <summary>
+    /// The licence the session runs under; the hub sets it back to Undefined when the licence is
+    /// released.
+    /// </summary>
+    public LicenseKind LicenseType { get; set; }
+
+    /// <summary>
+    /// The key of the remote desktop session the hub attached to this window (over a peer-to-peer
+    /// link).
+    /// </summary>
+    public SessionKey SessionKey { get; set; }
 
     public bool SupportsVPN => DeviceInfo.SupportsVPN;
 
@@ -208,6 +230,26 @@ internal sealed class DeviceModel : INotifyPropertyChanged
         }
     }
 
+    /// <summary>
+    /// The device's message while it is busy (the waiting page shows it).
+    /// </summary>
+    public string BusyMessage
+    {
+        get { return busyMessage; }
+        private set
+        {
+            if (busyMessage == value)
+                return;
+            busyMessage = value;
+            OnPropertyChanged(nameof(BusyMessage));
+        }
+    }
+
+    public void OnShowDeviceBusyMessage(string text)
+    {
+        BusyMessage = text;
+    }
+
     public RemoteDisplay RemoteDisplay { get; }
 
     public VpnClientBase vpnInitiator { get; set; }
@@ -246,6 +288,15 @@ internal sealed class DeviceModel : INotifyPropertyChanged
     public bool TryTakeControlMessage(out ControlMessage message)
     {
         return outbox.TryDequeue(out message);
+    }
+
+    /// <summary>
+    /// A control message the device sent, which the protocol client hands over; the pages pick theirs
+    /// by kind.
+    /// </summary>
+    public void ReceiveControlMessage(ControlMessage message)
+    {
+        ControlMessageReceived?.Invoke(this, new ControlMessageReceivedEventArgs(message));
     }
 
     private void OnPropertyChanged(string propertyName)

@@ -14,8 +14,12 @@ global using DomainManager = App.Firewall.ServerManager;
 global using ControlCenterView = App.Views.MainWindow;
 global using MainApplication = App.Views.ShellApplication;
 // The device window's pieces under the names other passes give them: its full-screen window
-// (CommandPlayerWindow), its device session (DeviceInfo2) and the device's record (DeviceDetails, the
-// record the device tree calls DeviceInfo).
+// (CommandPlayerWindow), its device session (the hub's ChatDevice, the older DeviceInfo2), the device's
+// record (DeviceDetails, which the device tree calls DeviceInfo) and the VPN adapter's address mode
+// (NetworkInterfaceOption's AssignmentMode).
 global using RemoteDisplayWindow = App.Views.CommandPlayerWindow;
+global using ChatDevice = DeviceModel;
 global using DeviceInfo2 = DeviceModel;
 global using DeviceDetails = DeviceInfo;
+global using AssignmentMode = App.Views.IpAssignmentMode;
+global using DialogHelper = App.Views.MainWindow;

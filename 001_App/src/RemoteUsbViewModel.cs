@@ -32,7 +32,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         this.Device = Device;
 
         this.Device.ControlMessageReceived += Device_ControlMessageReceived;
-        this.Device.PropertyChanged += Device_PropertyChanged;
+        this.Device.VpnConnectionStateChanged += Device_PropertyChanged;
         this.Device.vpnInitiator.VpnStarted += VpnInitiator_VpnStarted;
     }
 
@@ -314,7 +314,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
     void Device_PropertyChanged()
     {
-        // Any change on the device model unmounts every shared device.
+        // A change of the device's VPN connection state unmounts every shared device.
         UnmountAllMachineDevicesInBackground();
     }
 
@@ -385,7 +385,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
                 // The handlers are removed first, so an event arriving during teardown cannot
                 // start a second unmount-all. Only the first call does any work.
                 Device.vpnInitiator.VpnStarted -= VpnInitiator_VpnStarted;
-                Device.PropertyChanged -= Device_PropertyChanged;
+                Device.VpnConnectionStateChanged -= Device_PropertyChanged;
                 Device.ControlMessageReceived -= Device_ControlMessageReceived;
                 // Shared devices are released when the view model goes away. This runs in the
                 // background, so Dispose returns before the unmounts finish.

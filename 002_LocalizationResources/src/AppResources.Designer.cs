@@ -577,5 +577,17 @@ namespace LocalizationResources {
                 return ResourceManager.GetString("WebApiURL", resourceCulture);
             }
         }
+        
+        public static string ExportInfo_BeforeSavingFiles {
+            get {
+                return ResourceManager.GetString("ExportInfo_BeforeSavingFiles", resourceCulture);
+            }
+        }
+        
+        public static string ExportInfo_ExportSelectedWillPerformCconsistencyCheck {
+            get {
+                return ResourceManager.GetString("ExportInfo_ExportSelectedWillPerformCconsistencyCheck", resourceCulture);
+            }
+        }
     }
 }

@@ -39,6 +39,11 @@ internal static class Clock
     {
         return DateTime.Now.Ticks;
     }
+
+    /// <summary>Milliseconds since the system started (it wraps after about 24.9 days).</summary>
+    public static int GetTickCount() => Environment.TickCount;
+
+    public static bool dve(string text) => IpValidator.IsValid(text);
 }
 
 namespace sc

@@ -5,7 +5,8 @@ namespace App.Views
         /// <summary>
         /// The pages of the device window (NavigateToPage), in the order its switch names them. Callers of
         /// other passes name three of them otherwise: Desktop and Vpn (the device tree's Connect commands),
-        /// CompanionLogin and CompanionApp (the PHMI view model's two ePortal links, upload first).
+        /// CompanionLogin and CompanionApp (the PHMI view model's two ePortal links, upload first); the log
+        /// export's Busy is the waiting page, which shows the device's busy message.
         /// </summary>
         internal enum PageKind
         {
@@ -29,6 +30,7 @@ namespace App.Views
             Vpn = Remote_VPN_Configuration,
             CompanionLogin = ePortal_Upload,
             CompanionApp = ePortal,
+            Busy = Waiting,
         }
     }
 }

@@ -162,6 +162,13 @@ namespace App.Views
             Device.DeviceWindow = null;
         }
 
+        /// <summary>
+        /// The hub hands an open window the key of the remote desktop session it asked for again.
+        /// </summary>
+        public void AttachSession(SessionKey session) {
+            Device.SessionKey = session;
+        }
+
         public void NavigateToPage(PageKind tabID) {
             // PageKind.none and any kind not listed leave the path null. The Uri constructor then
             // throws, so callers must pass a kind handled here.

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+
+namespace App.Views
+{
+    abstract partial class VpnClientBase
+    {
+        /// <summary>
+        /// Raised when the client's state changes (the USB page unmounts its devices when a VPN
+        /// starts); the same handlers as AddStatusChangedHandler.
+        /// </summary>
+        public event StatusChangedHandler VpnStarted
+        {
+            add { AddStatusChangedHandler(value); }
+            remove { RemoveStatusChangedHandler(value); }
+        }
+
+        /// <summary>
+        /// The VPN's transport. The values are those the other copies of this class give (App's
+        /// VpnClientBase: DirectUdp, DirectLocal, RelayTcp, RelayUdp; 005's VpnConnectionBase), matched
+        /// by what IsDirect, IsUDPConnected and HasUDPProblem test.
+        /// </summary>
+        public enum TransportKind
+        {
+            DirectUDP = 1,
+            Direct = 2,
+            UDPProblem = 3,
+            UDP = 4,
+        }
+    }
+
+    /// <summary>
+    /// How the VPN adapter gets its address: given at run time, or the one the user entered. It is
+    /// stored as its number in the device's settings.
+    /// </summary>
+    internal enum IpAssignmentMode
+    {
+        Runtime,
+        User,
+    }
+
+    /// <summary>
+    /// The result of configuring the VPN adapter (VpnClientBase.ConfigureAdapter).
+    /// </summary>
+    internal enum ConnectionType
+    {
+        Unknown,
+        Success,
+        ErrorWhileApplyingRule,
+        UnexpectedError,
+    }
+
+    /// <summary>
+    /// A routing rule the VPN client applies (VpnClientBase.ApplyRoutingRules); a rule needs all three
+    /// parts.
+    /// </summary>
+    internal sealed class RoutingRuleInput
+    {
+        public string gze;
+        public string gzf;
+        public string gzg;
+    }
+
+    /// <summary>
+    /// The host a VPN client runs in (VpnClientBase's constructor). The VPN clients that use it are in
+    /// no part.
+    /// </summary>
+    internal sealed class ClientHost
+    {
+    }
+
+    /// <summary>
+    /// An event of a VPN connection (VpnClientBase.OnEventReceived and OnEventProcessed). The VPN
+    /// clients that raise and handle it are in no part.
+    /// </summary>
+    internal sealed class ConnectionEvent2
+    {
+    }
+}
