@@ -33,17 +33,12 @@ internal interface ISequenceSource<T>
     IValueProvider<T> GetEnumerator();
 }
 
-internal static class Clock
+internal static partial class Clock
 {
     public static long bzu()
     {
         return DateTime.Now.Ticks;
     }
-
-    /// <summary>Milliseconds since the system started (it wraps after about 24.9 days).</summary>
-    public static int GetTickCount() => Environment.TickCount;
-
-    public static bool dve(string text) => IpValidator.IsValid(text);
 }
 
 namespace sc
