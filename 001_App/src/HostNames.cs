@@ -16,3 +16,13 @@ global using MainApplication = App.Views.ShellApplication;
 // The base of the hub's tree items (DeviceLeaf, DeviceViewModel, UserEditor, FirewallRulesFolder): the hub
 // holds its tree as DirectoryItems and its dispatcher and ClipboardItemViewModel take them as ClipboardItem.
 global using ClipboardItem = DirectoryItem;
+// The device window's pieces under the names other passes give them: its full-screen window
+// (CommandPlayerWindow), its device session (the hub's ChatDevice, the older DeviceInfo2), the device's
+// record (DeviceDetails, which the device tree calls DeviceInfo) and the VPN adapter's address mode
+// (NetworkInterfaceOption's AssignmentMode).
+global using RemoteDisplayWindow = App.Views.CommandPlayerWindow;
+global using ChatDevice = DeviceModel;
+global using DeviceInfo2 = DeviceModel;
+global using DeviceDetails = DeviceInfo;
+global using AssignmentMode = App.Views.IpAssignmentMode;
+global using DialogHelper = App.Views.MainWindow;
