@@ -25,6 +25,27 @@ internal static class Strings
 {
     public static string Get(int id) => StringDecoder.DecodeString(id);
     public static string dwt(int id) => StringDecoder.DecodeString(id);
+    // The domain settings page (DomainSettingsViewModel) reads these texts by name, as the string class of the
+    // resource assembly holds them (see SResources): each forwards to the key of the same name in 002.
+    public static string DefaultDomainAdminUsername => LocalizationResources.AppResources.DefaultDomainAdminUsername;
+    public static string DomainCreationTimeout => LocalizationResources.AppResources.DomainCreationTimeout;
+    public static string InvalidAdminEmail => LocalizationResources.AppResources.InvalidAdminEmail;
+    public static string InvalidAdminPasswordConfirm => LocalizationResources.AppResources.InvalidAdminPasswordConfirm;
+    public static string InvalidAdminPasswordMinLength => LocalizationResources.AppResources.InvalidAdminPasswordMinLength;
+    public static string InvalidAdminUsername => LocalizationResources.AppResources.InvalidAdminUsername;
+    public static string InvalidCompanyNameMinLength => LocalizationResources.AppResources.InvalidCompanyNameMinLength;
+    public static string InvalidDomainMinLength => LocalizationResources.AppResources.InvalidDomainMinLength;
+    public static string InvalidDomainName => LocalizationResources.AppResources.InvalidDomainName;
+    public static string MessageBoxCreateDomainConfirmation => LocalizationResources.AppResources.MessageBoxCreateDomainConfirmation;
+    public static string MessageBoxCreateDomainConfirmationEnd => LocalizationResources.AppResources.MessageBoxCreateDomainConfirmationEnd;
+    public static string MessageBoxCreateDomainTitle => LocalizationResources.AppResources.MessageBoxCreateDomainTitle;
+    public static string MessageBoxExternalProcessConfirmationTitle => LocalizationResources.AppResources.MessageBoxExternalProcessConfirmationTitle;
+    public static string MessageBoxGenerateDebRequestFileConfirmation => LocalizationResources.AppResources.MessageBoxGenerateDebRequestFileConfirmation;
+    public static string MessageBoxGetDomainLicenseConfirmation => LocalizationResources.AppResources.MessageBoxGetDomainLicenseConfirmation;
+    public static string MessageBoxUnregisterDomainLicenseWarning => LocalizationResources.AppResources.MessageBoxUnregisterDomainLicenseWarning;
+    public static string MessageBoxUnregisterLicenseConfirmation => LocalizationResources.AppResources.MessageBoxUnregisterLicenseConfirmation;
+    public static string MessageBoxUnregisterLicenseTitle => LocalizationResources.AppResources.MessageBoxUnregisterLicenseTitle;
+    public static string MessageBoxUnregisterProductLicenseWarning => LocalizationResources.AppResources.MessageBoxUnregisterProductLicenseWarning;
 }
 
 internal static class ResourceLookup

@@ -13,3 +13,30 @@ global using DomainManager = App.Firewall.ServerManager;
 // older files give them.
 global using ControlCenterView = App.Views.MainWindow;
 global using MainApplication = App.Views.ShellApplication;
+// The server hub's protocol types under the names its files give them: the message kinds and command codes
+// are the SDK's MessageType, a pipe command is the SDK's MessagePacket, the send options are RequestFlags,
+// the protocol client is ProtocolClient, and the hub itself is also called ServerMessageHandler.
+global using MessageKind = MessageType;
+global using CommandCode = MessageType;
+global using CommandMessage = MessagePacket;
+global using SendOptions = RequestFlags;
+global using ServerProtocolClient = ProtocolClient;
+global using ServerConnection = ProtocolClient;
+global using MessageEventArgs = MessageReceivedArgs;
+global using ServerMessageHandler = App.Firewall.ServerManager;
+global using ProxyKind = App.Views.ProxyType;
+global using SessionKeyStore = System.Windows.Window;
+// The hub's UI dispatcher (003's StartupApplication) and its message readers (003's Serializer).
+global using Dispatcher2 = StartupApplication;
+global using UiDispatcher = StartupApplication;
+global using MessageParser = Serializer;
+global using MessageDecoder = Serializer;
+// The kinds of directory object the tree's editor opens are the audit target types (the same list).
+global using DirectoryObjectType = App.Views.AuditTargetType;
+// The hub's certificate import (ServerManager.ImportConfigFile): the folder of local files and the import
+// of the proxy settings program (007's ImportService, compiled here by Link).
+global using Bootstrapper = LocalStore;
+global using ConfigFileManager = ImportService;
+// The hub compares device GUIDs with 003's ByteArrayComparer.
+global using AddressHelper = ByteArrayComparer;
+global using xf = ByteArrayComparer;

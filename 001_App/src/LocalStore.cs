@@ -48,4 +48,7 @@ internal sealed class LocalStore
     public static LocalStore bop() => GetInstance();
     public string bos() => GetFolderPath();
     public void box() => EnsureLoaded();
+    public static LocalStore Instance => GetInstance();
+    public string GetDataDirectory() => GetFolderPath();
+    public void ReloadConfiguration() => EnsureLoaded();
 }

@@ -577,5 +577,149 @@ namespace LocalizationResources {
                 return ResourceManager.GetString("WebApiURL", resourceCulture);
             }
         }
+        
+        public static string DefaultDomainAdminUsername {
+            get {
+                return ResourceManager.GetString("DefaultDomainAdminUsername", resourceCulture);
+            }
+        }
+        
+        public static string DomainCreationTimeout {
+            get {
+                return ResourceManager.GetString("DomainCreationTimeout", resourceCulture);
+            }
+        }
+        
+        public static string InvalidAdminEmail {
+            get {
+                return ResourceManager.GetString("InvalidAdminEmail", resourceCulture);
+            }
+        }
+        
+        public static string InvalidAdminPasswordConfirm {
+            get {
+                return ResourceManager.GetString("InvalidAdminPasswordConfirm", resourceCulture);
+            }
+        }
+        
+        public static string InvalidAdminPasswordMinLength {
+            get {
+                return ResourceManager.GetString("InvalidAdminPasswordMinLength", resourceCulture);
+            }
+        }
+        
+        public static string InvalidAdminUsername {
+            get {
+                return ResourceManager.GetString("InvalidAdminUsername", resourceCulture);
+            }
+        }
+        
+        public static string InvalidCompanyNameMinLength {
+            get {
+                return ResourceManager.GetString("InvalidCompanyNameMinLength", resourceCulture);
+            }
+        }
+        
+        public static string InvalidDomainMinLength {
+            get {
+                return ResourceManager.GetString("InvalidDomainMinLength", resourceCulture);
+            }
+        }
+        
+        public static string InvalidDomainName {
+            get {
+                return ResourceManager.GetString("InvalidDomainName", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxCreateDomainConfirmation {
+            get {
+                return ResourceManager.GetString("MessageBoxCreateDomainConfirmation", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxCreateDomainConfirmationEnd {
+            get {
+                return ResourceManager.GetString("MessageBoxCreateDomainConfirmationEnd", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxCreateDomainTitle {
+            get {
+                return ResourceManager.GetString("MessageBoxCreateDomainTitle", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxExternalProcessConfirmationTitle {
+            get {
+                return ResourceManager.GetString("MessageBoxExternalProcessConfirmationTitle", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxGenerateDebRequestFileConfirmation {
+            get {
+                return ResourceManager.GetString("MessageBoxGenerateDebRequestFileConfirmation", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxGetDomainLicenseConfirmation {
+            get {
+                return ResourceManager.GetString("MessageBoxGetDomainLicenseConfirmation", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxUnregisterDomainLicenseWarning {
+            get {
+                return ResourceManager.GetString("MessageBoxUnregisterDomainLicenseWarning", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxUnregisterLicenseConfirmation {
+            get {
+                return ResourceManager.GetString("MessageBoxUnregisterLicenseConfirmation", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxUnregisterLicenseTitle {
+            get {
+                return ResourceManager.GetString("MessageBoxUnregisterLicenseTitle", resourceCulture);
+            }
+        }
+        
+        public static string MessageBoxUnregisterProductLicenseWarning {
+            get {
+                return ResourceManager.GetString("MessageBoxUnregisterProductLicenseWarning", resourceCulture);
+            }
+        }
+        
+        public static string msgNoProduct {
+            get {
+                return ResourceManager.GetString("msgNoProduct", resourceCulture);
+            }
+        }
+        
+        public static string PilotServer {
+            get {
+                return ResourceManager.GetString("PilotServer", resourceCulture);
+            }
+        }
+        
+        public static string OptServer {
+            get {
+                return ResourceManager.GetString("OptServer", resourceCulture);
+            }
+        }
+        
+        public static string TestServer {
+            get {
+                return ResourceManager.GetString("TestServer", resourceCulture);
+            }
+        }
+        
+        public static string TestWebUrl {
+            get {
+                return ResourceManager.GetString("TestWebUrl", resourceCulture);
+            }
+        }
     }
 }

@@ -20,6 +20,14 @@ internal sealed class ByteArrayComparer : System.Collections.Generic.IEqualityCo
 		return true;
 	}
 
+	/// <summary>Compares two GUIDs held as byte arrays (the server hub's AddressHelper.GuidEquals and xf.fss).</summary>
+	public static bool GuidEquals(byte[] x, byte[] y)
+	{
+		return new ByteArrayComparer().Equals(x, y);
+	}
+
+	public static bool fss(byte[] x, byte[] y) => GuidEquals(x, y);
+
 	public int GetHashCode(byte[] bytes)
 	{
 		// FNV-1a offset basis and prime, followed by extra shift-mix steps; equal contents always

@@ -89,6 +89,10 @@ internal sealed class Serializer
         return ValueReader.Deserialize<T>(data);
     }
 
+    public static T Parse<T>(byte[] data) => Deserialize<T>(data);
+
+    public static T Decode<T>(byte[] data) => Deserialize<T>(data);
+
     private static class ValueReader
     {
         private static void CheckLength(byte[] data, int offset, int end, int length)

@@ -225,6 +225,8 @@ internal sealed class SettingsStore
     public static SettingsStore GetConfiguration() => GetInstance();
     public string ReadSetting(string key, string defaultValue) => this.GetText(key, defaultValue);
     public string GetValue(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public int GetValue(string key, int defaultValue) => this.GetInt(key, defaultValue);
+    public static SettingsStore Instance => GetInstance();
     public string LoadStringFromRegistry(string key, string defaultValue) => this.GetText(key, defaultValue);
     public string buc(string key, string defaultValue) => this.GetText(key, defaultValue);
     public static SettingsStore ayh() => GetInstance();

@@ -105,6 +105,8 @@ internal sealed class StartupApplication : System.Windows.Application
     // hands over, the install folder, and the key of the one running instance.
     public static Dispatcher bnk() => GetDispatcher();
     public static Dispatcher Current() => GetDispatcher();
+    public static Dispatcher Get() => GetDispatcher();
+    public static Dispatcher hqa() => GetDispatcher();
     public static void bnl(Dispatcher dispatcher) => SetDispatcher(dispatcher);
     public static void bat(Dispatcher dispatcher) => SetDispatcher(dispatcher);
     public static string bnm() => GetInstallPath();

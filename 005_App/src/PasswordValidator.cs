@@ -57,6 +57,16 @@ internal sealed class PasswordValidator
     }
     
     /// <summary>
+    /// Readies a window that will not be activated when shown (ServerManager's device windows): a
+    /// minimized one is restored, so that showing it puts it on the screen.
+    /// </summary>
+    public static void PrepareWindow(System.Windows.Window window)
+    {
+      if (window.WindowState == System.Windows.WindowState.Minimized)
+        window.WindowState = System.Windows.WindowState.Normal;
+    }
+
+    /// <summary>
     /// Spaces and letters of other kinds, such as separators or marks, do not count as symbols.
     /// </summary>
     private static bool IsSpecialCharacter(char c)

@@ -6,7 +6,8 @@ using System.Security.Cryptography.X509Certificates;
 /// <summary>
 /// Imports a CA certificate file: a file that holds a PEM certificate is copied to the place given (over the
 /// one before, into a folder made when missing); a file that holds none is refused. The Control Center's
-/// settings call it ImportService.TryImportCertificate, the proxy settings program tc.daf.
+/// settings call it ImportService.TryImportCertificate, the proxy settings program tc.daf, the server hub
+/// ConfigFileManager.ImportFile.
 /// </summary>
 internal sealed class ImportService
 {
@@ -48,4 +49,8 @@ internal sealed class ImportService
     }
 
     public bool daf(string source, string destination) => TryImportCertificate(source, destination);
+
+    public static ImportService Instance => GetInstance();
+
+    public bool ImportFile(string source, string destination) => TryImportCertificate(source, destination);
 }

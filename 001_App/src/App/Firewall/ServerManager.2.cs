@@ -94,9 +94,9 @@ namespace App.Firewall
         private void ScheduleStateUpdate(bool flag)
         {
             StateUpdater updater = new StateUpdater();
-            updater.Owner = this;
-            updater.Flag = flag;
-            UiDispatcher.GetDispatcher().BeginInvoke(new Action(updater.Run));
+            updater.Owner2 = this;
+            updater.IsEnabled = flag;
+            UiDispatcher.GetDispatcher().BeginInvoke(new Action(updater.ApplyConnectionState));
         }
 
         /// <summary>
@@ -713,8 +713,8 @@ namespace App.Firewall
         public void ShowComment(string command)
         {
             CommentUpdater updater = new CommentUpdater();
-            updater.CommentText = command;
-            MainApplication.MainWindow.Dispatcher.BeginInvoke(new Action(updater.Run));
+            updater.Text = command;
+            MainApplication.MainWindow.Dispatcher.BeginInvoke(new Action(updater.ShowTextDialog));
         }
 
         /// <summary>
@@ -724,11 +724,11 @@ namespace App.Firewall
         public void OnConnectionUpdated(ConnectionUpdateArgs update)
         {
             UpdateHandler handler = new UpdateHandler();
-            handler.Owner = this;
-            handler.Update = update;
-            if (handler.Update.FrameCount != 0)
+            handler.Owner2 = this;
+            handler.Settings = update;
+            if (handler.Settings.FrameCount != 0)
             {
-                UiDispatcher.GetDispatcher().BeginInvoke(new Action(handler.Run));
+                UiDispatcher.GetDispatcher().BeginInvoke(new Action(handler.CreateFolderNode));
             }
         }
 
@@ -736,8 +736,8 @@ namespace App.Firewall
         {
             DataUpdater updater = new DataUpdater();
             updater.Owner = this;
-            updater.Data2 = change;
-            UiDispatcher.GetDispatcher().BeginInvoke(new Action(updater.Run));
+            updater.Config = change;
+            UiDispatcher.GetDispatcher().BeginInvoke(new Action(updater.Execute));
         }
 
         /// <summary>
@@ -789,7 +789,7 @@ namespace App.Firewall
                 updater.Device2 = protocolClient.GetDeviceWindow(sessionId);
                 if (updater.Device2 != null && updater.Device2.DeviceWindow != null)
                 {
-                    updater.Device2.DeviceWindow.Dispatcher.BeginInvoke(new Action(updater.Run));
+                    updater.Device2.DeviceWindow.Dispatcher.BeginInvoke(new Action(updater.Execute));
                     return;
                 }
             }

@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
+using App.Management;
 
 namespace App.Firewall
 {
@@ -63,7 +64,7 @@ namespace App.Firewall
                 if (chatDevice != null && chatDevice.LicenseType != LicenseKind.Undefined)
                 {
                     Func<LicenseInfo, bool> func = this.LicensePredicate ?? (this.LicensePredicate = new Func<LicenseInfo, bool>(MatchesLicense));
-                    if (LicenseTypeHelper.ReleasesDevice(device.DeviceInfo.Licenses.FirstOrDefault(func).Type))
+                    if (LicenseTypeHelper.ReleasesDevice(device.DeviceInfo.Licenses.FirstOrDefault(func).GetKind()))
                     {
                         chatDevice.LicenseType = LicenseKind.Undefined;
                     }
@@ -80,7 +81,7 @@ namespace App.Firewall
 
             internal bool MatchesLicense(LicenseInfo license)
             {
-                return license.SerialNumber == this.Notice.SerialNumber;
+                return license.GetKey() == this.Notice.SerialNumber;
             }
         }
         private sealed class DeviceWindowUpdater

@@ -1,0 +1,657 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+/// <summary>
+/// What the protocol client calls on the server hub (App.Firewall.ServerManager): every received message
+/// goes to its dispatcher, a failed connection attempt to its error text, and a dropped connection to its
+/// disconnect handling.
+/// </summary>
+internal interface IServerSession
+{
+    void HandleMessage(object sender, MessageReceivedArgs args);
+
+    void SetLastServerError(string errorMessage);
+
+    void ScheduleDisconnectCheck();
+}
+
+/// <summary>What the protocol client calls on the hub for the device sessions it holds: releasing one.</summary>
+internal interface IRemoteSessionHost
+{
+    void ReleaseDevice(ChatDevice device);
+}
+
+/// <summary>The proxy the protocol client connects through (ServerManager.LoadProxySettings fills it from the settings).</summary>
+internal sealed class ProxySettings
+{
+    public ProxyKind Type { get; set; }
+
+    public string Address { get; private set; }
+
+    public int Port { get; private set; }
+
+    public string UserName { get; private set; }
+
+    public string Password { get; private set; }
+
+    public void SetProxyAddress(string address)
+    {
+        Address = address;
+    }
+
+    public void SetProxyPort(int port)
+    {
+        Port = port;
+    }
+
+    public void SetProxyUserName(string userName)
+    {
+        UserName = userName;
+    }
+
+    public void SetProxyPassword(string password)
+    {
+        Password = password;
+    }
+}
+
+/// <summary>
+/// The hub's connection to the central server (the files also call it ServerProtocolClient and
+/// ServerConnection). It connects to the configured server address (ServerAddress, then ServerAddress2) at
+/// the "server_port" setting (443 when unset), through the SOCKS5 proxy when one is set, signs in, and
+/// hands every message the server sends to the hub's dispatcher.
+///
+/// On the wire each message is the SDK's CipherEnvelope (its PayloadHeader carries the kind and the length
+/// of the body, the body is the record serialized by Serializer), framed by SerializationHelper as a
+/// MessagePacket whose MessageId is the kind and whose payload is the serialized header followed by the
+/// body. The SDK holds these pieces but not the server, so this is how they are put together here; the
+/// envelope goes unencrypted (no part shows the key exchange AES-GCM would need).
+/// </summary>
+internal sealed class ProtocolClient : INotifyPropertyChanged
+{
+    /// <summary>How long a connect may take before it counts as failed.</summary>
+    private const int ConnectTimeout = 15000;
+
+    private const int EnvelopeMagic = 636490665;
+
+    private readonly IServerSession session;
+    private readonly IRemoteSessionHost host;
+    private readonly object sync = new object();
+    private readonly object sendLock = new object();
+    private readonly List<ChatDevice> devices = new List<ChatDevice>();
+    private Socket socket;
+    private ConnectionStatus connectionStatus;
+    private bool isCreatingDomain;
+    private bool isSendingMessagesBeforeLogin;
+
+    public ProtocolClient(IServerSession session, IRemoteSessionHost host)
+    {
+        this.session = session;
+        this.host = host;
+        ProxySettings = new ProxySettings();
+    }
+
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    public string ServerAddress { get; set; }
+
+    public string ServerAddress2 { get; set; }
+
+    public ProxySettings ProxySettings { get; private set; }
+
+    /// <summary>The encoding the next remote-desktop request asks for.</summary>
+    public uint RemoteDesktopEncoding { get; set; }
+
+    public ConnectionStatus ConnectionStatus
+    {
+        get { return connectionStatus; }
+        private set
+        {
+            if (connectionStatus == value)
+            {
+                return;
+            }
+            connectionStatus = value;
+            OnPropertyChanged("ConnectionStatus");
+            OnPropertyChanged("IsConnected");
+        }
+    }
+
+    /// <summary>Signed in (the server accepted the credentials), or connected to create a domain.</summary>
+    public bool IsConnected
+    {
+        get { return connectionStatus == ConnectionStatus.Connected; }
+    }
+
+    /// <summary>Connected to create a domain (CreateAccount) rather than to sign in.</summary>
+    public bool IsCreatingDomain
+    {
+        get { return isCreatingDomain; }
+        private set
+        {
+            if (isCreatingDomain != value)
+            {
+                isCreatingDomain = value;
+                OnPropertyChanged("IsCreatingDomain");
+            }
+        }
+    }
+
+    /// <summary>Sending on a connection that has not signed in (domain creation).</summary>
+    public bool IsSendingMessagesBeforeLogin
+    {
+        get { return isSendingMessagesBeforeLogin; }
+        private set
+        {
+            if (isSendingMessagesBeforeLogin != value)
+            {
+                isSendingMessagesBeforeLogin = value;
+                OnPropertyChanged("IsSendingMessagesBeforeLogin");
+            }
+        }
+    }
+
+    public bool IsLastConnectionInteractive { get; private set; }
+
+    public bool IsLastDisconnectionInteractive { get; private set; }
+
+    /// <summary>
+    /// Connects and signs in on a background thread. Does nothing while a connection exists or is
+    /// being made; the hub disconnects first when it means to reconnect.
+    /// </summary>
+    public void Connect(string domain, string userName, string password, bool interactive)
+    {
+        SignInRequest request = new SignInRequest { Domain = domain, UserName = userName, Password = password };
+        Open(interactive, false, delegate { Send(null, MessageType.SignIn, request, RequestFlags.None); });
+    }
+
+    public void dlc(string domain, string userName, string password, bool interactive) => Connect(domain, userName, password, interactive);
+
+    /// <summary>
+    /// Closes the connection. The hub hears of it (ScheduleDisconnectCheck) when a connection existed;
+    /// interactive tells it whether the user asked for it.
+    /// </summary>
+    public void Disconnect(bool interactive)
+    {
+        IsLastDisconnectionInteractive = interactive;
+        if (Close())
+        {
+            session.ScheduleDisconnectCheck();
+        }
+    }
+
+    /// <summary>
+    /// Set while the user is logged out: the connection is closed as the user asked, and the hub does not
+    /// reconnect on its own until the mark is cleared (the hub clears it before it connects with the
+    /// stored credentials).
+    /// </summary>
+    public bool IsLoggedOut { get; private set; }
+
+    public void SetLoggedOut(bool loggedOut)
+    {
+        IsLoggedOut = loggedOut;
+        if (loggedOut)
+        {
+            Disconnect(true);
+        }
+    }
+
+    public void dld(bool loggedOut) => SetLoggedOut(loggedOut);
+
+    /// <summary>Logs off on shutdown: the connection closes without telling the hub, which is going away too.</summary>
+    public void LogOff()
+    {
+        IsLoggedOut = true;
+        IsLastDisconnectionInteractive = true;
+        Close();
+    }
+
+    public void dlm() => LogOff();
+
+    /// <summary>Ends every device session: each is released through the hub and forgotten.</summary>
+    public void gua()
+    {
+        List<ChatDevice> released;
+        lock (devices)
+        {
+            released = new List<ChatDevice>(devices);
+            devices.Clear();
+        }
+        foreach (ChatDevice device in released)
+        {
+            host.ReleaseDevice(device);
+        }
+    }
+
+    /// <summary>
+    /// Sends a record: header, when given, goes in front of the serialized record. Returns the number of
+    /// bytes written, or -1 when there is no connection or the write failed (the connection is then
+    /// dropped).
+    /// </summary>
+    public int Send(byte[] header, MessageType kind, object payload, RequestFlags options)
+    {
+        Socket current = socket;
+        if (current == null)
+        {
+            return -1;
+        }
+        byte[] frame = Frame(kind, Concat(header, payload == null ? null : Serializer.Serialize(payload, false)));
+        try
+        {
+            lock (sendLock)
+            {
+                return current.Send(frame);
+            }
+        }
+        catch (Exception ex)
+        {
+            Logger.LogError(ex.Message);
+            Lost(current);
+            return -1;
+        }
+    }
+
+    public int dne(byte[] header, MessageType kind, object payload, RequestFlags options) => Send(header, kind, payload, options);
+
+    /// <summary>Sends again what the hub hands back (ServerManager.OnConnectionChanged).</summary>
+    public void Resend(MessageType kind, object data)
+    {
+        Send(null, kind, data, RequestFlags.None);
+    }
+
+    /// <summary>
+    /// Creates a domain: connects without signing in when no connection exists, then sends the domain,
+    /// its administrator and the company details. The reply (MessageKind.CreateDomain) reaches the hub,
+    /// which disconnects once the domain is made.
+    /// </summary>
+    public void CreateAccount(string domain, string adminUserName, string adminPassword, string adminEmail, string adminFirstName, string adminLastName, string adminPhone, DomainProperties properties)
+    {
+        DomainCreationRequest request = new DomainCreationRequest
+        {
+            Domain = domain,
+            AdminUserName = adminUserName,
+            AdminPassword = adminPassword,
+            AdminEmail = adminEmail,
+            AdminFirstName = adminFirstName,
+            AdminLastName = adminLastName,
+            AdminPhone = adminPhone,
+            CompanyName = properties.CompanyName,
+            Address = properties.Address,
+            City = properties.City,
+            State = properties.State,
+            Zip = properties.Zip,
+            Country = properties.Country
+        };
+        if (socket != null)
+        {
+            Send(null, MessageType.CreateDomain, request, RequestFlags.None);
+            return;
+        }
+        Open(true, true, delegate { Send(null, MessageType.CreateDomain, request, RequestFlags.None); });
+    }
+
+    public void CreateOrModifyDomain(DomainContact contact)
+    {
+        Send(null, MessageType.UpdateDomain, contact, RequestFlags.None);
+    }
+
+    public void ModifyDomainPolicies(DomainOptions options)
+    {
+        Send(null, MessageType.DomainOptions, options, RequestFlags.None);
+    }
+
+    public void AddConnectionLogEntry(int connectionId, string comment, int result, string supervisorPublicIp, DateTime connectionTime, DateTime disconnectionTime)
+    {
+        ConnectionLogEntry entry = new ConnectionLogEntry
+        {
+            ConnectionId = connectionId,
+            Comment = comment,
+            Result = result,
+            SupervisorPublicIp = supervisorPublicIp,
+            ConnectionTime = connectionTime,
+            DisconnectionTime = disconnectionTime
+        };
+        Send(null, MessageType.SaveComment, entry, RequestFlags.None);
+    }
+
+    public void LogoutDevice(int deviceId)
+    {
+        Send(null, MessageType.Logout, new DeviceRequest { DeviceId = deviceId }, RequestFlags.None);
+    }
+
+    /// <summary>Sends the text the hub's device prompt returned for a device's group.</summary>
+    public void AssignDeviceGroup(string value, int deviceId)
+    {
+        Send(null, MessageType.UpdateComputerGroup, new DeviceValueRequest { DeviceId = deviceId, Value = value }, RequestFlags.None);
+    }
+
+    /// <summary>Sends the text the hub's device prompt returned for a device.</summary>
+    public void SelectDevice(int deviceId, string value)
+    {
+        Send(null, MessageType.SelectDevice, new DeviceValueRequest { DeviceId = deviceId, Value = value }, RequestFlags.None);
+    }
+
+    public void SendSupervisorPassword(byte[] sessionId, int attemptId, string password)
+    {
+        Send(null, MessageType.DeviceCredentials, new SupervisorPassword { SessionId = sessionId, AttemptId = attemptId, Password = password }, RequestFlags.None);
+    }
+
+    /// <summary>Asks the server for a remote-desktop session with a device, in the encoding set last.</summary>
+    public void RequestRemoteDesktop(byte[] sessionId, string machineName, string userName, bool isInteractive)
+    {
+        RemoteDesktopRequest request = new RemoteDesktopRequest
+        {
+            SessionId = sessionId,
+            MachineName = machineName,
+            UserName = userName,
+            Interactive = isInteractive,
+            Encoding = RemoteDesktopEncoding
+        };
+        Send(null, MessageType.Connect, request, RequestFlags.None);
+    }
+
+    /// <summary>
+    /// Takes a device session over: it is kept (GetDevice, FindDevice, GetDeviceWindow find it) and
+    /// announced to the server under its GUID.
+    /// </summary>
+    public void SendDevicePackage(ChatDevice device)
+    {
+        lock (devices)
+        {
+            if (!devices.Contains(device))
+            {
+                devices.Add(device);
+            }
+        }
+        Send(device.DeviceInfo.GUID, MessageType.DevicePackage, null, RequestFlags.None);
+    }
+
+    /// <summary>Forgets a device session whose window closed.</summary>
+    public void RemoveDevice(ChatDevice device)
+    {
+        lock (devices)
+        {
+            devices.Remove(device);
+        }
+    }
+
+    public ChatDevice GetDevice(int deviceId)
+    {
+        return Find(device => device.DeviceInfo.ID == deviceId);
+    }
+
+    public ChatDevice FindDevice(byte[] guid)
+    {
+        ByteArrayComparer comparer = new ByteArrayComparer();
+        return Find(device => comparer.Equals(device.DeviceInfo.GUID, guid));
+    }
+
+    /// <summary>The device session whose window a session id names (the device's GUID).</summary>
+    public ChatDevice GetDeviceWindow(byte[] sessionId)
+    {
+        return FindDevice(sessionId);
+    }
+
+    public ChatDevice GetDeviceWindow(string machineName, string userName)
+    {
+        return Find(device => device.DeviceName == machineName && device.UserName == userName);
+    }
+
+    private ChatDevice Find(Predicate<ChatDevice> match)
+    {
+        lock (devices)
+        {
+            return devices.Find(match);
+        }
+    }
+
+    /// <summary>
+    /// Starts a connection on a background thread: connect, then run the first send, then read until
+    /// the connection ends. beforeLogin marks a connection that sends without signing in.
+    /// </summary>
+    private void Open(bool interactive, bool beforeLogin, Action first)
+    {
+        lock (sync)
+        {
+            if (connectionStatus != ConnectionStatus.Disconnected)
+            {
+                return;
+            }
+            IsLastConnectionInteractive = interactive;
+            IsCreatingDomain = beforeLogin;
+            IsSendingMessagesBeforeLogin = beforeLogin;
+            ConnectionStatus = ConnectionStatus.Connecting;
+        }
+        Thread thread = new Thread(() => Run(first));
+        thread.IsBackground = true;
+        thread.Start();
+    }
+
+    private void Run(Action first)
+    {
+        Socket current;
+        try
+        {
+            current = OpenSocket();
+        }
+        catch (Exception ex)
+        {
+            lock (sync)
+            {
+                ConnectionStatus = ConnectionStatus.Disconnected;
+                IsCreatingDomain = false;
+                IsSendingMessagesBeforeLogin = false;
+            }
+            session.SetLastServerError(ex.Message);
+            return;
+        }
+        lock (sync)
+        {
+            // A Disconnect while connecting wins: the new socket is dropped.
+            if (connectionStatus != ConnectionStatus.Connecting)
+            {
+                current.Close();
+                return;
+            }
+            socket = current;
+            ConnectionStatus = isSendingMessagesBeforeLogin ? ConnectionStatus.Connected : ConnectionStatus.SigningIn;
+        }
+        first();
+        Read(current);
+    }
+
+    /// <summary>Tries the first server address, then the second.</summary>
+    private Socket OpenSocket()
+    {
+        int port = AppConfig.GetInstance().GetInt("server_port", 443);
+        try
+        {
+            return OpenSocket(ServerAddress, port);
+        }
+        catch (Exception) when (!string.IsNullOrEmpty(ServerAddress2) && ServerAddress2 != ServerAddress)
+        {
+            return OpenSocket(ServerAddress2, port);
+        }
+    }
+
+    private Socket OpenSocket(string address, int port)
+    {
+        Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        try
+        {
+            // The SDK's SOCKS5 client offers no authentication, so a proxy user and password are not sent.
+            if (ProxySettings.Type == ProxyKind.SOCKS5 && !string.IsNullOrEmpty(ProxySettings.Address))
+            {
+                return Socks5Client.ConnectThroughSocks5(socket, ProxySettings.Address, ProxySettings.Port, address, port);
+            }
+            new SocketConnector(socket, new IPEndPoint(Resolve(address), port), ConnectTimeout).Connect();
+            if (!socket.Connected)
+            {
+                throw new SocketException((int)SocketError.TimedOut);
+            }
+            return socket;
+        }
+        catch
+        {
+            socket.Close();
+            throw;
+        }
+    }
+
+    private static IPAddress Resolve(string address)
+    {
+        IPAddress ip;
+        if (IPAddress.TryParse(address, out ip))
+        {
+            return ip;
+        }
+        foreach (IPAddress candidate in DnsHelper.ResolveHost(address).AddressList)
+        {
+            if (candidate.AddressFamily == AddressFamily.InterNetwork)
+            {
+                return candidate;
+            }
+        }
+        throw new SocketException((int)SocketError.HostNotFound);
+    }
+
+    /// <summary>Reads messages until the connection ends, and hands each to the hub.</summary>
+    private void Read(Socket current)
+    {
+        try
+        {
+            MessageEnvelope envelope;
+            while ((envelope = ReadEnvelope(current)) != null)
+            {
+                if (envelope.Header.Kind == MessageType.SignIn && connectionStatus == ConnectionStatus.SigningIn
+                    && Serializer.Deserialize<SignInResponse>(envelope.Body).Result == ResultCode.SignedIn)
+                {
+                    ConnectionStatus = ConnectionStatus.Connected;
+                }
+                session.HandleMessage(this, new MessageReceivedArgs { Envelope = envelope });
+            }
+        }
+        catch (Exception ex)
+        {
+            Logger.LogError(ex.Message);
+        }
+        Lost(current);
+    }
+
+    /// <summary>Reads one framed envelope; null when the server closed the connection.</summary>
+    internal static MessageEnvelope ReadEnvelope(Socket current)
+    {
+        byte[] prefix = ReadExactly(current, SerializationHelper.PrefixLength);
+        if (prefix == null)
+        {
+            return null;
+        }
+        MessageHeader frame = Serializer.Deserialize<MessageHeader>(prefix);
+        byte[] payload = ReadExactly(current, frame.PayloadLength);
+        if (payload == null)
+        {
+            return null;
+        }
+        PayloadHeader header = Serializer.Deserialize<PayloadHeader>(payload);
+        if (header.magicNumber != EnvelopeMagic || header.nextPktLen < 0 || header.nextPktLen > payload.Length)
+        {
+            throw new InvalidOperationException("Not a message envelope: " + frame.MessageId);
+        }
+        byte[] body = new byte[header.nextPktLen];
+        Buffer.BlockCopy(payload, payload.Length - body.Length, body, 0, body.Length);
+        return new MessageEnvelope(header.aesKeyID, 0, body);
+    }
+
+    /// <summary>Frames a message: the envelope's serialized header and body, behind the packet header.</summary>
+    internal static byte[] Frame(MessageType kind, byte[] body)
+    {
+        CipherEnvelope envelope = new CipherEnvelope(kind, body);
+        byte[] payload = Concat(Serializer.Serialize(envelope.Header, false), envelope.Body);
+        MessagePacket packet = new MessagePacket();
+        packet.Header.MessageId = (int)kind;
+        packet.Header.PayloadLength = payload.Length;
+        packet.Payload = payload;
+        return SerializationHelper.SerializeWithPayload(packet);
+    }
+
+    private static byte[] ReadExactly(Socket current, int count)
+    {
+        byte[] buffer = new byte[count];
+        int read = 0;
+        while (read < count)
+        {
+            int received = current.Receive(buffer, read, count - read, SocketFlags.None);
+            if (received == 0)
+            {
+                return null;
+            }
+            read += received;
+        }
+        return buffer;
+    }
+
+    private static byte[] Concat(byte[] first, byte[] second)
+    {
+        if (first == null)
+        {
+            return second;
+        }
+        if (second == null)
+        {
+            return first;
+        }
+        byte[] result = new byte[first.Length + second.Length];
+        Buffer.BlockCopy(first, 0, result, 0, first.Length);
+        Buffer.BlockCopy(second, 0, result, first.Length, second.Length);
+        return result;
+    }
+
+    /// <summary>Closes the connection; true when there was one to close (or one being made).</summary>
+    private bool Close()
+    {
+        Socket current;
+        lock (sync)
+        {
+            if (connectionStatus == ConnectionStatus.Disconnected)
+            {
+                return false;
+            }
+            current = socket;
+            socket = null;
+            ConnectionStatus = ConnectionStatus.Disconnected;
+            IsCreatingDomain = false;
+            IsSendingMessagesBeforeLogin = false;
+        }
+        if (current != null)
+        {
+            current.Close();
+        }
+        return true;
+    }
+
+    /// <summary>The connection ended without a Disconnect: the hub hears of it as a non-interactive disconnect.</summary>
+    private void Lost(Socket current)
+    {
+        lock (sync)
+        {
+            if (socket != current)
+            {
+                return;
+            }
+        }
+        Disconnect(false);
+    }
+
+    private void OnPropertyChanged(string propertyName)
+    {
+        PropertyChangedEventHandler handler = PropertyChanged;
+        if (handler != null)
+        {
+            handler(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}
