@@ -9,24 +9,24 @@ namespace App.Firewall
     {
         protected ClipboardItemViewModel() {
 
-            MainApplication.Manager.jrl(new MessageHandler((sender, call) => {
-                MessageEnvelope message = call.fda;
-                switch (message.bwq.fgb)
+            MainApplication.Manager.AddStatusHandler(new MessageHandler((sender, call) => {
+                MessageEnvelope message = call.Envelope;
+                switch (message.Header.Kind)
                 {
-                    case MessageKind.ClientInvokedCallStarted:
+                    case MessageKind.SaveRuleSet:
                         {
                             if (!firewallRuleChanging())
                                 break;
-                            RuleSetResponse response = MessageDecoder.duc<RuleSetResponse>(message.bwr);
+                            RuleSetResponse response = MessageDecoder.Decode<RuleSetResponse>(message.Body);
                             CachedItemID = null;
                             if (response.hel == 1)
                                 CachedItemID = response.hem;
                             waitingForResult.Set();
                         }
                         break;
-                    case MessageKind.ServerInvokedCallReceived:
+                    case MessageKind.DeleteRule:
                         {
-                            RuleDeleteNotice deleteNotice = MessageDecoder.duc<RuleDeleteNotice>(message.bwr);
+                            RuleDeleteNotice deleteNotice = MessageDecoder.Decode<RuleDeleteNotice>(message.Body);
                             if(deleteNotice.bsf == 1
                                 && ClipboardItemVMFull && CopiedClipboardItemDetail.ID == deleteNotice.bsg)
                                 ClearCurrentItem();
@@ -67,7 +67,7 @@ namespace App.Firewall
         private void setCopiedClipboardItemDetail(ClipboardItem copiedClipboardItemDetail) {
             if (this.copiedClipboardItemDetail != copiedClipboardItemDetail) {
                 this.copiedClipboardItemDetail = copiedClipboardItemDetail;
-                OnPropertyChanged(Resources2.ehy(884092291));
+                OnPropertyChanged(Resources2.GetString(884092291));
             }
         }
         public bool ClipboardItemVMFull
@@ -115,7 +115,7 @@ namespace App.Firewall
                                 frChange.IsIPAddress2Subnet ? IpAddressKind.Subnet : IpAddressKind.Range, (ProtocolKind)frChange.ProtocolType, frChange.IPPort1, frChange.IPPort2);
                         }
                     } else {
-                        MainApplication.MainWindow.muf(Resources2.ehy(884092285), System.Windows.MessageBoxImage.Error);
+                        MainApplication.MainWindow.muf(Resources2.GetString(884092285), System.Windows.MessageBoxImage.Error);
                     }
                     setFirewallRuleChanging(false);
                 })) { IsBackground = true }.Start();

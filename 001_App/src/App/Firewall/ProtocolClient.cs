@@ -340,6 +340,41 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
         Send(null, MessageType.DeviceCredentials, new SupervisorPassword { SessionId = sessionId, AttemptId = attemptId, Password = password }, RequestFlags.None);
     }
 
+    /// <summary>
+    /// Creates a rule set under the name and kind of the one copied (ClipboardItemViewModel); the reply
+    /// (MessageKind.SaveRuleSet, RuleSetResponse) names the new set.
+    /// </summary>
+    public void dmb(string name, int itemType)
+    {
+        Send(null, MessageType.SaveRuleSet, new RuleSetRequest { Name = name, ItemType = itemType }, RequestFlags.None);
+    }
+
+    /// <summary>Adds one packet-filter rule, every part of it set, to a rule set (ClipboardItemViewModel pastes the copied rules so).</summary>
+    public void dmc(int ruleSetId, byte[] macAddress, EthernetProtocol etherType, uint address1, uint address2, IpAddressKind addressKind, ProtocolKind protocol, ushort port1, ushort port2)
+    {
+        EthernetFramePayload rule = new EthernetFramePayload
+        {
+            ila = ruleSetId,
+            ilb = true,
+            ilc = macAddress,
+            ild = true,
+            ile = etherType,
+            ilf = true,
+            ilg = address1,
+            ilh = true,
+            ili = address2,
+            ilj = true,
+            ilk = addressKind,
+            ill = true,
+            ilm = protocol,
+            iln = true,
+            ilo = port1,
+            ilp = true,
+            ilq = port2
+        };
+        Send(null, MessageType.AddFirewallRule, rule, RequestFlags.None);
+    }
+
     /// <summary>Asks the server for a remote-desktop session with a device, in the encoding set last.</summary>
     public void RequestRemoteDesktop(byte[] sessionId, string machineName, string userName, bool isInteractive)
     {
@@ -421,6 +456,7 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
             {
                 return;
             }
+            IsLoggedOut = false;
             IsLastConnectionInteractive = interactive;
             IsCreatingDomain = beforeLogin;
             IsSendingMessagesBeforeLogin = beforeLogin;
@@ -537,7 +573,11 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
         }
         catch (Exception ex)
         {
-            Logger.LogError(ex.Message);
+            // A socket closed by Disconnect ends the read too; only a failure of a live connection is logged.
+            if (socket == current)
+            {
+                Logger.LogError(ex.Message);
+            }
         }
         Lost(current);
     }

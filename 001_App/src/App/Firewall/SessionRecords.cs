@@ -358,3 +358,13 @@ internal struct FolderMemberNotice
     [FieldId(1)]
     public int UserId;
 }
+
+/// <summary>A new rule set with the name and kind of the one copied (MessageKind.SaveRuleSet).</summary>
+[BinaryContract]
+internal struct RuleSetRequest
+{
+    [FieldId(0)]
+    public string Name;
+    [FieldId(1)]
+    public int ItemType;
+}
