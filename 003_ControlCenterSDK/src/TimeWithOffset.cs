@@ -27,6 +27,11 @@ internal sealed class TimeWithOffset : IComparable, IEquatable<TimeWithOffset>
 		Offset = value.Offset;
 	}
 
+	/// <summary>The moment and the offset under the names the server hub's connection records read them by.</summary>
+	public DateTime TimeStamp => Moment;
+
+	public TimeSpan TimeZoneBias => Offset;
+
 	public int CompareTo(object obj)
 	{
 		if (obj == null)

@@ -181,7 +181,7 @@ public string LocalIP
         return ipAddresses;
     }
 }
-public ObservableCollection<ConnectionRecord> ConnectionList
+public ObservableCollection<ConnectionInfo> ConnectionList
 {
     get { return connectionItems; }
     set

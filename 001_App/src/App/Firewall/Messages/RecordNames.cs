@@ -1,0 +1,11 @@
+// The names the server hub's files give to classes that are built under another name: the SDK's time
+// with its offset (OffsetTimestamp), the SDK's reader of Ethernet frames, whose nested EtherType and IP
+// protocol enums the hub's packet-filter rules use (EthernetFrameType), a folder's or a device's
+// permission entry (PermissionEntry, which the tree items' other pass calls AccessEntry) and its rights
+// (DomainBranchPermissions, App.Views.PermissionFlags), and the directory's drag handler (ConnectionLog,
+// which the hub serves as DirectoryDragHandler).
+global using OffsetTimestamp = TimeWithOffset;
+global using EthernetFrameType = MacAddressFormatter;
+global using PermissionEntry = AccessEntry;
+global using DomainBranchPermissions = App.Views.PermissionFlags;
+global using ConnectionLog = FolderDragDropHandler;
