@@ -529,11 +529,11 @@ namespace App.Firewall
                     // entry as folder-based. New entries are never marked inherited.
                     PermissionEntry entry = new PermissionEntry(isDomainRoot, Permission.FolderId != 0)
                     {
-                        Id = Permission.Id,
-                        AccountId = Permission.AccountId,
-                        GroupId = Permission.GroupId,
-                        DeviceId = Permission.DeviceId,
-                        FolderId = Permission.FolderId,
+                        ObjectId = Permission.Id,
+                        UserAssignmentCount = Permission.AccountId,
+                        GroupAssignmentCount = Permission.GroupId,
+                        Position = Permission.DeviceId,
+                        Depth = Permission.FolderId,
                         AllowMask = Permission.AllowMask,
                         DenyMask = Permission.DenyMask,
                         LockedMask = Permission.LockedMask,
