@@ -13,3 +13,7 @@ global using DomainManager = App.Firewall.ServerManager;
 // older files give them.
 global using ControlCenterView = App.Views.MainWindow;
 global using MainApplication = App.Views.ShellApplication;
+// The domain's properties the hub holds (CurrentDomainProperties) are 001's LicenseSettings, and the licence
+// records they load are the SDK's LicenseData.
+global using DomainProperties = LicenseSettings;
+global using LicenseRecord = LicenseData;

@@ -15,14 +15,14 @@ sealed class DomainLicense
         SetLicenseKey(licenseKey);
         // DateTime.MinValue is treated the same as "no expiry", so HasExpiration only needs to
         // check a single sentinel.
-        SetExpirationTime(expirationTime == DateTime.MinValue ? Codec.NO_LICENSE_EXPIRATION_TIME : expirationTime);
+        SetExpirationTime(expirationTime == DateTime.MinValue ? DateDefaults.Unset : expirationTime);
     }
 
     public DomainLicense(LicenseData data)
     {
         SetLicenseKind(data.Kind);
         SetLicenseKey(data.Key);
-        SetExpirationTime(data.Expiration == DateTime.MinValue ? Codec.NO_LICENSE_EXPIRATION_TIME : data.Expiration);
+        SetExpirationTime(data.Expiration == DateTime.MinValue ? DateDefaults.Unset : data.Expiration);
     }
 
     /// <summary>
@@ -30,7 +30,7 @@ sealed class DomainLicense
     /// </summary>
     public string GetDisplayName()
     {
-        return LicenseValidator.GetDisplayName(GetLicenseKind());
+        return LicenseRules.GetProductName(Type);
     }
 
     /// <summary>
@@ -38,7 +38,7 @@ sealed class DomainLicense
     /// </summary>
     public bool HasExpiration()
     {
-        return GetExpirationTime() != Codec.NO_LICENSE_EXPIRATION_TIME;
+        return GetExpirationTime() != DateDefaults.Unset;
     }
 
     /// <summary>
@@ -69,7 +69,7 @@ sealed class DomainLicense
 
     public bool IsAllowedKind()
     {
-        return LicenseValidator.IsAllowedKind(GetLicenseKind());
+        return LicenseRules.IsKnownProduct((int)GetLicenseKind());
     }
 
     public bool IsExpiringToday()
@@ -78,6 +78,9 @@ sealed class DomainLicense
         // midnight.
         return GetDaysRemaining() == 0;
     }
+
+    /// <summary>The kind as 001's edition (LicenseKind carries its numbers), as LicenseSettings reads it.</summary>
+    public App.Views.LicenseEdition Type => (App.Views.LicenseEdition)GetLicenseKind();
 
     public LicenseKind GetLicenseKind()
     {

@@ -514,13 +514,13 @@ namespace App.Firewall
             UserName = response.UserName;
             this.AccountID = response.AccountId;
             // Domain, user name and account ID are set first, and CompleteSignIn then runs
-            // synchronously. It therefore sees the new values, and CurrentDomainProperties.Refresh
+            // synchronously. It therefore sees the new values, and CurrentDomainProperties.ResetLicenseState
             // runs only after it has returned.
             Dispatcher2.Get().Invoke(new Action(delegate
             {
-              this.CompleteSignIn();
+              this.CompleteSignIn(this.AccountID);
             }), new object[] {});
-            CurrentDomainProperties.Refresh();
+            CurrentDomainProperties.ResetLicenseState();
             break;
           }
           if (response.Result == ResultCode.AccountLocked)
@@ -917,7 +917,7 @@ namespace App.Firewall
           AccountUpdateResponse response = MessageDecoder.Decode<AccountUpdateResponse>(envelope.Body);
           // FirstOrDefault with the null-conditional allows an empty directory, in which case
           // account is null and only the message is shown.
-          UserEditor account = this.DirectoryViewModel.FirstOrDefault<ClipboardItem>()?.Find<UserEditor>(response.AccountId);
+          UserEditor account = this.DirectoryViewModel.FirstOrDefault()?.Find<UserEditor>(response.AccountId);
           if (response.Result == AccountUpdateResult.Success)
           {
             StringBuilder text = new StringBuilder(Resources2.GetString(884101725));
@@ -1245,8 +1245,8 @@ namespace App.Firewall
           this.CurrentDomainProperties.Zip = info.Zip;
           this.CurrentDomainProperties.UbiquityLicenseStatus = info.LicenseStatus;
           this.CurrentDomainProperties.DomainExpirationTime = info.ExpirationTime;
-          // Features go through SetFeatures rather than a plain assignment.
-          this.CurrentDomainProperties.SetFeatures(info.Features);
+          // Features go through LoadDomainLicenses rather than a plain assignment.
+          this.CurrentDomainProperties.LoadDomainLicenses(info.Features);
           this.StatusEvents.Invoke(NotificationKind.DomainInfoUpdated, (object) null);
           break;
         }
