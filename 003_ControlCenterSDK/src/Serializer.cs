@@ -6,6 +6,9 @@ using System.Text;
 
 internal sealed class Serializer
 {
+    /// <summary>The date a record carries when its date is absent: the reader leaves it at default(DateTime).</summary>
+    public static readonly DateTime EmptyTime = default(DateTime);
+
     private static bool IsStructType(Type type)
     {
         return (!type.IsPrimitive && type.IsValueType && !type.IsGenericType && !type.IsEnum);

@@ -450,60 +450,60 @@ namespace App.Firewall
             if (CheckUpdateAtStartup)
                 CheckForUpdate(false);
         }
-        private sealed class PathUpdater
+        private sealed class AccountGroupHandler
         {
-            public PolicyResponse Response;
+            public AccountGroupResponse Message;
             public ServerManager Owner;
-            internal void ApplyPathUpdate()
+            internal void Apply()
             {
                 // The first directory item is treated as the root. Nothing happens while the
                 // directory is empty.
                 if (Owner.DirectoryViewModel.Count == 0)
                     return;
                 // Node type picks folder or device lookup. An id not found locally is ignored.
-                if (Response.Header.NodeType == BoolFlag.ou)
+                if (Message.Header.NodeType == BoolFlag.ou)
                 {
-                    var dlvm = Owner.DirectoryViewModel[0].GetItemById<FolderItem>(Response.Header.NodeId);
+                    var dlvm = Owner.DirectoryViewModel[0].GetItemById<FolderItem>(Message.Header.NodeId);
                     if (dlvm != null)
                     {
-                        dlvm.CollectFirewallPolicies(Response.Policies);
+                        dlvm.CollectFirewallPolicies(Message.Policies);
                     }
                 }
-                else if (Response.Header.NodeType == BoolFlag.machine)
+                else if (Message.Header.NodeType == BoolFlag.machine)
                 {
-                    var val = Owner.DirectoryViewModel[0].GetItemById<DeviceViewModel>(Response.Header.NodeId);
+                    var val = Owner.DirectoryViewModel[0].GetItemById<DeviceViewModel>(Message.Header.NodeId);
                     if (val != null)
                     {
-                        val.CollectFirewallPolicies(Response.Policies);
+                        val.CollectFirewallPolicies(Message.Policies);
                     }
                 }
             }
         }
-        private sealed class DeviceMover
+        private sealed class CreateGroupHandler
         {
-            public NodeMove Move;
+            public CreateGroupResponse Message;
             public ServerManager Owner;
-            internal void MoveDeviceEntry()
+            internal void Apply()
             {
                 if (Owner.DirectoryViewModel.Count == 0)
                     return;
-                FolderItem hostNode = Owner.DirectoryViewModel[0].GetItemById<FolderItem>(Move.ParentId);
+                FolderItem hostNode = Owner.DirectoryViewModel[0].GetItemById<FolderItem>(Message.ParentId);
                 if (hostNode == null)
                 {
-                    // Parent not present locally. Session state 0 is sent instead of moving
+                    // Parent not present locally. Session state 0 is sent instead of removing
                     // anything.
                     Owner.SendSessionState(0);
                     return;
                 }
-                FolderItem movedNode = hostNode.GetItemById<FolderItem>(Move.NodeId);
+                FolderItem movedNode = hostNode.GetItemById<FolderItem>(Message.FolderId);
                 // The parent check keeps only nodes that are direct children of hostNode. Anything
-                // else is reported with the parent id instead of being reordered.
+                // else is reported with the parent id instead of being removed.
                 if (movedNode == null || movedNode.Parent != hostNode)
                 {
-                    Owner.SendSessionState(Move.ParentId);
+                    Owner.SendSessionState(Message.ParentId);
                     return;
                 }
-                hostNode.ReorderChild(movedNode);
+                hostNode.RemoveChild(movedNode);
             }
         }
         private sealed class PermissionAdder
@@ -557,14 +557,14 @@ namespace App.Firewall
                 }
             }
         }
-        private sealed class MessageBoxShower
+        private sealed class DeviceStatusNotice
         {
-            public string Message;
+            public string Text;
             public MessageBoxImage Icon;
-            internal void ShowMessageBox()
+            internal void Show()
             {
                 var mMessageBox = MainApplication.MainWindow;
-                mMessageBox.DisplayMessage(this.Message, this.Icon);
+                mMessageBox.DisplayMessage(this.Text, this.Icon);
             }
         }
     }

@@ -10,22 +10,25 @@ namespace App.Firewall
 {
     internal sealed partial class ServerManager
     {
-        private sealed partial class PendingChangeContext
+        private sealed class DeleteAccountHandler
         {
+            public DeleteAccountResponse Message;
+            public ServerManager Owner;
+
             /// <summary>
             /// Removes a user from a folder as a server notice asks. If the folder or user can't be
             /// found, the session state is sent instead so the server can resend the current data.
             /// </summary>
-            internal void Execute()
+            internal void Apply()
             {
-                FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Context.FolderId);
+                FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Message.FolderId);
                 if (folder == null)
                 {
                     // Zero is sent because there is no folder ID to report.
                     this.Owner.SendSessionState(0);
                     return;
                 }
-                UserEditor user = folder.FindDescendant<UserEditor>(this.Context.UserId);
+                UserEditor user = folder.FindDescendant<UserEditor>(this.Message.AccountId);
                 // Only a direct child of the folder is removed. A user with the same ID deeper in
                 // a subfolder is treated as not found.
                 if (user == null || user.Parent != folder)
@@ -40,14 +43,14 @@ namespace App.Firewall
         /// Removes one license serial from a device and clears the chat device's license type when
         /// that license is the one that releases it.
         /// </summary>
-        private sealed class LicenseRemover
+        private sealed class DeleteFolderHandler
         {
-            public LicenseRemovalNotice Notice;
+            public DeleteFolderResponse Message;
             public ServerManager Owner;
             public Predicate<DeviceViewModel> DevicePredicate;
             public Func<LicenseInfo, bool> LicensePredicate;
 
-            internal void Execute()
+            internal void Apply()
             {
                 if (this.Owner.DirectoryViewModel.Count == 0)
                     return;
@@ -57,7 +60,7 @@ namespace App.Firewall
                 DeviceViewModel device = root.FindDescendant<DeviceViewModel>(predicate);
                 if (device == null)
                     return;
-                ChatDevice chatDevice = this.Owner.protocolClient.FindDevice(this.Notice.DeviceGuid);
+                ChatDevice chatDevice = this.Owner.protocolClient.FindDevice(this.Message.DeviceGuid);
                 // The license type is read here, before RemoveLicense below. After removal the
                 // serial is no longer in Licenses and could not be matched.
                 if (chatDevice != null && chatDevice.LicenseType != LicenseKind.Undefined)
@@ -69,18 +72,18 @@ namespace App.Firewall
                     }
                 }
                 // This runs whether or not the chat device was found or had a license type.
-                device.DeviceInfo.RemoveLicense(this.Notice.SerialNumber);
+                device.DeviceInfo.RemoveLicense(this.Message.SerialNumber);
                 MainApplication.MainWindow.ExecuteCommand("RefreshLicenseAssignedCount");
             }
 
             internal bool MatchesDevice(DeviceViewModel device)
             {
-                return AddressHelper.GuidEquals(device.DeviceInfo.GUID, this.Notice.DeviceGuid);
+                return AddressHelper.GuidEquals(device.DeviceInfo.GUID, this.Message.DeviceGuid);
             }
 
             internal bool MatchesLicense(LicenseInfo license)
             {
-                return license.SerialNumber == this.Notice.SerialNumber;
+                return license.SerialNumber == this.Message.SerialNumber;
             }
         }
         private sealed class DeviceWindowUpdater
@@ -102,14 +105,14 @@ namespace App.Firewall
         /// Applies a partial change to an existing firewall association. Only the parts whose
         /// Changed flag is set are written.
         /// </summary>
-        private sealed class PolicyAssociationUpdater
+        private sealed class DevicePolicyHandler
         {
-            public PolicyAssociationUpdate Update;
+            public DevicePolicyResponse Message;
             public ServerManager Owner;
             public Func<FirewallRule, bool> FolderPredicate;
             public Func<FirewallRule, bool> MachinePredicate;
 
-            internal void Execute()
+            internal void Apply()
             {
                 if (this.Owner.DirectoryViewModel.Count().Equals(0))
                     return;
@@ -117,9 +120,9 @@ namespace App.Firewall
                 FirewallRule rule = null;
                 // Only folder and machine targets are handled. Any other target type leaves the
                 // tree unchanged.
-                if (Update.Data.TargetType == BoolFlag.folder)
+                if (this.Message.Data.TargetType == BoolFlag.folder)
                 {
-                    FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(Update.Data.TargetId);
+                    FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Message.Data.TargetId);
                     if (folder == null)
                         return;
                     ObservableCollection<FirewallRule> firewallPolicyAssociations = folder.FirewallPolicyAssociations;
@@ -129,9 +132,9 @@ namespace App.Firewall
                 }
                 else
                 {
-                    if (Update.Data.TargetType != BoolFlag.machine)
+                    if (this.Message.Data.TargetType != BoolFlag.machine)
                         return;
-                    DeviceViewModel device = this.Owner.DirectoryViewModel[0].FindDescendant<DeviceViewModel>(Update.Data.TargetId);
+                    DeviceViewModel device = this.Owner.DirectoryViewModel[0].FindDescendant<DeviceViewModel>(this.Message.Data.TargetId);
                     if (device == null)
                         return;
                     ObservableCollection<FirewallRule> firewallPolicyAssociations = device.FirewallPolicyAssociations;
@@ -143,33 +146,33 @@ namespace App.Firewall
                 // association ID is ignored.
                 if (listCollectionView == null || rule == null)
                     return;
-                if (Update.Data.ActionChanged)
+                if (this.Message.Data.ActionChanged)
                 {
-                    rule.Allow = Update.Data.Action == PolicyAction.Allow;
+                    rule.Allow = this.Message.Data.Action == PolicyAction.Allow;
                     // Refresh makes the view re-evaluate the rule after Allow changes. A policy or
                     // principal change below does not refresh it.
                     listCollectionView.Refresh();
                 }
-                if (Update.Data.PolicyChanged)
+                if (this.Message.Data.PolicyChanged)
                 {
-                    rule.FirewallPolicyID = Update.Data.PolicyId;
-                    FirewallRulesFolder rulesFolder = this.Owner.DirectoryViewModel[0].FindDescendant<FirewallRulesFolder>(Update.Data.PolicyId);
+                    rule.FirewallPolicyID = this.Message.Data.PolicyId;
+                    FirewallRulesFolder rulesFolder = this.Owner.DirectoryViewModel[0].FindDescendant<FirewallRulesFolder>(this.Message.Data.PolicyId);
                     // An empty name is shown when the policy ID matches no FirewallRulesFolder in
                     // the tree.
                     rule.FirewallPolicyName = rulesFolder != null ? rulesFolder.Name : "";
                 }
                 // Action and policy are already applied, so returning here only skips the
                 // principal.
-                if (!Update.Data.PrincipalChanged)
+                if (!this.Message.Data.PrincipalChanged)
                     return;
-                if (Update.Data.PrincipalType == BoolFlag.user)
+                if (this.Message.Data.PrincipalType == BoolFlag.user)
                 {
-                    rule.UserID = Update.Data.PrincipalId;
+                    rule.UserID = this.Message.Data.PrincipalId;
                     // A rule holds either a user or a group, so setting one zeroes the other.
                     rule.GroupID = 0;
-                    if (Update.Data.PrincipalId > 0)
+                    if (this.Message.Data.PrincipalId > 0)
                     {
-                        UserEditor user = this.Owner.DirectoryViewModel[0].FindDescendant<UserEditor>(Update.Data.PrincipalId);
+                        UserEditor user = this.Owner.DirectoryViewModel[0].FindDescendant<UserEditor>(this.Message.Data.PrincipalId);
                         rule.UserGroupDisplay = user != null ? user.Name : "";
                     }
                     else
@@ -179,13 +182,13 @@ namespace App.Firewall
                 {
                     // For an unknown principal type the principal is left as it was, but action
                     // and policy changes still stand.
-                    if (Update.Data.PrincipalType != BoolFlag.group)
+                    if (this.Message.Data.PrincipalType != BoolFlag.group)
                         return;
-                    rule.GroupID = Update.Data.PrincipalId;
+                    rule.GroupID = this.Message.Data.PrincipalId;
                     rule.UserID = 0;
-                    if (Update.Data.PrincipalId > 0)
+                    if (this.Message.Data.PrincipalId > 0)
                     {
-                        DeviceLeaf group = this.Owner.DirectoryViewModel[0].FindDescendant<DeviceLeaf>(Update.Data.PrincipalId);
+                        DeviceLeaf group = this.Owner.DirectoryViewModel[0].FindDescendant<DeviceLeaf>(this.Message.Data.PrincipalId);
                         rule.UserGroupDisplay = group != null ? group.Name : "";
                     }
                     else
@@ -195,42 +198,42 @@ namespace App.Firewall
 
             internal bool MatchesFolderAssociation(FirewallRule rule)
             {
-                return rule.ID == this.Update.Data.AssociationId;
+                return rule.ID == this.Message.Data.AssociationId;
             }
 
             internal bool MatchesMachineAssociation(FirewallRule rule)
             {
-                return rule.ID == this.Update.Data.AssociationId;
+                return rule.ID == this.Message.Data.AssociationId;
             }
         }
-        private sealed class PolicyAssociationAdder
+        private sealed class AddPolicyHandler
         {
-            public PolicyAssociationAdded Notice;
+            public AddPolicyResponse Message;
             public ServerManager Owner;
 
-            internal void Execute()
+            internal void Apply()
             {
                 if (this.Owner.DirectoryViewModel.Count == 0)
                     return;
                 // The rule is built before its target is looked up and is discarded if the target
                 // is missing. FolderID and MachineID stay 0 unless they match the target type, and
                 // the same holds for GroupID and UserID with the principal type.
-                FirewallRule rule = new FirewallRule(this.Notice.AssociationId)
+                FirewallRule rule = new FirewallRule(this.Message.AssociationId)
                 {
-                    FirewallPolicyID = this.Notice.Association.PolicyId,
-                    FirewallPolicyName = this.Notice.PolicyName,
-                    FolderID = this.Notice.Association.TargetType != BoolFlag.folder ? 0 : this.Notice.Association.TargetId,
-                    MachineID = this.Notice.Association.TargetType != BoolFlag.machine ? 0 : this.Notice.Association.TargetId,
-                    GroupID = this.Notice.Association.PrincipalType != BoolFlag.group ? 0 : this.Notice.Association.PrincipalId,
-                    UserID = this.Notice.Association.PrincipalType != BoolFlag.user ? 0 : this.Notice.Association.PrincipalId,
-                    Allow = this.Notice.Association.Action == PolicyAction.Allow,
-                    UserGroupDisplay = this.Notice.PrincipalDisplay,
+                    FirewallPolicyID = this.Message.Association.PolicyId,
+                    FirewallPolicyName = this.Message.PolicyName,
+                    FolderID = this.Message.Association.TargetType != BoolFlag.folder ? 0 : this.Message.Association.TargetId,
+                    MachineID = this.Message.Association.TargetType != BoolFlag.machine ? 0 : this.Message.Association.TargetId,
+                    GroupID = this.Message.Association.PrincipalType != BoolFlag.group ? 0 : this.Message.Association.PrincipalId,
+                    UserID = this.Message.Association.PrincipalType != BoolFlag.user ? 0 : this.Message.Association.PrincipalId,
+                    Allow = this.Message.Association.Action == PolicyAction.Allow,
+                    UserGroupDisplay = this.Message.PrincipalDisplay,
                     Inherited = false
                 };
                 FirewallRule newRule = rule;
-                if (this.Notice.Association.TargetType == BoolFlag.folder)
+                if (this.Message.Association.TargetType == BoolFlag.folder)
                 {
-                    FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Notice.Association.TargetId);
+                    FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Message.Association.TargetId);
                     if (folder == null)
                         return;
                     // Nothing checks for an existing rule with this ID, so a repeated notice adds
@@ -240,9 +243,9 @@ namespace App.Firewall
                 }
                 else
                 {
-                    if (this.Notice.Association.TargetType != BoolFlag.machine)
+                    if (this.Message.Association.TargetType != BoolFlag.machine)
                         return;
-                    DeviceViewModel device = this.Owner.DirectoryViewModel[0].FindDescendant<DeviceViewModel>(this.Notice.Association.TargetId);
+                    DeviceViewModel device = this.Owner.DirectoryViewModel[0].FindDescendant<DeviceViewModel>(this.Message.Association.TargetId);
                     if (device == null)
                         return;
                     device.FirewallPolicyAssociations.Add(newRule);
@@ -250,13 +253,16 @@ namespace App.Firewall
                 }
             }
         }
-        private sealed class DeviceWindowShower
+        private sealed class ConnectHandler
         {
+            public ConnectResponse Message;
+            public ServerManager Owner;
             public ChatDevice Device;
 
-            internal void Execute()
+            internal void Apply()
             {
-                if (this.Device.DeviceWindow == null)
+                this.Device = this.Owner.protocolClient.GetDevice(this.Message.DeviceId);
+                if (this.Device?.DeviceWindow == null)
                     return;
                 // The window is prepared only when it would not activate on show.
                 if (!this.Device.DeviceWindow.ShowActivated)
@@ -273,34 +279,34 @@ namespace App.Firewall
                 MainApplication.MainWindow.NotificationPanel.GetList().Add(this.Notification);
             }
         }
-        private sealed class FirewallPolicyLoader
+        private sealed class PolicyListHandler
         {
-            public FirewallPolicyList PolicyList;
+            public PolicyList Message;
             public ServerManager Owner;
 
-            internal void Execute()
+            internal void Apply()
             {
                 if (this.Owner.DirectoryViewModel.Count == 0)
                     return;
-                if (this.PolicyList.Target.TargetType == BoolFlag.folder)
+                if (this.Message.Target.TargetType == BoolFlag.folder)
                 {
-                    FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.PolicyList.Target.TargetId);
+                    FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Message.Target.TargetId);
                     if (folder == null)
                         return;
-                    folder.LoadFirewallPolicyAssociations(this.PolicyList.Associations);
+                    folder.LoadFirewallPolicyAssociations(this.Message.Associations);
                     // For a folder the default action is set on the folder itself. For a device it
                     // goes on DeviceInfo.
-                    folder.DefaultFirewallAction = this.PolicyList.DefaultAction;
+                    folder.DefaultFirewallAction = this.Message.DefaultAction;
                 }
                 else
                 {
-                    if (this.PolicyList.Target.TargetType != BoolFlag.machine)
+                    if (this.Message.Target.TargetType != BoolFlag.machine)
                         return;
-                    DeviceViewModel device = this.Owner.DirectoryViewModel[0].FindDescendant<DeviceViewModel>(this.PolicyList.Target.TargetId);
+                    DeviceViewModel device = this.Owner.DirectoryViewModel[0].FindDescendant<DeviceViewModel>(this.Message.Target.TargetId);
                     if (device == null)
                         return;
-                    device.LoadFirewallPolicyAssociations(this.PolicyList.Associations);
-                    device.DeviceInfo.DefaultFirewallAction = this.PolicyList.DefaultAction;
+                    device.LoadFirewallPolicyAssociations(this.Message.Associations);
+                    device.DeviceInfo.DefaultFirewallAction = this.Message.DefaultAction;
                 }
             }
         }
@@ -338,25 +344,25 @@ namespace App.Firewall
                 parentFolder.RemoveChild(rulesFolder);
             }
         }
-        private sealed partial class DataUpdater
+        private sealed partial class DirectoryHandler
         {
-            public DeviceChangeArgs Config;
+            public DirectoryResponse Message;
             public ServerManager Owner;
             public Predicate<DeviceEntry> ConfigIdPredicate;
 
-            internal void Execute()
+            internal void Apply()
             {
                 // The domain entry is found and stamped with the owner's domain before anything
                 // else uses Entries.
-                int domainIndex = this.Config.Entries.FindIndex(ServerManager.DelegateCache.FindDomainEntryPredicate ?? (ServerManager.DelegateCache.FindDomainEntryPredicate = new Predicate<DeviceEntry>(ServerManager.DelegateCache.Instance.IsDomainEntry)));
+                int domainIndex = this.Message.Entries.FindIndex(ServerManager.DelegateCache.FindDomainEntryPredicate ?? (ServerManager.DelegateCache.FindDomainEntryPredicate = new Predicate<DeviceEntry>(ServerManager.DelegateCache.Instance.IsDomainEntry)));
                 if (domainIndex >= 0)
                 {
-                    DeviceEntry entry = this.Config.Entries.ElementAt<DeviceEntry>(domainIndex);
+                    DeviceEntry entry = this.Message.Entries.ElementAt<DeviceEntry>(domainIndex);
                     entry.Domain = this.Owner.Domain;
-                    this.Config.Entries.RemoveAt(domainIndex);
+                    this.Message.Entries.RemoveAt(domainIndex);
                     // The entry is written back at the same index, so the updated domain is in the
                     // list and the order of entries is kept.
-                    this.Config.Entries.Insert(domainIndex, entry);
+                    this.Message.Entries.Insert(domainIndex, entry);
                     // The root folder is built only when the tree is empty. Later notices update
                     // the existing tree.
                     if (this.Owner.DirectoryViewModel.Count == 0)
@@ -374,10 +380,10 @@ namespace App.Firewall
                 }
                 if (this.Owner.DirectoryViewModel.Count > 0)
                 {
-                    FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Config.FolderId);
+                    FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Message.FolderId);
                     if (folder != null)
                     {
-                        List<DeviceEntry> entries = this.Config.Entries;
+                        List<DeviceEntry> entries = this.Message.Entries;
                         Predicate<DeviceEntry> predicate = this.ConfigIdPredicate;
                         if (predicate == null)
                         {
@@ -397,11 +403,11 @@ namespace App.Firewall
                             // ChangeMask bits go as follows: 1 is add (devices), 2 is and (users),
                             // 4 is @for (groups), 8 is get (firewall nodes). For example, mask 5
                             // applies devices and groups but not users or firewall nodes.
-                            bool add = ((int)this.Config.ChangeMask & 1) > 0;
-                            bool and = ((int)this.Config.ChangeMask & 2) > 0;
-                            bool @for = ((int)this.Config.ChangeMask & 4) > 0;
-                            bool get = ((int)this.Config.ChangeMask & 8) > 0;
-                            folder.ApplyChanges(this.Config.Entries.ToList<DeviceEntry>(), true, this.Config.Devices.ToList<DeviceRecord>(), add, this.Config.Groups.ToList<GroupAssignment>(), @for, this.Config.Users.ToList<UserInfo>(), and, this.Config.FirewallNodes.ToList<FirewallNodeInfo>(), get, true);
+                            bool add = ((int)this.Message.ChangeMask & 1) > 0;
+                            bool and = ((int)this.Message.ChangeMask & 2) > 0;
+                            bool @for = ((int)this.Message.ChangeMask & 4) > 0;
+                            bool get = ((int)this.Message.ChangeMask & 8) > 0;
+                            folder.ApplyChanges(this.Message.Entries.ToList<DeviceEntry>(), true, this.Message.Devices.ToList<DeviceRecord>(), add, this.Message.Groups.ToList<GroupAssignment>(), @for, this.Message.Users.ToList<UserInfo>(), and, this.Message.FirewallNodes.ToList<FirewallNodeInfo>(), get, true);
                         }
                     }
                     if (this.Owner.DirectoryViewModel.Count > 0 && folder != null && folder.HasChildNodes())
@@ -436,7 +442,7 @@ namespace App.Firewall
                 }
                 // Devices named in the notice are added if they are in the tree. IndexOf keeps any
                 // instance from being listed twice.
-                foreach (DeviceRecord record in this.Config.Devices)
+                foreach (DeviceRecord record in this.Message.Devices)
                 {
                     if (this.Owner.directories.Count > 0)
                     {

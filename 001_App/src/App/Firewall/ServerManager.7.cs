@@ -17,27 +17,27 @@ namespace App.Firewall
 {
     internal sealed partial class ServerManager : System.ComponentModel.INotifyPropertyChanged, IRemoteSessionHost, IServerSession
     {
-        private sealed partial class DataUpdater
+        private sealed partial class DirectoryHandler
         {
             internal bool MatchesConfigId(DeviceEntry entry)
             {
-                return entry.fwe == this.Config.ikn;
+                return entry.fwe == this.Message.FolderId;
             }
         }
 
         /// <summary>
-        /// Applies a device update to the first device in the tree whose GUID matches the filter.
+        /// Applies a joined device's update to the first device in the tree whose GUID matches it.
         /// The lookup always starts at the first entry of DirectoryViewModel.
         /// </summary>
-        private sealed class DeviceGuidSelector
+        private sealed class JoinDomainHandler
         {
-            public ku DeviceFilter;
+            public JoinDomainResponse Message;
 
             public ServerManager Owner;
 
             public Predicate<DeviceViewModel> cachedMatcher;
 
-            internal void SelectDevice()
+            internal void Apply()
             {
                 // Indexing an empty DirectoryViewModel would throw, so an update that arrives
                 // before the tree is loaded is dropped.
@@ -61,30 +61,30 @@ namespace App.Firewall
                 // Nothing happens when no device matches; no state is reported back.
                 if (device != null)
                 {
-                    device.ApplyDeviceUpdate(this.DeviceFilter);
+                    device.ApplyDeviceUpdate(this.Message);
                 }
             }
 
             internal bool MatchesDeviceGuid(DeviceViewModel device)
             {
-                return xf.fss(device.DeviceInfo.GUID, this.DeviceFilter.dfr);
+                return xf.fss(device.DeviceInfo.GUID, this.Message.DeviceGuid);
             }
         }
 
-        private sealed class NodeLinker
+        private sealed class AddFirewallRuleHandler
         {
-            public ou Links;
+            public AddFirewallRuleResponse Message;
 
             public ServerManager Owner;
 
             /// <summary>
             /// Moves a device from one folder to another and leaves it expanded and selected.
             /// </summary>
-            internal void LinkNodes()
+            internal void Apply()
             {
-                FolderItem source = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Links.dxi);
-                FolderItem target = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Links.dxj);
-                DeviceViewModel device = this.Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(this.Links.dxh);
+                FolderItem source = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Message.SourceFolderId);
+                FolderItem target = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Message.TargetFolderId);
+                DeviceViewModel device = this.Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(this.Message.DeviceId);
                 // When any of the three nodes is missing, the tree is left unchanged and state 0
                 // is sent to the session instead.
                 if (source == null || (target == null || device == null))
@@ -103,22 +103,22 @@ namespace App.Firewall
             }
         }
 
-        private sealed class UpdateHandler
+        private sealed class UpdateGroupHandler
         {
-            public ConnectionUpdateArgs Settings;
+            public UpdateGroupResponse Message;
 
-            public ServerManager Owner2;
+            public ServerManager Owner;
 
             /// <summary>
             /// Adds a new folder under the parent named in the settings.
             /// </summary>
-            internal void CreateFolderNode()
+            internal void Apply()
             {
-                FolderItem parent = this.Owner2.DirectoryViewModel[0].gcn<FolderItem>(this.Settings.hap);
+                FolderItem parent = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Message.ParentId);
                 // A missing parent is reported with state 0 and no node is created.
                 if (parent == null)
                 {
-                    this.Owner2.SendSessionState(0);
+                    this.Owner.SendSessionState(0);
                     return;
                 }
 
@@ -127,11 +127,11 @@ namespace App.Firewall
                 DeviceEntry entry;
 
                 entry = default (DeviceEntry);
-                entry.fwe = this.Settings.hao;
-                entry.fwf = this.Settings.haq;
+                entry.fwe = this.Message.FolderId;
+                entry.fwf = this.Message.Name;
                 // The parent reference stored in the entry is the same value that was used to find
                 // the parent.
-                entry.fwg = this.Settings.hap;
+                entry.fwg = this.Message.ParentId;
 
                 // The new folder takes the permission mask of its parent.
                 entry.fwh = parent.PermissionMask;
@@ -186,22 +186,22 @@ namespace App.Firewall
             }
         }
 
-        private sealed class RoutingRuleUpdater
+        private sealed class FirewallPolicyHandler
         {
-            public bw Args;
+            public FirewallPolicyResponse Message;
 
             public ServerManager Owner;
 
             public Func<wr, bool> cachedMatcher;
 
-            internal void UpdateRoutingRule()
+            internal void Apply()
             {
                 if (Enumerable.Count<DirectoryItem>(this.Owner.DirectoryViewModel) == 0)
                 {
                     return;
                 }
 
-                DeviceViewModel device = this.Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(this.Args.blg);
+                DeviceViewModel device = this.Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(this.Message.DeviceId);
                 if (device == null)
                 {
                     return;
@@ -224,37 +224,37 @@ namespace App.Firewall
 
                 // Null or empty strings leave the current value in place, so these fields can be
                 // changed but never cleared through this message.
-                if (!string.IsNullOrEmpty(this.Args.blh))
+                if (!string.IsNullOrEmpty(this.Message.SubnetIP))
                 {
-                    rule.SubnetIP = this.Args.blh;
+                    rule.SubnetIP = this.Message.SubnetIP;
                 }
 
-                if (!string.IsNullOrEmpty(this.Args.bli))
+                if (!string.IsNullOrEmpty(this.Message.SubnetMask))
                 {
-                    rule.SubnetMask = this.Args.bli;
+                    rule.SubnetMask = this.Message.SubnetMask;
                 }
 
-                if (!string.IsNullOrEmpty(this.Args.blj))
+                if (!string.IsNullOrEmpty(this.Message.GatewayIP))
                 {
-                    rule.GatewayIP = this.Args.blj;
+                    rule.GatewayIP = this.Message.GatewayIP;
                 }
             }
 
             internal bool MatchesRoutingRuleId(wr rule)
             {
-                return rule.ID == this.Args.blf;
+                return rule.ID == this.Message.RuleId;
             }
         }
 
-        private sealed class RuleRemover
+        private sealed class CommentHandler
         {
-            public ck Args;
+            public CommentResponse Message;
 
             public ServerManager Owner;
 
             public Func<FirewallRule, bool> cachedMatcher;
 
-            internal void RemoveRule()
+            internal void Apply()
             {
                 // An empty tree means there is nothing to remove; indexing it would throw.
                 if (this.Owner.DirectoryViewModel.Count == 0)
@@ -262,7 +262,7 @@ namespace App.Firewall
                     return;
                 }
 
-                FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Args.bmf.gtq);
+                FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Message.Rule.RuleSetId);
                 if (folder == null)
                 {
                     return;
@@ -286,13 +286,13 @@ namespace App.Firewall
 
             internal bool MatchesRuleId(FirewallRule rule)
             {
-                return rule.ID == this.Args.bmf.gtp;
+                return rule.ID == this.Message.Rule.Id;
             }
         }
 
-        private sealed class RuleUpdater
+        private sealed class UpdateRuleHandler
         {
-            public ua Args;
+            public UpdateRuleResponse Message;
 
             public ServerManager Owner;
 
@@ -302,14 +302,14 @@ namespace App.Firewall
             /// Applies a partial update: each field changes only when its own flag is set, and the
             /// other fields keep their values.
             /// </summary>
-            internal void UpdateRule()
+            internal void Apply()
             {
                 if (Enumerable.Count<DirectoryItem>(this.Owner.DirectoryViewModel) == 0)
                 {
                     return;
                 }
 
-                FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Args.fdc.ila);
+                FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Message.Rule.RuleSetId);
                 if (folder == null)
                 {
                     return;
@@ -328,54 +328,54 @@ namespace App.Firewall
                     return;
                 }
 
-                if (this.Args.fdc.ilb)
+                if (this.Message.Rule.MacChanged)
                 {
-                    rule.MACAddress = this.Args.fdc.ilc;
+                    rule.MACAddress = this.Message.Rule.MacAddress;
                 }
 
-                if (this.Args.fdc.ilf)
+                if (this.Message.Rule.Address1Changed)
                 {
-                    rule.IPAddress1 = this.Args.fdc.ilg;
+                    rule.IPAddress1 = this.Message.Rule.Address1;
                 }
 
-                if (this.Args.fdc.ilh)
+                if (this.Message.Rule.Address2Changed)
                 {
-                    rule.IPAddress2 = this.Args.fdc.ili;
+                    rule.IPAddress2 = this.Message.Rule.Address2;
                 }
 
-                if (this.Args.fdc.ilj)
+                if (this.Message.Rule.SubnetChanged)
                 {
                     // The subnet flag is true only when the kind equals 1; every other kind clears
                     // it.
-                    rule.IsIPAddress2Subnet = this.Args.fdc.ilk == (IpAddressKind)1;
+                    rule.IsIPAddress2Subnet = this.Message.Rule.Address2Kind == (IpAddressKind)1;
                 }
 
-                if (this.Args.fdc.iln)
+                if (this.Message.Rule.Port1Changed)
                 {
-                    rule.IPPort1 = this.Args.fdc.ilo;
+                    rule.IPPort1 = this.Message.Rule.Port1;
                 }
 
-                if (this.Args.fdc.ilp)
+                if (this.Message.Rule.Port2Changed)
                 {
-                    rule.IPPort2 = this.Args.fdc.ilq;
+                    rule.IPPort2 = this.Message.Rule.Port2;
                 }
 
-                if (this.Args.fdc.ild)
+                if (this.Message.Rule.EthernetTypeChanged)
                 {
                     // An enum cast accepts any number, so a value with no named member is stored
                     // as it is.
-                    rule.EthernetType = (EthernetFrameType.EthernetType)this.Args.fdc.ile;
+                    rule.EthernetType = (EthernetFrameType.EthernetType)this.Message.Rule.EthernetType;
                 }
 
-                if (this.Args.fdc.ill)
+                if (this.Message.Rule.ProtocolChanged)
                 {
-                    rule.ProtocolType = (EthernetFrameType.IPProtocolType)this.Args.fdc.ilm;
+                    rule.ProtocolType = (EthernetFrameType.IPProtocolType)this.Message.Rule.Protocol;
                 }
             }
 
             internal bool MatchesRuleIdForUpdate(FirewallRule rule)
             {
-                return rule.ID == this.Args.fdc.ikz;
+                return rule.ID == this.Message.Rule.Id;
             }
         }
 
@@ -441,20 +441,20 @@ namespace App.Firewall
             }
         }
 
-        private sealed class RuleNameUpdater
+        private sealed class RuleDetailsHandler
         {
-            public aky Args;
+            public RuleDetails Message;
 
             public ServerManager Owner;
 
-            internal void UpdateNodeName()
+            internal void Apply()
             {
                 if (Enumerable.Count<DirectoryItem>(this.Owner.DirectoryViewModel) == 0)
                 {
                     return;
                 }
 
-                FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Args.igh.bqk);
+                FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Message.RuleSetId);
                 if (folder == null)
                 {
                     return;
@@ -462,32 +462,32 @@ namespace App.Firewall
 
                 // The name is replaced only when the flag is set. An empty string is accepted
                 // here, unlike in the routing rule update.
-                if (this.Args.igh.bql)
+                if (this.Message.NameChanged)
                 {
-                    folder.Name = this.Args.igh.bqm;
+                    folder.Name = this.Message.Name;
                 }
             }
         }
 
-        private sealed class ConnectionSyncer
+        private sealed class AssignComputersHandler
         {
-            public ajy Args;
+            public AssignComputersResponse Message;
 
             public ServerManager Owner;
 
-            internal void SyncConnection()
+            internal void Apply()
             {
                 if (this.Owner.DirectoryViewModel.Count == 0)
                 {
                     return;
                 }
 
-                UserEditor user = this.Owner.DirectoryViewModel[0].gcn<UserEditor>(this.Args.icq);
+                UserEditor user = this.Owner.DirectoryViewModel[0].gcn<UserEditor>(this.Message.AccountId);
                 // An unknown user is ignored silently. A failed move, by contrast, reports state
                 // 0.
                 if (user != null)
                 {
-                    user.SetGroups(this.Args.icr);
+                    user.SetGroups(this.Message.Groups);
                 }
             }
         }
@@ -514,9 +514,9 @@ namespace App.Firewall
             }
         }
 
-        private sealed class NodeMover
+        private sealed class AddAccountHandler
         {
-            public akz Args;
+            public AddAccountResponse Message;
 
             public ServerManager Owner;
 
@@ -524,11 +524,11 @@ namespace App.Firewall
             /// Moves a user between folders, using the same deselect, move and reselect order as
             /// LinkNodes.
             /// </summary>
-            internal void MoveNode()
+            internal void Apply()
             {
-                FolderItem source = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Args.igk);
-                FolderItem target = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Args.igl);
-                UserEditor user = this.Owner.DirectoryViewModel[0].gcn<UserEditor>(this.Args.igj);
+                FolderItem source = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Message.SourceFolderId);
+                FolderItem target = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Message.TargetFolderId);
+                UserEditor user = this.Owner.DirectoryViewModel[0].gcn<UserEditor>(this.Message.AccountId);
                 // When any of the three nodes is missing, the tree is left unchanged and state 0
                 // is sent to the session.
                 if (source == null || (target == null || user == null))
@@ -545,9 +545,9 @@ namespace App.Firewall
             }
         }
 
-        private sealed class RuleListRebuilder
+        private sealed class RuleListHandler
         {
-            public agn Args;
+            public RuleList Message;
 
             public ServerManager Owner;
 
@@ -555,11 +555,11 @@ namespace App.Firewall
             /// Replaces the whole rule list of a folder with the rules in the message, keeping
             /// their order.
             /// </summary>
-            internal void RebuildRules()
+            internal void Apply()
             {
                 if (this.Owner.DirectoryViewModel.Count > 0)
                 {
-                    FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Args.hho.iep);
+                    FirewallRulesFolder folder = this.Owner.DirectoryViewModel[0].gcn<FirewallRulesFolder>(this.Message.RuleSetId);
                     // The old rules are cleared only after the folder is found, so an unknown
                     // folder keeps its existing list.
                     if (folder == null)
@@ -571,7 +571,7 @@ namespace App.Firewall
                     // rules with the same ID both end up in the list.
                     folder.Rules.Clear();
 
-                    foreach (fl rule in this.Args.hhq)
+                    foreach (fl rule in this.Message.Rules)
                     {
                         folder.Rules.Add(new FirewallRule(rule.bwx)
                         {
