@@ -140,13 +140,13 @@ namespace App.Firewall
         }
         case MessageKind.LoadDirectory:
         {
-          ServerManager.DirectoryHandler handler = new ServerManager.DirectoryHandler();
+          ServerManager.DataUpdater handler = new ServerManager.DataUpdater();
           handler.Owner = this;
-          handler.Message = MessageParser.Parse<DirectoryResponse>(envelope.Body);
+          handler.Config = MessageParser.Parse<DeviceChangeArgs>(envelope.Body);
           // Only Result 1 applies the directory. Any other value is treated as a failure.
-          if (handler.Message.Result == 1)
+          if (handler.Config.Result == 1)
           {
-            Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
+            Dispatcher2.Get().BeginInvoke(new Action(handler.Execute), new object[] {});
           }
           else
           {
@@ -737,12 +737,12 @@ namespace App.Firewall
         }
         case MessageKind.UpdateGroup:
         {
-          ServerManager.UpdateGroupHandler handler = new ServerManager.UpdateGroupHandler();
-          handler.Owner = this;
-          handler.Message = MessageDecoder.Decode<UpdateGroupResponse>(envelope.Body);
-          if (handler.Message.Result != 1)
+          ServerManager.UpdateHandler handler = new ServerManager.UpdateHandler();
+          handler.Owner2 = this;
+          handler.Settings = MessageDecoder.Decode<ConnectionUpdateArgs>(envelope.Body);
+          if (handler.Settings.Result != 1)
             break;
-          Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
+          Dispatcher2.Get().BeginInvoke(new Action(handler.CreateFolderNode), new object[] {});
           break;
         }
         case MessageKind.UpdateRule:

@@ -344,25 +344,25 @@ namespace App.Firewall
                 parentFolder.RemoveChild(rulesFolder);
             }
         }
-        private sealed partial class DirectoryHandler
+        private sealed partial class DataUpdater
         {
-            public DirectoryResponse Message;
+            public DeviceChangeArgs Config;
             public ServerManager Owner;
             public Predicate<DeviceEntry> ConfigIdPredicate;
 
-            internal void Apply()
+            internal void Execute()
             {
                 // The domain entry is found and stamped with the owner's domain before anything
                 // else uses Entries.
-                int domainIndex = this.Message.Entries.FindIndex(ServerManager.DelegateCache.FindDomainEntryPredicate ?? (ServerManager.DelegateCache.FindDomainEntryPredicate = new Predicate<DeviceEntry>(ServerManager.DelegateCache.Instance.IsDomainEntry)));
+                int domainIndex = this.Config.Entries.FindIndex(ServerManager.DelegateCache.FindDomainEntryPredicate ?? (ServerManager.DelegateCache.FindDomainEntryPredicate = new Predicate<DeviceEntry>(ServerManager.DelegateCache.Instance.IsDomainEntry)));
                 if (domainIndex >= 0)
                 {
-                    DeviceEntry entry = this.Message.Entries.ElementAt<DeviceEntry>(domainIndex);
+                    DeviceEntry entry = this.Config.Entries.ElementAt<DeviceEntry>(domainIndex);
                     entry.Domain = this.Owner.Domain;
-                    this.Message.Entries.RemoveAt(domainIndex);
+                    this.Config.Entries.RemoveAt(domainIndex);
                     // The entry is written back at the same index, so the updated domain is in the
                     // list and the order of entries is kept.
-                    this.Message.Entries.Insert(domainIndex, entry);
+                    this.Config.Entries.Insert(domainIndex, entry);
                     // The root folder is built only when the tree is empty. Later notices update
                     // the existing tree.
                     if (this.Owner.DirectoryViewModel.Count == 0)
@@ -380,10 +380,10 @@ namespace App.Firewall
                 }
                 if (this.Owner.DirectoryViewModel.Count > 0)
                 {
-                    FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Message.FolderId);
+                    FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Config.FolderId);
                     if (folder != null)
                     {
-                        List<DeviceEntry> entries = this.Message.Entries;
+                        List<DeviceEntry> entries = this.Config.Entries;
                         Predicate<DeviceEntry> predicate = this.ConfigIdPredicate;
                         if (predicate == null)
                         {
@@ -403,11 +403,11 @@ namespace App.Firewall
                             // ChangeMask bits go as follows: 1 is add (devices), 2 is and (users),
                             // 4 is @for (groups), 8 is get (firewall nodes). For example, mask 5
                             // applies devices and groups but not users or firewall nodes.
-                            bool add = ((int)this.Message.ChangeMask & 1) > 0;
-                            bool and = ((int)this.Message.ChangeMask & 2) > 0;
-                            bool @for = ((int)this.Message.ChangeMask & 4) > 0;
-                            bool get = ((int)this.Message.ChangeMask & 8) > 0;
-                            folder.ApplyChanges(this.Message.Entries.ToList<DeviceEntry>(), true, this.Message.Devices.ToList<DeviceRecord>(), add, this.Message.Groups.ToList<GroupAssignment>(), @for, this.Message.Users.ToList<UserInfo>(), and, this.Message.FirewallNodes.ToList<FirewallNodeInfo>(), get, true);
+                            bool add = ((int)this.Config.ChangeMask & 1) > 0;
+                            bool and = ((int)this.Config.ChangeMask & 2) > 0;
+                            bool @for = ((int)this.Config.ChangeMask & 4) > 0;
+                            bool get = ((int)this.Config.ChangeMask & 8) > 0;
+                            folder.ApplyChanges(this.Config.Entries.ToList<DeviceEntry>(), true, this.Config.Devices.ToList<DeviceRecord>(), add, this.Config.Groups.ToList<GroupAssignment>(), @for, this.Config.Users.ToList<UserInfo>(), and, this.Config.FirewallNodes.ToList<FirewallNodeInfo>(), get, true);
                         }
                     }
                     if (this.Owner.DirectoryViewModel.Count > 0 && folder != null && folder.HasChildNodes())
@@ -442,7 +442,7 @@ namespace App.Firewall
                 }
                 // Devices named in the notice are added if they are in the tree. IndexOf keeps any
                 // instance from being listed twice.
-                foreach (DeviceRecord record in this.Message.Devices)
+                foreach (DeviceRecord record in this.Config.Devices)
                 {
                     if (this.Owner.directories.Count > 0)
                     {

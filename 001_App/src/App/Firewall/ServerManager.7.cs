@@ -17,11 +17,11 @@ namespace App.Firewall
 {
     internal sealed partial class ServerManager : System.ComponentModel.INotifyPropertyChanged, IRemoteSessionHost, IServerSession
     {
-        private sealed partial class DirectoryHandler
+        private sealed partial class DataUpdater
         {
             internal bool MatchesConfigId(DeviceEntry entry)
             {
-                return entry.fwe == this.Message.FolderId;
+                return entry.fwe == this.Config.ikn;
             }
         }
 
@@ -103,22 +103,22 @@ namespace App.Firewall
             }
         }
 
-        private sealed class UpdateGroupHandler
+        private sealed class UpdateHandler
         {
-            public UpdateGroupResponse Message;
+            public ConnectionUpdateArgs Settings;
 
-            public ServerManager Owner;
+            public ServerManager Owner2;
 
             /// <summary>
             /// Adds a new folder under the parent named in the settings.
             /// </summary>
-            internal void Apply()
+            internal void CreateFolderNode()
             {
-                FolderItem parent = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Message.ParentId);
+                FolderItem parent = this.Owner2.DirectoryViewModel[0].gcn<FolderItem>(this.Settings.hap);
                 // A missing parent is reported with state 0 and no node is created.
                 if (parent == null)
                 {
-                    this.Owner.SendSessionState(0);
+                    this.Owner2.SendSessionState(0);
                     return;
                 }
 
@@ -127,11 +127,11 @@ namespace App.Firewall
                 DeviceEntry entry;
 
                 entry = default (DeviceEntry);
-                entry.fwe = this.Message.FolderId;
-                entry.fwf = this.Message.Name;
+                entry.fwe = this.Settings.hao;
+                entry.fwf = this.Settings.haq;
                 // The parent reference stored in the entry is the same value that was used to find
                 // the parent.
-                entry.fwg = this.Message.ParentId;
+                entry.fwg = this.Settings.hap;
 
                 // The new folder takes the permission mask of its parent.
                 entry.fwh = parent.PermissionMask;
