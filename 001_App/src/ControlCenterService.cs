@@ -1,45 +1,28 @@
 using System;
-using ControlCenter;
+using System.Collections.Generic;
 
 /// <summary>
-/// Which notices of the Control Center the user hid (the domain licence warnings, by ItemVisibilityId):
-/// LicenseSettings asks whether one is visible and hears when that changes, and the hub's hide command
-/// hides one. A hidden item stays hidden across runs (the settings store keeps it).
+/// The items (warning notices, ControlCenter.ItemVisibilityId) the user has hidden in this run. The domain
+/// settings (LicenseSettings) ask it whether their licence warning may show and listen for changes, so the
+/// warning hides as soon as its item does.
 /// </summary>
 internal sealed class ControlCenterService
 {
-    private static readonly ControlCenterService instance = new ControlCenterService();
+  private static readonly ControlCenterService instance = new ControlCenterService();
+  private readonly HashSet<ControlCenter.ItemVisibilityId> hiddenItems = new HashSet<ControlCenter.ItemVisibilityId>();
 
-    private EventHandler itemVisibilityChanged;
+  private event EventHandler ItemVisibilityChanged;
 
-    public static ControlCenterService GetInstance()
-    {
-        return instance;
-    }
+  public static ControlCenterService GetInstance() => instance;
 
-    public void AddItemVisibilityChangedHandler(EventHandler handler)
-    {
-        itemVisibilityChanged += handler;
-    }
+  public void AddItemVisibilityChangedHandler(EventHandler handler) => this.ItemVisibilityChanged += handler;
 
-    public bool IsItemVisible(ItemVisibilityId id)
-    {
-        return AppConfig.GetInstance().GetInt(SettingKey(id), 1) != 0;
-    }
+  public bool IsItemVisible(ControlCenter.ItemVisibilityId id) => !this.hiddenItems.Contains(id);
 
-    public void HideItem(ItemVisibilityId id)
-    {
-        AppConfig.GetInstance().SetValue(SettingKey(id), "0");
-        AppConfig.GetInstance().Save();
-        EventHandler handler = itemVisibilityChanged;
-        if (handler != null)
-        {
-            handler(this, EventArgs.Empty);
-        }
-    }
-
-    private static string SettingKey(ItemVisibilityId id)
-    {
-        return "ItemVisibility" + ((uint)id).ToString();
-    }
+  /// <summary>Hides the item; listeners hear of it only when it was visible before.</summary>
+  public void HideItem(ControlCenter.ItemVisibilityId id)
+  {
+    if (this.hiddenItems.Add(id))
+      this.ItemVisibilityChanged?.Invoke(this, EventArgs.Empty);
+  }
 }

@@ -53,3 +53,7 @@ global using ConfigFileManager = ImportService;
 // The hub compares device GUIDs with 003's ByteArrayComparer.
 global using AddressHelper = ByteArrayComparer;
 global using xf = ByteArrayComparer;
+// The domain's properties the hub holds (CurrentDomainProperties) are 001's LicenseSettings, and the licence
+// records they load are the SDK's LicenseData.
+global using DomainProperties = LicenseSettings;
+global using LicenseRecord = LicenseData;
