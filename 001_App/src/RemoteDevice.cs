@@ -20,7 +20,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		this.ProtocolVersion = transfer.Started;
 		this.ProtocolFlags = transfer.Ended;
 		this.ClientVersion = transfer.Elapsed;
-		this.SystemFamily = (DeviceStatus)transfer.Retries;
+		this.SystemFamily = (SystemFamily)transfer.Retries;
 		this.OSPlatformID = (int)transfer.MaxRetries;
 		this.PrivateIP = transfer.Endpoint;
 		this.PrivateBridgeIP = transfer.Agent;
@@ -113,7 +113,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		this.OSBuild = entry.OSBuild;
 		this.OSServicePack = entry.OSServicePack;
 		this.OSSuiteMask = entry.OSSuiteMask;
-		this.SystemFamily = (DeviceStatus)entry.SystemFamily;
+		this.SystemFamily = (SystemFamily)entry.SystemFamily;
 		// LoadLicenses replaces the Licenses collection as a whole, which raises the
 		// licence-related notifications once rather than once per item.
 		this.LoadLicenses(entry.Licenses, this.OSPlatformID, this.ProtocolFlags);
@@ -161,7 +161,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		this.OSBuild = details.OSBuild;
 		this.OSServicePack = details.OSServicePack;
 		this.OSSuiteMask = details.OSSuiteMask;
-		this.SystemFamily = (DeviceStatus)details.SystemFamily;
+		this.SystemFamily = (SystemFamily)details.SystemFamily;
 		this.LoadLicenses(details.Licenses, this.OSPlatformID, this.ProtocolFlags);
 		this.MacAddress = details.MacAddress;
 		this.DomainRegistrationTime = details.DomainRegistrationTime;
@@ -936,7 +936,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		}
 	}
 
-	public DeviceStatus SystemFamily
+	public SystemFamily SystemFamily
 	{
 		get
 		{
@@ -966,13 +966,13 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		{
 			switch (this.SystemFamily)
 			{
-			case DeviceStatus.Panel:
+			case SystemFamily.Panel:
 				return ResourceStrings.Get(739778067);
-			case DeviceStatus.Gateway:
+			case SystemFamily.Gateway:
 				return ResourceStrings.Get(739770840);
-			case DeviceStatus.Router:
+			case SystemFamily.Router:
 				return LocalizationResources.AppResources.RouterDisplayName;
-			case DeviceStatus.BrandedRouter:
+			case SystemFamily.BrandedRouter:
 				// Brand id 2 selects an alternative label for branded routers. Every other brand
 				// uses the default one.
 				if (this.ClientBrandID != 2)
@@ -980,29 +980,29 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 					return ResourceStrings.Get(739778272);
 				}
 				return ResourceStrings.Get(739778207);
-			case DeviceStatus.EdgeController:
+			case SystemFamily.EdgeController:
 				return ResourceStrings.Get(739778126);
-			case DeviceStatus.HmiPanel:
+			case SystemFamily.HmiPanel:
 				return ResourceStrings.Get(739778086);
-			case DeviceStatus.BoxPc:
+			case SystemFamily.BoxPc:
 				return ResourceStrings.Get(739778076);
-			case DeviceStatus.PanelPc:
+			case SystemFamily.PanelPc:
 				return ResourceStrings.Get(739778114);
-			case DeviceStatus.Workstation:
+			case SystemFamily.Workstation:
 				return ResourceStrings.Get(739778107);
-			case DeviceStatus.CompactRouter:
+			case SystemFamily.CompactRouter:
 				return ResourceStrings.Get(739778226);
-			case DeviceStatus.IndustrialRouter:
+			case SystemFamily.IndustrialRouter:
 				return ResourceStrings.Get(739778218);
-			case DeviceStatus.MobileDevice:
+			case SystemFamily.MobileDevice:
 				return ResourceStrings.Get(739778170);
-			case DeviceStatus.ThinClient:
+			case SystemFamily.ThinClient:
 				return ResourceStrings.Get(739778093);
-			case DeviceStatus.LinuxDevice:
+			case SystemFamily.LinuxDevice:
 				return ResourceStrings.Get(739770820);
-			case DeviceStatus.Display:
+			case SystemFamily.Display:
 				return ResourceStrings.Get(739770850);
-			case DeviceStatus.WebRuntime:
+			case SystemFamily.WebRuntime:
 				return ResourceStrings.Get(739770755);
 			default:
 				// Families not listed fall back to a generic label. IsRouter cannot be true here,
@@ -1456,7 +1456,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 			{
 				return true;
 			}
-			return this.SystemFamily == DeviceStatus.MobileDevice || this.SystemFamily == DeviceStatus.WebRuntime || this.SystemFamily == DeviceStatus.LinuxDevice;
+			return this.SystemFamily == SystemFamily.MobileDevice || this.SystemFamily == SystemFamily.WebRuntime || this.SystemFamily == SystemFamily.LinuxDevice;
 		}
 	}
 
@@ -1600,7 +1600,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 	{
 		get
 		{
-			return this.SystemFamily == DeviceStatus.Router || this.SystemFamily == DeviceStatus.BrandedRouter || this.SystemFamily == DeviceStatus.CompactRouter || this.SystemFamily == DeviceStatus.IndustrialRouter;
+			return this.SystemFamily == SystemFamily.Router || this.SystemFamily == SystemFamily.BrandedRouter || this.SystemFamily == SystemFamily.CompactRouter || this.SystemFamily == SystemFamily.IndustrialRouter;
 		}
 	}
 
@@ -2400,7 +2400,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 
 	private int osBuild;
 
-	private DeviceStatus systemFamily;
+	private SystemFamily systemFamily;
 
 	private int oemId;
 

@@ -56,6 +56,10 @@ internal partial class TreeNodeViewModel : INotifyPropertyChanged
 	/// </summary>
 	private static readonly TreeNodeViewModel DummyChild = new TreeNodeViewModel();
 
+	private TreeNodeViewModel() : this(null, false)
+	{
+	}
+
 	public bool Tag
 	{
 		get

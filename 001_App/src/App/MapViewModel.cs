@@ -234,7 +234,7 @@ namespace App
                     _selectedItem.DeviceInfo.PropertyChanged -= OnDevicePropertyChanged;
                 }
                 _selectedItem = value;
-                _devicesVM.SelectedItem = value;
+                _devicesVM.SelectedItem = value as DirectoryItem;
                 if (_selectedItem != null)
                 {
                     _selectedItem.DeviceInfo.PropertyChanged += OnDevicePropertyChanged;
@@ -247,7 +247,7 @@ namespace App
         {
             if (SelectedPushpin != null)
             {
-                _devicesVM.SelectedItem = SelectedPushpinVMs.First();
+                _devicesVM.SelectedItem = SelectedPushpinVMs.First() as DirectoryItem;
                 return;
             }
             _devicesVM.SelectedItem = null;

@@ -117,9 +117,9 @@ namespace App.Firewall
             {
                 if (DeviceInfo.IsInstaller && !DeviceInfo.IsRouter)
                 {
-                    if (DeviceInfo.OSPlatformID == 4 && !DeviceInfo.CPUArchitecture.Equals(CPUArchitectures.X64))
+                    if (DeviceInfo.OSPlatformID == 4 && !DeviceInfo.CPUArchitecture.Equals(global::DeviceInfo.CpuArchitecture.X64))
                     {
-                        return DeviceInfo.CPUArchitecture.Equals(CPUArchitectures.X86);
+                        return DeviceInfo.CPUArchitecture.Equals(global::DeviceInfo.CpuArchitecture.X86);
                     }
 
                     return true;
@@ -477,7 +477,7 @@ namespace App.Firewall
         {
             Func<PermissionEntry, bool> queryLocals = delegate(PermissionEntry permission)
             {
-                return permission.PreservedUserID == userID && !permission.Inherited;
+                return permission.UserAssignmentCount == userID && !permission.Inherited;
             };
 
             return _permissions.Where(queryLocals).Count() > 0;
@@ -487,7 +487,7 @@ namespace App.Firewall
         {
             Func<PermissionEntry, bool> queryLocals = delegate(PermissionEntry permission)
             {
-                return permission.GroupID == groupID && !permission.Inherited;
+                return permission.GroupAssignmentCount == groupID && !permission.Inherited;
             };
 
             return _permissions.Where(queryLocals).Count() > 0;
@@ -640,7 +640,7 @@ namespace App.Firewall
                             PermissionEntry p = (PermissionEntry)param;
                             if (p != null)
                             {
-                                MainApplication.Manager.SendHostCode(p.ID);
+                                MainApplication.Manager.SendHostCode(p.ObjectId);
                             }
                         }
                         );
@@ -750,7 +750,7 @@ namespace App.Firewall
             int index = 0;
             for (index = 0; index < _permissions.Count(); index++)
             {
-                if (_permissions[index].ID == permissionID)
+                if (_permissions[index].ObjectId == permissionID)
                 {
                     break;
                 }
@@ -802,7 +802,7 @@ namespace App.Firewall
 
         internal void ApplyFolderUpdate(SynchronizeDeviceInfo sdi)
         {
-            if (AddressHelper.AreBinaryEqual(sdi.GUID, DeviceInfo.GUID) == true)
+            if (AddressHelper.GuidEquals(sdi.GUID, DeviceInfo.GUID) == true)
             {
                 DeviceInfo.UpdateParameters(sdi);
             }
@@ -810,7 +810,7 @@ namespace App.Firewall
 
         internal void ApplyDeviceUpdate(ku devInfo)
         {
-            if (AddressHelper.AreBinaryEqual(devInfo.dfr, DeviceInfo.GUID) == true)
+            if (AddressHelper.GuidEquals(devInfo.dfr, DeviceInfo.GUID) == true)
             {
                 DeviceInfo.UpdateParameters(devInfo);
             }
@@ -961,14 +961,14 @@ namespace App.Firewall
             FirewallPolicyAssociationsView.Refresh();
         }
 
-        public void RefreshPermissions(Device_Permission_GetAll_Notify notify)
+        public void RefreshPermissions(Sheet notify)
         {
             // Reconciles local permissions with the server list by ID: IDs only in the
             // notification are added, IDs in both are updated in place, IDs only held locally are
             // removed. With incoming {1,2,3} and current {2,4}, 1 and 3 are added, 2 is updated
             // and 4 is removed.
-            HashSet<int> incomingPermissions = new HashSet<int>(notify.Permissions.Select(x => x.ID));
-            HashSet<int> currentPermissions = new HashSet<int>(Permissions.Select(p => p.ID));
+            HashSet<int> incomingPermissions = new HashSet<int>(notify.Items.Select(x => x.HDomainObjectID));
+            HashSet<int> currentPermissions = new HashSet<int>(Permissions.Select(p => p.ObjectId));
             // These Except results are lazy and are only enumerated inside the loops. The sets
             // were built before any change, so adding to _permissions during the loop does not
             // alter them.
@@ -978,17 +978,17 @@ namespace App.Firewall
             // below always finds a match.
             IEnumerable<int> toUpdate = incomingPermissions.Except(toAdd);
 
-            foreach (DeviceUser receivedPermission in notify.Permissions)
+            foreach (AccessEntryData receivedPermission in notify.Items)
             {
-                if (toAdd.Contains(receivedPermission.ID))
+                if (toAdd.Contains(receivedPermission.HDomainObjectID))
                 {
                     // ParentFolder is dereferenced here, so a notification holding new permissions
                     // needs the view model to sit under a DeviceNode with a parent folder.
-                    _permissions.Add(new PermissionEntry(receivedPermission, notify.ParentFolderIsRootFolder, notify.ParentFolderIsDefaultFolder, ParentFolder.ID == 0, false));
+                    _permissions.Add(new PermissionEntry(receivedPermission, notify.Row, notify.Column, ParentFolder.ID == 0, false));
                 }
-                else if (toUpdate.Contains(receivedPermission.ID))
+                else if (toUpdate.Contains(receivedPermission.HDomainObjectID))
                 {
-                    _permissions.First(p => p.ID == receivedPermission.ID).Update(receivedPermission);
+                    _permissions.First(p => p.ObjectId == receivedPermission.HDomainObjectID).LoadFromData(receivedPermission);
                 }
             }
 
@@ -996,7 +996,7 @@ namespace App.Firewall
             // enumerating it directly would throw.
             foreach (PermissionEntry p in _permissions.ToList())
             {
-                if (toRemove.Contains(p.ID))
+                if (toRemove.Contains(p.ObjectId))
                 {
                     _permissions.Remove(p);
                 }
@@ -1070,7 +1070,7 @@ namespace App.Firewall
                 return;
             }
 
-            Dispatcher2.GetUIDispatcher().BeginInvoke(new Action(() =>
+            Dispatcher2.GetDispatcher().BeginInvoke(new Action(() =>
             {
                 RoutingRuleForm uw = new RoutingRuleForm(rr);
                 uw.ShowDialog();
@@ -1109,7 +1109,7 @@ namespace App.Firewall
             }
 
             // Async update
-            Dispatcher2.GetUIDispatcher().BeginInvoke(new Action(() =>
+            Dispatcher2.GetDispatcher().BeginInvoke(new Action(() =>
             {
                 RoutingRule rr = param as RoutingRule;
                 // Checks param rather than rr, so a non-null parameter that is not a RoutingRule

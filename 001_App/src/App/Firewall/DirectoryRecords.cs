@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 
 // The directory records the server sends the hub (App.Firewall.ServerManager) and the tree items read:
-// folders, devices, firewall policies, the change notice that carries them, a new folder's notice and
-// a device's connection state. Written like the SDK's records, each field in the order the code reads
-// it; the other passes name the same records CatalogItem (folder), CatalogEntry2 (device) and
-// VersionPair (policy), and their folder record's fields hrp..hru are fwe..fwj here.
+// folders, devices, firewall policies, the directory load that carries them, a new folder's notice and a
+// device's connection state. Written like the SDK's records, each field in the order the code reads it (a
+// reply's Result first); the other passes name the same records CatalogItem (folder), CatalogEntry2
+// (device) and VersionPair (policy), and their folder record's fields hrp..hru are fwe..fwj here.
 
 /// <summary>A folder of the domain: fwe its ID, fwf its name, fwg its parent folder's ID (0 at the root),
 /// fwh the permission mask the signed-in account holds on it, fwi whether it stops inheriting firewall
@@ -65,42 +65,52 @@ internal struct FirewallNodeInfo
 }
 
 /// <summary>
-/// The contents of one folder as the server sends them: the folder records (its own among them), and
-/// the devices, groups, users and firewall policies under it. ChangeMask says which lists are complete,
-/// so that what they miss is removed from the tree: 1 devices, 2 users, 4 groups, 8 firewall policies.
+/// The reply to a directory load: Result (1 when the load succeeded), then the contents of one folder:
+/// the folder records (its own among them), and the devices, groups, users and firewall policies under
+/// it. ChangeMask says which lists are complete, so that what they miss is removed from the tree:
+/// 1 devices, 2 users, 4 groups, 8 firewall policies.
 /// </summary>
 [BinaryContract]
 internal struct DeviceChangeArgs
 {
     [FieldId(0)]
-    public int FolderId;
+    public int Result;
     [FieldId(1)]
-    public int ChangeMask;
+    public int FolderId;
     [FieldId(2)]
-    public List<DeviceEntry> Entries;
+    public int ChangeMask;
     [FieldId(3)]
-    public List<DeviceRecord> Devices;
+    public List<DeviceEntry> Entries;
     [FieldId(4)]
-    public List<GroupAssignment> Groups;
+    public List<DeviceRecord> Devices;
     [FieldId(5)]
-    public List<UserInfo> Users;
+    public List<GroupAssignment> Groups;
     [FieldId(6)]
+    public List<UserInfo> Users;
+    [FieldId(7)]
     public List<FirewallNodeInfo> FirewallNodes;
 
     /// <summary>The name the hub's folder matcher reads FolderId by.</summary>
     public int ikn => FolderId;
 }
 
-/// <summary>A folder the server created: hao its ID, hap its parent folder's ID, haq its name.</summary>
+/// <summary>The reply to a folder's creation: Result (1 when the folder was created), then hao its ID,
+/// hap its parent folder's ID and haq its name.</summary>
 [BinaryContract]
 internal struct ConnectionUpdateArgs
 {
     [FieldId(0)]
-    public int hao;
+    public int Result;
     [FieldId(1)]
-    public int hap;
+    public int hao;
     [FieldId(2)]
+    public int hap;
+    [FieldId(3)]
     public string haq;
+
+    /// <summary>The name the hub's session part reads Result by (a reply that is not a success is
+    /// dropped).</summary>
+    public int FrameCount => Result;
 }
 
 /// <summary>A device whose connection changed, and its new state.</summary>
@@ -110,13 +120,5 @@ internal struct DeviceStatus
     [FieldId(0)]
     public int DeviceId;
     [FieldId(1)]
-    public DeviceState State;
-}
-
-/// <summary>The connection states a DeviceStatus reports.</summary>
-internal enum DeviceState
-{
-    Connected,
-    Disconnected,
-    Failed
+    public App.Firewall.DeviceState State;
 }

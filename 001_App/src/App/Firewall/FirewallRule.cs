@@ -103,11 +103,11 @@ namespace App.Firewall
             return string.Compare(first.UserGroupDisplay, second.UserGroupDisplay, System.StringComparison.CurrentCultureIgnoreCase);
         }
     }
+}
 
-    /// <summary>The kind of a rule's second IPv4 address: the end of a range, or a subnet mask (1).</summary>
-    internal enum IpAddressKind
-    {
-        Range = 0,
-        Subnet = 1
-    }
+/// <summary>The kind of a firewall rule's second IPv4 address: the end of a range, or a subnet mask (1).</summary>
+internal enum IpAddressKind
+{
+    Range = 0,
+    Subnet = 1
 }

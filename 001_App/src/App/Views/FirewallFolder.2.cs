@@ -15,7 +15,17 @@ namespace App.Views
         /// <summary>The category that holds the subfolders, where the hub adds a new one.</summary>
         public DeviceNode myf => FolderCategory;
 
+        /// <summary>The categories under the names the Firewall pass gives them: firewall policies,
+        /// users and groups.</summary>
+        public DeviceNode ReflectionFrames => PermissionCategory;
+
+        public DeviceNode ReflectionUsers => PolicyCategory;
+
+        public DeviceNode ReflectionDevices => AssociationCategory;
+
         public void nad(TreeItem item) => AddChildNode(item);
+
+        public void AddChild(TreeItem item) => AddChildNode(item);
 
         public void nae(TreeItem item) => RemoveChildNode(item);
 
@@ -23,6 +33,10 @@ namespace App.Views
 
         public void ApplyChanges(List<DeviceEntry> folders, bool removeMissingFolders, List<DeviceRecord> devices, bool removeMissingDevices, List<GroupAssignment> groups, bool removeMissingGroups, List<UserInfo> users, bool removeMissingUsers, List<FirewallNodeInfo> policies, bool removeMissingPolicies, bool recurse) =>
             CollectMatchesInChildren(folders, removeMissingFolders, devices, removeMissingDevices, groups, removeMissingGroups, users, removeMissingUsers, policies, removeMissingPolicies, recurse);
+
+        public void UpdateAssociations(List<FirewallNodeInfo> policies) => CollectMatches(policies);
+
+        public void RefreshPermissions(Sheet sheet) => SyncPermissionsFromServer(sheet);
 
         /// <summary>Asks the server for the folder's contents and permissions, as a refresh does.</summary>
         public void LoadChildren() => OnRefresh();

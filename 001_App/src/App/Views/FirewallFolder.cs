@@ -224,7 +224,7 @@ namespace App.Views
         }
         public string PermissionMaskDisplay {
             get {
-                return RemoteDevice.DescribePermissions((dje_zU6L9FKTWYGKMUD2BC3VV26YG5V4PDTEAPY929P5Q_ejd)PermissionMask);
+                return RemoteDevice.DescribePermissions((AccessPermissions)PermissionMask);
             }
         }
         /// <summary>
@@ -677,7 +677,7 @@ namespace App.Views
         /// identity, so the selection survives.
         /// </summary>
         public void SyncPermissionsFromServer(Sheet sheet) {
-            HashSet<int> serverIds = new HashSet<int>(System.Linq.Enumerable.Select(sheet.Items, item => item.hvk));
+            HashSet<int> serverIds = new HashSet<int>(System.Linq.Enumerable.Select(sheet.Items, item => item.HDomainObjectID));
             HashSet<int> localIds = new HashSet<int>(System.Linq.Enumerable.Select(Permissions, entry => entry.ObjectId));
             IEnumerable<int> addedIds = System.Linq.Enumerable.Except(serverIds, localIds);
             IEnumerable<int> removedIds = System.Linq.Enumerable.Except(localIds, serverIds);
@@ -686,10 +686,10 @@ namespace App.Views
             // shows up as updated for any later duplicate item with the same ID.
             IEnumerable<int> updatedIds = System.Linq.Enumerable.Except(serverIds, addedIds);
             foreach (AccessEntryData item in sheet.Items) {
-                if (System.Linq.Enumerable.Contains(addedIds, item.hvk)) {
+                if (System.Linq.Enumerable.Contains(addedIds, item.HDomainObjectID)) {
                     permissions.Add(new PermissionEntry(item, sheet.Row, sheet.Column, IsDomainRoot, true));
-                } else if (System.Linq.Enumerable.Contains(updatedIds, item.hvk)) {
-                    System.Linq.Enumerable.First(permissions, entry => entry.ObjectId == item.hvk).LoadFromData(item);
+                } else if (System.Linq.Enumerable.Contains(updatedIds, item.HDomainObjectID)) {
+                    System.Linq.Enumerable.First(permissions, entry => entry.ObjectId == item.HDomainObjectID).LoadFromData(item);
                 }
             }
             // The loop iterates over a snapshot, because entries are removed from the live

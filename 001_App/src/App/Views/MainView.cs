@@ -15,7 +15,6 @@ using System.Windows.Interactivity;
 using System.Windows.Media;
 using DeviceViewModel = App.Firewall.DeviceViewModel;
 using DirectoryGroup = App.Firewall.DeviceLeaf;
-using DirectoryObjectType = App.Views.AuditTargetType;
 using DirectoryUser = App.Views.AccountTreeItem;
 using FirewallPolicyItem = App.Firewall.FirewallRulesFolder;
 using ITreeNode = TreeNodeViewModel;

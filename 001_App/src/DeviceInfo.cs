@@ -1,0 +1,35 @@
+/// <summary>
+/// A device as a session with it starts: its name and the two protocol versions, and, when the session
+/// cannot start, why (the hub's ShowErrorMessage tells the reasons apart; GetDirectoryItem opens the
+/// device window for it). It also names the kinds a device's record (RemoteDevice) carries: the state of
+/// the device's client update and the device's processor.
+/// </summary>
+internal sealed class DeviceInfo
+{
+    public DeviceErrorKind ErrorKind { get; set; }
+
+    public string DeviceName { get; set; }
+
+    public string LocalVersion { get; set; }
+
+    public string RemoteVersion { get; set; }
+
+    /// <summary>The state of the device's client update (RemoteDevice.UpdateStatus).</summary>
+    public enum UpdateStatusKind
+    {
+        Unknown,
+        UpToDate,
+        UpdateAvailable,
+        Updating,
+        UpdateFailed
+    }
+
+    /// <summary>The device's processor (RemoteDevice.CPUArchitecture).</summary>
+    public enum CpuArchitecture
+    {
+        X86,
+        X64,
+        Arm,
+        Arm64
+    }
+}
