@@ -57,6 +57,17 @@ internal sealed class PasswordValidator
     }
     
     /// <summary>
+    /// The new password and its confirmation are the same text (the user editor checks this before
+    /// it sends a new password).
+    /// </summary>
+    public static bool PasswordsMatch(string password, string confirmation)
+    {
+      return string.Equals(password, confirmation, System.StringComparison.Ordinal);
+    }
+
+    public static bool IsValidEmail(string email) => Utilities.IsValidEmail(email);
+
+    /// <summary>
     /// Readies a window that will not be activated when shown (ServerManager's device windows): a
     /// minimized one is restored, so that showing it puts it on the screen.
     /// </summary>

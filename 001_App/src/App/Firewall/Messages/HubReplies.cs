@@ -325,6 +325,8 @@ internal struct UserInfo
     public bool ForceTwoFactorActivation;
     [FieldId(11)]
     public bool CanReceiveAssistanceRequest;
+    [FieldId(12)]
+    public bool UseExternalIdentityProvider;
 }
 
 /// <summary>A group (MessageKind.LoadGroupAssignment): dqz its id, FolderId its folder, drb its name.</summary>
