@@ -364,13 +364,13 @@ sealed partial class AdapterCommandClient
     {
         Logger.Log("AddRoutingRules Start.");
 
-        RoutingRulesRequest oRoutingCommandUnit = new RoutingRulesRequest();
+        BlockList oRoutingCommandUnit = new BlockList();
 
         // The caller's list is stored by reference, not copied, so changing it before
         // SendMessageWithPayload returns changes what is sent.
-        oRoutingCommandUnit.m_listRoutingRules = listRoutingRules;
+        oRoutingCommandUnit.Blocks = listRoutingRules;
 
-        m_Hras.SendMessageWithPayload<RoutingRulesRequest>(CommandCode.AddRoutingRules, oRoutingCommandUnit);
+        m_Hras.SendMessageWithPayload<BlockList>(CommandCode.AddRoutingRules, oRoutingCommandUnit);
 
         int iEventIndex = System.Threading.WaitHandle.WaitAny(new System.Threading.AutoResetEvent[] { m_vAddRoutingFinish, m_vAddRoutingError }, 30000);
 
@@ -477,56 +477,56 @@ sealed partial class AdapterCommandClient
     /// handler that sets that command's Finish or Error event. A code with no case here is logged
     /// as an error, and then no event is set, so the waiting caller times out.
     /// </summary>
-    void OnProcessCommand(CommandMessage oMsg)
+    void OnProcessCommand(MessagePacket oMsg)
     {
-        switch (oMsg.m_oHeader.m_eCommand)
+        switch ((CommandCode)oMsg.Header.MessageId)
         {
             case CommandCode.ClearARPCache:
-                OnClearARPCache(oMsg.m_eResult);
+                OnClearARPCache(oMsg.Payload);
                 return;
 
 
             case CommandCode.ClearUEAIPAddresses:
-                OnClearUEAIPAddresses(oMsg.m_eResult);
+                OnClearUEAIPAddresses(oMsg.Payload);
                 return;
 
 
             case CommandCode.AddIPAddressesToUEA:
-                OnAddIPAddressesToUEA(oMsg.m_eResult);
+                OnAddIPAddressesToUEA(oMsg.Payload);
                 return;
 
 
             case CommandCode.SetAdapterIP:
-                OnSetAdapterIP(oMsg.m_eResult);
+                OnSetAdapterIP(oMsg.Payload);
                 return;
 
 
             case CommandCode.DeleteAdapterAllDnsAddresses:
-                OnDeleteAdapterAllDnsAddresses(oMsg.m_eResult);
+                OnDeleteAdapterAllDnsAddresses(oMsg.Payload);
                 return;
 
             case CommandCode.DeleteAdapterAllWinsAddresses:
-                OnDeleteAdapterAllWinsAddresses(oMsg.m_eResult);
+                OnDeleteAdapterAllWinsAddresses(oMsg.Payload);
                 return;
 
             case CommandCode.StartSECService:
-                OnStartSECService(oMsg.m_eResult);
+                OnStartSECService(oMsg.Payload);
                 return;
 
             case CommandCode.StartUSBService:
-                OnStartUSBService(oMsg.m_eResult);
+                OnStartUSBService(oMsg.Payload);
                 return;
 
             case CommandCode.SetUEANdisDeviceType:
-                OnSetUEANdisDeviceType(oMsg.m_eResult);
+                OnSetUEANdisDeviceType(oMsg.Payload);
                 return;
 
             case CommandCode.AddRoutingRules:
-                OnAddRoutingRules(oMsg.m_eResult);
+                OnAddRoutingRules(oMsg.Payload);
                 return;
 
             case CommandCode.DeleteRoutingRules:
-                OnDeleteRoutingRules(oMsg.m_eResult);
+                OnDeleteRoutingRules(oMsg.Payload);
                 return;
 
             default:

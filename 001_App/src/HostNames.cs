@@ -13,3 +13,8 @@ global using DomainManager = App.Firewall.ServerManager;
 // older files give them.
 global using ControlCenterView = App.Views.MainWindow;
 global using MainApplication = App.Views.ShellApplication;
+// A device's routing rule, App.Firewall.RoutingRule: the hub's rule updaters call it wr. The route that
+// AdapterCommandClient hands the local network service is the SDK's RoutingRule struct, which the device
+// window's VPN client calls Bibliography.
+global using wr = App.Firewall.RoutingRule;
+global using Bibliography = RoutingRule;

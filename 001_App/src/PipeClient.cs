@@ -6,7 +6,7 @@ using System.Threading;
 internal sealed partial class PipeClient : IDisposable
 {
     // コールバック定義
-    public delegate void MessageHandler(CommandMessage message);
+    public delegate void MessageHandler(MessagePacket message);
 
     //-------------------------------------
     // 公開メソッド
@@ -87,10 +87,10 @@ internal sealed partial class PipeClient : IDisposable
     /// <param name="command">送信するコマンド</param>
     public void SendMessage(CommandCode command)
     {
-        CommandMessage message = new CommandMessage();
+        MessagePacket message = new MessagePacket();
         MessageHeader header = default(MessageHeader);
-        header.Command = command;
-        header.Length = 0;
+        header.MessageId = (int)command;
+        header.PayloadLength = 0;
         message.Header = header;
         _PipeDataSender(message);
     }
@@ -103,18 +103,18 @@ internal sealed partial class PipeClient : IDisposable
     /// <param name="value">送信するデータ</param>
     public void SendMessageWithPayload<T>(CommandCode command, T value)
     {
-        CommandMessage message = new CommandMessage();
+        MessagePacket message = new MessagePacket();
         MessageHeader header = default(MessageHeader);
-        header.Command = command;
-        header.Length = 0;
+        header.MessageId = (int)command;
+        header.PayloadLength = 0;
         message.Header = header;
 
         if (value != null)
         {
-            message.Payload = BinaryEncoder.Encode(value, false);
-            // Header.Length must match the encoded payload size; a null value is sent with length
-            // 0 and no payload.
-            message.Header.Length = message.Payload.Length;
+            message.Payload = Serializer.Serialize(value, false);
+            // Header.PayloadLength must match the encoded payload size; a null value is sent with
+            // length 0 and no payload.
+            message.Header.PayloadLength = message.Payload.Length;
         }
 
         _PipeDataSender(message);
@@ -138,9 +138,9 @@ internal sealed partial class PipeClient : IDisposable
     /// パイプに書き込む
     /// </summary>
     /// <param name="msg">書き込むエンティティ</param>
-    private void _PipeDataSender(CommandMessage msg)
+    private void _PipeDataSender(MessagePacket msg)
     {
-        byte[] buffer = MessageSerializer.Serialize(msg);
+        byte[] buffer = SerializationHelper.SerializeWithPayload(msg);
         try
         {
             // Writes are not taken under PipeLock, and calling this before Connect or after
@@ -150,7 +150,7 @@ internal sealed partial class PipeClient : IDisposable
         }
         catch
         {
-            throw new Exception("" + msg.Header.Command.ToString());
+            throw new Exception("" + ((CommandCode)msg.Header.MessageId).ToString());
         }
     }
 

@@ -11,7 +11,7 @@ using App.Views;
 /// the buttons of the layout (their captions can be replaced) and, when the bool argument is true, a close
 /// button that answers nothing. Each call blocks until the dialog closes and returns the button pressed.
 /// </summary>
-internal static partial class MessageBoxes
+internal abstract partial class MessageBoxes
 {
     /// <summary>
     /// Each overload blocks on ShowDialog until the window closes and then reads its result.

@@ -676,7 +676,7 @@ namespace App.Firewall
             ConnectionList.Clear();
             if (records.Count == 0)
             {
-                MainApplication.MainWindow.ShowStatusMessage("No hay log de conexiones todavia");
+                MainApplication.MainWindow.ShowMessage("No hay log de conexiones todavia");
                 return;
             }
             foreach (ConnectionRecord request in records)

@@ -214,9 +214,9 @@ namespace App.Firewall
         }
         public void ReleaseDevice(ChatDevice device)
         {
-            ReleaseDeviceAction action = new ReleaseDeviceAction();
+            DeviceWindowShower action = new DeviceWindowShower();
             action.Device = device;
-            Dispatcher2.GetDispatcher().BeginInvoke(new Action(action.Release));
+            Dispatcher2.GetDispatcher().BeginInvoke(new Action(action.Execute));
         }
         public void ShowDeviceError(ChatDevice device)
         {
@@ -331,33 +331,33 @@ namespace App.Firewall
             // Selection and details are cleared before the collection they point into.
             if (DirectoryViewModel.Count > 0)
             {
-                DirectoryView selected = MainApplication.MainWindow.DevicesPage.DirectoryTree.SelectedItem as DirectoryView;
+                DirectoryView selected = MainApplication.MainWindow.toolbarPanel.DirectoryTree.SelectedItem as DirectoryView;
                 if (selected != null)
                     selected.IsSelected = false;
-                MainApplication.MainWindow.DevicesPage.ClearSelection();
-                MainApplication.MainWindow.DetailsPanel.Clear();
+                MainApplication.MainWindow.toolbarPanel.ClearSelection();
+                MainApplication.MainWindow.statePanel.Clear();
                 DirectoryViewModel.Clear();
             }
-            MainApplication.MainWindow.DevicesPage.ClearDevices();
-            MainApplication.MainWindow.DevicesPage.GeoViewModel.ClearLocations();
+            MainApplication.MainWindow.toolbarPanel.ClearDevices();
+            MainApplication.MainWindow.toolbarPanel.GeoViewModel.ClearLocations();
             // A new collection and view replace the old ones. The view starts with two default
             // sort keys, the first descending.
             DeviceViewModel = new DeviceCollection<DeviceViewModel>();
             DeviceCollectionView = new ListCollectionView(DeviceViewModel);
             DeviceCollectionView.SortDescriptions.Add(new SortDescription(Resources2.GetString(884110960), ListSortDirection.Descending));
             DeviceCollectionView.SortDescriptions.Add(new SortDescription(Resources2.GetString(884115636), ListSortDirection.Ascending));
-            MainApplication.MainWindow.SetSignedIn(false);
-            MainApplication.MainWindow.LogsPage.GetViewModel().Clear();
+            MainApplication.MainWindow.SetAccountLinksVisible(false);
+            MainApplication.MainWindow.servicePanel.GetCriteria().Clear();
             if (MainApplication.Manager.ConnectionList.Count > 0)
                 MainApplication.Manager.ConnectionList.Clear();
-            MainApplication.MainWindow.SearchPage.SearchTextBox.Text = string.Empty;
-            MainApplication.MainWindow.SearchPage.FilterTextBox.Text = string.Empty;
-            MainApplication.MainWindow.SearchPage.FromDatePicker.SelectedDate = DateTime.Today;
-            MainApplication.MainWindow.SearchPage.ToDatePicker.SelectedDate = DateTime.Today;
+            MainApplication.MainWindow.headerPanel.userNameBox.Text = string.Empty;
+            MainApplication.MainWindow.headerPanel.deviceNameBox.Text = string.Empty;
+            MainApplication.MainWindow.headerPanel.fromDatePicker.SelectedDate = DateTime.Today;
+            MainApplication.MainWindow.headerPanel.toDatePicker.SelectedDate = DateTime.Today;
             ClipboardItemViewModel.Instance.ClearCurrentItem();
-            MainApplication.MainWindow.AlertsPage.GetViewModel().Clear();
-            MainApplication.MainWindow.EventsPage.GetViewModel().Clear();
-            MainApplication.MainWindow.ReportsPage.Reset();
+            MainApplication.MainWindow.recordPanel.GetViewModel().Clear();
+            MainApplication.MainWindow.reportPanel.GetViewModel().Clear();
+            MainApplication.MainWindow.exportPanel.Reset();
             // Connection state returns to its default value.
             connectionState = default(ServerState);
         }
@@ -564,7 +564,7 @@ namespace App.Firewall
             internal void ShowMessageBox()
             {
                 var mMessageBox = MainApplication.MainWindow;
-                mMessageBox.DisplayMessage(this.Message, this.Icon);
+                mMessageBox.ShowOwnedMessage(this.Message, this.Icon);
             }
         }
     }

@@ -150,8 +150,8 @@ namespace App.Firewall
 
             internal void ShowTextDialog()
             {
-                dje_qDQ64NULP7FHTHEPVGZRSK4KVHPUHB4R65FTZXMNE67MYWB5TJ5VDPPXZUGEFWGVQFSSMRU8Q6FD4S_ejd dialog = new dje_qDQ64NULP7FHTHEPVGZRSK4KVHPUHB4R65FTZXMNE67MYWB5TJ5VDPPXZUGEFWGVQFSSMRU8Q6FD4S_ejd();
-                dialog.kyj.Text = this.Text;
+                App.Management.TextInputDialog dialog = new App.Management.TextInputDialog();
+                dialog.InputTextBox.Text = this.Text;
                 // ShowDialog blocks until the user closes the dialog.
                 dialog.ShowDialog();
             }

@@ -30,10 +30,10 @@ namespace App.Views
 				this.viewModel.drw();
 				return;
 			}
-			// Only Back or New navigation whose source matches shellWindow.nbd calls drx(false)
+			// Only Back or New navigation whose source matches the login link calls drx(false)
 			// and clears the frame history, so Back cannot leave this page.
 			if ((e.NavigationType == NavigationType.Back || e.NavigationType == NavigationType.New) &&
-			    e.Source == ShellApplication.shellWindow.nbd.Source)
+			    e.Source == ShellApplication.shellWindow.LoginLink.Source)
 			{
 				this.viewModel.drx(false);
 				e.Frame.ClearHistory();
@@ -42,7 +42,7 @@ namespace App.Views
 
 		private void OnShellLinkClick(object sender, RoutedEventArgs e)
 		{
-			ShellApplication.shellWindow.ncm(true);
+			ShellApplication.shellWindow.NavigateToSupport(true);
 		}
 
 		private void OnReloadClick(object sender, RoutedEventArgs e)

@@ -341,7 +341,7 @@ namespace App.Views
                 fElements = StringTable.GetString(739809775);
             }
 
-            AppHost.GetInstance().SetValue(StringTable.GetString(739827106), fElements);
+            AppSettings.GetInstance().SetValue(StringTable.GetString(739827106), fElements);
 
             var dElements = StringTable.GetString(739809767);
             if (IsDeviceRemoteDesktopExpanderExpanded)
@@ -361,14 +361,14 @@ namespace App.Views
                 dElements = StringTable.GetString(739827015);
             }
 
-            AppHost.GetInstance().SetValue(StringTable.GetString(739827023), dElements);
+            AppSettings.GetInstance().SetValue(StringTable.GetString(739827023), dElements);
         }
 
         public void LoadExpanderState()
         {
             try
             {
-                var fElements = AppHost.GetInstance().GetValue(StringTable.GetString(739827106), StringTable.GetString(739809767));
+                var fElements = AppSettings.GetInstance().GetValue(StringTable.GetString(739827106), StringTable.GetString(739809767));
                 if (fElements == StringTable.GetString(739809767))
                 {
                     IsFolderPermissionExpanderExpanded = true;
@@ -382,7 +382,7 @@ namespace App.Views
 
             try
             {
-                var dElements = AppHost.GetInstance().GetValue(StringTable.GetString(739827023), StringTable.GetString(739809775));
+                var dElements = AppSettings.GetInstance().GetValue(StringTable.GetString(739827023), StringTable.GetString(739809775));
                 if (dElements == StringTable.GetString(739809767))
                 {
                     IsDeviceRemoteDesktopExpanderExpanded = true;

@@ -527,7 +527,7 @@ namespace App.Views {
             }));
         }
 
-        public void ShowMessage(string message, MessageBoxImage image) {
+        public void ShowMessage(string message, MessageBoxImage image = MessageBoxImage.Asterisk) {
             AppDispatcher.bnk().BeginInvoke(new Action(delegate {
                 ShowMessageBox(this, message, image);
             }));

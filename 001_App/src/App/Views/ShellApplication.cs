@@ -36,6 +36,26 @@ namespace App.Views
 
         public static readonly string AppTitle = LocalizationResources.AppResources.ControlCenterName;
 
+        /// <summary>
+        /// The main window under the name the hub's files use (MainApplication.MainWindow): the shell
+        /// window, not WPF's instance property of the same name.
+        /// </summary>
+        public static new MainWindow MainWindow => shellWindow;
+
+        /// <summary>
+        /// The program's message boxes (005's MessageBoxes) under the names the files call them by:
+        /// ShellApplication.Messages and MainApplication.MessageBoxHelper. The input prompt is the main
+        /// window's.
+        /// </summary>
+        internal abstract class Messages : MessageBoxes
+        {
+            public static bool ShowInputDialog(string title, string message, ref string resultString) => shellWindow.PromptForInput(title, message, ref resultString);
+        }
+
+        internal abstract class MessageBoxHelper : MessageBoxes
+        {
+        }
+
         // Singleton Instance:
         public static DeviceManager Manager
         {
