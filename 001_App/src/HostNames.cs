@@ -18,3 +18,5 @@ global using MainApplication = App.Views.ShellApplication;
 // window's VPN client calls Bibliography.
 global using wr = App.Firewall.RoutingRule;
 global using Bibliography = RoutingRule;
+// A place found by address (LocationSearchControl, LocationPickerDialog): the device map's GeoLocation.
+global using GeoPoint = GeoLocation;

@@ -470,7 +470,7 @@ namespace App
 
         private void ChangePushpinGeolocation(object parameter)
         {
-            GeolocationPickerWindow dialog = new GeolocationPickerWindow();
+            App.Views.LocationPickerDialog dialog = new App.Views.LocationPickerDialog();
             dialog.ShowDialog();
             if (dialog.FinalResult.GetValueOrDefault(false))
             {

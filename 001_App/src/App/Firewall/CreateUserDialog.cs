@@ -128,7 +128,7 @@ namespace App.Firewall
             // The 8 here has to match minPasswordLength in NewPasswordBox_LostFocus, or the
             // message and the OK state disagree.
             OkButton.IsEnabled = !string.IsNullOrWhiteSpace(NameBox.Text) && !string.IsNullOrWhiteSpace(NewPasswordBox.Password) && 8 <= NewPasswordBox.Password.Length
-                    && (NewPasswordBox.Password == ConfirmPasswordBox.Password) && PasswordValidator.EmailIsValid(EmailBox.Text);
+                    && (NewPasswordBox.Password == ConfirmPasswordBox.Password) && Utilities.IsValidEmail(EmailBox.Text);
         }
 
         private void NameBox_LostFocus(object sender, System.Windows.RoutedEventArgs e)
@@ -149,7 +149,7 @@ namespace App.Firewall
 
         private void EmailBox_LostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
-            if (!PasswordValidator.EmailIsValid(EmailBox.Text))
+            if (!Utilities.IsValidEmail(EmailBox.Text))
             {
                 EmailBox.BorderBrush = this.redBorderBrush;
                 this.ErrorMessage = "Please provide a valid email address";

@@ -514,7 +514,7 @@ namespace App.Firewall
         /// </summary>
         public void PromptAndSendCredentials(int deviceId)
         {
-            ModifyPasswordWindow dataContext = new ModifyPasswordWindow();
+            CreateUserDialog dataContext = new CreateUserDialog();
             dataContext.ShowDialog();
             if (dataContext.FinalResult.GetValueOrDefault(false))
             {
@@ -823,12 +823,12 @@ namespace App.Firewall
         /// </summary>
         public void ShowAuthDialog(byte[] sessionId, int attemptId, SessionKeyStore owner)
         {
-            OwnerDialog dataContext = new OwnerDialog();
+            App.Views.InputDialog dataContext = new App.Views.InputDialog();
             dataContext.Owner = owner;
             dataContext.ShowDialog();
             if (dataContext.FinalResult.GetValueOrDefault(false))
             {
-                SendDeviceCredentials(sessionId, attemptId, dataContext.PasswordModificationWindowPassword.Text);
+                SendDeviceCredentials(sessionId, attemptId, dataContext.HostView.ValueTextBox.Text);
                 waitHandle.WaitOne(5000);
             }
         }

@@ -374,7 +374,7 @@ namespace App.Views
             HandleResetSearch();
             addressComboBox.Focus();
             ShellApplication.shellWindow.toolbarPanel.mkd();
-            ShellApplication.shellWindow.NavigateTo(ShellWindow.PageTarget.Map);
+            ShellApplication.shellWindow.NavigateTo(PageTarget.Map);
         }
 
         /// <summary>
