@@ -57,3 +57,10 @@ global using xf = ByteArrayComparer;
 // records they load are the SDK's LicenseData.
 global using DomainProperties = LicenseSettings;
 global using LicenseRecord = LicenseData;
+// A device's routing rule, App.Firewall.RoutingRule: the hub's rule updaters call it wr. The route that
+// AdapterCommandClient hands the local network service is the SDK's RoutingRule struct, which the device
+// window's VPN client calls Bibliography.
+global using wr = App.Firewall.RoutingRule;
+global using Bibliography = RoutingRule;
+// A place found by address (LocationSearchControl, LocationPickerDialog): the device map's GeoLocation.
+global using GeoPoint = GeoLocation;
