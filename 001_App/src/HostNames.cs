@@ -63,4 +63,4 @@ global using LicenseRecord = LicenseData;
 global using wr = App.Firewall.RoutingRule;
 global using Bibliography = RoutingRule;
 // A place found by address (LocationSearchControl, LocationPickerDialog): the device map's GeoLocation.
-global using GeoPoint = GeoLocation;
+global using GeoPoint = LabeledPoint;

@@ -326,6 +326,9 @@ namespace App
 
         public bool IsPushpinSelected => SelectedPushpin != null;
 
+        /// <summary>The hub's name for ResetPushpins, when the session ends.</summary>
+        public void ClearLocations() => ResetPushpins();
+
         public void ResetPushpins()
         {
             GeolocationDataUpdatedOnce = false;

@@ -67,6 +67,17 @@ namespace App.Views
             NoLocationRadio.IsChecked = true;
         }
 
+        /// <summary>
+        /// The hub resets the view when the session ends: the map's selected pin is dropped
+        /// (ClearSelection) and the map goes back to showing no device's location (ClearDevices); the
+        /// location search's reset does the same before it shows the map (mkd).
+        /// </summary>
+        public void ClearSelection() => GeoViewModel.ClearSelection();
+
+        public void ClearDevices() => SelectNoLocation();
+
+        public void mkd() => SelectNoLocation();
+
         public void SelectCurrentLocation()
         {
             if (CurrentLocationRadio.IsChecked != true)
