@@ -27,8 +27,8 @@ namespace App.Firewall
                     case MessageKind.DeleteRule:
                         {
                             RuleDeleteNotice deleteNotice = MessageDecoder.Decode<RuleDeleteNotice>(message.Body);
-                            if(deleteNotice.bsf == 1
-                                && ClipboardItemVMFull && CopiedClipboardItemDetail.ID == deleteNotice.bsg)
+                            if(deleteNotice.Result == 1
+                                && ClipboardItemVMFull && CopiedClipboardItemDetail.ID == deleteNotice.RuleId)
                                 ClearCurrentItem();
                         }
                         break;

@@ -347,7 +347,7 @@ namespace App.Firewall
             DeviceCollectionView.SortDescriptions.Add(new SortDescription(Resources2.GetString(884110960), ListSortDirection.Descending));
             DeviceCollectionView.SortDescriptions.Add(new SortDescription(Resources2.GetString(884115636), ListSortDirection.Ascending));
             MainApplication.MainWindow.SetAccountLinksVisible(false);
-            MainApplication.MainWindow.servicePanel.GetCriteria().Clear();
+            MainApplication.MainWindow.servicePanel.GetCriteria().ResetFilters();
             if (MainApplication.Manager.ConnectionList.Count > 0)
                 MainApplication.Manager.ConnectionList.Clear();
             MainApplication.MainWindow.headerPanel.userNameBox.Text = string.Empty;
