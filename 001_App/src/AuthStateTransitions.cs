@@ -4,6 +4,11 @@
 /// </summary>
 internal sealed class AuthStateTransitions : StateBase
 {
+    public AuthStateTransitions(SerialPortConfig state)
+        : base(state)
+    {
+    }
+
     public override void OnEnter()
     {
         this.stateMachine.CurrentState = new ConfirmState(this.stateMachine);

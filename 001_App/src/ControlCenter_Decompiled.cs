@@ -326,28 +326,6 @@ internal static class UsbInfoMapper
 		};
 	}
 }
-internal sealed class StateTransitionHandler : StateBase
-{
-	/// <summary>
-	/// Each callback moves straight on to a new confirm state; only a pause reapplies the physical
-	/// config first.
-	/// </summary>
-	public override void OnEnter()
-	{
-		stateMachine.CurrentState = new ConfirmState(stateMachine);
-	}
-
-	public override void OnPause()
-	{
-		stateMachine.ReapplyPhysicalConfig();
-		stateMachine.CurrentState = new ConfirmState(stateMachine);
-	}
-
-	public override void OnResume()
-	{
-		stateMachine.CurrentState = new ConfirmState(stateMachine);
-	}
-}
 internal sealed class AsyncResultSource<T>
 {
 	private readonly object syncRoot = new object();

@@ -62,3 +62,13 @@ internal static class StringResources
     public static string htg(int id) => StringDecoder.DecodeString(id);
     public static string inz(int id) => StringDecoder.DecodeString(id);
 }
+
+namespace aa.Properies
+{
+    // The resource class SerialPortConfig reads its one text from; 003's copy of the same getter
+    // (VirtualSerialPort.ConfigProblemDisplay) reads it as hidden string 1400926106.
+    internal static class Resources
+    {
+        public static string ResourcePortAssignStatusServerRunning => StringDecoder.DecodeString(1400926106);
+    }
+}

@@ -1,13 +1,18 @@
-internal sealed class ActiveState : StateBase
+internal sealed class FaultState : StateBase
 {
-	public override void Enter()
+	public FaultState(SerialPortConfig state)
+		: base(state)
 	{
-		dln.TryRemoveVirtualPort();
-		dln.CurrentState = new ClosedState(dln);
 	}
 
-	public override void Exit()
+	public override void OnCancel()
 	{
-		dln.CurrentState = new ClosedState(dln);
+		stateMachine.RemoveVirtualPort();
+		stateMachine.CurrentState = new ConfirmState(stateMachine);
+	}
+
+	public override void OnError()
+	{
+		stateMachine.CurrentState = new ConfirmState(stateMachine);
 	}
 }

@@ -238,10 +238,16 @@ internal enum TransportKind
 {
 }
 
+/// <summary>
+/// The tag of a serial port's settings record to the device (PortConfigRecord): the request sent when the
+/// bridge opens, or the answer sent as it closes (SerialPortConfig names them AccountInfo.Request and Answer).
+/// </summary>
 internal enum SettingsField
 {
     PortSettings,
     PortStatus,
+    Request = PortSettings,
+    Answer = PortStatus,
 }
 
 [Flags]
@@ -321,11 +327,3 @@ internal enum AddressKind
 {
 }
 
-/// <summary>
-/// The side a serial bridge takes (<see cref="RuleSnapshot.Owner"/>). The only member any part names is
-/// Client (VirtualSerialPort's connector request; 001's SerialPortConfig calls the type ConnectionRole),
-/// and no part shows its number; it comes with VirtualSerialPort in the local device tools issue.
-/// </summary>
-internal enum ClientRole
-{
-}

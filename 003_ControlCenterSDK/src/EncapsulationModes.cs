@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 internal static class EncapsulationModes
 {
-	public static IList<LabeledValue> GetModeOptions(uint p)
+	public static IList<LabeledValue> GetDataPorts(uint p)
 	{
 		IList<LabeledValue> list = new List<LabeledValue>();
 		list.Add(new LabeledValue(StringDecoder.DecodeString(1400921223), DataFlowMode.DataOnly));
@@ -16,7 +16,7 @@ internal static class EncapsulationModes
 		return list;
 	}
 
-	public static DataFlowMode GetEncapsulation(uint p, VirtualSerialPort port)
+	public static DataFlowMode GetEncapsulation(uint p, SerialPortConfig port)
 	{
 		if (p >= 3090004)
 		{
@@ -31,7 +31,7 @@ internal static class EncapsulationModes
 		return DataFlowMode.DataPortConfigCtrlSignals;
 	}
 
-	public static void SetEncapsulation(uint p, VirtualSerialPort port, DataFlowMode mode)
+	public static void SetEncapsulation(uint p, SerialPortConfig port, DataFlowMode mode)
 	{
 		if (p >= 3090004)
 		{

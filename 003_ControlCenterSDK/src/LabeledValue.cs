@@ -9,9 +9,9 @@ internal sealed class LabeledValue
 {
 	private string label;
 
-	private ControlCenterSDK.EncapsulationType source;
+	private EncapsulationMode source;
 
-	public LabeledValue(string label, ControlCenterSDK.EncapsulationType source)
+	public LabeledValue(string label, EncapsulationMode source)
 	{
 		this.label = label;
 		this.source = source;
@@ -22,7 +22,7 @@ internal sealed class LabeledValue
 		return label;
 	}
 
-	public ControlCenterSDK.EncapsulationType GetSource()
+	public EncapsulationMode GetSource()
 	{
 		return source;
 	}

@@ -1,18 +1,23 @@
 /// <summary>
-/// Entering or leaving monitoring always cancels any pending check first.
+/// Either way of closing the open port removes the virtual port first.
 /// </summary>
-internal sealed class MonitoringState : StateBase
+internal sealed class OpenState : StateBase
 {
+    public OpenState(SerialPortConfig state)
+        : base(state)
+    {
+    }
+
     public override void OnEnter()
     {
-        parent.CancelCheck();
+        stateMachine.RemoveVirtualPort();
     }
 
     public override void OnExit()
     {
-        parent.CancelCheck();
-        // On exit, login is started before the state switches to closed.
-        parent.startLogin();
-        parent.CurrentState = new ClosedState(parent);
+        stateMachine.RemoveVirtualPort();
+        // On exit, the physical port status is sent before the state switches to confirm.
+        stateMachine.ReapplyPhysicalConfig();
+        stateMachine.CurrentState = new ConfirmState(stateMachine);
     }
 }

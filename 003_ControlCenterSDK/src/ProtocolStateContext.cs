@@ -1,26 +1,31 @@
-internal sealed class ProtocolStateContext : StateBase
+internal sealed class PausedState : StateBase
 {
-	public override void MoveToReady()
+	public PausedState(SerialPortConfig state)
+		: base(state)
 	{
-		port.CurrentState = new ActiveState(port);
 	}
 
-	public override void MoveToActive()
+	public override void OnEnter()
 	{
-		port.CurrentState = new ActiveState2(port);
+		stateMachine.CurrentState = new FaultState(stateMachine);
 	}
 
-	public override void MoveToWaiting()
+	public override void OnExit()
 	{
-		port.CurrentState = new MonitoringState(port);
+		stateMachine.CurrentState = new RetryState(stateMachine);
+	}
+
+	public override void OnCancel()
+	{
+		stateMachine.CurrentState = new OpenState(stateMachine);
 	}
 
 	/// <summary>
-	/// The physical port status is sent before the closed state is installed.
+	/// The physical port status is sent before the confirm state is installed.
 	/// </summary>
-	public override void MoveToFinished()
+	public override void OnError()
 	{
-		port.SendPhysicalPortStatus();
-		port.CurrentState = new ClosedState(port);
+		stateMachine.ReapplyPhysicalConfig();
+		stateMachine.CurrentState = new ConfirmState(stateMachine);
 	}
 }

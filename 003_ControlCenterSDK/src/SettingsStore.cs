@@ -262,6 +262,9 @@ internal sealed class SettingsStore
     public string drc(string key, string defaultValue) => this.GetText(key, defaultValue);
     public void drd(string key, string value) => this.SetValue(key, value);
     public void drf() => this.SaveSettings();
+    // ... and 005's serial port base, which calls it AudioDeviceSettings.
+    public static SettingsStore got() => GetInstance();
+    public string gpd(string key, string defaultValue) => this.GetText(key, defaultValue);
 
     public void LoadSettings() {
         XmlDocument xmlDoc;

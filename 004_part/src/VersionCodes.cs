@@ -144,4 +144,14 @@ internal sealed class VersionCodes
         // older than 5.9 but not older than 5.2.
         return leftMajor != rightMajor || leftMinor < 9u && rightMinor == 9u;
     }
+
+    // The Control Center's files call this class Limits. MakeVersion and the one-argument FormatVersion are
+    // BuildVersionCode and FormatVersionCode; the multi-monitor check is 7.9.0, which 005's copy of the same
+    // check (RemoteDevice) names. jmo, the firmware from which the serial page asks for the port's status,
+    // is named only by its obfuscated name: the names follow the members' order (joi, the one-argument
+    // formatter, stands 60 names after jma, so VersionCode01 is jlv), which makes jmo VersionCode20.
+    public static uint MakeVersion(uint major, uint minor, uint patch) => BuildVersionCode(major, minor, patch);
+    public static string FormatVersion(uint code) => FormatVersionCode(code);
+    public static uint MultiMonitorMinVersion => VersionCode17;
+    public static uint jmo => VersionCode20;
 }

@@ -15,9 +15,19 @@ internal abstract partial class SerialDeviceBase : INotifyPropertyChanged, IDisp
 		StringResolver.fgm(1213807139), StringResolver.fgm(1213807191), StringResolver.fgm(1213807179), StringResolver.fgm(1213807231), StringResolver.fgm(1213807219), StringResolver.fgm(1213807207), StringResolver.fgm(1213807515), StringResolver.fgm(1213807503), StringResolver.fgm(1213807491), StringResolver.fgm(1213807543)
 	};
 
-	protected Device device;
+	protected DeviceModel device;
 
 	protected SerialErrorCode errorCode;
+
+	protected DeviceModel Device => device;
+
+	protected SerialErrorCode StartupState
+	{
+		set
+		{
+			errorCode = value;
+		}
+	}
 
 	private string physicalPort = StringResolver.fgm(1213807314);
 
@@ -225,13 +235,13 @@ internal abstract partial class SerialDeviceBase : INotifyPropertyChanged, IDisp
 		}
 	}
 
-	public abstract void SetConnected(bool connected);
+	public abstract void Refresh(bool connected);
 
-	public abstract void StartConnection();
+	public abstract void Start();
 
 	public void Dispose()
 	{
-		Dispose3(true);
+		Dispose(true);
 		GC.SuppressFinalize(this);
 	}
 
@@ -239,16 +249,16 @@ internal abstract partial class SerialDeviceBase : INotifyPropertyChanged, IDisp
 	/// Managed resources are released at most once; a call with disposing false still marks the
 	/// object disposed.
 	/// </summary>
-	protected virtual void Dispose3(bool disposing)
+	protected virtual void Dispose(bool disposing)
 	{
 		if (!disposed && disposing)
 		{
-			ReleaseManagedResources();
+			AwaitIdle();
 		}
 		disposed = true;
 	}
 
-	protected abstract void ReleaseManagedResources();
+	protected abstract void AwaitIdle();
 
 	public event PropertyChangedEventHandler PropertyChanged
 	{
@@ -295,11 +305,11 @@ internal abstract partial class SerialDeviceBase : INotifyPropertyChanged, IDisp
 		// Toggles: stops a pending or live connection, otherwise starts one.
 		if (serialStatus == SerialConnectionState.Connected || serialStatus == SerialConnectionState.Connecting)
 		{
-			SetConnected(false);
+			Refresh(false);
 		}
 		else
 		{
-			StartConnection();
+			Start();
 		}
 	}
 
@@ -309,7 +319,7 @@ internal abstract partial class SerialDeviceBase : INotifyPropertyChanged, IDisp
 		return device.IsDeviceConnected;
 	}
 
-	public SerialDeviceBase(Device device)
+	public SerialDeviceBase(DeviceModel device)
 	{
 		this.device = device;
 		// Restores the saved physical port, falling back to the first list entry.

@@ -29,7 +29,7 @@ namespace App.Views
 
 		private object cleanListLock = new object();
 
-		private StateBase currentState = StateFactory.Initial;
+		private StateBase currentState;
 
 		private bool disposed = false;
 
@@ -43,6 +43,18 @@ namespace App.Views
 
 		private StopBits stopBits = StopBits.One;
 
+		/// <summary>
+		/// No part holds the constructor: the base takes the session's device, the driver's library is
+		/// opened here (the members that add and remove the virtual port use it), and the machine starts in
+		/// ConfirmState, the idle state that connects on Start, which must be made with the machine.
+		/// </summary>
+		public SerialPortConfig(DeviceModel device)
+			: base(device)
+		{
+			portRegistry = new PortRegistry();
+			currentState = new ConfirmState(this);
+		}
+
 		public IList<DataPortItem> EncapsulationTypes
 		{
 			get
@@ -50,7 +62,7 @@ namespace App.Views
 				// Loaded lazily on first access and cached for the object's lifetime.
 				if (encapsulationTypes == null)
 				{
-					encapsulationTypes = DataPortMapper.GetDataPorts(Device.Id);
+					encapsulationTypes = DataPortMapper.GetDataPorts(Device.cex);
 				}
 				return encapsulationTypes;
 			}
@@ -60,11 +72,11 @@ namespace App.Views
 		{
 			get
 			{
-				return DataPortMapper.GetEncapsulation(Device.Id, this);
+				return DataPortMapper.GetEncapsulation(Device.cex, this);
 			}
 			set
 			{
-				DataPortMapper.SetEncapsulation(Device.Id, this, value);
+				DataPortMapper.SetEncapsulation(Device.cex, this, value);
 				OnPropertyChanged("EncapsulationResult");
 				OnPropertyChanged("IsPortConfigEnabled");
 			}

@@ -1,0 +1,49 @@
+/// <summary>
+/// Why the setup of a session's virtual serial port stopped (SerialPortBase's errorCode, which
+/// SerialPortConfig sets as StartupState). 005's SerialDeviceBase shows a text for each of its first seven;
+/// the code shows no numbers. SerialPortConfig's Failed is the port that exists and is held elsewhere (003's
+/// copy: VirtualPortExistError), its Offline the bridge to the device that could not be made (no address, or
+/// the driver did not create the port; 003's copy: PortBridgeError).
+/// </summary>
+internal enum SerialErrorCode
+{
+    None,
+    ConnectionFailed,
+    PortNotFound,
+    PortInUse,
+    ConfigurationError,
+    Timeout,
+    DeviceNotConnected,
+    Failed = PortInUse,
+    Offline = ConnectionFailed,
+}
+
+/// <summary>
+/// A serial port's settings, sent to the device (RequestKind.SerialPortConfig): tagged as the request when
+/// the bridge opens, as the answer when it closes. Written like the SDK's records; the fields are in the
+/// order SerialPortConfig writes them, which is the order of 003's obfuscated names for them (gqk ... gqt).
+/// </summary>
+[BinaryContract]
+internal struct PortConfigRecord
+{
+    [FieldId(0)]
+    public SettingsField Kind;
+    [FieldId(1)]
+    public string PortName;
+    [FieldId(2)]
+    public int Encapsulation;
+    [FieldId(3)]
+    public int Nagle;
+    [FieldId(4)]
+    public int StrictBaudRate;
+    [FieldId(5)]
+    public int BaudRate;
+    [FieldId(6)]
+    public int DataBits;
+    [FieldId(7)]
+    public int Parity;
+    [FieldId(8)]
+    public int StopBits;
+    [FieldId(9)]
+    public int FlowControl;
+}
