@@ -810,7 +810,7 @@ namespace App.Firewall
 
         internal void ApplyDeviceUpdate(ku devInfo)
         {
-            if (AddressHelper.GuidEquals(devInfo.dfr, DeviceInfo.GUID) == true)
+            if (AddressHelper.GuidEquals(devInfo.DeviceGuid, DeviceInfo.GUID) == true)
             {
                 DeviceInfo.UpdateParameters(devInfo);
             }

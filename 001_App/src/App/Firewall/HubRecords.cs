@@ -4,28 +4,9 @@ using App.Views;
 // Server records that only the hub's tree and dialog updaters (ServerManager.7.cs) read, under the
 // obfuscated names those updaters give them. No part declares them under a readable name. Each holds
 // the members the updaters use; the field numbers follow the order of the obfuscated names, which the
-// obfuscator gave in declaration order. Several wrap a payload the client itself sends (ServerManager.3):
-// the server returns the change to every administrator.
-
-/// <summary>A device update for the device whose GUID is <see cref="dfr"/>.</summary>
-[BinaryContract]
-internal struct ku
-{
-    [FieldId(0)]
-    public byte[] dfr;
-}
-
-/// <summary>A device moved from folder <see cref="dxi"/> to folder <see cref="dxj"/>.</summary>
-[BinaryContract]
-internal struct ou
-{
-    [FieldId(0)]
-    public int dxh;
-    [FieldId(1)]
-    public int dxi;
-    [FieldId(2)]
-    public int dxj;
-}
+// obfuscator gave in declaration order. The replies whose handlers read them under readable names are the
+// dispatcher's records in Messages/ (a changed rule, for one, wraps the EthernetFramePayload the client
+// sends: the server returns the change to every administrator).
 
 /// <summary>A question the server asks: MessageDialog.Show's caption, text, image and buttons.</summary>
 [BinaryContract]
@@ -51,38 +32,6 @@ internal struct kv
     public ModalResult dge;
 }
 
-/// <summary>A changed routing rule <see cref="blf"/> of device <see cref="blg"/>: subnet, mask, gateway.</summary>
-[BinaryContract]
-internal struct bw
-{
-    [FieldId(0)]
-    public int blf;
-    [FieldId(1)]
-    public int blg;
-    [FieldId(2)]
-    public string blh;
-    [FieldId(3)]
-    public string bli;
-    [FieldId(4)]
-    public string blj;
-}
-
-/// <summary>A removed firewall rule: the rule and folder of the client's RangePayload.</summary>
-[BinaryContract]
-internal struct ck
-{
-    [FieldId(0)]
-    public RangePayload bmf;
-}
-
-/// <summary>A changed firewall rule: the client's EthernetFramePayload.</summary>
-[BinaryContract]
-internal struct ua
-{
-    [FieldId(0)]
-    public EthernetFramePayload fdc;
-}
-
 /// <summary>A removed routing rule <see cref="dwo"/> of device <see cref="dwp"/>.</summary>
 [BinaryContract]
 internal struct oi
@@ -91,47 +40,6 @@ internal struct oi
     public int dwo;
     [FieldId(1)]
     public int dwp;
-}
-
-/// <summary>A renamed rules folder: folder, whether the name changes, the name.</summary>
-[BinaryContract]
-internal struct NodeNameChange
-{
-    [FieldId(0)]
-    public int bqk;
-    [FieldId(1)]
-    public bool bql;
-    [FieldId(2)]
-    public string bqm;
-}
-
-[BinaryContract]
-internal struct aky
-{
-    [FieldId(0)]
-    public NodeNameChange igh;
-}
-
-/// <summary>The groups <see cref="icr"/> of user <see cref="icq"/>.</summary>
-[BinaryContract]
-internal struct ajy
-{
-    [FieldId(0)]
-    public int icq;
-    [FieldId(1)]
-    public List<GroupAssignment> icr;
-}
-
-/// <summary>A user <see cref="igj"/> moved from folder <see cref="igk"/> to folder <see cref="igl"/>.</summary>
-[BinaryContract]
-internal struct akz
-{
-    [FieldId(0)]
-    public int igj;
-    [FieldId(1)]
-    public int igk;
-    [FieldId(2)]
-    public int igl;
 }
 
 /// <summary>A firewall rule of a rule list, with the fields of the client's EthernetFramePayload.</summary>
@@ -156,16 +64,6 @@ internal struct fl
     public EthernetProtocol bxf;
     [FieldId(8)]
     public ProtocolKind bxg;
-}
-
-/// <summary>The whole rule list <see cref="hhq"/> of the folder in <see cref="hho"/>.</summary>
-[BinaryContract]
-internal struct agn
-{
-    [FieldId(0)]
-    public EpochPayload hho;
-    [FieldId(1)]
-    public List<fl> hhq;
 }
 
 /// <summary>

@@ -641,7 +641,7 @@ namespace App.Firewall
         {
           ServerManager.ComputerDetailsHandler handler = new ServerManager.ComputerDetailsHandler();
           handler.Owner = this;
-          handler.Message = MessageDecoder.Decode<ComputerDetails>(envelope.Body);
+          handler.Message = MessageDecoder.Decode<SynchronizeDeviceInfo>(envelope.Body);
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }

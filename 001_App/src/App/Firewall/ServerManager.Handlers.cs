@@ -266,7 +266,7 @@ namespace App.Firewall
         /// <summary>Offers a device's details to every listed device; the one with the same GUID takes them.</summary>
         private sealed class ComputerDetailsHandler
         {
-            public ComputerDetails Message;
+            public SynchronizeDeviceInfo Message;
             public ServerManager Owner;
 
             internal void Apply()

@@ -135,7 +135,10 @@ internal struct EpochPayload
     public int iep;
 }
 
-/// <summary>A range from gtp to gtq.</summary>
+/// <summary>
+/// A range from gtp to gtq. The server sends it back in a CommentResponse, whose handler reads it as the
+/// rule gtp (Id) of the rule set gtq (RuleSetId) and removes that rule.
+/// </summary>
 [BinaryContract]
 internal struct RangePayload
 {
@@ -143,6 +146,9 @@ internal struct RangePayload
     public int gtp;
     [FieldId(1)]
     public int gtq;
+
+    public int Id => gtp;
+    public int RuleSetId => gtq;
 }
 
 /// <summary>
@@ -190,6 +196,27 @@ internal struct EthernetFramePayload
     public bool ilp;
     [FieldId(17)]
     public ushort ilq;
+
+    // The names the hub's rule handlers read them by, when the server returns the rule (UpdateRuleResponse,
+    // MoveComputerResponse).
+    public int Id => ikz;
+    public int RuleSetId => ila;
+    public bool MacChanged => ilb;
+    public byte[] MacAddress => ilc;
+    public bool EthernetTypeChanged => ild;
+    public EthernetProtocol EthernetType => ile;
+    public bool Address1Changed => ilf;
+    public uint Address1 => ilg;
+    public bool Address2Changed => ilh;
+    public uint Address2 => ili;
+    public bool SubnetChanged => ilj;
+    public IpAddressKind Address2Kind => ilk;
+    public bool ProtocolChanged => ill;
+    public ProtocolKind Protocol => ilm;
+    public bool Port1Changed => iln;
+    public ushort Port1 => ilo;
+    public bool Port2Changed => ilp;
+    public ushort Port2 => ilq;
 }
 
 /// <summary>An object's id (buj) and what it is (buk).</summary>

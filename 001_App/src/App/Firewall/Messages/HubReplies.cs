@@ -78,16 +78,6 @@ internal struct DomainFeatures
     public LoginIdentifierType ExternalAuthenticationMatchingField;
 }
 
-/// <summary>A node that moved under the folder ParentId.</summary>
-[BinaryContract]
-internal struct NodeMove
-{
-    [FieldId(0)]
-    public int ParentId;
-    [FieldId(1)]
-    public int NodeId;
-}
-
 /// <summary>
 /// A permission the server added on a folder (FolderId) or a device (DeviceId), for an account
 /// (AccountId) or a group (GroupId), with the allowed, denied and locked rights.
@@ -141,16 +131,7 @@ internal struct AccessEntryData
     public bool Inheres;
 }
 
-/// <summary>The firewall policies that apply to a folder (NodeType ou) or a device (machine).</summary>
-[BinaryContract]
-internal struct PolicyResponse
-{
-    [FieldId(0)]
-    public PolicyResponseHeader Header;
-    [FieldId(1)]
-    public List<FirewallNodeInfo> Policies;
-}
-
+/// <summary>The folder (NodeType ou) or the device (machine) whose policies an AccountGroupResponse lists.</summary>
 [BinaryContract]
 internal struct PolicyResponseHeader
 {
@@ -158,14 +139,6 @@ internal struct PolicyResponseHeader
     public BoolFlag NodeType;
     [FieldId(1)]
     public int NodeId;
-}
-
-/// <summary>A change to a firewall policy association (Data).</summary>
-[BinaryContract]
-internal struct PolicyAssociationUpdate
-{
-    [FieldId(0)]
-    public PolicyAssociationChange Data;
 }
 
 /// <summary>
@@ -197,20 +170,6 @@ internal struct PolicyAssociationChange
     public int AssociationId;
 }
 
-/// <summary>A new firewall policy association, with the policy's name and the user or group's display name.</summary>
-[BinaryContract]
-internal struct PolicyAssociationAdded
-{
-    [FieldId(0)]
-    public int AssociationId;
-    [FieldId(1)]
-    public PolicyAssociationRecord Association;
-    [FieldId(2)]
-    public string PolicyName;
-    [FieldId(3)]
-    public string PrincipalDisplay;
-}
-
 /// <summary>The policy PolicyId applied to the folder or machine TargetId for the user or group PrincipalId.</summary>
 [BinaryContract]
 internal struct PolicyAssociationRecord
@@ -229,18 +188,7 @@ internal struct PolicyAssociationRecord
     public PolicyAction Action;
 }
 
-/// <summary>The firewall policy associations of a folder or a machine, and its default action.</summary>
-[BinaryContract]
-internal struct FirewallPolicyList
-{
-    [FieldId(0)]
-    public PolicyTarget Target;
-    [FieldId(1)]
-    public List<FirewallPolicyAssociationInfo> Associations;
-    [FieldId(2)]
-    public AccessDecision DefaultAction;
-}
-
+/// <summary>The folder or the machine a reply is about (PolicyList, AssignmentList, ConnectionSettingsResponse).</summary>
 [BinaryContract]
 internal struct PolicyTarget
 {
@@ -251,7 +199,7 @@ internal struct PolicyTarget
 }
 
 /// <summary>
-/// One association of a FirewallPolicyList as a DeviceViewModel lists it: the policy applied to the target
+/// One association of a PolicyList as a DeviceViewModel lists it: the policy applied to the target
 /// for its owner (a user or a group, UOwner), with the policy's name and the owner's display name.
 /// </summary>
 [BinaryContract]
@@ -275,16 +223,6 @@ internal struct FirewallPolicyAssociationInfo
     public string FirewallPolicyName;
     [FieldId(8)]
     public string UsernameDomain;
-}
-
-/// <summary>A licence serial number taken off the device with this GUID.</summary>
-[BinaryContract]
-internal struct LicenseRemovalNotice
-{
-    [FieldId(0)]
-    public byte[] DeviceGuid;
-    [FieldId(1)]
-    public string SerialNumber;
 }
 
 /// <summary>The reply to a rule deletion: Result 1 when the rule RuleId was deleted.</summary>

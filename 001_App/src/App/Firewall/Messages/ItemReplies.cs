@@ -1,12 +1,15 @@
+using System;
 using System.Collections.Generic;
 using App.Views;
 
 // The server's replies that the hub's dispatcher (App.Firewall.ServerManager.HandleMessage) reads beyond
-// their result: the quota of an add, the tree item a change names, the device a rename or join names.
+// their result (the quota of an add, the tree item a change names, the device a rename or join names), and
+// whose handlers read the rest.
 
 /// <summary>
-/// The reply to adding an account, a user group, a firewall rule, an account group or a policy. A result of
-/// 0 with LimitReached set reports the quota: Used of Allowed.
+/// The quota replies (this one and the four after it): a result of 0 with LimitReached set reports the
+/// quota, Used of Allowed; on success the handler applies the rest. Here the account AccountId moved from
+/// the folder SourceFolderId to TargetFolderId.
 /// </summary>
 [BinaryContract]
 internal struct AddAccountResponse
@@ -19,8 +22,15 @@ internal struct AddAccountResponse
     public int Used;
     [FieldId(3)]
     public int Allowed;
+    [FieldId(4)]
+    public int AccountId;
+    [FieldId(5)]
+    public int SourceFolderId;
+    [FieldId(6)]
+    public int TargetFolderId;
 }
 
+/// <summary>A group added to the folder FolderId.</summary>
 [BinaryContract]
 internal struct AddUserGroupResponse
 {
@@ -32,8 +42,13 @@ internal struct AddUserGroupResponse
     public int Used;
     [FieldId(3)]
     public int Allowed;
+    [FieldId(4)]
+    public int FolderId;
+    [FieldId(5)]
+    public GroupAssignment Group;
 }
 
+/// <summary>The device DeviceId moved from the folder SourceFolderId to TargetFolderId.</summary>
 [BinaryContract]
 internal struct AddFirewallRuleResponse
 {
@@ -45,6 +60,12 @@ internal struct AddFirewallRuleResponse
     public int Used;
     [FieldId(3)]
     public int Allowed;
+    [FieldId(4)]
+    public int DeviceId;
+    [FieldId(5)]
+    public int SourceFolderId;
+    [FieldId(6)]
+    public int TargetFolderId;
 }
 
 [BinaryContract]
@@ -60,6 +81,9 @@ internal struct AddAccountGroupResponse
     public int Allowed;
 }
 
+/// <summary>
+/// A new firewall policy association, with the policy's name and the user or group's display name.
+/// </summary>
 [BinaryContract]
 internal struct AddPolicyResponse
 {
@@ -71,18 +95,49 @@ internal struct AddPolicyResponse
     public int Used;
     [FieldId(3)]
     public int Allowed;
+    [FieldId(4)]
+    public int AssociationId;
+    [FieldId(5)]
+    public PolicyAssociationRecord Association;
+    [FieldId(6)]
+    public string PolicyName;
+    [FieldId(7)]
+    public string PrincipalDisplay;
 }
 
-/// <summary>A device renamed: a result of 0 is a failure.</summary>
+/// <summary>
+/// A device's new name and settings: a result of 0 is a failure. A blank name leaves the device's, and each
+/// setting is new only when its Changed flag is set; an empty AssistanceExpiration is no expiry.
+/// </summary>
 [BinaryContract]
 internal struct RenameDeviceResponse
 {
     [FieldId(0)]
     public int Result;
     [FieldId(1)]
-    public int DeviceId;
+    public byte[] DeviceGuid;
     [FieldId(2)]
+    public int DeviceId;
+    [FieldId(3)]
     public string DeviceName;
+    [FieldId(4)]
+    public bool InheritanceChanged;
+    [FieldId(5)]
+    public bool DontInherit;
+    [FieldId(6)]
+    public bool DefaultActionChanged;
+    [FieldId(7)]
+    public AccessDecision DefaultAction;
+    [FieldId(8)]
+    public bool UserAuthorizationChanged;
+    [FieldId(9)]
+    public bool RequireUserAuthorization;
+    [FieldId(10)]
+    public bool AssistanceChanged;
+    [FieldId(11)]
+    public bool CanRequestAssistance;
+    [FieldId(12)]
+    public DateTime AssistanceExpiration;
 }
 
 /// <summary>A computer deleted; a ComputerId of 0 names none.</summary>
@@ -141,7 +196,8 @@ internal struct UpdateFolderResponse
 
 /// <summary>
 /// A device joined to the domain. When the server neither joined nor refused it, a private server's
-/// client connects to Address and Port.
+/// client connects to Address and Port. On a join the device with the GUID DeviceGuid takes the update
+/// (DeviceViewModel.ApplyDeviceUpdate, which names the record ku).
 /// </summary>
 [BinaryContract]
 internal struct JoinDomainResponse
@@ -154,10 +210,13 @@ internal struct JoinDomainResponse
     public string Address;
     [FieldId(3)]
     public int Port;
+    [FieldId(4)]
+    public byte[] DeviceGuid;
 }
 
 /// <summary>
-/// The groups and users assigned to an item. A failed load (result 0) is applied with both lists emptied.
+/// The users and groups assigned to a folder or a device (Target). A failed load (result 0) is applied
+/// with both lists emptied.
 /// </summary>
 [BinaryContract]
 internal struct AssignmentList
@@ -165,7 +224,9 @@ internal struct AssignmentList
     [FieldId(0)]
     public int Result;
     [FieldId(1)]
-    public List<GroupAssignment> Groups;
+    public PolicyTarget Target;
     [FieldId(2)]
     public List<UserInfo> Users;
+    [FieldId(3)]
+    public List<GroupAssignment> Groups;
 }

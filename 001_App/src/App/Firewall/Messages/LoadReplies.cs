@@ -1,48 +1,82 @@
+using System.Collections.Generic;
+using App.Views;
+
 // The server's load replies that the hub's dispatcher (App.Firewall.ServerManager.HandleMessage) decodes
 // without a result check and hands on whole, to a handler that applies it on the UI thread or to one of the
-// hub's Apply methods. The dispatcher reads none of their fields, and no part holds the code that applies
-// them, so each is a record without fields yet: its fields come with the code that reads them.
+// hub's Apply methods. The fields are the ones the handlers read, in the order of the obfuscated names
+// where a copy of the handler shows them, else in the order the handler reads them; a reply whose reader
+// reads nothing has no fields yet.
 
-/// <summary>The reply to MessageKind.LoadAccountGroups; handed to AccountGroupListHandler.</summary>
+/// <summary>The users (Users) of the group GroupId (MessageKind.LoadAccountGroups).</summary>
 [BinaryContract]
 internal struct AccountGroupList
 {
+    [FieldId(0)]
+    public int GroupId;
+    [FieldId(1)]
+    public List<UserInfo> Users;
 }
 
-/// <summary>The reply to MessageKind.LoadComputerDetails; handed to ComputerDetailsHandler.</summary>
-[BinaryContract]
-internal struct ComputerDetails
-{
-}
-
-/// <summary>The reply to MessageKind.LoadFolderDetails; handed to FolderDetailsHandler.</summary>
+/// <summary>A folder's name, inheritance and default firewall action (MessageKind.LoadFolderDetails).</summary>
 [BinaryContract]
 internal struct FolderDetails
 {
+    [FieldId(0)]
+    public int FolderId;
+    [FieldId(1)]
+    public string Name;
+    [FieldId(2)]
+    public bool DontInherit;
+    [FieldId(3)]
+    public AccessDecision DefaultAction;
 }
 
-/// <summary>The reply to MessageKind.LoadPolicies; handed to PolicyListHandler.</summary>
+/// <summary>
+/// The firewall policy associations of a folder or a machine, and its default action
+/// (MessageKind.LoadPolicies).
+/// </summary>
 [BinaryContract]
 internal struct PolicyList
 {
+    [FieldId(0)]
+    public PolicyTarget Target;
+    [FieldId(1)]
+    public List<FirewallPolicyAssociationInfo> Associations;
+    [FieldId(2)]
+    public AccessDecision DefaultAction;
 }
 
-/// <summary>The reply to MessageKind.LoadRules; handed to RuleListHandler.</summary>
+/// <summary>
+/// The whole rule list (Rules) of the rule set RuleSetId (MessageKind.LoadRules); the handler replaces the
+/// set's rules with them.
+/// </summary>
 [BinaryContract]
 internal struct RuleList
 {
+    [FieldId(0)]
+    public int RuleSetId;
+    [FieldId(1)]
+    public List<fl> Rules;
 }
 
-/// <summary>The reply to MessageKind.LoadSessions; handed to SessionListHandler.</summary>
+/// <summary>The connection history (MessageKind.LoadSessions); the hub's connection list is rebuilt from it.</summary>
 [BinaryContract]
 internal struct SessionList
 {
+    [FieldId(0)]
+    public List<ConnectionRecord> Sessions;
 }
 
-/// <summary>The reply to MessageKind.LoadRuleDetails; handed to RuleDetailsHandler.</summary>
+/// <summary>A rule set's name, new only when NameChanged is set (MessageKind.LoadRuleDetails).</summary>
 [BinaryContract]
 internal struct RuleDetails
 {
+    [FieldId(0)]
+    public int RuleSetId;
+    [FieldId(1)]
+    public bool NameChanged;
+    [FieldId(2)]
+    public string Name;
 }
 
 /// <summary>The reply to MessageKind.AccountList; handed to ServerManager.ApplyAccountList.</summary>

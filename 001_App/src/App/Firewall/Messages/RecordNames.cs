@@ -3,9 +3,11 @@
 // protocol enums the hub's packet-filter rules use (EthernetFrameType), a folder's or a device's
 // permission entry (PermissionEntry, which the tree items' other pass calls AccessEntry) and its rights
 // (DomainBranchPermissions, App.Views.PermissionFlags), and the directory's drag handler (ConnectionLog,
-// which the hub serves as DirectoryDragHandler).
+// which the hub serves as DirectoryDragHandler), and the device update DeviceViewModel.ApplyDeviceUpdate
+// takes (ku), which is the join reply whose handler hands it there (JoinDomainResponse).
 global using OffsetTimestamp = TimeWithOffset;
 global using EthernetFrameType = MacAddressFormatter;
 global using PermissionEntry = AccessEntry;
 global using DomainBranchPermissions = App.Views.PermissionFlags;
 global using ConnectionLog = FolderDragDropHandler;
+global using ku = JoinDomainResponse;

@@ -1,7 +1,11 @@
-// The server's replies to the hub's requests that carry a result and nothing else the client reads
-// (App.Firewall.ServerManager.HandleMessage decodes them). The dispatcher compares the result with numbers:
-// 1 is success for most of them, AddComputerResponse tells 0 and -1 apart, StatusResponse 2 and 3, and a
-// domain registration casts StatusResponse's result to RegistrationResult.
+using System.Collections.Generic;
+
+// The server's replies whose result App.Firewall.ServerManager.HandleMessage checks before it hands them to
+// a handler (ServerManager.5-.7, ServerManager.Handlers.cs), which reads the rest. The dispatcher compares
+// the result with numbers: 1 is success for most of them, AddComputerResponse tells 0 and -1 apart,
+// StatusResponse 2 and 3, and a domain registration casts StatusResponse's result to RegistrationResult.
+// The result comes first; the other fields follow the order of the obfuscated names where a copy of the
+// handler shows them, else the order the handler reads them.
 
 [BinaryContract]
 internal struct DirectoryResponse
@@ -10,53 +14,100 @@ internal struct DirectoryResponse
     public int Result;
 }
 
+/// <summary>A folder FolderId taken out of its parent ParentId: its node leaves the parent's.</summary>
 [BinaryContract]
 internal struct CreateGroupResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int ParentId;
+    [FieldId(2)]
+    public int FolderId;
 }
 
+/// <summary>
+/// The folder FolderId moved from the folder SourceFolderId to TargetFolderId; 0 and -1 are two
+/// failures.
+/// </summary>
 [BinaryContract]
 internal struct AddComputerResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int FolderId;
+    [FieldId(2)]
+    public int SourceFolderId;
+    [FieldId(3)]
+    public int TargetFolderId;
 }
 
+/// <summary>The account AccountId taken out of the folder FolderId: its node leaves the folder.</summary>
 [BinaryContract]
 internal struct DeleteAccountResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int FolderId;
+    [FieldId(2)]
+    public int AccountId;
 }
 
+/// <summary>
+/// A packet-filter rule the server saved: the rule as the client sent it (the rule set and every value)
+/// and the id the server gave it.
+/// </summary>
 [BinaryContract]
 internal struct MoveComputerResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public EthernetFramePayload Rule;
+    [FieldId(2)]
+    public int RuleId;
 }
 
+/// <summary>The groups the account AccountId belongs to now.</summary>
 [BinaryContract]
 internal struct AssignComputersResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int AccountId;
+    [FieldId(2)]
+    public List<GroupAssignment> Groups;
 }
 
+/// <summary>
+/// The permission list of the folder FolderId or, when FolderId is 0, of the device DeviceId.
+/// </summary>
 [BinaryContract]
 internal struct ComputerPolicyResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public Sheet Permissions;
+    [FieldId(2)]
+    public int FolderId;
+    [FieldId(3)]
+    public int DeviceId;
 }
 
+/// <summary>A licence serial number taken off the device with this GUID.</summary>
 [BinaryContract]
 internal struct DeleteFolderResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public byte[] DeviceGuid;
+    [FieldId(2)]
+    public string SerialNumber;
 }
 
 [BinaryContract]
@@ -78,6 +129,8 @@ internal struct ScheduleResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int DeviceId;
 }
 
 [BinaryContract]
@@ -87,18 +140,24 @@ internal struct UpdateGroupResponse
     public int Result;
 }
 
+/// <summary>A changed packet-filter rule: the client's EthernetFramePayload, each value behind its flag.</summary>
 [BinaryContract]
 internal struct UpdateRuleResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public EthernetFramePayload Rule;
 }
 
+/// <summary>A removed packet-filter rule: the rule and its rule set, as the client's RangePayload names them.</summary>
 [BinaryContract]
 internal struct CommentResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public RangePayload Rule;
 }
 
 [BinaryContract]
@@ -106,6 +165,8 @@ internal struct AlertResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int DeviceId;
 }
 
 [BinaryContract]
@@ -113,13 +174,29 @@ internal struct ComputerGroupResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int DeviceId;
 }
 
+/// <summary>
+/// A changed routing rule RuleId of the device DeviceId: a blank subnet, mask or gateway leaves the
+/// rule's own.
+/// </summary>
 [BinaryContract]
 internal struct FirewallPolicyResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int RuleId;
+    [FieldId(2)]
+    public int DeviceId;
+    [FieldId(3)]
+    public string SubnetIP;
+    [FieldId(4)]
+    public string SubnetMask;
+    [FieldId(5)]
+    public string GatewayIP;
 }
 
 [BinaryContract]
@@ -127,6 +204,8 @@ internal struct ServiceSettingsResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int DeviceId;
 }
 
 [BinaryContract]
@@ -134,27 +213,42 @@ internal struct PartitionResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int DeviceId;
 }
 
+/// <summary>The firewall policies that apply to a folder (NodeType ou) or a device (machine).</summary>
 [BinaryContract]
 internal struct AccountGroupResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public PolicyResponseHeader Header;
+    [FieldId(2)]
+    public List<FirewallNodeInfo> Policies;
 }
 
+/// <summary>The firewall associations of a folder (the other targets are not applied).</summary>
 [BinaryContract]
 internal struct ConnectionSettingsResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public PolicyTarget Target;
+    [FieldId(2)]
+    public List<FirewallNodeInfo> Entries;
 }
 
+/// <summary>A change to a firewall policy association (Data).</summary>
 [BinaryContract]
 internal struct DevicePolicyResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public PolicyAssociationChange Data;
 }
 
 [BinaryContract]
@@ -162,13 +256,22 @@ internal struct DeleteAccountGroupResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int GroupId;
 }
 
+/// <summary>The copy of a rule set the server made: its folder, name and id, as RuleSetResponse.</summary>
 [BinaryContract]
 internal struct RuleSetCopyResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int FolderId;
+    [FieldId(2)]
+    public string Name;
+    [FieldId(3)]
+    public int RuleSetId;
 }
 
 [BinaryContract]
@@ -176,6 +279,8 @@ internal struct ReportUpdateResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int DeviceId;
 }
 
 [BinaryContract]
@@ -183,6 +288,8 @@ internal struct ReportResponse
 {
     [FieldId(0)]
     public int Result;
+    [FieldId(1)]
+    public int DeviceId;
 }
 
 [BinaryContract]
@@ -193,8 +300,8 @@ internal struct TestEmailResponse
 }
 
 /// <summary>
-/// The reply to saving a rule set: besides the result, the id of the rule set the server saved, which
-/// ClipboardItemViewModel waits for to copy the rules into it.
+/// The reply to saving a rule set: besides the result, the folder and name of the rule set the server
+/// saved and its id, which ClipboardItemViewModel waits for to copy the rules into it.
 /// </summary>
 [BinaryContract]
 internal struct RuleSetResponse
@@ -202,14 +309,21 @@ internal struct RuleSetResponse
     [FieldId(0)]
     public int Result;
     [FieldId(1)]
+    public int FolderId;
+    [FieldId(2)]
+    public string Name;
+    [FieldId(3)]
     public int RuleSetId;
 }
 
+/// <summary>The signed-in account's saved settings (Account), which its editor loads again.</summary>
 [BinaryContract]
 internal struct SaveAccountSettingsResponse
 {
     [FieldId(0)]
     public SaveSettingsResult Result;
+    [FieldId(1)]
+    public UserInfo Account;
 }
 
 [BinaryContract]
