@@ -31,5 +31,26 @@ namespace ControlCenter.Tests
             Assert.False(back.PhoneChanged);
             Assert.True(back.CanReceiveAssistance);
         }
+
+        [Fact]
+        public void AChangedRuleComesBackWithTheValuesItsHandlerReads()
+        {
+            var reply = new UpdateRuleResponse
+            {
+                Result = 1,
+                Rule = new EthernetFramePayload { ikz = 5, ila = 9, ilb = true, ilc = new byte[] { 0, 1, 2, 3, 4, 5 }, iln = true, ilo = 8080 },
+            };
+
+            var back = Serializer.Deserialize<UpdateRuleResponse>(Serializer.Serialize(reply, false));
+
+            Assert.Equal(1, back.Result);
+            Assert.Equal(5, back.Rule.Id);
+            Assert.Equal(9, back.Rule.RuleSetId);
+            Assert.True(back.Rule.MacChanged);
+            Assert.Equal(new byte[] { 0, 1, 2, 3, 4, 5 }, back.Rule.MacAddress);
+            Assert.True(back.Rule.Port1Changed);
+            Assert.Equal((ushort)8080, back.Rule.Port1);
+            Assert.False(back.Rule.Address1Changed);
+        }
     }
 }
