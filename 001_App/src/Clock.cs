@@ -11,6 +11,13 @@ internal static partial class Clock
     /// <summary>Tells whether a text is an IPv4 address (or mask) in dotted-decimal form.</summary>
     public static bool dve(string text) => IpValidator.IsValid(text);
 
+    /// <summary>
+    /// Tells whether the system is Windows 10 or later, where MainWindow hands the virtual adapter the NDIS
+    /// device type from the settings. No part shows this check; it follows the other checks of the
+    /// adapter and USB services (UsbDeviceNative.ShouldUseService, RemoteUsbViewModel), which ask for 10.
+    /// </summary>
+    public static bool duk() => OsVersionInfo2.GetMajorVersion() >= 10;
+
     /// <summary>The folder the product is installed in, which holds its tools and installers.</summary>
     public static string duq() => StartupApplication.GetInstallPath();
 

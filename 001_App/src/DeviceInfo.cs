@@ -6,6 +6,9 @@
 /// </summary>
 internal sealed class DeviceInfo
 {
+    /// <summary>The device's id in the directory: the tree's device whose window opens (GetDirectoryItem).</summary>
+    public int DeviceId { get; set; }
+
     public DeviceErrorKind ErrorKind { get; set; }
 
     public string DeviceName { get; set; }

@@ -101,8 +101,7 @@ internal sealed class DeviceModel : INotifyPropertyChanged
     public LicenseKind LicenseType { get; set; }
 
     /// <summary>
-    /// The key of the remote desktop session the hub attached to this window (over a peer-to-peer
-    /// link).
+    /// The page of the remote session the hub attached to this window (over a peer-to-peer link).
     /// </summary>
     public SessionKey SessionKey { get; set; }
 

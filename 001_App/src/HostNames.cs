@@ -39,6 +39,9 @@ global using MessageEventArgs = MessageReceivedArgs;
 global using ServerMessageHandler = App.Firewall.ServerManager;
 global using ProxyKind = App.Views.ProxyType;
 global using SessionKeyStore = System.Windows.Window;
+// The "session" a remote-session request names (RequestRemoteSession, which keeps it under the device's GUID
+// until the window opens) is the page the device window opens on: the other hub's copy keeps a PageKind there.
+global using SessionKey = App.Views.DeviceWindow.PageKind;
 // The hub's UI dispatcher (003's StartupApplication) and its message readers (003's Serializer).
 global using Dispatcher2 = StartupApplication;
 global using UiDispatcher = StartupApplication;

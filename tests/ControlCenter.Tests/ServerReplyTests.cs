@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Xunit;
 
 namespace ControlCenter.Tests
@@ -30,6 +31,34 @@ namespace ControlCenter.Tests
             Assert.Equal("555", back.Phone);
             Assert.False(back.PhoneChanged);
             Assert.True(back.CanReceiveAssistance);
+        }
+
+        [Fact]
+        public void TheEventsLoggedForAConnectionAreListedOnTheDetailsPage()
+        {
+            var reply = new StatusUpdate
+            {
+                Events = new List<ConnectionEventRecord>
+                {
+                    new ConnectionEventRecord
+                    {
+                        ConnectionID = 4,
+                        DomainID = 2,
+                        Timestamp = new TimeWithOffset(new DateTime(2025, 3, 1, 8, 30, 0), TimeSpan.FromHours(2)),
+                        Description = "opened",
+                    },
+                },
+            };
+            var page = new App.Views.ConnectionLogViewModel();
+
+            page.HandleLogsResponse(Serializer.Deserialize<StatusUpdate>(Serializer.Serialize(reply, false)).GetEvents());
+
+            ConnectionEvent listed = Assert.Single(page.ConnectionEvents);
+            Assert.Equal(4, listed.ConnectionID);
+            Assert.Equal(2, listed.DomainID);
+            Assert.Equal(new DateTimeOffset(2025, 3, 1, 8, 30, 0, TimeSpan.FromHours(2)), listed.Timestamp);
+            Assert.Equal(TimeSpan.FromHours(2), listed.Timestamp.Offset);
+            Assert.Equal("opened", listed.Description);
         }
     }
 }

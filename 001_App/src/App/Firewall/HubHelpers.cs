@@ -101,7 +101,7 @@ internal static class LicenseTypeHelper
     }
 }
 
-/// <summary>The panels of the main window the hub switches to.</summary>
+/// <summary>The panels of the main window the hub switches to: pages of its main menu (MainWindow.ShowPanel).</summary>
 internal static class PanelKind
 {
     public enum DeviceGroup
@@ -117,11 +117,16 @@ internal static class ProductsTreeViewResources
     public static string msgNoProduct => AppResources.msgNoProduct;
 }
 
-/// <summary>The outcome of the sign-in check the hub hands the main window (ServerManager.ShowLoginResult).</summary>
-internal enum One_EULA
+/// <summary>
+/// The texts the main window shows for the hub's sign-in check (ServerManager.ShowLoginResult): the other
+/// pass's copy of the check (FirewallViewModel.2's ShowLoginConfirmation) shows these two hidden strings for
+/// an accepted and a refused sign-in.
+/// </summary>
+internal static class One_EULA
 {
-    ACCEPTED,
-    ERR,
+    public static string ACCEPTED => StringTable.Get(-1248954921);
+
+    public static string ERR => StringTable.Get(-1248955087);
 }
 
 /// <summary>

@@ -168,18 +168,3 @@ internal struct agn
     public List<fl> hhq;
 }
 
-/// <summary>
-/// A device's update state (DeviceInfo.UpdateStatus, which the update button shows). The members are
-/// those the hub and 001's RemoteDevice name, in the order RemoteDevice's display switch lists them.
-/// </summary>
-internal static class sf
-{
-    internal enum UpdateStatus
-    {
-        Unknown,
-        UpToDate,
-        UpdateAvailable,
-        Updating,
-        UpdateFailed,
-    }
-}

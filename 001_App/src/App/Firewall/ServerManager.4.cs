@@ -1233,21 +1233,7 @@ namespace App.Firewall
         }
         case MessageKind.DomainInfo:
         {
-          DomainInfo info = MessageDecoder.Decode<DomainInfo>(envelope.Body);
-          // Domain details are copied field by field, and then listeners are told through
-          // StatusEvents that the domain info was updated.
-          this.Domain = info.Domain;
-          this.CurrentDomainProperties.City = info.City;
-          this.CurrentDomainProperties.CompanyName = info.CompanyName;
-          this.CurrentDomainProperties.Address = info.Address;
-          this.CurrentDomainProperties.Country = info.Country;
-          this.CurrentDomainProperties.State = info.State;
-          this.CurrentDomainProperties.Zip = info.Zip;
-          this.CurrentDomainProperties.UbiquityLicenseStatus = info.LicenseStatus;
-          this.CurrentDomainProperties.DomainExpirationTime = info.ExpirationTime;
-          // Features go through LoadDomainLicenses rather than a plain assignment.
-          this.CurrentDomainProperties.LoadDomainLicenses(info.Features);
-          this.StatusEvents.Invoke(NotificationKind.DomainInfoUpdated, (object) null);
+          this.ApplyDomainInfo(MessageDecoder.Decode<DomainInfo>(envelope.Body));
           break;
         }
         case MessageKind.DomainOptions:
@@ -1437,6 +1423,28 @@ namespace App.Firewall
         // exactly as it arrived here.
         this.messageReceived.Invoke(this, new MessageReceivedArgs() {Envelope = envelope});
       }
+    }
+
+    /// <summary>
+    /// Takes the domain's details from a DomainInfo reply (the dispatcher, and ScheduleServerSync's
+    /// ReplaceDomainAction on the UI thread).
+    /// </summary>
+    private void ApplyDomainInfo(DomainInfo info)
+    {
+      // Domain details are copied field by field, and then listeners are told through
+      // StatusEvents that the domain info was updated.
+      this.Domain = info.Domain;
+      this.CurrentDomainProperties.City = info.City;
+      this.CurrentDomainProperties.CompanyName = info.CompanyName;
+      this.CurrentDomainProperties.Address = info.Address;
+      this.CurrentDomainProperties.Country = info.Country;
+      this.CurrentDomainProperties.State = info.State;
+      this.CurrentDomainProperties.Zip = info.Zip;
+      this.CurrentDomainProperties.UbiquityLicenseStatus = info.LicenseStatus;
+      this.CurrentDomainProperties.DomainExpirationTime = info.ExpirationTime;
+      // Features go through LoadDomainLicenses rather than a plain assignment.
+      this.CurrentDomainProperties.LoadDomainLicenses(info.Features);
+      this.StatusEvents.Invoke(NotificationKind.DomainInfoUpdated, (object) null);
     }
   }
 }

@@ -254,6 +254,21 @@ namespace App.Firewall
                 }
             }
         }
+        private sealed class DeviceWindowShower
+        {
+            public ChatDevice Device;
+
+            internal void Execute()
+            {
+                if (this.Device.DeviceWindow == null)
+                    return;
+                // The window is prepared only when it would not activate on show.
+                if (!this.Device.DeviceWindow.ShowActivated)
+                    PasswordValidator.PrepareWindow(this.Device.DeviceWindow);
+                this.Device.DeviceWindow.Show();
+            }
+        }
+        /// <summary>The server answered a connect: the device's window is shown (DeviceWindowShower).</summary>
         private sealed class ConnectHandler
         {
             public ConnectResponse Message;
@@ -263,12 +278,8 @@ namespace App.Firewall
             internal void Apply()
             {
                 this.Device = this.Owner.protocolClient.GetDevice(this.Message.DeviceId);
-                if (this.Device?.DeviceWindow == null)
-                    return;
-                // The window is prepared only when it would not activate on show.
-                if (!this.Device.DeviceWindow.ShowActivated)
-                    PasswordValidator.PrepareWindow(this.Device.DeviceWindow);
-                this.Device.DeviceWindow.Show();
+                if (this.Device != null)
+                    new DeviceWindowShower { Device = this.Device }.Execute();
             }
         }
         private sealed class NotificationAdder

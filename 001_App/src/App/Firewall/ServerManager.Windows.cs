@@ -1,3 +1,5 @@
+using System.Windows;
+
 namespace App.Firewall
 {
     internal sealed partial class ServerManager
@@ -32,6 +34,127 @@ namespace App.Firewall
             {
                 this.OpenDevice.DeviceWindow.Show();
                 this.OpenDevice.DeviceWindow.BringToFront();
+            }
+        }
+
+        /// <summary>
+        /// Opens the window of a device session that starts (GetDirectoryItem): the tree's device with the
+        /// id the server names gets a session (ChatDevice) and a window on the page its remote-session
+        /// request asked for, which RequestRemoteSession keeps under the device's GUID (a device without
+        /// one opens on the first page kind). ServerMessageHandler's DeviceWindowOpener2 is the same; there
+        /// the device's record is first updated from the request, which here carries no record. When the
+        /// tree holds no such device no window is made and Window stays null.
+        /// </summary>
+        private sealed class CreateDeviceWindowAction
+        {
+            public ServerManager Owner;
+            public DeviceInfo Info;
+            public ChatDevice Window;
+
+            internal void CreateDeviceWindow()
+            {
+                DeviceViewModel device = this.Owner.FindDevice(this.Info.DeviceId);
+                if (device != null)
+                {
+                    this.Window = new ChatDevice(this.Owner, device.DeviceInfo);
+                    SessionKey page;
+                    this.Owner.sessionCache.TryGetValue(this.Window.DeviceID, out page);
+                    this.Window.DeviceWindow = new App.Views.DeviceWindow(this.Owner, this.Window, page);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Asks the user to edit a sign-in name (ScheduleCredentialUpdate): the text prompt offers the name,
+        /// with the description as its message. OK signs in again under the edited name, as ApplyPassword
+        /// does with a new password; cancelling resets the account, as the account prompt's cancel does
+        /// (ShowAddAccountWindow). ServerMessageHandler's DeviceEditHandler has the same shape (a dialog over
+        /// the name and description whose view model is applied on OK); that view model is in no part.
+        /// </summary>
+        private sealed class EditNameDialogAction
+        {
+            public ServerManager Owner;
+            public string Name;
+            public string Description;
+
+            internal void EditName()
+            {
+                App.Views.InputDialog dialog = new App.Views.InputDialog();
+                dialog.HostView.InputTextValue = this.Name;
+                dialog.HostView.PromptMessage = this.Description;
+                dialog.ShowDialog();
+                // A dialog closed without a result counts as cancelled.
+                if (dialog.FinalResult == true)
+                {
+                    this.Owner.UserName = dialog.HostView.InputTextValue;
+                    this.Owner.ConnectWithStoredCredentials();
+                    return;
+                }
+                this.Owner.ResetAccount();
+            }
+        }
+
+        /// <summary>
+        /// Shows a message of the sign-in (ScheduleMessage). ServerMessageHandler's InformationDialogOpener
+        /// shows the same message at the head of the password change dialog; that dialog is not built (its
+        /// copies need a reply record, a result kind and password checks that no part holds), so the
+        /// message is shown on its own.
+        /// </summary>
+        private sealed class InfoMessageDialog
+        {
+            public string InformationMessage;
+
+            internal void ShowInformation()
+            {
+                // Queued on the UI thread, so the box is shown here and waited for.
+                MainApplication.MainWindow.ShowOwnedMessage(this.InformationMessage, MessageBoxImage.Information);
+            }
+        }
+
+        /// <summary>
+        /// Takes a domain's details on the UI thread (ScheduleServerSync), as the dispatcher does with a
+        /// DomainInfo reply. ServerMessageHandler's ServerInfoApplier stands in the same place; its body is
+        /// in no part.
+        /// </summary>
+        private sealed class ReplaceDomainAction
+        {
+            public ServerManager Owner;
+            public DomainInfo Source;
+
+            internal void ReplaceDomain()
+            {
+                this.Owner.ApplyDomainInfo(this.Source);
+            }
+        }
+
+        /// <summary>
+        /// A folder changed (ScheduleFolderUpdate): the directory is asked for again, as after a new group
+        /// (AddAccountGroupHandler). ServerMessageHandler's ReloadAction (ExecuteReload) stands in the same
+        /// place; its body is in no part, and FolderChange carries no field to apply.
+        /// </summary>
+        private sealed class FolderUpdateAction
+        {
+            public FolderChange Folder;
+
+            internal void Apply()
+            {
+                MainApplication.Manager.RequestRefresh();
+            }
+        }
+
+        /// <summary>
+        /// Lists the events the server logged for a connection on the connection details page
+        /// (ScheduleStatusUpdate). Both copies (ServerMessageHandler's and FirewallViewModel.3's
+        /// PolicyApplier) hand the reply to the view model of the page in filterPanel's place, whose
+        /// events come through HandleLogsResponse.
+        /// </summary>
+        private sealed class RefreshTreeAction
+        {
+            public StatusUpdate Client;
+
+            internal void RefreshTree()
+            {
+                MainApplication.MainWindow.filterPanel.GetViewModel().HandleLogsResponse(this.Client.GetEvents());
             }
         }
     }

@@ -163,10 +163,51 @@ internal struct ServerNotification
 {
 }
 
-/// <summary>A status change the hub hands to the tree refresh (ServerManager.ScheduleStatusUpdate); it reads no field of it.</summary>
+/// <summary>
+/// The events the server logged for one connection (the connection details page's ConnectionLogsRequest),
+/// which the hub lists on that page (ServerManager.ScheduleStatusUpdate).
+/// </summary>
 [BinaryContract]
 internal struct StatusUpdate
 {
+    [FieldId(0)]
+    public List<ConnectionEventRecord> Events;
+
+    /// <summary>The events as the page lists them; none when the reply holds no list.</summary>
+    public List<ConnectionEvent> GetEvents()
+    {
+        List<ConnectionEvent> events = new List<ConnectionEvent>();
+        if (Events == null)
+            return events;
+        foreach (ConnectionEventRecord entry in Events)
+        {
+            events.Add(new ConnectionEvent
+            {
+                ConnectionID = entry.ConnectionID,
+                DomainID = entry.DomainID,
+                Operation = entry.Operation,
+                Timestamp = new DateTimeOffset(entry.Timestamp.TimeStamp, entry.Timestamp.TimeZoneBias),
+                Description = entry.Description
+            });
+        }
+        return events;
+    }
+}
+
+/// <summary>One logged event of a connection: ConnectionEvent's values, its time with the offset it was logged in.</summary>
+[BinaryContract]
+internal struct ConnectionEventRecord
+{
+    [FieldId(0)]
+    public int ConnectionID;
+    [FieldId(1)]
+    public int DomainID;
+    [FieldId(2)]
+    public ConnectionOperation Operation;
+    [FieldId(3)]
+    public TimeWithOffset Timestamp;
+    [FieldId(4)]
+    public string Description;
 }
 
 /// <summary>An entry of a choice list: the value and the text shown for it (the VPN transport protocols).</summary>

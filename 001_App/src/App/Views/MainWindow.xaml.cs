@@ -533,6 +533,18 @@ namespace App.Views {
             }));
         }
 
+        /// <summary>
+        /// ShowMessage under the names the hub's pass gives it (the sign-in check's result, the clipboard's
+        /// paste error).
+        /// </summary>
+        public void mue(string message, MessageBoxImage image = MessageBoxImage.Asterisk) {
+            ShowMessage(message, image);
+        }
+
+        public void muf(string message, MessageBoxImage image) {
+            ShowMessage(message, image);
+        }
+
         public void ShowTitledMessage(string title, string message, MessageBoxImage image) {
             AppDispatcher.bnk().BeginInvoke(new Action(delegate {
                 ShowMessageBoxWithOwner(title, this, message, image);
@@ -574,6 +586,19 @@ namespace App.Views {
             // If the dialog is closed without an answer, the null result counts as "no".
             return ShowYesNoDialog(this, title, message, false, image).GetValueOrDefault(false);
         }
+        /// <summary>ConfirmYesNo under the names the directory tree's nodes give it.</summary>
+        public bool mug(string title, string message, MessageBoxImage image) {
+            return ConfirmYesNo(title, message, image);
+        }
+
+        public bool AskQuestion(string title, string message, MessageBoxImage image) {
+            return ConfirmYesNo(title, message, image);
+        }
+
+        public bool ShowErrorMessageYesNo(string title, string message, MessageBoxImage image) {
+            return ConfirmYesNo(title, message, image);
+        }
+
         public bool? ConfirmYesNoCancel(string title, string message, bool showCancel, MessageBoxImage image) {
             return ShowYesNoDialog(this, title, message, showCancel, image);
         }
@@ -693,9 +718,58 @@ namespace App.Views {
                 case PageTarget.Exit:
                     link = ResourceStrings.blv(739790145);
                     break;
+                case PageTarget.Map:
+                    // The directory page with the device map (MainView, toolbarPanel), by the layout name
+                    // the window's ContentLoader serves it under.
+                    link = nameof(MainView) + ".xaml";
+                    break;
             }
 
             ContentSource = new Uri(link, UriKind.Relative);
+        }
+
+        /// <summary>
+        /// Opens a page of the main menu (MainMenuGroup): the hub goes Home after creating a domain and to
+        /// Reports after asking for a session's records. mup is the name the hub's pass gives it.
+        /// </summary>
+        public void ShowPanel(PanelKind.DeviceGroup panel) {
+            ContentSource = (panel == PanelKind.DeviceGroup.Reports ? ReportsLink : HomeLink).Source;
+        }
+
+        public void mup(PanelKind.DeviceGroup panel) {
+            ShowPanel(panel);
+        }
+
+        /// <summary>
+        /// The directory page as the user node brings it up before it selects a node there (the copies'
+        /// ExplorerPanel.Activate).
+        /// </summary>
+        public PageLink Navigation => new PageLink(this, PageTarget.Map);
+
+        /// <summary>
+        /// The notices the hub adds for the user (NotificationAdder). No part shows the page that lists
+        /// them; the list is kept for it.
+        /// </summary>
+        public NotificationPanel NotificationPanel { get; } = new NotificationPanel();
+
+        /// <summary>
+        /// After a directory load the hub tells whether the user administers the domain's root folder: the
+        /// account links (the account page and sign-out), which ClearViewState hides when a session ends,
+        /// are shown to such a user. No other call shows them.
+        /// </summary>
+        public void UpdateAdministratorState(bool isAdministratorInRootFolder) {
+            SetAccountLinksVisible(isAdministratorInRootFolder);
+        }
+
+        /// <summary>
+        /// Runs a command the hub names. RefreshLicenseAssignedCount (a device's licence was released)
+        /// counts the devices again, the licensed ones among them, which the window shows; no caller names
+        /// another.
+        /// </summary>
+        public void ExecuteCommand(string command) {
+            if (command == "RefreshLicenseAssignedCount") {
+                manager.RecalculateDeviceCounts();
+            }
         }
 
         public void RestoreWindow() {

@@ -12,6 +12,13 @@ namespace App.Views
         public StatePanel()
         {
             InitializeComponent();
+            StateTabs.SelectedIndex = AppSettings.GetInstance().Get<int>("StatePanelTab", 0);
+        }
+
+        /// <summary>Keeps the tab the user left open for the next start (MainWindow, when it closes).</summary>
+        public void nfg()
+        {
+            AppSettings.GetInstance().SetValue("StatePanelTab", StateTabs.SelectedIndex.ToString());
         }
 
         /// <summary>Brings the devices tab to the front.</summary>
