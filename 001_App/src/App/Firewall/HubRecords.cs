@@ -66,18 +66,3 @@ internal struct fl
     public ProtocolKind bxg;
 }
 
-/// <summary>
-/// A device's update state (DeviceInfo.UpdateStatus, which the update button shows). The members are
-/// those the hub and 001's RemoteDevice name, in the order RemoteDevice's display switch lists them.
-/// </summary>
-internal static class sf
-{
-    internal enum UpdateStatus
-    {
-        Unknown,
-        UpToDate,
-        UpdateAvailable,
-        Updating,
-        UpdateFailed,
-    }
-}
