@@ -14,6 +14,18 @@ internal static partial class Clock
     /// <summary>The folder the product is installed in, which holds its tools and installers.</summary>
     public static string duq() => StartupApplication.GetInstallPath();
 
+    /// <summary>
+    /// Tells whether the system can share USB devices: Windows 7 (NT 6.1) or later. Windows 7 is the
+    /// oldest system the USB driver's installer knows (DriverInstaller asks it for an update).
+    /// </summary>
+    public static bool IsUsbSharingSupported()
+    {
+        if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            return false;
+        int major = OsVersionInfo2.GetMajorVersion();
+        return major > 6 || major == 6 && OsVersionInfo2.GetMinorVersion() >= 1;
+    }
+
     /// <summary>Tells whether two ids hold the same bytes; a null id matches nothing.</summary>
     public static bool IdsMatch(byte[] first, byte[] second)
     {

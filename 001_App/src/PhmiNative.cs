@@ -2,9 +2,9 @@ using System;
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// The entry points of the PHMI screen client, cppclient.dll, as CaptureSession and SafeDeviceHandle call
-/// them (their declarations are in no part; they are written from those calls). The library is not
-/// replaced here.
+/// The entry points of the PHMI screen client, cppclient.dll, as CaptureSession, HandleRegistry and
+/// SafeDeviceHandle call them (their declarations are in no part; they are written from those calls).
+/// The library is not replaced here.
 /// </summary>
 internal static class PhmiNative
 {
@@ -31,6 +31,20 @@ internal static class PhmiNative
 
     [DllImport("cppclient.dll", CallingConvention = CallingConvention.Cdecl)]
     public static extern void PHMINative_Connect(SafeDeviceHandle handle);
+
+    /// <summary>
+    /// What the library calls on an event of a handle: one of CaptureSession's On* methods, which read
+    /// the event's data through the getters below.
+    /// </summary>
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void Callback();
+
+    /// <summary>
+    /// Registers a handle's seven callbacks, in the order CaptureSession numbers them. No part names this
+    /// entry point; it is written from HandleRegistry.RegisterCallbacks, which calls it.
+    /// </summary>
+    [DllImport("cppclient.dll", CallingConvention = CallingConvention.Cdecl)]
+    public static extern void PHMINative_RegisterCallbacks(SafeDeviceHandle handle, Callback titleChanged, Callback statusReceived, Callback pageInfoChanged, Callback inputCompleted, Callback frameReady, Callback errorRaised, Callback idleCheck);
 
     [DllImport("cppclient.dll", CallingConvention = CallingConvention.Cdecl)]
     public static extern void PHMINative_NotifyMouseMove(SafeDeviceHandle handle, int x, int y);

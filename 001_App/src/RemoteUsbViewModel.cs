@@ -169,7 +169,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
         // The remote agent says the device is shared, but it only counts as mounted if the local
         // tracker agrees. Otherwise the remote share is undone so both sides end up unmounted.
-        if (_usbaForHire.IsMounted(foundDevice))
+        if (_usbaForHire.EnablePort(foundDevice))
         {
             SetDeviceStatus(foundDevice, MountState.Mounted);
         }
@@ -192,7 +192,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
     {
         // The tracker reports whether the unmount succeeded. A failure is only logged, and the
         // caller still sends the unshare request.
-        if (_usbaForHire.Unmount(selectedDevice))
+        if (_usbaForHire.ClearPortStatus(selectedDevice))
         {
             Logger.Info(string.Format(ResourceStrings.Get(739892639), selectedDevice));
             return;

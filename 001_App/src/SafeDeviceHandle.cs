@@ -7,6 +7,11 @@ using Microsoft.Win32.SafeHandles;
 /// </summary>
 internal sealed class SafeDeviceHandle : SafeHandleZeroOrMinusOneIsInvalid
 {
+	// The handle is owned: PHMINative_CreateHandle returns it, and it is closed here.
+	public SafeDeviceHandle() : base(true)
+	{
+	}
+
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.MayFail)]
 	protected override bool ReleaseHandle()
 	{

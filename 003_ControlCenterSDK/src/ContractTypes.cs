@@ -299,7 +299,23 @@ internal struct LicenseData
     public string mKey => Key;
     public int mCount => Count;
 }
-[BinaryContract] internal struct RoutingRule { }
+/// <summary>
+/// A route the local network service adds for a VPN (NetworkConfigurator/AdapterCommandClient
+/// Add/DeleteRoutingRules): three addresses, in the order the device window's VPN client
+/// (VpnClientBase, which calls the record Bibliography) fills them from the device's rule. Its copies
+/// name them otherwise: 005's VpnConnectionBase destination, mask and gateway, App's VpnClientBase
+/// gateway, network and mask, so no part settles which address is which.
+/// </summary>
+[BinaryContract]
+internal struct RoutingRule
+{
+    [FieldId(0)]
+    public string Title;
+    [FieldId(1)]
+    public string Author;
+    [FieldId(2)]
+    public string Summary;
+}
 [BinaryContract] internal struct ErrorEvent { }
 [BinaryContract] internal struct RequestEvent { }
 [BinaryContract] internal struct ResponseEvent { [FieldId(0)] public string session; }

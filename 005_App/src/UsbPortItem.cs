@@ -1,7 +1,9 @@
 using System.ComponentModel;
 using System;
 using System.Collections.Generic;
-using App;
+using App.Views;
+using DeviceKind = App.Views.UsbDeviceClass;
+using PortDetails = UsbPortInfo;
 
 internal sealed class UsbPortItem : INotifyPropertyChanged, IEquatable<UsbPortItem>
 {
@@ -138,24 +140,24 @@ internal sealed class UsbPortItem : INotifyPropertyChanged, IEquatable<UsbPortIt
 
     private Dictionary<DeviceKind, string> TypeTable = new()
     {
-        { DeviceKind.PerInterface, StringResolver.fgm(1213832380) },
+        { DeviceKind.Device, StringResolver.fgm(1213832380) },
         { DeviceKind.Audio, StringResolver.fgm(1213801242) },
-        { DeviceKind.Communications, StringResolver.fgm(1213801230) },
-        { DeviceKind.HumanInterface, StringResolver.fgm(1213801253) },
+        { DeviceKind.CommunicationsAndCDCControl, StringResolver.fgm(1213801230) },
+        { DeviceKind.HID, StringResolver.fgm(1213801253) },
         { DeviceKind.Physical, StringResolver.fgm(1213801286) },
         { DeviceKind.Image, StringResolver.fgm(1213801335) },
         { DeviceKind.Printer, StringResolver.fgm(1213801323) },
         { DeviceKind.MassStorage, StringResolver.fgm(1213800601) },
         { DeviceKind.Hub, StringResolver.fgm(1213800586) },
-        { DeviceKind.CdcData, StringResolver.fgm(1213800636) },
+        { DeviceKind.CDCData, StringResolver.fgm(1213800636) },
         { DeviceKind.SmartCard, StringResolver.fgm(1213800621) },
         { DeviceKind.ContentSecurity, StringResolver.fgm(1213800668) },
         { DeviceKind.Video, StringResolver.fgm(1213800645) },
         { DeviceKind.PersonalHealthcare, StringResolver.fgm(1213800697) },
-        { DeviceKind.AudioVideo, StringResolver.fgm(1213800675) },
-        { DeviceKind.Billboard, StringResolver.fgm(1213800458) },
-        { DeviceKind.TypeCBridge, StringResolver.fgm(1213800489) },
-        { DeviceKind.Diagnostic, StringResolver.fgm(1213800527) },
+        { DeviceKind.AudioVideoDevice, StringResolver.fgm(1213800675) },
+        { DeviceKind.BillboardDevice, StringResolver.fgm(1213800458) },
+        { DeviceKind.USBTypeCBridge, StringResolver.fgm(1213800489) },
+        { DeviceKind.DiagnosticDevice, StringResolver.fgm(1213800527) },
         { DeviceKind.WirelessController, StringResolver.fgm(1213800567) },
         { DeviceKind.Miscellaneous, StringResolver.fgm(1213800857) },
         { DeviceKind.ApplicationSpecific, StringResolver.fgm(1213800837) },

@@ -27,18 +27,18 @@ internal sealed class UsbPortSession
 
     private static bool IsServiceAvailable()
     {
-        return UecInstaller.IsServiceAvailable();
+        return UsbDeviceNative.CheckUsbService();
     }
 
     private static void StartService()
     {
-        RouteManager.Instance().StartUsbService();
+        AdapterCommandClient.Instance().StartUsbService();
     }
 
     public bool OpenPort(string portName)
     {
         EnsureInitialized();
-        if (!UecInstaller.OpenPort(portName, out portHandle))
+        if (!UsbDeviceNative.ClientEnumAvailRemoteDevOnServer(portName, out portHandle))
         {
             Logger.LogError(StringResolver.Get(1213815980) + portName);
             return false;
@@ -49,25 +49,25 @@ internal sealed class UsbPortSession
     public void ApplyPortSetting(int portIndex)
     {
         EnsureInitialized();
-        UecInstaller.ApplyPortSetting(portHandle, portIndex);
+        UsbDeviceNative.ClientAddRemoteDev(portHandle, portIndex);
     }
 
     public bool QueryPortSetting(int portIndex)
     {
         EnsureInitialized();
-        return UecInstaller.QueryPortSetting(portHandle, portIndex, true, string.Empty);
+        return UsbDeviceNative.ClientStartRemoteDev(portHandle, portIndex, true, string.Empty);
     }
 
     private bool VerifyPortReset(int portIndex)
     {
         EnsureInitialized();
-        return UecInstaller.VerifyPortReset(portHandle, portIndex);
+        return UsbDeviceNative.ClientRemoveRemoteDev(portHandle, portIndex);
     }
 
     private void ResetPortSetting(int portIndex)
     {
         EnsureInitialized();
-        UecInstaller.ResetPortSetting(portHandle, portIndex);
+        UsbDeviceNative.ClientStopRemoteDev(portHandle, portIndex);
     }
 
     public bool ClearPortStatus(UsbPortItem item)
@@ -108,7 +108,7 @@ internal sealed class UsbPortSession
         // match needs both the port key and the device key to be equal.
         do
         {
-            if (!UecInstaller.TryGetPortProperty(portHandle, num, StringResolver.Get(1213816049), out object outValue) || !UecInstaller.TryGetPortProperty(portHandle, num, StringResolver.Get(1213816039), out var outValue2) || outValue == null || outValue2 == null)
+            if (!UsbDeviceNative.ClientGetRemoteDevValueByName(portHandle, num, StringResolver.Get(1213816049), out object outValue) || !UsbDeviceNative.ClientGetRemoteDevValueByName(portHandle, num, StringResolver.Get(1213816039), out var outValue2) || outValue == null || outValue2 == null)
             {
                 break;
             }
