@@ -31,7 +31,7 @@ internal sealed partial class TwoFactorViewModel : INotifyPropertyChanged, IDisp
 	{
 		this.Forced = false;
 		this.Status = TwoFactorStatus.Deactivated;
-		ShellApplication.Manager.Subscribe(new ActionHandler(this.TwoFactorAuthenticationInitializeResponseReceived));
+		ShellApplication.Manager.AddStatusHandler(new ActionHandler(this.TwoFactorAuthenticationInitializeResponseReceived));
 	}
 	
 	/// <summary>
@@ -310,7 +310,7 @@ internal sealed partial class TwoFactorViewModel : INotifyPropertyChanged, IDisp
 		if (!this._isDisposed)
         {
 			if (disposing)
-				ShellApplication.Manager.Unsubscribe(new ActionHandler(this.TwoFactorAuthenticationInitializeResponseReceived));
+				ShellApplication.Manager.RemoveStatusHandler(new ActionHandler(this.TwoFactorAuthenticationInitializeResponseReceived));
 
             this._isDisposed = true;
         }

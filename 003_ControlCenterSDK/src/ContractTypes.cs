@@ -181,6 +181,8 @@ internal enum MessageType
     GetPHMIWebPagesListRequest,
     GetPHMILogListRequest,
     ExportPHMILogsRequest,
+    // the user node's request for the tree its account reaches (ProtocolClient.ResetClientDeviceId)
+    ResetClientDeviceId,
 }
 
 /// <summary>

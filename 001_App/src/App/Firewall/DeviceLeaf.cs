@@ -96,8 +96,8 @@ namespace App.Firewall
         public override void RefreshAdministratorRights()
         {
             base.OnPropertyChanged(Resources2.ehy(884085262));
-            MainApplication.Manager.jux(base.ID);
-            MainApplication.Manager.juz(base.ID);
+            MainApplication.Manager.SendCounterValue(base.ID);
+            MainApplication.Manager.SendRetryCount2(base.ID);
         }
 
         public FolderItem ParentFolder

@@ -202,7 +202,7 @@ namespace App.Firewall
                             CloseDeviceRequestAssistance cdar = default(CloseDeviceRequestAssistance);
                             cdar.DeviceID = this.DeviceInfo.GUID;
                             cdar.RequestType = res.GetLabel();
-                            MainApplication.Manager.Publish(MessageKind.CloseDeviceRequestAssistance, cdar);
+                            MainApplication.Manager.SendMessage(MessageKind.CloseRequestedAssistance, cdar);
 
                             Logger.DebugLog("Closed assistance request for device " + this.DeviceInfo.Name);
                         }
@@ -382,7 +382,7 @@ namespace App.Firewall
                         Repeat = uw.RepeatInterval
                     };
 
-                    MainApplication.Manager.Publish(MessageKind.TaskOperationCreate, createOperation);
+                    MainApplication.Manager.SendMessage(MessageKind.ScheduleUpdate, createOperation);
                     // The device is re-synced after publishing so the new update status reaches
                     // the view.
                     OnRefresh();
@@ -396,7 +396,7 @@ namespace App.Firewall
                     {
                         DeviceIDs = new List<int> { DeviceInfo.ID }
                     };
-                    MainApplication.Manager.Publish(MessageKind.TaskOperationInstallPatch, installPatch);
+                    MainApplication.Manager.SendMessage(MessageKind.InstallUpdate, installPatch);
                     OnRefresh();
                 }
             }
@@ -408,7 +408,7 @@ namespace App.Firewall
                     {
                         DeviceIDs = new List<int> { DeviceInfo.ID }
                     };
-                    MainApplication.Manager.Publish(MessageKind.TaskOperationInstallPatch, installUpdate);
+                    MainApplication.Manager.SendMessage(MessageKind.InstallUpdate, installUpdate);
                     OnRefresh();
                 }
             }
@@ -504,8 +504,8 @@ namespace App.Firewall
 
             // The policy requests go out before the modal dialog blocks, so their replies can fill
             // the open window.
-            MainApplication.Manager.GetUserPolicies(0, this.ID);
-            MainApplication.Manager.GetUserGroupPolicies(0, this.ID);
+            MainApplication.Manager.SendCapacityRequest(0, this.ID);
+            MainApplication.Manager.SendWriteRequest(0, this.ID);
 
             _firewallPolicyAssociationWindow.ShowDialog();
 
@@ -1011,7 +1011,7 @@ namespace App.Firewall
                 Notes = DeviceInfo.Notes
             };
 
-            MainApplication.Manager.Publish(MessageKind.DeviceNotesEdit, notesEdit);
+            MainApplication.Manager.SendMessage(MessageKind.EditDeviceNotesRequest, notesEdit);
         }
 
         public void SaveLocation()
@@ -1025,7 +1025,7 @@ namespace App.Firewall
             locationEdit.Latitude = (int)(DeviceInfo.DevLocation.GetX() * 1e+07);
             locationEdit.Longitude = (int)(DeviceInfo.DevLocation.GetY() * 1e+07);
 
-            MainApplication.Manager.Publish(MessageKind.DeviceLocationEdit, locationEdit);
+            MainApplication.Manager.SendMessage(MessageKind.EditMachineGeolocation, locationEdit);
         }
 
         /// <summary>
@@ -1086,7 +1086,7 @@ namespace App.Firewall
                             GatewayIP = uw.GatewayIP
                         };
 
-                        MainApplication.Manager.Publish(MessageKind.RouterPrivateSubnetCreate, routerPrivateSubnet);
+                        MainApplication.Manager.SendMessage(MessageKind.CreateRoutingRuleRequest, routerPrivateSubnet);
                     }
                     else
                     {

@@ -349,8 +349,11 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
         Send(null, MessageType.SaveRuleSet, new RuleSetRequest { Name = name, ItemType = itemType }, RequestFlags.None);
     }
 
-    /// <summary>Adds one packet-filter rule, every part of it set, to a rule set (ClipboardItemViewModel pastes the copied rules so).</summary>
-    public void dmc(int ruleSetId, byte[] macAddress, EthernetProtocol etherType, uint address1, uint address2, IpAddressKind addressKind, ProtocolKind protocol, ushort port1, ushort port2)
+    /// <summary>
+    /// Adds one packet-filter rule, every part of it set, to a rule set (a firewall policy's add-rule
+    /// dialog; ClipboardItemViewModel pastes the copied rules so, as dmc).
+    /// </summary>
+    public void AddFirewallRule(int ruleSetId, byte[] macAddress, EthernetProtocol etherType, uint address1, uint address2, IpAddressKind addressKind, ProtocolKind protocol, ushort port1, ushort port2)
     {
         EthernetFramePayload rule = new EthernetFramePayload
         {
@@ -373,6 +376,78 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
             ilq = port2
         };
         Send(null, MessageType.AddFirewallRule, rule, RequestFlags.None);
+    }
+
+    public void dmc(int ruleSetId, byte[] macAddress, EthernetProtocol etherType, uint address1, uint address2, IpAddressKind addressKind, ProtocolKind protocol, ushort port1, ushort port2) => AddFirewallRule(ruleSetId, macAddress, etherType, address1, address2, addressKind, protocol, port1, port2);
+
+    /// <summary>
+    /// Renames a device (a blank name keeps it) and changes its firewall inheritance and default action
+    /// where their flags say so. The reply (MessageKind.RenameDevice) updates the tree's device.
+    /// </summary>
+    public void Device_Rename(byte[] deviceGuid, string name, bool inheritanceChanged, bool dontInherit, bool defaultActionChanged, App.Management.PolicyAction defaultAction)
+    {
+        DeviceSettingsRequest request = new DeviceSettingsRequest
+        {
+            DeviceGuid = deviceGuid,
+            DeviceName = name,
+            InheritanceChanged = inheritanceChanged,
+            DontInherit = dontInherit,
+            DefaultActionChanged = defaultActionChanged,
+            DefaultAction = defaultAction
+        };
+        Send(null, MessageType.RenameDevice, request, RequestFlags.None);
+    }
+
+    /// <summary>Sets whether a remote session with the device needs its user's consent.</summary>
+    public void Device_RuntimeRequireUserAuthorization_Edit(byte[] deviceGuid, bool requireUserAuthorization)
+    {
+        DeviceSettingsRequest request = new DeviceSettingsRequest
+        {
+            DeviceGuid = deviceGuid,
+            UserAuthorizationChanged = true,
+            RequireUserAuthorization = requireUserAuthorization
+        };
+        Send(null, MessageType.RenameDevice, request, RequestFlags.None);
+    }
+
+    /// <summary>
+    /// Sets whether the device may ask for assistance and until when; no date goes as the empty date,
+    /// which the reply's reader turns back into none.
+    /// </summary>
+    public void Device_CanRequestAssistance_Edit(byte[] deviceGuid, bool canRequestAssistance, DateTime? expiration)
+    {
+        DeviceSettingsRequest request = new DeviceSettingsRequest
+        {
+            DeviceGuid = deviceGuid,
+            AssistanceChanged = true,
+            CanRequestAssistance = canRequestAssistance,
+            AssistanceExpiration = expiration ?? MessageParser.EmptyTime
+        };
+        Send(null, MessageType.RenameDevice, request, RequestFlags.None);
+    }
+
+    /// <summary>Asks for a device's details again; the reply (MessageKind.LoadComputerDetails) updates the device.</summary>
+    public void Device_Sync(int deviceId)
+    {
+        Send(null, MessageType.LoadComputerDetails, new ObjectRequest { Id = deviceId }, RequestFlags.None);
+    }
+
+    /// <summary>
+    /// Asks for the permissions of a folder or a device (the other id is 0); the reply
+    /// (MessageKind.SetComputerPolicy) names the folder or device the same way.
+    /// </summary>
+    public void SharedResources_DevicePermissions_Group(int folderId, int deviceId)
+    {
+        Send(null, MessageType.SetComputerPolicy, new FolderDeviceRequest { FolderId = folderId, DeviceId = deviceId }, RequestFlags.None);
+    }
+
+    /// <summary>
+    /// Asks for the tree a user's account reaches; the user node's picker waits for it (the copies call
+    /// the request by several names, and no part shows its kind, so it goes under its own).
+    /// </summary>
+    public void ResetClientDeviceId(int userId)
+    {
+        Send(null, MessageType.ResetClientDeviceId, new ObjectRequest { Id = userId }, RequestFlags.None);
     }
 
     /// <summary>Asks the server for a remote-desktop session with a device, in the encoding set last.</summary>

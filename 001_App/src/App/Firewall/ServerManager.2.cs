@@ -574,7 +574,7 @@ namespace App.Firewall
                 TargetSource = targetId != 0 ? BoolFlag.Explicit : BoolFlag.Inherited,
                 LimitId = limitId != 0 ? limitId : fallbackLimitId,
                 LimitState = limitId != 0 ? BoolFlag.Enabled : BoolFlag.Disabled,
-                BlockRemote = blockRemote ? DisplayFlags.Enabled : DisplayFlags.None
+                BlockRemote = blockRemote ? DisplayFlags.Allow : DisplayFlags.Deny
             };
             SendMessage(CommandCode.RemoteOptions, message);
         }
@@ -592,7 +592,7 @@ namespace App.Firewall
                 LimitId = limitId != 0 ? limitId : fallbackLimitId,
                 LimitState = limitId != 0 ? BoolFlag.Disabled : BoolFlag.Enabled,
                 ThirdOption = thirdOption,
-                BlockRemote = blockRemote ? DisplayFlags.Enabled : DisplayFlags.None
+                BlockRemote = blockRemote ? DisplayFlags.Allow : DisplayFlags.Deny
             };
             SendMessage(CommandCode.DisplayOptions, message);
         }
@@ -620,13 +620,13 @@ namespace App.Firewall
             SendMessage(null, CommandCode.HostCode, message);
         }
 
-        public void SendDualFlags(int deviceId, ConnectionFlags firstFlags, ConnectionFlags secondFlags)
+        public void SetBranchPermissions(int objectId, ConnectionFlags allowMask, ConnectionFlags denyMask)
         {
             DualFlagRequest message = new DualFlagRequest()
             {
-                DeviceId = deviceId,
-                FirstFlags = firstFlags,
-                SecondFlags = secondFlags
+                DeviceId = objectId,
+                FirstFlags = allowMask,
+                SecondFlags = denyMask
             };
             SendMessage(null, CommandCode.DualFlags, message);
         }

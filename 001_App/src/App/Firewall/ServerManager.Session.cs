@@ -197,6 +197,12 @@ namespace App.Firewall
             get { return AppConfig.GetInstance().GetInt("CheckUpdateAtStartup", 1) != 0; }
         }
 
+        /// <summary>Whether the start page shows the product news (setting "ShowProductNews", on when unset).</summary>
+        public bool ShowProductNews
+        {
+            get { return AppConfig.GetInstance().GetInt("ShowProductNews", 1) != 0; }
+        }
+
         /// <summary>The release channel the product updates come from (setting "ReleaseBranch").</summary>
         public App.Views.ReleaseChannel ReleaseBranchUpdate
         {
@@ -324,6 +330,27 @@ namespace App.Firewall
         public void UnregisterLicense(string domainName)
         {
             SendMessage(MessageKind.UnregisterLicense, new TextPacket { Text = domainName });
+        }
+
+        /// <summary>
+        /// Releases a licence of a device; the reply (MessageKind.DeleteFolder, DeleteFolderHandler) names the
+        /// same device and serial number and takes the licence off the device.
+        /// </summary>
+        public void License_Device_Unregister(byte[] deviceGuid, string serialNumber)
+        {
+            SendMessage(MessageKind.DeleteFolder, new DeviceLicenseRelease { DeviceGuid = deviceGuid, SerialNumber = serialNumber });
+        }
+
+        /// <summary>Asks for the rules of a firewall policy; the reply (MessageKind.LoadRules) rebuilds its rule list.</summary>
+        public void RequestFirewallRules(int policyId)
+        {
+            SendMessage(MessageKind.LoadRules, new ObjectRequest { Id = policyId });
+        }
+
+        /// <summary>Asks for a device's firewall policy associations; the reply (MessageKind.LoadPolicies) loads them and its default action.</summary>
+        public void FirewallPolicy_Association_GetAll(int deviceId)
+        {
+            SendMessage(MessageKind.LoadPolicies, new ObjectRequest { Id = deviceId });
         }
 
         /// <summary>Lets the protocol client send before signing in: domain creation connects without a sign-in.</summary>

@@ -369,7 +369,7 @@ public void RefreshDeviceUpdateState()
     }
     DisableUpdateButton();
 }
-public void ApplyUpdateStatus(sf.UpdateStatus state)
+public void ApplyUpdateStatus(DeviceInfo.UpdateStatusKind state)
 {
     // The button stays enabled in every state except Updating. An unlisted state keeps the current
     // label but still enables the button.
@@ -378,18 +378,18 @@ public void ApplyUpdateStatus(sf.UpdateStatus state)
     {
         default:
             break;
-        case sf.UpdateStatus.UpToDate:
+        case DeviceInfo.UpdateStatusKind.UpToDate:
             UpdateButtonDisplay = ":A:+";
             break;
-        case sf.UpdateStatus.UpdateAvailable:
-        case sf.UpdateStatus.UpdateFailed:
+        case DeviceInfo.UpdateStatusKind.UpdateAvailable:
+        case DeviceInfo.UpdateStatusKind.UpdateFailed:
             UpdateButtonDisplay = ":A*:";
             break;
-        case sf.UpdateStatus.Updating:
+        case DeviceInfo.UpdateStatusKind.Updating:
             UpdateButtonDisplay = ":A:+";
             status = false;
             break;
-        case sf.UpdateStatus.Unknown:
+        case DeviceInfo.UpdateStatusKind.Unknown:
             UpdateButtonDisplay = ":A:+";
             break;
     }

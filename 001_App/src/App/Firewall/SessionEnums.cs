@@ -32,13 +32,6 @@ internal enum ConnectError
     Failed,
 }
 
-/// <summary>Flags the hub sends with a device or a display rectangle; None is the only one it names.</summary>
-[System.Flags]
-internal enum ConnectionFlags
-{
-    None = 0,
-}
-
 /// <summary>When device sessions go peer-to-peer; the two modes the options list offers.</summary>
 internal enum P2PConnectionMode
 {

@@ -121,7 +121,10 @@ internal struct SessionStateMessage
     public SessionStatus State;
 }
 
-/// <summary>The reply to a request for a device session (MessageKind.Connect): a session id above zero, or the error.</summary>
+/// <summary>
+/// The reply to a request for a device session (MessageKind.Connect): a session id above zero, or the
+/// error; the device is the one whose window the hub's ConnectHandler then shows.
+/// </summary>
 [BinaryContract]
 internal struct ConnectResponse
 {
@@ -129,6 +132,8 @@ internal struct ConnectResponse
     public int SessionId;
     [FieldId(1)]
     public ConnectError Error;
+    [FieldId(2)]
+    public int DeviceId;
 }
 
 /// <summary>A single text, such as the account name the hub sends with MessageKind.AddAccount.</summary>
@@ -367,4 +372,56 @@ internal struct RuleSetRequest
     public string Name;
     [FieldId(1)]
     public int ItemType;
+}
+
+/// <summary>
+/// A change to a device's settings (MessageKind.RenameDevice): its name (blank keeps it), and each
+/// setting with the flag that says it is sent. The reply of the same kind carries the same values, as
+/// the hub's RenameDeviceHandler and the other copy's DeviceSettings read them.
+/// </summary>
+[BinaryContract]
+internal struct DeviceSettingsRequest
+{
+    [FieldId(0)]
+    public byte[] DeviceGuid;
+    [FieldId(1)]
+    public string DeviceName;
+    [FieldId(2)]
+    public bool InheritanceChanged;
+    [FieldId(3)]
+    public bool DontInherit;
+    [FieldId(4)]
+    public bool DefaultActionChanged;
+    [FieldId(5)]
+    public App.Management.PolicyAction DefaultAction;
+    [FieldId(6)]
+    public bool UserAuthorizationChanged;
+    [FieldId(7)]
+    public bool RequireUserAuthorization;
+    [FieldId(8)]
+    public bool AssistanceChanged;
+    [FieldId(9)]
+    public bool CanRequestAssistance;
+    [FieldId(10)]
+    public DateTime AssistanceExpiration;
+}
+
+/// <summary>A request about a folder or a device; the other id is 0 (the reply names both the same way).</summary>
+[BinaryContract]
+internal struct FolderDeviceRequest
+{
+    [FieldId(0)]
+    public int FolderId;
+    [FieldId(1)]
+    public int DeviceId;
+}
+
+/// <summary>A device licence to release: the device and the licence's serial number (MessageKind.DeleteFolder).</summary>
+[BinaryContract]
+internal struct DeviceLicenseRelease
+{
+    [FieldId(0)]
+    public byte[] DeviceGuid;
+    [FieldId(1)]
+    public string SerialNumber;
 }

@@ -706,8 +706,8 @@ namespace App.Views
 
             if (IsAdministratorWriteUsers)
             {
-                ShellApplication.Manager.RequestAccountGroups(ID);
-                ShellApplication.Manager.RequestAccountDetails(ID);
+                ShellApplication.Manager.SendCounterValue(ID);
+                ShellApplication.Manager.SendRetryCount2(ID);
             }
         }
 
@@ -818,7 +818,7 @@ namespace App.Views
             DispatcherProvider.GetDispatcher().BeginInvoke(new Action(() =>
             {
                 if (ShellApplication.Messages.AskYesNo(StringTable.GetString(739785797), StringTable.GetString(739785851), MessageBoxImage.Question))
-                    ShellApplication.Manager.DeleteAccount(ID);
+                    ShellApplication.Manager.SendIdleTimeout(ID);
             }));
         }
 
@@ -834,7 +834,7 @@ namespace App.Views
             // Prefills the prompt with the current name. 90 is passed as given to PromptText.
             FlagLabel renameUI = InputDialogs.PromptText(Name, 90);
             if (renameUI.IsEnabled())
-                ShellApplication.Manager.RenameAccount(ID, renameUI.GetLabel());
+                ShellApplication.Manager.SendNotificationText(ID, renameUI.GetLabel());
         }
 
         private void previewDomain_Execute(object param)

@@ -20,14 +20,6 @@ internal enum BoolFlag
     group,
 }
 
-/// <summary>An option the hub sends switched on (Enabled) or off (None).</summary>
-[System.Flags]
-internal enum DisplayFlags
-{
-    None = 0,
-    Enabled = 1,
-}
-
 /// <summary>
 /// The EtherType field of a packet-filter rule as the server carries it; the hub and the rule editors cast
 /// EthernetFrameType.EthernetType to it, so the two keep the same numbers.

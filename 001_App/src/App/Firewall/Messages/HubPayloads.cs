@@ -32,8 +32,8 @@ internal struct TimeWindowRecord
 
 /// <summary>
 /// One error log the hub uploads (MessageKind.ErrorLog): dgs the log's text, the others the values the
-/// hub takes from LogFileReader (dgt, dgx and dgy from one ghm() result). LogFileReader is in no part, so
-/// the code does not show those values' types; they are taken as text.
+/// hub takes from LogFileReader (dgt, dgx and dgy from one ghm() result: the file's name, version and
+/// date, as the other copy's ReportStore.ReportFile gives them). The other values are taken as text.
 /// </summary>
 [BinaryContract]
 internal struct ConfigPayload
@@ -51,7 +51,7 @@ internal struct ConfigPayload
     [FieldId(5)]
     public string dgx;
     [FieldId(6)]
-    public string dgy;
+    public System.DateTime dgy;
 }
 
 /// <summary>A file's bytes (duk) and its name (dul).</summary>

@@ -232,7 +232,7 @@ internal struct DeviceOwnerRequest
 internal struct DeviceTimeoutRequest
 {
     [FieldId(0)]
-    public int Timeout;
+    public string Timeout;
     [FieldId(1)]
     public int DeviceId;
 }

@@ -8,4 +8,9 @@ global using OffsetTimestamp = TimeWithOffset;
 global using EthernetFrameType = MacAddressFormatter;
 global using PermissionEntry = AccessEntry;
 global using DomainBranchPermissions = App.Views.PermissionFlags;
+// The hub calls those rights ConnectionFlags where it sends them (SetBranchPermissions, a new entry's empty
+// masks in SendDisplayRectangle), and an allow/deny decision DisplayFlags (a folder's default firewall
+// action in SendAccessRights, an association's action in SendRemoteOptions and SendDisplayOptions).
+global using ConnectionFlags = App.Views.PermissionFlags;
+global using DisplayFlags = App.Views.AccessDecision;
 global using ConnectionLog = FolderDragDropHandler;
