@@ -384,7 +384,7 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
     /// Renames a device (a blank name keeps it) and changes its firewall inheritance and default action
     /// where their flags say so. The reply (MessageKind.RenameDevice) updates the tree's device.
     /// </summary>
-    public void Device_Rename(byte[] deviceGuid, string name, bool inheritanceChanged, bool dontInherit, bool defaultActionChanged, App.Management.PolicyAction defaultAction)
+    public void Device_Rename(byte[] deviceGuid, string name, bool inheritanceChanged, bool dontInherit, bool defaultActionChanged, PolicyAction defaultAction)
     {
         DeviceSettingsRequest request = new DeviceSettingsRequest
         {

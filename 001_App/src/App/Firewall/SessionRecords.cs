@@ -393,7 +393,7 @@ internal struct DeviceSettingsRequest
     [FieldId(4)]
     public bool DefaultActionChanged;
     [FieldId(5)]
-    public App.Management.PolicyAction DefaultAction;
+    public PolicyAction DefaultAction;
     [FieldId(6)]
     public bool UserAuthorizationChanged;
     [FieldId(7)]
