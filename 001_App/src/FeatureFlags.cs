@@ -24,6 +24,13 @@ internal static class FeatureFlags
         return (ip >> 24) + "." + ((ip >> 16) & 0xFF) + "." + ((ip >> 8) & 0xFF) + "." + (ip & 0xFF);
     }
 
+    /// <summary>True when the address has no bits outside the mask, so it names a network: "192.168.1.0" fits
+    /// "255.255.255.0", "192.168.1.5" does not (the routing rule editor's check, as InterfaceConfig makes it).</summary>
+    public static bool IsNetworkAddress(string ip, string mask)
+    {
+        return (IpToUInt32(ip) & ~IpToUInt32(mask)) == 0;
+    }
+
     /// <summary>"001a2b3c4d5e" is { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0x5E }; null for text that is not whole
     /// pairs of hex digits.</summary>
     public static byte[] MacFromHex(string hex)

@@ -165,7 +165,7 @@ namespace App.Firewall
                     // The missing-licence error is shown only when no licence source covers the
                     // device and the domain status is something other than NOT_APPLIED; with
                     // NOT_APPLIED the connection goes ahead.
-                    if (!DeviceInfo.IsBehindSameLAN && !DeviceInfo.HasValidUbiquityLicense && !MainApplication.Manager.CurrentDomainProperties.HasDomainBasicConcurrentRuntimeAccess && !MainApplication.Manager.CurrentDomainProperties.HasUbiquityXUnlimited && MainApplication.Manager.CurrentDomainProperties.UbiquityLicenseStatus != UbiquityLicenseStatuses.NOT_APPLIED)
+                    if (!DeviceInfo.IsBehindSameLAN && !DeviceInfo.HasValidUbiquityLicense && !MainApplication.Manager.CurrentDomainProperties.HasDomainBasicConcurrentRuntimeAccess && !MainApplication.Manager.CurrentDomainProperties.HasUbiquityXUnlimited && MainApplication.Manager.CurrentDomainProperties.UbiquityLicenseStatus != DomainAction.NoStatus)
                     {
                         MainApplication.MainWindow.ShowErrorMessage(HelperMessage.UBIQUITY_LICENSE_MISSING);
                         return;
@@ -182,7 +182,7 @@ namespace App.Firewall
                     Logger.DebugLog("Auto VPN choice for device ubiquity.");
                     Logger.DebugLog("Will not try desktop connection.");
 
-                    MainApplication.Manager.RequestRemoteSession(DeviceInfo.GUID, null, null, true, ConnectionOptions.ItemDescriptor.VPN);
+                    MainApplication.Manager.RequestRemoteSession(DeviceInfo.GUID, null, null, true, App.Views.DeviceWindow.PageKind.Vpn);
                 })); }
         }
 
@@ -202,7 +202,7 @@ namespace App.Firewall
                             CloseDeviceRequestAssistance cdar = default(CloseDeviceRequestAssistance);
                             cdar.DeviceID = this.DeviceInfo.GUID;
                             cdar.RequestType = res.GetLabel();
-                            MainApplication.Manager.Publish(MessageKind.CloseDeviceRequestAssistance, cdar);
+                            MainApplication.Manager.SendMessage(MessageKind.CloseRequestedAssistance, cdar);
 
                             Logger.DebugLog("Closed assistance request for device " + this.DeviceInfo.Name);
                         }
@@ -346,7 +346,7 @@ namespace App.Firewall
                             message = HelperMessage.MSG_DELETE_DEVICE;
                         }
 
-                        if (MainApplication.MainWindow.ShowErrorMessageYesNo(caption, message, MessageBoxImage.Question) == true)
+                        if (MainApplication.MainWindow.ConfirmYesNo(caption, message, MessageBoxImage.Question) == true)
                         {
                             MainApplication.Manager.SendRetryCount(this.ID);
                         }
@@ -365,50 +365,50 @@ namespace App.Firewall
         /// </summary>
         private void HandleUpdateAction()
         {
-            if ((DeviceInfo.UpdateStatus == Devices.Update_Statuses.NO_TASK) || (DeviceInfo.UpdateStatus == Devices.Update_Statuses.FAILED))
+            if ((DeviceInfo.UpdateStatus == global::DeviceInfo.UpdateStatusKind.NO_TASK) || (DeviceInfo.UpdateStatus == global::DeviceInfo.UpdateStatusKind.FAILED))
             {
-                bool isUpdate = DeviceInfo.UpdateStatus == Devices.Update_Statuses.NO_TASK;
+                bool isUpdate = DeviceInfo.UpdateStatus == global::DeviceInfo.UpdateStatusKind.NO_TASK;
                 UpdateConfigurationForm uw = new UpdateConfigurationForm();
-                uw.InitControl(isUpdate);
+                uw.ResetToNow(isUpdate);
                 uw.ShowDialog();
                 if (uw.FinalResult == true)
                 {
                     TaskOperation_Create createOperation = new TaskOperation_Create
                     {
                         DeviceIDs = new List<int> { DeviceInfo.ID },
-                        Type = (int)uw.CurrentType,
-                        When = uw.CmbWhen.SelectedIndex,
-                        DateTime = uw.StartupDate,
-                        Repeat = uw.RepeatInterval
+                        Type = (int)uw.GetChannel(),
+                        When = uw.ModeBox.SelectedIndex,
+                        DateTime = uw.StartTime,
+                        Repeat = uw.EndTime
                     };
 
-                    MainApplication.Manager.Publish(MessageKind.TaskOperationCreate, createOperation);
+                    MainApplication.Manager.SendMessage(MessageKind.ScheduleUpdate, createOperation);
                     // The device is re-synced after publishing so the new update status reaches
                     // the view.
                     OnRefresh();
                 }
             }
-            else if (DeviceInfo.UpdateStatus == Devices.Update_Statuses.PATCH)
+            else if (DeviceInfo.UpdateStatus == global::DeviceInfo.UpdateStatusKind.PATCH)
             {
-                if (MainApplication.MainWindow.ShowErrorMessageYesNo(HelperMessage.MSG_UPDATE_DEVICE_CAPTION, HelperMessage.MSG_UPDATE_DEVICE_PATCH, MessageBoxImage.Question) == true)
+                if (MainApplication.MainWindow.ConfirmYesNo(HelperMessage.MSG_UPDATE_DEVICE_CAPTION, HelperMessage.MSG_UPDATE_DEVICE_PATCH, MessageBoxImage.Question) == true)
                 {
                     TaskOperation_InstallPatch installPatch = new TaskOperation_InstallPatch
                     {
                         DeviceIDs = new List<int> { DeviceInfo.ID }
                     };
-                    MainApplication.Manager.Publish(MessageKind.TaskOperationInstallPatch, installPatch);
+                    MainApplication.Manager.SendMessage(MessageKind.InstallUpdate, installPatch);
                     OnRefresh();
                 }
             }
-            else if (DeviceInfo.UpdateStatus == Devices.Update_Statuses.UPDATE)
+            else if (DeviceInfo.UpdateStatus == global::DeviceInfo.UpdateStatusKind.UPDATE)
             {
-                if (MainApplication.MainWindow.ShowErrorMessageYesNo(HelperMessage.MSG_UPDATE_DEVICE_CAPTION, HelperMessage.MSG_UPDATE_DEVICE_UPDATE, MessageBoxImage.Question) == true)
+                if (MainApplication.MainWindow.ConfirmYesNo(HelperMessage.MSG_UPDATE_DEVICE_CAPTION, HelperMessage.MSG_UPDATE_DEVICE_UPDATE, MessageBoxImage.Question) == true)
                 {
                     TaskOperation_InstallPatch installUpdate = new TaskOperation_InstallPatch
                     {
                         DeviceIDs = new List<int> { DeviceInfo.ID }
                     };
-                    MainApplication.Manager.Publish(MessageKind.TaskOperationInstallPatch, installUpdate);
+                    MainApplication.Manager.SendMessage(MessageKind.InstallUpdate, installUpdate);
                     OnRefresh();
                 }
             }
@@ -442,7 +442,7 @@ namespace App.Firewall
 
             // A direct cast, so the command parameter must be a LicenseGroup.
             LicenseGroup license = (LicenseGroup)licenseGroup;
-            if (Common.IsLicenseTypeUbiquity(license.Type) == true)
+            if (LicenseRules.IsLegacyEdition(license.Type) == true)
             {
                 if (license.DevicesCount > 0)
                 {
@@ -450,7 +450,7 @@ namespace App.Firewall
                     message += Environment.NewLine;
                     message += license.DevicesCount + (license.DevicesCount == 1 ? HelperMessage.MSG_UNREGISTER_LICENSE_2_SINGLE : HelperMessage.MSG_UNREGISTER_LICENSE_2_MULTIPLE);
                     message += HelperMessage.MSG_UNREGISTER_UBIQUITY_LICENSE_3;
-                    if (MainApplication.MainWindow.ShowErrorMessageYesNo(HelperMessage.MSG_UNREGISTER_LICENSE_CAPTION, message, MessageBoxImage.Question) == true)
+                    if (MainApplication.MainWindow.ConfirmYesNo(HelperMessage.MSG_UNREGISTER_LICENSE_CAPTION, message, MessageBoxImage.Question) == true)
                     {
                         MainApplication.Manager.License_Device_Unregister(DeviceInfo.GUID, license.SerialNumber);
                     }
@@ -605,7 +605,7 @@ namespace App.Firewall
                             {
                                 if (isPermissionExists(ugs.UserID) == true)
                                 {
-                                    MainApplication.MainWindow.ShowErrorMessage(HelperMessage.MSG_PERMISSION_EXISTS, MessageBoxImage.Information);
+                                    MainApplication.MainWindow.ShowMessage(HelperMessage.MSG_PERMISSION_EXISTS, MessageBoxImage.Information);
                                     return;
                                 }
                             }
@@ -613,7 +613,7 @@ namespace App.Firewall
                             {
                                 if (isPermissionExistsGroup(ugs.GroupID) == true)
                                 {
-                                    MainApplication.MainWindow.ShowErrorMessage(HelperMessage.MSG_PERMISSION_EXISTS_GROUP, MessageBoxImage.Information);
+                                    MainApplication.MainWindow.ShowMessage(HelperMessage.MSG_PERMISSION_EXISTS_GROUP, MessageBoxImage.Information);
                                     return;
                                 }
                             }
@@ -1011,7 +1011,7 @@ namespace App.Firewall
                 Notes = DeviceInfo.Notes
             };
 
-            MainApplication.Manager.Publish(MessageKind.DeviceNotesEdit, notesEdit);
+            MainApplication.Manager.SendMessage(MessageKind.EditDeviceNotesRequest, notesEdit);
         }
 
         public void SaveLocation()
@@ -1025,7 +1025,7 @@ namespace App.Firewall
             locationEdit.Latitude = (int)(DeviceInfo.DevLocation.GetX() * 1e+07);
             locationEdit.Longitude = (int)(DeviceInfo.DevLocation.GetY() * 1e+07);
 
-            MainApplication.Manager.Publish(MessageKind.DeviceLocationEdit, locationEdit);
+            MainApplication.Manager.SendMessage(MessageKind.EditMachineGeolocation, locationEdit);
         }
 
         /// <summary>
@@ -1046,7 +1046,7 @@ namespace App.Firewall
                 return;
             }
 
-            if (!DeviceInfo.IsBehindSameLAN && !DeviceInfo.HasValidUbiquityLicense && !MainApplication.Manager.CurrentDomainProperties.HasUbiquityXUnlimited && !MainApplication.Manager.CurrentDomainProperties.HasDomainBasicConcurrentRuntimeAccess && !DeviceInfo.IsMobileRuntime && MainApplication.Manager.CurrentDomainProperties.UbiquityLicenseStatus != UbiquityLicenseStatuses.NOT_APPLIED)
+            if (!DeviceInfo.IsBehindSameLAN && !DeviceInfo.HasValidUbiquityLicense && !MainApplication.Manager.CurrentDomainProperties.HasUbiquityXUnlimited && !MainApplication.Manager.CurrentDomainProperties.HasDomainBasicConcurrentRuntimeAccess && !DeviceInfo.IsMobileRuntime && MainApplication.Manager.CurrentDomainProperties.UbiquityLicenseStatus != DomainAction.NoStatus)
             {
                 MainApplication.MainWindow.ShowErrorMessage(HelperMessage.UBIQUITY_LICENSE_MISSING);
                 return;
@@ -1055,7 +1055,7 @@ namespace App.Firewall
             Logger.DebugLog("Auto VPN choice for device ubiquity.");
             Logger.DebugLog(Resources2.GetString(884085909));
 
-            MainApplication.Manager.RequestRemoteSession(DeviceInfo.GUID, null, null, false, ConnectionOptions.ItemDescriptor.Desktop);
+            MainApplication.Manager.RequestRemoteSession(DeviceInfo.GUID, null, null, false, App.Views.DeviceWindow.PageKind.Desktop);
         }
 
         /// <summary>
@@ -1086,7 +1086,7 @@ namespace App.Firewall
                             GatewayIP = uw.GatewayIP
                         };
 
-                        MainApplication.Manager.Publish(MessageKind.RouterPrivateSubnetCreate, routerPrivateSubnet);
+                        MainApplication.Manager.SendMessage(MessageKind.CreateRoutingRuleRequest, routerPrivateSubnet);
                     }
                     else
                     {
@@ -1119,7 +1119,7 @@ namespace App.Firewall
                     return;
                 }
 
-                if (MainApplication.MainWindow.ShowErrorMessageYesNo(HelperMessage.MSG_ROUTERPRIVATESUBNET_DELETE_CAPTION, HelperMessage.MSG_ROUTERPRIVATESUBNET_DELETE, MessageBoxImage.Question) == true)
+                if (MainApplication.MainWindow.ConfirmYesNo(HelperMessage.MSG_ROUTERPRIVATESUBNET_DELETE_CAPTION, HelperMessage.MSG_ROUTERPRIVATESUBNET_DELETE, MessageBoxImage.Question) == true)
                 {
                     MainApplication.Manager.SendTrafficLimit(rr.ID);
                 }

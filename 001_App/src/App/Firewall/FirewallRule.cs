@@ -105,9 +105,12 @@ namespace App.Firewall
     }
 }
 
-/// <summary>The kind of a firewall rule's second IPv4 address: the end of a range, or a subnet mask (1).</summary>
+/// <summary>The kind of a firewall rule's second IPv4 address: the end of a range, or a subnet mask (1).
+/// The rule editor (FilterRuleDialog) names the two IPAddress and SubnetMask.</summary>
 internal enum IpAddressKind
 {
     Range = 0,
-    Subnet = 1
+    Subnet = 1,
+    IPAddress = Range,
+    SubnetMask = Subnet
 }

@@ -281,7 +281,7 @@ namespace App.Firewall
         private void ConfirmDelete()
         {
             // When confirmed, the folder's ID is sent through SendConnectionLimit.
-            if (MainApplication.MainWindow.AskQuestion("Delete Granular Policy", "Do you really want to delete selected granular policy?", MessageBoxImage.Question))
+            if (MainApplication.MainWindow.ConfirmYesNo("Delete Granular Policy", "Do you really want to delete selected granular policy?", MessageBoxImage.Question))
             {
                 MainApplication.Manager.SendConnectionLimit(this.ID);
             }
@@ -359,7 +359,7 @@ namespace App.Firewall
                 // FirewallRule passes it and then fails on firewallRule.ID.
                 if (this.rule != null)
                 {
-                    if (MainApplication.MainWindow.AskQuestion("Delete Domain Operation", "Do you really want to delete selected domain operation?", MessageBoxImage.Question))
+                    if (MainApplication.MainWindow.ConfirmYesNo("Delete Domain Operation", "Do you really want to delete selected domain operation?", MessageBoxImage.Question))
                     {
                         MainApplication.Manager.DeleteFirewallRule(firewallRule.ID, this.owner.ID);
                     }
@@ -385,9 +385,9 @@ namespace App.Firewall
                     if (dialog.FinalResult.GetValueOrDefault())
                     {
                         // The flag for each field means "this field changed" and tells the server
-                        // which values to apply; AddressHelper.jlb is negated so a true result
-                        // from it counts as unchanged.
-                        bool flag = !AddressHelper.jlb(firewallRule.MACAddress, dialog.MACAddress);
+                        // which values to apply; the byte comparison (AddressHelper.GuidEquals) is
+                        // negated so equal MAC addresses count as unchanged.
+                        bool flag = !AddressHelper.GuidEquals(firewallRule.MACAddress, dialog.MACAddress);
                         uint? iPAddress1 = dialog.IPAddress1;
                         uint iPAddress = firewallRule.IPAddress1;
                         // A cleared IP field in the dialog counts as changed, even when the stored

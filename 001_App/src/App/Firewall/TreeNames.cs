@@ -16,3 +16,14 @@ global using PolicyAction = App.Views.AccessDecision;
 global using ObjectKind = App.Views.AuditTargetType;
 global using AccessPermissions = App.Views.PermissionFlags;
 global using Validation = PasswordValidator;
+// The dialogs the nodes' commands open, under the names the Firewall items call them: the packet-filter
+// rule editor is App.FilterRuleDialog (it loads a FirewallRule, reads the EtherType and IP protocol as
+// MacAddressFormatter's, the second address's kind as IpAddressKind and the "any" bounds as DefaultValues),
+// the update schedule App.Views.ScheduleDialog and the routing rule editor App.Views.NetworkSettingsDialog.
+global using FirewallRuleDialog = App.FilterRuleDialog;
+global using FilterRule = App.Firewall.FirewallRule;
+global using EthernetTypes = MacAddressFormatter;
+global using AddressType = IpAddressKind;
+global using Defaults = DefaultValues;
+global using UpdateConfigurationForm = App.Views.ScheduleDialog;
+global using RoutingRuleForm = App.Views.NetworkSettingsDialog;

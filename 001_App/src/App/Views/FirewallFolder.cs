@@ -143,8 +143,9 @@ namespace App.Views
             }
             set {
                 // The three bools select which field the server request changes. Here only the
-                // inherit flag is sent, and the name and action are passed through unchanged.
-                ShellApplication.Manager.nuf(ID, Name, true, value, false, AccessDecision.Allow);
+                // inherit flag is sent, and the name and action are passed through unchanged. The
+                // request carries the action as DisplayFlags (Deny 0, Allow 1).
+                ShellApplication.Manager.SendAccessRights(ID, Name, true, value, false, (DisplayFlags)AccessDecision.Allow);
                 if (IsNetworkSecurity) {
                     ShellApplication.Manager.ServerProtocol.SharedResources_DevicePermissions_Group(ID, 0);
                 }
@@ -176,7 +177,7 @@ namespace App.Views
                 return defaultFirewallAction;
             }
             set {
-                ShellApplication.Manager.nuf(ID, Name, false, false, true, value);
+                ShellApplication.Manager.SendAccessRights(ID, Name, false, false, true, (DisplayFlags)value);
             }
         }
         /// <summary>
@@ -304,7 +305,7 @@ namespace App.Views
                         // FinalResult is nullable. A closed dialog with no result counts as
                         // cancelled.
                         if (dialog.FinalResult.GetValueOrDefault(false)) {
-                            ShellApplication.Manager.nvv(dialog.noy.Text, dialog.noz.Text, ID);
+                            ShellApplication.Manager.SendEndpoint(dialog.FirstTextBox.Text, dialog.SecondTextBox.Text, ID);
                         }
                     } , (object parameter) => true);
                 }
@@ -318,7 +319,7 @@ namespace App.Views
                         // The command stays enabled, but it does nothing without the
                         // manage-folders bit.
                         if (IsAdministratorManageFolders) {
-                            ShellApplication.Manager.nuo(ID);
+                            ShellApplication.Manager.SendDeviceSelection(ID);
                         }
                     } , (object parameter) => true);
                 }
@@ -383,7 +384,7 @@ namespace App.Views
                         // the record reloads.
                         FlagLabel result = InputDialogs.PromptText(Name, 90);
                         if (result.IsEnabled()) {
-                            ShellApplication.Manager.nuf(ID, result.GetLabel(), false, false, false, AccessDecision.Allow);
+                            ShellApplication.Manager.SendAccessRights(ID, result.GetLabel(), false, false, false, (DisplayFlags)AccessDecision.Allow);
                         }
                     } , CanRename);
                     return renameCommand;
@@ -412,12 +413,12 @@ namespace App.Views
             folderPicker.Title = ResourceStrings.blv(739784707);
             // OK stays disabled until the group list arrives.
             folderPicker.SetBusy(false);
-            ShellApplication.Manager.nwp(ID);
+            ShellApplication.Manager.SendFolderRequest(ID);
             folderPicker.ShowDialog();
             if (folderPicker.FinalResult.GetValueOrDefault(false)) {
                 // The selected value is a SessionInfo built in ShowPermissionPicker.
                 SessionInfo selected = (SessionInfo)folderPicker.GetItemList().SelectedValue;
-                ShellApplication.Manager.nws(selected.ID, ID, BoolFlag.folder);
+                ShellApplication.Manager.SendTimeRange(selected.ID, ID, BoolFlag.folder);
             }
             folderPicker = null;
         }
@@ -561,7 +562,7 @@ namespace App.Views
             }
         }
         public override void OnRefresh() {
-            ShellApplication.Manager.nuz(ID);
+            ShellApplication.Manager.SendSessionState(ID);
             SyncPermissions();
         }
         public void SyncPermissions() {
@@ -1030,13 +1031,13 @@ namespace App.Views
             return false;
         }
         private void CreateUserExecute(object parameter) {
-            ShellApplication.Manager.nup(ID);
+            ShellApplication.Manager.PromptAndSendCredentials(ID);
         }
         private void CreateGroupExecute(object parameter) {
-            ShellApplication.Manager.nuq(ID);
+            ShellApplication.Manager.SendDeviceOwner(ID);
         }
         private void CreateFirewallPolicyExecute(object parameter) {
-            ShellApplication.Manager.nur(ID);
+            ShellApplication.Manager.SendDeviceGroup(ID);
         }
         /// <summary>
         /// The confirmation is posted to the dispatcher, so it shows after the current command or
@@ -1051,7 +1052,7 @@ namespace App.Views
         }
         private void ConfirmDelete() {
             if (ShellApplication.Messages.nci(ResourceStrings.blv(739785667), ResourceStrings.blv(739785719), MessageBoxImage.Question)) {
-                ShellApplication.Manager.ntu(ID);
+                ShellApplication.Manager.SendSessionTimeout(ID);
             }
         }
         /// <summary>

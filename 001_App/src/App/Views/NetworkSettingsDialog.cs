@@ -21,12 +21,26 @@ namespace App.Views
 			base.OkButton.IsEnabled = false;
 		}
 
+		/// <summary>
+		/// Edits a device's routing rule (the device node's routing rule commands): the boxes start with the
+		/// rule's subnet, mask and gateway. A null rule is a new one, and the boxes start empty.
+		/// </summary>
+		public NetworkSettingsDialog(App.Firewall.RoutingRule rule) : this()
+		{
+			if (rule != null)
+			{
+				SubnetIpBox.IPAddressAsUInt32 = FeatureFlags.IpToUInt32(rule.SubnetIP);
+				SubnetMaskBox.IPAddressAsUInt32 = FeatureFlags.IpToUInt32(rule.SubnetMask);
+				GatewayIpBox.IPAddressAsUInt32 = FeatureFlags.IpToUInt32(rule.GatewayIP);
+			}
+		}
+
 		public string SubnetIP
 		{
 			get
 			{
                 // A box with no value is formatted as 0 instead of passing null on.
-                return FeatureFlags.dvj(SubnetIpBox.IPAddressAsUInt32 ?? 0);
+                return FeatureFlags.UInt32ToIp(SubnetIpBox.IPAddressAsUInt32 ?? 0);
 			}
 		}
 
@@ -34,7 +48,7 @@ namespace App.Views
 		{
 			get
 			{
-                return FeatureFlags.dvj(SubnetMaskBox.IPAddressAsUInt32 ?? 0);
+                return FeatureFlags.UInt32ToIp(SubnetMaskBox.IPAddressAsUInt32 ?? 0);
 			}
 		}
 
@@ -42,7 +56,7 @@ namespace App.Views
 		{
 			get
 			{
-                return FeatureFlags.dvj(GatewayIpBox.IPAddressAsUInt32 ?? 0);
+                return FeatureFlags.UInt32ToIp(GatewayIpBox.IPAddressAsUInt32 ?? 0);
 			}
 		}
 
@@ -50,7 +64,7 @@ namespace App.Views
 		{
 			// && short-circuits, so SubnetIP and SubnetMask reach the fit check only after both
 			// boxes report valid.
-			base.OkButton.IsEnabled = SubnetIpBox.IsValid && SubnetMaskBox.IsValid && FeatureFlags.dvg(SubnetIP, SubnetMask) && GatewayIpBox.IsValid;
+			base.OkButton.IsEnabled = SubnetIpBox.IsValid && SubnetMaskBox.IsValid && FeatureFlags.IsNetworkAddress(SubnetIP, SubnetMask) && GatewayIpBox.IsValid;
 		}
 
 		private void OnAddressPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -157,8 +157,8 @@ namespace App.Views {
                 StartPeriodBox.Visibility = Visibility.Hidden;
             }
 
-            // When UseDate is false the first channel item is disabled and the second is selected,
-            // which also fires DestComboBox_SelectionChanged.
+            // When UseDate is false the "now" item of ModeBox is disabled and the "later" one is
+            // selected, so the update has to be scheduled.
             if (UseDate)
             {
                 NowItem.IsEnabled = true;
