@@ -504,8 +504,8 @@ namespace App.Firewall
 
             // The policy requests go out before the modal dialog blocks, so their replies can fill
             // the open window.
-            MainApplication.Manager.GetUserPolicies(0, this.ID);
-            MainApplication.Manager.GetUserGroupPolicies(0, this.ID);
+            MainApplication.Manager.SendCapacityRequest(0, this.ID);
+            MainApplication.Manager.SendWriteRequest(0, this.ID);
 
             _firewallPolicyAssociationWindow.ShowDialog();
 

@@ -342,7 +342,7 @@ namespace App.Firewall
                 {
                     // IP addresses and ports the user left empty are replaced with DefaultValues
                     // before the rule is sent.
-                    MainApplication.Manager.ServerProtocol.AddFirewallRule(this.ID, dialog.MACAddress, (EthernetProtocol) dialog.EthernetType, dialog.IPAddress1.GetValueOrDefault(DefaultValues.IPAddress1), dialog.IPAddress2.GetValueOrDefault(DefaultValues.IPAddress2), dialog.IPAddress2Type, (ProtocolKind) dialog.ProtocolType, dialog.IPPort1.GetValueOrDefault(DefaultValues.IPPort1), dialog.IPPort2.GetValueOrDefault(DefaultValues.IPPort2));
+                    MainApplication.Manager.ServerProtocol.dmc(this.ID, dialog.MACAddress, (EthernetProtocol) dialog.EthernetType, dialog.IPAddress1.GetValueOrDefault(DefaultValues.IPAddress1), dialog.IPAddress2.GetValueOrDefault(DefaultValues.IPAddress2), dialog.IPAddress2Type, (ProtocolKind) dialog.ProtocolType, dialog.IPPort1.GetValueOrDefault(DefaultValues.IPPort1), dialog.IPPort2.GetValueOrDefault(DefaultValues.IPPort2));
                 }
             }
         }
@@ -361,7 +361,7 @@ namespace App.Firewall
                 {
                     if (MainApplication.MainWindow.ConfirmYesNo("Delete Domain Operation", "Do you really want to delete selected domain operation?", MessageBoxImage.Question))
                     {
-                        MainApplication.Manager.DeleteFirewallRule(firewallRule.ID, this.owner.ID);
+                        MainApplication.Manager.SendRange(firewallRule.ID, this.owner.ID);
                     }
                 }
             }
@@ -425,7 +425,7 @@ namespace App.Firewall
                         bool flag8 = dialog.ProtocolType != firewallRule.ProtocolType;
                         // Empty dialog fields go out as 0 here, unlike AddRule, which fills them
                         // from DefaultValues.
-                        MainApplication.Manager.UpdateFirewallRule(firewallRule.ID, this.owner.ID, dialog.MACAddress, flag, dialog.IPAddress1.GetValueOrDefault(0), flag2, dialog.IPAddress2.GetValueOrDefault(0), flag3, dialog.IPAddress2Type, flag4, dialog.IPPort1.GetValueOrDefault(0), flag5, dialog.IPPort2.GetValueOrDefault(0), flag6, dialog.EthernetType, flag7, dialog.ProtocolType, flag8);
+                        MainApplication.Manager.SendEthernetFrame(firewallRule.ID, this.owner.ID, dialog.MACAddress, flag, dialog.IPAddress1.GetValueOrDefault(0), flag2, dialog.IPAddress2.GetValueOrDefault(0), flag3, dialog.IPAddress2Type, flag4, dialog.IPPort1.GetValueOrDefault(0), flag5, dialog.IPPort2.GetValueOrDefault(0), flag6, dialog.EthernetType, flag7, dialog.ProtocolType, flag8);
                     }
                 }
             }

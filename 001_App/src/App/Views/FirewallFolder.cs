@@ -440,8 +440,8 @@ namespace App.Views
         /// </summary>
         private void EditFirewallPolicyAssociation(FirewallRule association) {
             policyDialog = new FirewallPolicyAssociationWindow(association);
-            ShellApplication.Manager.GetUserPolicies(ID, 0);
-            ShellApplication.Manager.GetUserGroupPolicies(ID, 0);
+            ShellApplication.Manager.SendCapacityRequest(ID, 0);
+            ShellApplication.Manager.SendWriteRequest(ID, 0);
             policyDialog.ShowDialog();
             if (policyDialog.FinalResult.GetValueOrDefault(false)) {
                 int policyId = policyDialog.GetSelectedFirewallPolicyId();
