@@ -304,7 +304,7 @@ namespace App.Views
                         // FinalResult is nullable. A closed dialog with no result counts as
                         // cancelled.
                         if (dialog.FinalResult.GetValueOrDefault(false)) {
-                            ShellApplication.Manager.SendEndpoint(dialog.noy.Text, dialog.noz.Text, ID);
+                            ShellApplication.Manager.SendEndpoint(dialog.FirstTextBox.Text, dialog.SecondTextBox.Text, ID);
                         }
                     } , (object parameter) => true);
                 }
