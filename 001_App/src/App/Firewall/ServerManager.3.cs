@@ -31,7 +31,7 @@ namespace App.Firewall {
             record.hwm = RecordSeverity.All;
             record.hwn = new OffsetTimestamp(start.DateTime, start.Offset);
             record.hwo = new OffsetTimestamp(until.DateTime, until.Offset);
-            MainApplication.MainWindow.reportPanel.ksu().cey();
+            MainApplication.MainWindow.reportPanel.GetViewModel().ClearAccountData();
             // The request is sent before the reports panel is shown.
             MainApplication.Manager.SendMessage(MessageKind.SessionRecordRequest, (object)record);
             MainApplication.MainWindow.mup(PanelKind.DeviceGroup.Reports);

@@ -355,8 +355,8 @@ namespace App.Firewall
             MainApplication.MainWindow.headerPanel.fromDatePicker.SelectedDate = DateTime.Today;
             MainApplication.MainWindow.headerPanel.toDatePicker.SelectedDate = DateTime.Today;
             ClipboardItemViewModel.Instance.ClearCurrentItem();
-            MainApplication.MainWindow.recordPanel.GetViewModel().Clear();
-            MainApplication.MainWindow.reportPanel.GetViewModel().Clear();
+            MainApplication.MainWindow.recordPanel.GetViewModel().ClearAccountData();
+            MainApplication.MainWindow.reportPanel.GetViewModel().ClearAccountData();
             MainApplication.MainWindow.exportPanel.Reset();
             // Connection state returns to its default value.
             connectionState = default(ServerState);

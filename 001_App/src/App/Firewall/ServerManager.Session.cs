@@ -22,6 +22,13 @@ namespace App.Firewall
     /// </summary>
     internal sealed partial class ServerManager
     {
+        /// <summary>
+        /// What the main window refreshes when the session is reset (MainWindow.OnPolicyApplied calls
+        /// its one method). No part shows its type, what sets it or what the method does, so it stays
+        /// unset and the call does nothing here.
+        /// </summary>
+        public SessionResetTarget nqe;
+
         /// <summary>How often the hub retries a connection that dropped without the user asking.</summary>
         private const double ReconnectInterval = 10000;
 
@@ -669,4 +676,10 @@ namespace App.Firewall
             }
         }
     }
+}
+
+/// <summary>The type of ServerManager.nqe, written from its one caller (MainWindow.OnPolicyApplied).</summary>
+internal interface SessionResetTarget
+{
+    void __n5b2698022342846c8b2ff71b();
 }

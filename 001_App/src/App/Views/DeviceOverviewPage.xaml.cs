@@ -13,5 +13,11 @@ namespace App.Views
             InitializeComponent();
             DataContext = viewModel;
         }
+
+        /// <summary>Empties the account fields the three pages share (the hub, at sign-out).</summary>
+        public void Reset()
+        {
+            ((AccountViewModel)DataContext).ClearAccountData();
+        }
     }
 }

@@ -21,6 +21,12 @@ namespace App.Views
             AppSettings.GetInstance().SetValue("StatePanelTab", StateTabs.SelectedIndex.ToString());
         }
 
+        /// <summary>Drops the selected device (the hub, at sign-out).</summary>
+        public void Clear()
+        {
+            DevicesGrid.SelectedItem = null;
+        }
+
         /// <summary>Brings the devices tab to the front.</summary>
         public void ShowDevices()
         {

@@ -13,5 +13,10 @@ namespace App.Views
             InitializeComponent();
             DataContext = viewModel;
         }
+
+        public AccountViewModel GetViewModel()
+        {
+            return (AccountViewModel)DataContext;
+        }
     }
 }
