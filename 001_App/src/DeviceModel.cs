@@ -255,6 +255,25 @@ internal sealed class DeviceModel : INotifyPropertyChanged
 
     public SerialPortBase serialCtrl { get; set; }
 
+    /// <summary>
+    /// The device's VPN address as the serial bridge takes it when the device has no private bridge
+    /// address (the VPN client's current TAP address text).
+    /// </summary>
+    public string TAPIP => vpnInitiator?.CurrentTapIP;
+
+    /// <summary>The user the session runs for: the one signed in to the hub.</summary>
+    public string UserName => manager.UserName;
+
+    /// <summary>
+    /// Asks the serial bridge to refresh its port whenever the serial page is shown on firmware that
+    /// supports it (DeviceView). No part shows the body; this refreshes the bridge's port settings,
+    /// as the page's own refresh does, but without its checks.
+    /// </summary>
+    public void cln()
+    {
+        serialCtrl?.Refresh(true);
+    }
+
     public PhmiScreenViewModel PhmiPagesViewModel { get; set; }
 
     public LogExportViewModel DataloggerViewModel { get; set; }
