@@ -58,24 +58,7 @@ internal struct DomainInfo
     [FieldId(8)]
     public DateTime ExpirationTime;
     [FieldId(9)]
-    public DomainFeatures Features;
-}
-
-/// <summary>
-/// What the domain's licence lets it do, which the hub hands to CurrentDomainProperties.SetFeatures: the
-/// external sign-in settings of the domain properties, which nothing else sets.
-/// </summary>
-[BinaryContract]
-internal struct DomainFeatures
-{
-    [FieldId(0)]
-    public bool IsExternalIdentityProviderSupported;
-    [FieldId(1)]
-    public bool IsEmailEditableForExternalAuthenticatedUsers;
-    [FieldId(2)]
-    public bool IsAuthorizationManagedExternallyForExternalAuthenticatedUsers;
-    [FieldId(3)]
-    public LoginIdentifierType ExternalAuthenticationMatchingField;
+    public List<LicenseRecord> Features;
 }
 
 /// <summary>
