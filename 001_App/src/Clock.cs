@@ -14,6 +14,10 @@ internal static partial class Clock
     /// <summary>The folder the product is installed in, which holds its tools and installers.</summary>
     public static string duq() => StartupApplication.GetInstallPath();
 
+    /// <summary>An id as hyphen-separated hex ("0A-1B-2C"), as the device record shows its GUID (one pass
+    /// of the device node strips the dashes from it to name a file).</summary>
+    public static string ToHexString(byte[] bytes) => BitConverter.ToString(bytes);
+
     /// <summary>Tells whether two ids hold the same bytes; a null id matches nothing.</summary>
     public static bool IdsMatch(byte[] first, byte[] second)
     {

@@ -8,4 +8,13 @@ using System;
 internal static class DateDefaults
 {
   public static readonly DateTime Unset = DateTime.MaxValue;
+
+  /// <summary>
+  /// The date a device record (RemoteDevice) carries when it has none: what Serializer reads for an absent
+  /// date (the hub compares the same dates with Serializer.EmptyTime). InvalidDate is the other end, which
+  /// the device record shows as no date either; 005's copy calls the two DateValues.Minimum and Maximum.
+  /// </summary>
+  public static readonly DateTime NoDate = Serializer.EmptyTime;
+
+  public static readonly DateTime InvalidDate = DateTime.MaxValue;
 }

@@ -174,7 +174,8 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		this.DefaultFirewallAction = details.DefaultFirewallAction;
 		this.ClientBrandID = details.ClientBrandId;
 		this.TagSoftwareLicense = details.TagSoftwareLicense;
-		this.Notes = details.Notes;
+		// The full record names the device's notes Location; its Notes field is the assistance request's name.
+		this.Notes = details.Location;
 		this.UpdateStatus = (DeviceInfo.UpdateStatusKind)details.UpdateStatus;
 		this.CPUArchitecture = (DeviceInfo.CpuArchitecture)details.CpuArchitecture;
 		this.IsOnline = details.IsOnline;
@@ -216,7 +217,32 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		this.LastLogOffTime = status.LastLogOffTime;
 	}
 
-	public void UpdatePermissions(PermissionRecord record)
+	/// <summary>
+	/// The device node (App.Firewall.DeviceViewModel) calls the four updates by one name: the
+	/// list record (SynchronizeDeviceInfo), the status (ku), the directory entry (DeviceRecord) and
+	/// the full record (Router).
+	/// </summary>
+	public void UpdateParameters(DeviceRecord2 record)
+	{
+		this.UpdateFromRecord(record);
+	}
+
+	public void UpdateParameters(DeviceStatusRecord status)
+	{
+		this.UpdateFromStatus(status);
+	}
+
+	public void UpdateParameters(CatalogEntry2 entry)
+	{
+		this.UpdateFromDetails(entry);
+	}
+
+	public void UpdateParameters(DeviceFullDetails details)
+	{
+		this.UpdateFromFullDetails(details);
+	}
+
+	public void UpdatePermissions(PermissionUpdate record)
 	{
 		this.PositivePermissionMask = (AccessPermissions)record.PermissionMask;
 	}
@@ -377,7 +403,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		}
 		set
 		{
-			this.connection.UpdateDevice(this.GUID, string.Empty, false, false, true, value);
+			this.connection.Device_Rename(this.GUID, string.Empty, false, false, true, value);
 		}
 	}
 
@@ -410,10 +436,10 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		}
 		set
 		{
-			this.connection.UpdateDevice(this.GUID, string.Empty, true, value, false, AccessDecision.Allow);
+			this.connection.Device_Rename(this.GUID, string.Empty, true, value, false, AccessDecision.Allow);
 			if (this.IsNetworkSecurity)
 			{
-				this.connection.RefreshFirewallPolicies(0, this.ID);
+				this.connection.SharedResources_DevicePermissions_Group(0, this.ID);
 			}
 		}
 	}
@@ -1099,7 +1125,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 	{
 		get
 		{
-			return Limits.FormatVersion(this.clientVersion);
+			return VersionCodes.FormatVersionCode(this.clientVersion);
 		}
 	}
 
@@ -1216,7 +1242,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 			{
 				this.macAddress = value;
 				this.OnPropertyChanged(ResourceStrings.Get(739771369));
-				this.MacAddressDisplay = MacAddressFormatter.Format(this.macAddress);
+				this.MacAddressDisplay = MacAddressFormatter.ConvertMacHexaToString(this.macAddress);
 			}
 		}
 	}
@@ -1236,7 +1262,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 
 	private void Rename(string newName)
 	{
-		this.connection.UpdateDevice(this.GUID, newName, false, false, false, AccessDecision.Allow);
+		this.connection.Device_Rename(this.GUID, newName, false, false, false, AccessDecision.Allow);
 	}
 
 	public DateTime DateConnected
@@ -1475,9 +1501,9 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 			}
 			if (this.OSPlatformID == 3 && !this.IsRouter)
 			{
-				return this.ClientVersion >= Limits.MakeVersion(11U, 9U, 0U);
+				return this.ClientVersion >= VersionCodes.BuildVersionCode(11U, 9U, 0U);
 			}
-			return this.OSPlatformID == 4 && !this.IsRouter && this.ClientVersion >= Limits.MakeVersion(11U, 10U, 0U);
+			return this.OSPlatformID == 4 && !this.IsRouter && this.ClientVersion >= VersionCodes.BuildVersionCode(11U, 10U, 0U);
 		}
 	}
 
@@ -1526,7 +1552,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		{
 			// Displays always holds the "all displays" entry first, so a count above 2 means at
 			// least two physical monitors.
-			return this.ClientVersion >= Limits.MultiMonitorMinVersion && this.Displays.Count > 2;
+			return this.ClientVersion >= VersionCodes.VersionCode17 && this.Displays.Count > 2;
 		}
 	}
 
@@ -1774,7 +1800,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		get
 		{
 			// Multi-address strings are ';'-separated. The display puts one address per line.
-			return EmailValidator.Sanitize(this.PrivateIP).Replace(';', '\n');
+			return EmailValidator.TrimSegments(this.PrivateIP).Replace(';', '\n');
 		}
 	}
 
@@ -1802,7 +1828,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 	{
 		get
 		{
-			return EmailValidator.Sanitize(this.PrivateBridgeIP).Replace(';', '\n');
+			return EmailValidator.TrimSegments(this.PrivateBridgeIP).Replace(';', '\n');
 		}
 	}
 
@@ -1829,7 +1855,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 	{
 		get
 		{
-			return EmailValidator.Sanitize(this.PrivateWANIP).Replace(';', '\n');
+			return EmailValidator.TrimSegments(this.PrivateWANIP).Replace(';', '\n');
 		}
 	}
 
@@ -1863,7 +1889,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 	{
 		get
 		{
-			return EmailValidator.Sanitize(this.NonReachableIP).Replace(ResourceStrings.Get(739810722), ResourceStrings.Get(739815225));
+			return EmailValidator.TrimSegments(this.NonReachableIP).Replace(ResourceStrings.Get(739810722), ResourceStrings.Get(739815225));
 		}
 	}
 
@@ -2715,7 +2741,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 			this.sessionName = sessionName;
 		}
 
-		public DesktopSession(TreeNode node) : this()
+		public DesktopSession(SessionRecord node) : this()
 		{
 			this.CopyFrom(node);
 		}
@@ -2779,7 +2805,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 			}
 		}
 
-		public void CopyFrom(TreeNode node)
+		public void CopyFrom(SessionRecord node)
 		{
 			this.SessionID = node.Id;
 			this.SessionName = node.Name;

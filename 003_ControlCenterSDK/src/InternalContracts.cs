@@ -215,7 +215,7 @@ internal struct TagInfo
 /// fill in or shift existing ones.
 /// </summary>
 [BinaryContract]
-internal struct DeviceConfiguration
+internal partial struct DeviceConfiguration
 {
     [FieldId(0)]
     public int Id;

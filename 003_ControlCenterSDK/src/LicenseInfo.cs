@@ -29,6 +29,25 @@ internal sealed class LicenseInfo
         this.mIsActivated = isActivated;
     }
 
+    /// <summary>
+    /// The device record (RemoteDevice) builds its licences from 001's edition, which is the same number
+    /// as the kind (see LicenseKind).
+    /// </summary>
+    public LicenseInfo(App.Views.LicenseEdition edition, string key, int count, int variant, uint flags, bool isActivated)
+        : this((LicenseKind)edition, key, count, variant, flags, isActivated)
+    {
+    }
+
+    /// <summary>The kind, key, display name and count under the names the device record, the device node
+    /// (which calls a licence LicenseGroup and its count DevicesCount) and the tree's search read them by.</summary>
+    public App.Views.LicenseEdition Type => (App.Views.LicenseEdition)this.GetKind();
+
+    public string SerialNumber => this.GetKey();
+
+    public string TypeDisplay => this.GetDisplayName();
+
+    public int DevicesCount => this.GetCount();
+
     public LicenseKind GetKind()
     {
         return this.mKind;

@@ -32,6 +32,9 @@ internal sealed class TimeWithOffset : IComparable, IEquatable<TimeWithOffset>
 
 	public TimeSpan TimeZoneBias => Offset;
 
+	/// <summary>The moment under the name the device record (RemoteDevice) reads it by.</summary>
+	public DateTime Time => Moment;
+
 	public int CompareTo(object obj)
 	{
 		if (obj == null)

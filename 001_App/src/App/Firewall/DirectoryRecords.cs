@@ -30,7 +30,8 @@ internal struct DeviceEntry
 
 /// <summary>A device of the domain, with the folder that holds it and the last location reported for it
 /// (latitude and longitude in units of 1e-7 degrees, the place's text and the provider it was seen
-/// through).</summary>
+/// through), then the device's details that its record (RemoteDevice.UpdateFromDetails, which calls it
+/// CatalogEntry2) takes from each load, in the order it reads them.</summary>
 [BinaryContract]
 internal struct DeviceRecord
 {
@@ -50,6 +51,71 @@ internal struct DeviceRecord
     public string Accuracy;
     [FieldId(7)]
     public string ISP;
+    [FieldId(8)]
+    public string PublicIP;
+    [FieldId(9)]
+    public string PrivateIP;
+    [FieldId(10)]
+    public string PrivateBridgeIP;
+    [FieldId(11)]
+    public string PrivateWANIP;
+    [FieldId(12)]
+    public int ProtocolVersion;
+    [FieldId(13)]
+    public int ProtocolFlags;
+    [FieldId(14)]
+    public int ClientVersion;
+    [FieldId(15)]
+    public int OemId;
+    [FieldId(16)]
+    public int OSPlatformID;
+    [FieldId(17)]
+    public int OSMajor;
+    [FieldId(18)]
+    public int OSMinor;
+    [FieldId(19)]
+    public int OSBuild;
+    [FieldId(20)]
+    public int OSServicePack;
+    [FieldId(21)]
+    public int OSSuiteMask;
+    [FieldId(22)]
+    public int SystemFamily;
+    [FieldId(23)]
+    public List<LicenseData> Licenses;
+    [FieldId(24)]
+    public byte[] MacAddress;
+    [FieldId(25)]
+    public TimeWithOffset DomainRegistrationTime;
+    [FieldId(26)]
+    public TimeWithOffset LastLoginTime;
+    [FieldId(27)]
+    public TimeWithOffset LastLogOffTime;
+    [FieldId(28)]
+    public int PermissionMask;
+    [FieldId(29)]
+    public bool DontInheritFirewallPolicies;
+    [FieldId(30)]
+    public PolicyAction DefaultFirewallAction;
+    [FieldId(31)]
+    public int ClientBrandId;
+    [FieldId(32)]
+    public int TagSoftwareLicense;
+    [FieldId(33)]
+    public string Notes;
+    [FieldId(34)]
+    public int UpdateStatus;
+    [FieldId(35)]
+    public int CpuArchitecture;
+    [FieldId(36)]
+    public bool IsOnline;
+    [FieldId(37)]
+    public TimeWithOffset AssistanceRequestDate;
+    [FieldId(38)]
+    public int FirmwareVersion;
+
+    /// <summary>The name the device record reads DeviceId by.</summary>
+    public int Id => DeviceId;
 }
 
 /// <summary>A firewall policy (the tree's FirewallRulesFolder) and the folder that holds it.</summary>

@@ -7,12 +7,41 @@ using App.Views;
 // obfuscator gave in declaration order. Several wrap a payload the client itself sends (ServerManager.3):
 // the server returns the change to every administrator.
 
-/// <summary>A device update for the device whose GUID is <see cref="dfr"/>.</summary>
+/// <summary>A device update for the device whose GUID is <see cref="dfr"/>: its status, which the device
+/// record takes (RemoteDevice.UpdateFromStatus, DeviceStatusRecord): name, ID, versions and flags, addresses,
+/// whether it is online and its last log-in and log-off, in the order the device record reads them.</summary>
 [BinaryContract]
 internal struct ku
 {
     [FieldId(0)]
     public byte[] dfr;
+    [FieldId(1)]
+    public string Name;
+    [FieldId(2)]
+    public int Id;
+    [FieldId(3)]
+    public uint ProtocolVersion;
+    [FieldId(4)]
+    public uint ProtocolFlags;
+    [FieldId(5)]
+    public uint ClientVersion;
+    [FieldId(6)]
+    public string PublicIP;
+    [FieldId(7)]
+    public string PrivateIP;
+    [FieldId(8)]
+    public string PrivateBridgeIP;
+    [FieldId(9)]
+    public string PrivateWANIP;
+    [FieldId(10)]
+    public bool IsOnline;
+    [FieldId(11)]
+    public TimeWithOffset LastLoginTime;
+    [FieldId(12)]
+    public TimeWithOffset LastLogOffTime;
+
+    /// <summary>The name the device record reads dfr by.</summary>
+    public byte[] Guid => dfr;
 }
 
 /// <summary>A device moved from folder <see cref="dxi"/> to folder <see cref="dxj"/>.</summary>

@@ -127,6 +127,15 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
         get { return connectionStatus == ConnectionStatus.Connected; }
     }
 
+    /// <summary>The public address the server saw this client at when it signed in (a device at the same
+    /// address is behind the same LAN).</summary>
+    public string PublicIP { get; private set; }
+
+    /// <summary>The keep-alive time and response timeout of a peer-to-peer link, as the sign-in gave them.</summary>
+    public int PeerToPeerKeepAliveTime { get; private set; }
+
+    public int PeerResponseTimeout { get; private set; }
+
     /// <summary>Connected to create a domain (CreateAccount) rather than to sign in.</summary>
     public bool IsCreatingDomain
     {
@@ -563,10 +572,16 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
             MessageEnvelope envelope;
             while ((envelope = ReadEnvelope(current)) != null)
             {
-                if (envelope.Header.Kind == MessageType.SignIn && connectionStatus == ConnectionStatus.SigningIn
-                    && Serializer.Deserialize<SignInResponse>(envelope.Body).Result == ResultCode.SignedIn)
+                if (envelope.Header.Kind == MessageType.SignIn && connectionStatus == ConnectionStatus.SigningIn)
                 {
-                    ConnectionStatus = ConnectionStatus.Connected;
+                    SignInResponse response = Serializer.Deserialize<SignInResponse>(envelope.Body);
+                    if (response.Result == ResultCode.SignedIn)
+                    {
+                        PublicIP = response.PublicIP;
+                        PeerToPeerKeepAliveTime = response.PeerToPeerKeepAliveTime;
+                        PeerResponseTimeout = response.PeerResponseTimeout;
+                        ConnectionStatus = ConnectionStatus.Connected;
+                    }
                 }
                 session.HandleMessage(this, new MessageReceivedArgs { Envelope = envelope });
             }

@@ -81,7 +81,9 @@ internal struct SignInRequest
     public string Password;
 }
 
-/// <summary>The reply to a sign-in (MessageKind.SignIn).</summary>
+/// <summary>The reply to a sign-in (MessageKind.SignIn); then what the protocol client keeps of it for
+/// the devices (RemoteDevice, which takes it as its DeviceConnection): the public address the server sees
+/// this client at, and the keep-alive time and response timeout of a peer-to-peer link.</summary>
 [BinaryContract]
 internal struct SignInResponse
 {
@@ -93,6 +95,12 @@ internal struct SignInResponse
     public string UserName;
     [FieldId(3)]
     public int AccountId;
+    [FieldId(4)]
+    public string PublicIP;
+    [FieldId(5)]
+    public int PeerToPeerKeepAliveTime;
+    [FieldId(6)]
+    public int PeerResponseTimeout;
 }
 
 /// <summary>What a sign-in attempt reported, as flags (ServerManager.ShowSignInResult).</summary>

@@ -9,10 +9,45 @@ internal struct AccountGroupList
 {
 }
 
-/// <summary>The reply to MessageKind.LoadComputerDetails; handed to ComputerDetailsHandler.</summary>
+/// <summary>
+/// The reply to MessageKind.LoadComputerDetails; handed to ComputerDetailsHandler, which offers it to
+/// every device node (ApplyFolderUpdate, where it is SynchronizeDeviceInfo): the device's list record
+/// (RemoteDevice.UpdateFromRecord, DeviceRecord2): its GUID, name, addresses, TAP mode, whether the domain
+/// owns it, protocol flags, client and protocol versions, the rights held on it and its licence edition,
+/// in the order the device record reads them.
+/// </summary>
 [BinaryContract]
 internal struct ComputerDetails
 {
+    [FieldId(0)]
+    public byte[] Guid;
+    [FieldId(1)]
+    public string Name;
+    [FieldId(2)]
+    public string PrivateIP;
+    [FieldId(3)]
+    public string PrivateBridgeIP;
+    [FieldId(4)]
+    public string PrivateWANIP;
+    [FieldId(5)]
+    public string PublicIP;
+    [FieldId(6)]
+    public int TAP;
+    [FieldId(7)]
+    public bool IsOwn;
+    [FieldId(8)]
+    public uint ProtocolFlags;
+    [FieldId(9)]
+    public uint ClientVersion;
+    [FieldId(10)]
+    public uint ProtocolVersion;
+    [FieldId(11)]
+    public AccessPermissions PermissionMask;
+    [FieldId(12)]
+    public App.Views.LicenseEdition LicenseType;
+
+    /// <summary>The name the device node reads Guid by.</summary>
+    public byte[] GUID => Guid;
 }
 
 /// <summary>The reply to MessageKind.LoadFolderDetails; handed to FolderDetailsHandler.</summary>

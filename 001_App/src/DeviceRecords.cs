@@ -1,0 +1,139 @@
+using App.Views;
+
+/// <summary>
+/// The kind of device a record reports (RemoteDevice.SystemFamily; the records carry it as a number). The
+/// members are the ones RemoteDevice names, in the order its display switch lists them; no part gives
+/// their numbers (003's copy calls the type KeyCode and 005's names the members otherwise).
+/// </summary>
+internal enum SystemFamily
+{
+    Panel,
+    Gateway,
+    Router,
+    BrandedRouter,
+    EdgeController,
+    HmiPanel,
+    BoxPc,
+    PanelPc,
+    Workstation,
+    CompactRouter,
+    IndustrialRouter,
+    MobileDevice,
+    ThinClient,
+    LinuxDevice,
+    Display,
+    WebRuntime,
+}
+
+/// <summary>
+/// A device as a peer announces it (RemoteDevice's first constructor): the permissions granted, the
+/// protocol version and flags, the client version, the device kind and OS platform, the private, bridge
+/// and WAN addresses, the TAP mode and the firmware version. The field names are the pass's; what each
+/// carries is the device field RemoteDevice copies it to. In the order the constructor reads them.
+/// </summary>
+[BinaryContract]
+internal struct Transfer
+{
+    [FieldId(0)]
+    public int Ticket;
+    [FieldId(1)]
+    public uint Started;
+    [FieldId(2)]
+    public uint Ended;
+    [FieldId(3)]
+    public uint Elapsed;
+    [FieldId(4)]
+    public int Retries;
+    [FieldId(5)]
+    public uint MaxRetries;
+    [FieldId(6)]
+    public string Endpoint;
+    [FieldId(7)]
+    public string Agent;
+    [FieldId(8)]
+    public string Reason;
+    [FieldId(9)]
+    public int Code;
+    [FieldId(10)]
+    public int Bytes;
+}
+
+/// <summary>
+/// A desktop session on the device (RemoteDevice.DesktopSession): its ID, its name and, as Path, the user
+/// signed in to it. The device record's file called it TreeNode, which is 003's tree of names; 003's copy
+/// calls it SessionRecord and 005's SessionInfo (SessionId, SessionName, UserName).
+/// </summary>
+[BinaryContract]
+internal struct SessionRecord
+{
+    [FieldId(0)]
+    public int Id;
+    [FieldId(1)]
+    public string Name;
+    [FieldId(2)]
+    public string Path;
+}
+
+/// <summary>
+/// The rights the signed-in account now holds on a device (RemoteDevice.UpdatePermissions). The device
+/// record's file called it PermissionRecord, which is the hub's record of a permission entry added to a
+/// folder or a device; 003's copy calls it PermissionUpdate.
+/// </summary>
+[BinaryContract]
+internal struct PermissionUpdate
+{
+    [FieldId(0)]
+    public int PermissionMask;
+}
+
+/// <summary>
+/// 003's DeviceConfiguration is the device's full record (RemoteDevice.UpdateFromFullDetails, the device
+/// node's Router): 003's copy of RemoteDevice copies its fields by position, and these are the device
+/// names RemoteDevice reads them by. Its Notes field is the assistance request's name; the device's own
+/// notes are its Location.
+/// </summary>
+internal partial struct DeviceConfiguration
+{
+    public string Name => DeviceName;
+    public int FolderID => Id;
+    public string PublicIP => Vendor;
+    public string PrivateIP => Model;
+    public string PrivateBridgeIP => Firmware;
+    public string PrivateWANIP => Serial;
+    public int ProtocolVersion => Priority;
+    public int ProtocolFlags => Retries;
+    public int ClientVersion => Interval;
+    public int OemId => Index;
+    public int OSPlatformID => Width;
+    public int OSMajor => Height;
+    public int OSMinor => Depth;
+    public int OSBuild => Rate;
+    public int OSServicePack => MinValue;
+    public int OSSuiteMask => MaxValue;
+    public int SystemFamily => Port;
+    public System.Collections.Generic.List<LicenseData> Licenses => Entries;
+    public byte[] MacAddress => Hash;
+    public TimeWithOffset DomainRegistrationTime => GatewayAddress;
+    public TimeWithOffset LastLoginTime => PrimaryAddress;
+    public TimeWithOffset LastLogOffTime => SecondaryAddress;
+    public byte[] Guid => Key;
+    public int PermissionMask => Version;
+    public bool DontInheritFirewallPolicies => UseDhcp;
+    public AccessDecision DefaultFirewallAction => (AccessDecision)Mode2;
+    public int ClientBrandId => Status;
+    public int TagSoftwareLicense => Level;
+    public int UpdateStatus => Score;
+    public int CpuArchitecture => Weight;
+    public bool IsOnline => IsEnabled;
+    public int Latitude => Attempts;
+    public int Longitude => Limit;
+    public string LocationName => Owner;
+    public int FirmwareVersion => (int)Bytes;
+    public bool RuntimeRequireUserAuthorization => IsLocked;
+    public bool CanRequestAssistance => IsHidden;
+    public System.DateTime RequestAssistanceExpirationDate => ExpiresAt;
+    public TimeWithOffset AssistanceRequestDate => MaskAddress;
+    public string RequestAssistanceName => Notes;
+    public string RequestAssistanceContactInformation => Alias;
+    public string RequestAssistanceDescription => Label;
+}
