@@ -26,6 +26,46 @@ internal enum SystemFamily
 }
 
 /// <summary>
+/// A device's list record (RemoteDevice.UpdateFromRecord, DeviceRecord2): the reply to
+/// MessageKind.LoadComputerDetails, which the hub offers to every device node (ApplyFolderUpdate): its
+/// GUID, name, addresses, TAP mode, whether the domain owns it, protocol flags, client and protocol
+/// versions, the rights held on it and its licence edition, in the order the device record reads them.
+/// </summary>
+[BinaryContract]
+internal struct SynchronizeDeviceInfo
+{
+    [FieldId(0)]
+    public byte[] Guid;
+    [FieldId(1)]
+    public string Name;
+    [FieldId(2)]
+    public string PrivateIP;
+    [FieldId(3)]
+    public string PrivateBridgeIP;
+    [FieldId(4)]
+    public string PrivateWANIP;
+    [FieldId(5)]
+    public string PublicIP;
+    [FieldId(6)]
+    public int TAP;
+    [FieldId(7)]
+    public bool IsOwn;
+    [FieldId(8)]
+    public uint ProtocolFlags;
+    [FieldId(9)]
+    public uint ClientVersion;
+    [FieldId(10)]
+    public uint ProtocolVersion;
+    [FieldId(11)]
+    public AccessPermissions PermissionMask;
+    [FieldId(12)]
+    public LicenseEdition LicenseType;
+
+    /// <summary>The name the device node reads Guid by.</summary>
+    public byte[] GUID => Guid;
+}
+
+/// <summary>
 /// A device as a peer announces it (RemoteDevice's first constructor): the permissions granted, the
 /// protocol version and flags, the client version, the device kind and OS platform, the private, bridge
 /// and WAN addresses, the TAP mode and the firmware version. The field names are the pass's; what each

@@ -181,6 +181,8 @@ internal enum MessageType
     GetPHMIWebPagesListRequest,
     GetPHMILogListRequest,
     ExportPHMILogsRequest,
+    // the user node's request for the tree its account reaches (ProtocolClient.ResetClientDeviceId)
+    ResetClientDeviceId,
 }
 
 /// <summary>
@@ -238,10 +240,16 @@ internal enum TransportKind
 {
 }
 
+/// <summary>
+/// The tag of a serial port's settings record to the device (PortConfigRecord): the request sent when the
+/// bridge opens, or the answer sent as it closes (SerialPortConfig names them AccountInfo.Request and Answer).
+/// </summary>
 internal enum SettingsField
 {
     PortSettings,
     PortStatus,
+    Request = PortSettings,
+    Answer = PortStatus,
 }
 
 [Flags]
@@ -299,7 +307,23 @@ internal struct LicenseData
     public string mKey => Key;
     public int mCount => Count;
 }
-[BinaryContract] internal struct RoutingRule { }
+/// <summary>
+/// A route the local network service adds for a VPN (NetworkConfigurator/AdapterCommandClient
+/// Add/DeleteRoutingRules): three addresses, in the order the device window's VPN client
+/// (VpnClientBase, which calls the record Bibliography) fills them from the device's rule. Its copies
+/// name them otherwise: 005's VpnConnectionBase destination, mask and gateway, App's VpnClientBase
+/// gateway, network and mask, so no part settles which address is which.
+/// </summary>
+[BinaryContract]
+internal struct RoutingRule
+{
+    [FieldId(0)]
+    public string Title;
+    [FieldId(1)]
+    public string Author;
+    [FieldId(2)]
+    public string Summary;
+}
 [BinaryContract] internal struct ErrorEvent { }
 [BinaryContract] internal struct RequestEvent { }
 [BinaryContract] internal struct ResponseEvent { [FieldId(0)] public string session; }
@@ -321,11 +345,3 @@ internal enum AddressKind
 {
 }
 
-/// <summary>
-/// The side a serial bridge takes (<see cref="RuleSnapshot.Owner"/>). The only member any part names is
-/// Client (VirtualSerialPort's connector request; 001's SerialPortConfig calls the type ConnectionRole),
-/// and no part shows its number; it comes with VirtualSerialPort in the local device tools issue.
-/// </summary>
-internal enum ClientRole
-{
-}

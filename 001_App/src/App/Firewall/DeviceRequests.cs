@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 
-// The requests the device node (App.Firewall.DeviceViewModel) publishes through the hub for its device:
+// The requests the device node (App.Firewall.DeviceViewModel) sends through the hub for its device:
 // an update task, the install of a pending patch or update, and a new routing rule of a router. Written
 // like the SDK's records, each field in the order the node sets it.
 
 /// <summary>
-/// Schedules an update task (MessageKind.TaskOperationCreate) for the listed devices: the task's type,
+/// Schedules an update task (MessageKind.ScheduleUpdate) for the listed devices: the task's type,
 /// when it runs (the schedule form's choice), its start and the repeat date the form gives (the other
 /// passes' schedule dialogs give a start and an end time in the same places).
 /// </summary>
@@ -25,7 +25,7 @@ internal struct TaskOperation_Create
     public DateTime Repeat;
 }
 
-/// <summary>Installs the pending patch or update on the listed devices (MessageKind.TaskOperationInstallPatch).</summary>
+/// <summary>Installs the pending patch or update on the listed devices (MessageKind.InstallUpdate).</summary>
 [BinaryContract]
 internal struct TaskOperation_InstallPatch
 {
@@ -33,7 +33,7 @@ internal struct TaskOperation_InstallPatch
     public List<int> DeviceIDs;
 }
 
-/// <summary>A new routing rule of a router (MessageKind.RouterPrivateSubnetCreate): the subnet behind it,
+/// <summary>A new routing rule of a router (MessageKind.CreateRoutingRuleRequest): the subnet behind it,
 /// its mask and the gateway, as the rule form gives them.</summary>
 [BinaryContract]
 internal struct RouterPrivateSubnet

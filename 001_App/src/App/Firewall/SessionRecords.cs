@@ -129,7 +129,10 @@ internal struct SessionStateMessage
     public SessionStatus State;
 }
 
-/// <summary>The reply to a request for a device session (MessageKind.Connect): a session id above zero, or the error.</summary>
+/// <summary>
+/// The reply to a request for a device session (MessageKind.Connect): a session id above zero, or the
+/// error; the device is the one whose window the hub's ConnectHandler then shows.
+/// </summary>
 [BinaryContract]
 internal struct ConnectResponse
 {
@@ -137,6 +140,8 @@ internal struct ConnectResponse
     public int SessionId;
     [FieldId(1)]
     public ConnectError Error;
+    [FieldId(2)]
+    public int DeviceId;
 }
 
 /// <summary>A single text, such as the account name the hub sends with MessageKind.AddAccount.</summary>
@@ -171,10 +176,51 @@ internal struct ServerNotification
 {
 }
 
-/// <summary>A status change the hub hands to the tree refresh (ServerManager.ScheduleStatusUpdate); it reads no field of it.</summary>
+/// <summary>
+/// The events the server logged for one connection (the connection details page's ConnectionLogsRequest),
+/// which the hub lists on that page (ServerManager.ScheduleStatusUpdate).
+/// </summary>
 [BinaryContract]
 internal struct StatusUpdate
 {
+    [FieldId(0)]
+    public List<ConnectionEventRecord> Events;
+
+    /// <summary>The events as the page lists them; none when the reply holds no list.</summary>
+    public List<ConnectionEvent> GetEvents()
+    {
+        List<ConnectionEvent> events = new List<ConnectionEvent>();
+        if (Events == null)
+            return events;
+        foreach (ConnectionEventRecord entry in Events)
+        {
+            events.Add(new ConnectionEvent
+            {
+                ConnectionID = entry.ConnectionID,
+                DomainID = entry.DomainID,
+                Operation = entry.Operation,
+                Timestamp = new DateTimeOffset(entry.Timestamp.TimeStamp, entry.Timestamp.TimeZoneBias),
+                Description = entry.Description
+            });
+        }
+        return events;
+    }
+}
+
+/// <summary>One logged event of a connection: ConnectionEvent's values, its time with the offset it was logged in.</summary>
+[BinaryContract]
+internal struct ConnectionEventRecord
+{
+    [FieldId(0)]
+    public int ConnectionID;
+    [FieldId(1)]
+    public int DomainID;
+    [FieldId(2)]
+    public ConnectionOperation Operation;
+    [FieldId(3)]
+    public TimeWithOffset Timestamp;
+    [FieldId(4)]
+    public string Description;
 }
 
 /// <summary>An entry of a choice list: the value and the text shown for it (the VPN transport protocols).</summary>
@@ -375,4 +421,56 @@ internal struct RuleSetRequest
     public string Name;
     [FieldId(1)]
     public int ItemType;
+}
+
+/// <summary>
+/// A change to a device's settings (MessageKind.RenameDevice): its name (blank keeps it), and each
+/// setting with the flag that says it is sent. The reply of the same kind carries the same values, as
+/// the hub's RenameDeviceHandler and the other copy's DeviceSettings read them.
+/// </summary>
+[BinaryContract]
+internal struct DeviceSettingsRequest
+{
+    [FieldId(0)]
+    public byte[] DeviceGuid;
+    [FieldId(1)]
+    public string DeviceName;
+    [FieldId(2)]
+    public bool InheritanceChanged;
+    [FieldId(3)]
+    public bool DontInherit;
+    [FieldId(4)]
+    public bool DefaultActionChanged;
+    [FieldId(5)]
+    public PolicyAction DefaultAction;
+    [FieldId(6)]
+    public bool UserAuthorizationChanged;
+    [FieldId(7)]
+    public bool RequireUserAuthorization;
+    [FieldId(8)]
+    public bool AssistanceChanged;
+    [FieldId(9)]
+    public bool CanRequestAssistance;
+    [FieldId(10)]
+    public DateTime AssistanceExpiration;
+}
+
+/// <summary>A request about a folder or a device; the other id is 0 (the reply names both the same way).</summary>
+[BinaryContract]
+internal struct FolderDeviceRequest
+{
+    [FieldId(0)]
+    public int FolderId;
+    [FieldId(1)]
+    public int DeviceId;
+}
+
+/// <summary>A device licence to release: the device and the licence's serial number (MessageKind.DeleteFolder).</summary>
+[BinaryContract]
+internal struct DeviceLicenseRelease
+{
+    [FieldId(0)]
+    public byte[] DeviceGuid;
+    [FieldId(1)]
+    public string SerialNumber;
 }

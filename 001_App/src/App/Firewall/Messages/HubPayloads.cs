@@ -32,8 +32,8 @@ internal struct TimeWindowRecord
 
 /// <summary>
 /// One error log the hub uploads (MessageKind.ErrorLog): dgs the log's text, the others the values the
-/// hub takes from LogFileReader (dgt, dgx and dgy from one ghm() result). LogFileReader is in no part, so
-/// the code does not show those values' types; they are taken as text.
+/// hub takes from LogFileReader (dgt, dgx and dgy from one ghm() result: the file's name, version and
+/// date, as the other copy's ReportStore.ReportFile gives them). The other values are taken as text.
 /// </summary>
 [BinaryContract]
 internal struct ConfigPayload
@@ -51,7 +51,7 @@ internal struct ConfigPayload
     [FieldId(5)]
     public string dgx;
     [FieldId(6)]
-    public string dgy;
+    public System.DateTime dgy;
 }
 
 /// <summary>A file's bytes (duk) and its name (dul).</summary>
@@ -135,7 +135,10 @@ internal struct EpochPayload
     public int iep;
 }
 
-/// <summary>A range from gtp to gtq.</summary>
+/// <summary>
+/// A range from gtp to gtq. The server sends it back in a CommentResponse, whose handler reads it as the
+/// rule gtp (Id) of the rule set gtq (RuleSetId) and removes that rule.
+/// </summary>
 [BinaryContract]
 internal struct RangePayload
 {
@@ -143,6 +146,9 @@ internal struct RangePayload
     public int gtp;
     [FieldId(1)]
     public int gtq;
+
+    public int Id => gtp;
+    public int RuleSetId => gtq;
 }
 
 /// <summary>
@@ -190,6 +196,27 @@ internal struct EthernetFramePayload
     public bool ilp;
     [FieldId(17)]
     public ushort ilq;
+
+    // The names the hub's rule handlers read them by, when the server returns the rule (UpdateRuleResponse,
+    // MoveComputerResponse).
+    public int Id => ikz;
+    public int RuleSetId => ila;
+    public bool MacChanged => ilb;
+    public byte[] MacAddress => ilc;
+    public bool EthernetTypeChanged => ild;
+    public EthernetProtocol EthernetType => ile;
+    public bool Address1Changed => ilf;
+    public uint Address1 => ilg;
+    public bool Address2Changed => ilh;
+    public uint Address2 => ili;
+    public bool SubnetChanged => ilj;
+    public IpAddressKind Address2Kind => ilk;
+    public bool ProtocolChanged => ill;
+    public ProtocolKind Protocol => ilm;
+    public bool Port1Changed => iln;
+    public ushort Port1 => ilo;
+    public bool Port2Changed => ilp;
+    public ushort Port2 => ilq;
 }
 
 /// <summary>An object's id (buj) and what it is (buk).</summary>
