@@ -21,6 +21,9 @@ internal static partial class Clock
     /// <summary>The folder the product is installed in, which holds its tools and installers.</summary>
     public static string duq() => StartupApplication.GetInstallPath();
 
+    /// <summary>An id as hyphen-separated hex ("0A-1B-2C"), as the device record shows its GUID (one pass
+    /// of the device node strips the dashes from it to name a file).</summary>
+    public static string ToHexString(byte[] bytes) => BitConverter.ToString(bytes);
     /// <summary>
     /// Tells whether the system can share USB devices: Windows 7 (NT 6.1) or later. Windows 7 is the
     /// oldest system the USB driver's installer knows (DriverInstaller asks it for an update).

@@ -197,7 +197,9 @@ internal struct UpdateFolderResponse
 /// <summary>
 /// A device joined to the domain. When the server neither joined nor refused it, a private server's
 /// client connects to Address and Port. On a join the device with the GUID DeviceGuid takes the update
-/// (DeviceViewModel.ApplyDeviceUpdate, which names the record ku).
+/// (DeviceViewModel.ApplyDeviceUpdate, which names the record ku): the device's status, which its record
+/// takes (RemoteDevice.UpdateFromStatus, DeviceStatusRecord): name, versions and flags, addresses, whether
+/// it is online and its last log-in and log-off, in the order the device record reads them.
 /// </summary>
 [BinaryContract]
 internal struct JoinDomainResponse
@@ -212,6 +214,33 @@ internal struct JoinDomainResponse
     public int Port;
     [FieldId(4)]
     public byte[] DeviceGuid;
+    [FieldId(5)]
+    public string Name;
+    [FieldId(6)]
+    public uint ProtocolVersion;
+    [FieldId(7)]
+    public uint ProtocolFlags;
+    [FieldId(8)]
+    public uint ClientVersion;
+    [FieldId(9)]
+    public string PublicIP;
+    [FieldId(10)]
+    public string PrivateIP;
+    [FieldId(11)]
+    public string PrivateBridgeIP;
+    [FieldId(12)]
+    public string PrivateWANIP;
+    [FieldId(13)]
+    public bool IsOnline;
+    [FieldId(14)]
+    public TimeWithOffset LastLoginTime;
+    [FieldId(15)]
+    public TimeWithOffset LastLogOffTime;
+
+    /// <summary>The names the device record reads DeviceId and DeviceGuid by.</summary>
+    public int Id => DeviceId;
+
+    public byte[] Guid => DeviceGuid;
 }
 
 /// <summary>
