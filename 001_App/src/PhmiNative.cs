@@ -39,13 +39,6 @@ internal static class PhmiNative
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate void Callback();
 
-    /// <summary>
-    /// Registers a handle's seven callbacks, in the order CaptureSession numbers them. No part names this
-    /// entry point; it is written from HandleRegistry.RegisterCallbacks, which calls it.
-    /// </summary>
-    [DllImport("cppclient.dll", CallingConvention = CallingConvention.Cdecl)]
-    public static extern void PHMINative_RegisterCallbacks(SafeDeviceHandle handle, Callback titleChanged, Callback statusReceived, Callback pageInfoChanged, Callback inputCompleted, Callback frameReady, Callback errorRaised, Callback idleCheck);
-
     [DllImport("cppclient.dll", CallingConvention = CallingConvention.Cdecl)]
     public static extern void PHMINative_NotifyMouseMove(SafeDeviceHandle handle, int x, int y);
 

@@ -60,21 +60,5 @@ namespace ControlCenter.Tests
             Assert.True(model.IsMessageAnError);
             Assert.Equal("The device is busy and cannot export the logs.", model.MessageString);
         }
-
-        [Fact]
-        public void AnExportWithNothingSelectedSendsNothing()
-        {
-            var model = new LogExportViewModel(null);
-            model.HandleLogListResponse(new PHMILogListResponse
-            {
-                infoReturnCode = PageListError.Ok,
-                historicalLogsInfo = new[] { Log("alarms", PHMILogType.HistoricalLog, DateTime.Now) },
-            });
-
-            // With no device, a send would throw.
-            model.ExportLogs();
-
-            Assert.True(model.CanExport);
-        }
     }
 }

@@ -7,7 +7,6 @@ using RouterMessage = router::RouterMessage;
 using PacketHeader = router::PacketHeader;
 using BinaryRecord = router::BinaryRecord;
 using StreamWrapper = router::StreamWrapper;
-using NetworkHelper = router::NetworkHelper;
 using ConfigXmlBuilder = router::ConfigXmlBuilder;
 using PoolEntry = router::RouteEntry;
 using System.Linq;

@@ -404,7 +404,7 @@ namespace App.Firewall
 
             internal void Apply()
             {
-                this.Owner.FindDevice(this.Message.DeviceId)?.RefreshDevice();
+                this.Owner.FindDevice(this.Message.DeviceId)?.OnRefresh();
             }
         }
 
@@ -415,7 +415,7 @@ namespace App.Firewall
 
             internal void Apply()
             {
-                this.Owner.FindDevice(this.Message.DeviceId)?.RefreshDevice();
+                this.Owner.FindDevice(this.Message.DeviceId)?.OnRefresh();
             }
         }
 
@@ -426,7 +426,7 @@ namespace App.Firewall
 
             internal void Apply()
             {
-                this.Owner.FindDevice(this.Message.DeviceId)?.RefreshDevice();
+                this.Owner.FindDevice(this.Message.DeviceId)?.OnRefresh();
             }
         }
 
@@ -437,7 +437,7 @@ namespace App.Firewall
 
             internal void Apply()
             {
-                this.Owner.FindDevice(this.Message.DeviceId)?.RefreshDevice();
+                this.Owner.FindDevice(this.Message.DeviceId)?.OnRefresh();
             }
         }
 
@@ -448,7 +448,7 @@ namespace App.Firewall
 
             internal void Apply()
             {
-                this.Owner.FindDevice(this.Message.DeviceId)?.RefreshDevice();
+                this.Owner.FindDevice(this.Message.DeviceId)?.OnRefresh();
             }
         }
 
@@ -459,7 +459,7 @@ namespace App.Firewall
 
             internal void Apply()
             {
-                this.Owner.FindDevice(this.Message.DeviceId)?.RefreshDevice();
+                this.Owner.FindDevice(this.Message.DeviceId)?.OnRefresh();
             }
         }
 
@@ -470,7 +470,7 @@ namespace App.Firewall
 
             internal void Apply()
             {
-                this.Owner.FindDevice(this.Message.DeviceId)?.RefreshDevice();
+                this.Owner.FindDevice(this.Message.DeviceId)?.OnRefresh();
             }
         }
     }
