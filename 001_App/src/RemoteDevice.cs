@@ -20,7 +20,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		this.ProtocolVersion = transfer.Started;
 		this.ProtocolFlags = transfer.Ended;
 		this.ClientVersion = transfer.Elapsed;
-		this.SystemFamily = (DeviceStatus)transfer.Retries;
+		this.SystemFamily = (SystemFamily)transfer.Retries;
 		this.OSPlatformID = (int)transfer.MaxRetries;
 		this.PrivateIP = transfer.Endpoint;
 		this.PrivateBridgeIP = transfer.Agent;
@@ -113,7 +113,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		this.OSBuild = entry.OSBuild;
 		this.OSServicePack = entry.OSServicePack;
 		this.OSSuiteMask = entry.OSSuiteMask;
-		this.SystemFamily = (DeviceStatus)entry.SystemFamily;
+		this.SystemFamily = (SystemFamily)entry.SystemFamily;
 		// LoadLicenses replaces the Licenses collection as a whole, which raises the
 		// licence-related notifications once rather than once per item.
 		this.LoadLicenses(entry.Licenses, this.OSPlatformID, this.ProtocolFlags);
@@ -161,7 +161,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		this.OSBuild = details.OSBuild;
 		this.OSServicePack = details.OSServicePack;
 		this.OSSuiteMask = details.OSSuiteMask;
-		this.SystemFamily = (DeviceStatus)details.SystemFamily;
+		this.SystemFamily = (SystemFamily)details.SystemFamily;
 		this.LoadLicenses(details.Licenses, this.OSPlatformID, this.ProtocolFlags);
 		this.MacAddress = details.MacAddress;
 		this.DomainRegistrationTime = details.DomainRegistrationTime;
@@ -174,7 +174,8 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		this.DefaultFirewallAction = details.DefaultFirewallAction;
 		this.ClientBrandID = details.ClientBrandId;
 		this.TagSoftwareLicense = details.TagSoftwareLicense;
-		this.Notes = details.Notes;
+		// The full record names the device's notes Location; its Notes field is the assistance request's name.
+		this.Notes = details.Location;
 		this.UpdateStatus = (DeviceInfo.UpdateStatusKind)details.UpdateStatus;
 		this.CPUArchitecture = (DeviceInfo.CpuArchitecture)details.CpuArchitecture;
 		this.IsOnline = details.IsOnline;
@@ -216,7 +217,32 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		this.LastLogOffTime = status.LastLogOffTime;
 	}
 
-	public void UpdatePermissions(PermissionRecord record)
+	/// <summary>
+	/// The device node (App.Firewall.DeviceViewModel) calls the four updates by one name: the
+	/// list record (SynchronizeDeviceInfo), the status (ku), the directory entry (DeviceRecord) and
+	/// the full record (Router).
+	/// </summary>
+	public void UpdateParameters(DeviceRecord2 record)
+	{
+		this.UpdateFromRecord(record);
+	}
+
+	public void UpdateParameters(DeviceStatusRecord status)
+	{
+		this.UpdateFromStatus(status);
+	}
+
+	public void UpdateParameters(CatalogEntry2 entry)
+	{
+		this.UpdateFromDetails(entry);
+	}
+
+	public void UpdateParameters(DeviceFullDetails details)
+	{
+		this.UpdateFromFullDetails(details);
+	}
+
+	public void UpdatePermissions(PermissionUpdate record)
 	{
 		this.PositivePermissionMask = (AccessPermissions)record.PermissionMask;
 	}
@@ -377,7 +403,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		}
 		set
 		{
-			this.connection.UpdateDevice(this.GUID, string.Empty, false, false, true, value);
+			this.connection.Device_Rename(this.GUID, string.Empty, false, false, true, value);
 		}
 	}
 
@@ -410,10 +436,10 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		}
 		set
 		{
-			this.connection.UpdateDevice(this.GUID, string.Empty, true, value, false, AccessDecision.Allow);
+			this.connection.Device_Rename(this.GUID, string.Empty, true, value, false, AccessDecision.Allow);
 			if (this.IsNetworkSecurity)
 			{
-				this.connection.RefreshFirewallPolicies(0, this.ID);
+				this.connection.SharedResources_DevicePermissions_Group(0, this.ID);
 			}
 		}
 	}
@@ -936,7 +962,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		}
 	}
 
-	public DeviceStatus SystemFamily
+	public SystemFamily SystemFamily
 	{
 		get
 		{
@@ -966,13 +992,13 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		{
 			switch (this.SystemFamily)
 			{
-			case DeviceStatus.Panel:
+			case SystemFamily.Panel:
 				return ResourceStrings.Get(739778067);
-			case DeviceStatus.Gateway:
+			case SystemFamily.Gateway:
 				return ResourceStrings.Get(739770840);
-			case DeviceStatus.Router:
+			case SystemFamily.Router:
 				return LocalizationResources.AppResources.RouterDisplayName;
-			case DeviceStatus.BrandedRouter:
+			case SystemFamily.BrandedRouter:
 				// Brand id 2 selects an alternative label for branded routers. Every other brand
 				// uses the default one.
 				if (this.ClientBrandID != 2)
@@ -980,29 +1006,29 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 					return ResourceStrings.Get(739778272);
 				}
 				return ResourceStrings.Get(739778207);
-			case DeviceStatus.EdgeController:
+			case SystemFamily.EdgeController:
 				return ResourceStrings.Get(739778126);
-			case DeviceStatus.HmiPanel:
+			case SystemFamily.HmiPanel:
 				return ResourceStrings.Get(739778086);
-			case DeviceStatus.BoxPc:
+			case SystemFamily.BoxPc:
 				return ResourceStrings.Get(739778076);
-			case DeviceStatus.PanelPc:
+			case SystemFamily.PanelPc:
 				return ResourceStrings.Get(739778114);
-			case DeviceStatus.Workstation:
+			case SystemFamily.Workstation:
 				return ResourceStrings.Get(739778107);
-			case DeviceStatus.CompactRouter:
+			case SystemFamily.CompactRouter:
 				return ResourceStrings.Get(739778226);
-			case DeviceStatus.IndustrialRouter:
+			case SystemFamily.IndustrialRouter:
 				return ResourceStrings.Get(739778218);
-			case DeviceStatus.MobileDevice:
+			case SystemFamily.MobileDevice:
 				return ResourceStrings.Get(739778170);
-			case DeviceStatus.ThinClient:
+			case SystemFamily.ThinClient:
 				return ResourceStrings.Get(739778093);
-			case DeviceStatus.LinuxDevice:
+			case SystemFamily.LinuxDevice:
 				return ResourceStrings.Get(739770820);
-			case DeviceStatus.Display:
+			case SystemFamily.Display:
 				return ResourceStrings.Get(739770850);
-			case DeviceStatus.WebRuntime:
+			case SystemFamily.WebRuntime:
 				return ResourceStrings.Get(739770755);
 			default:
 				// Families not listed fall back to a generic label. IsRouter cannot be true here,
@@ -1099,7 +1125,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 	{
 		get
 		{
-			return Limits.FormatVersion(this.clientVersion);
+			return VersionCodes.FormatVersionCode(this.clientVersion);
 		}
 	}
 
@@ -1216,7 +1242,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 			{
 				this.macAddress = value;
 				this.OnPropertyChanged(ResourceStrings.Get(739771369));
-				this.MacAddressDisplay = MacAddressFormatter.Format(this.macAddress);
+				this.MacAddressDisplay = MacAddressFormatter.ConvertMacHexaToString(this.macAddress);
 			}
 		}
 	}
@@ -1236,7 +1262,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 
 	private void Rename(string newName)
 	{
-		this.connection.UpdateDevice(this.GUID, newName, false, false, false, AccessDecision.Allow);
+		this.connection.Device_Rename(this.GUID, newName, false, false, false, AccessDecision.Allow);
 	}
 
 	public DateTime DateConnected
@@ -1456,7 +1482,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 			{
 				return true;
 			}
-			return this.SystemFamily == DeviceStatus.MobileDevice || this.SystemFamily == DeviceStatus.WebRuntime || this.SystemFamily == DeviceStatus.LinuxDevice;
+			return this.SystemFamily == SystemFamily.MobileDevice || this.SystemFamily == SystemFamily.WebRuntime || this.SystemFamily == SystemFamily.LinuxDevice;
 		}
 	}
 
@@ -1475,9 +1501,9 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 			}
 			if (this.OSPlatformID == 3 && !this.IsRouter)
 			{
-				return this.ClientVersion >= Limits.MakeVersion(11U, 9U, 0U);
+				return this.ClientVersion >= VersionCodes.BuildVersionCode(11U, 9U, 0U);
 			}
-			return this.OSPlatformID == 4 && !this.IsRouter && this.ClientVersion >= Limits.MakeVersion(11U, 10U, 0U);
+			return this.OSPlatformID == 4 && !this.IsRouter && this.ClientVersion >= VersionCodes.BuildVersionCode(11U, 10U, 0U);
 		}
 	}
 
@@ -1526,7 +1552,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		{
 			// Displays always holds the "all displays" entry first, so a count above 2 means at
 			// least two physical monitors.
-			return this.ClientVersion >= Limits.MultiMonitorMinVersion && this.Displays.Count > 2;
+			return this.ClientVersion >= VersionCodes.VersionCode17 && this.Displays.Count > 2;
 		}
 	}
 
@@ -1600,7 +1626,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 	{
 		get
 		{
-			return this.SystemFamily == DeviceStatus.Router || this.SystemFamily == DeviceStatus.BrandedRouter || this.SystemFamily == DeviceStatus.CompactRouter || this.SystemFamily == DeviceStatus.IndustrialRouter;
+			return this.SystemFamily == SystemFamily.Router || this.SystemFamily == SystemFamily.BrandedRouter || this.SystemFamily == SystemFamily.CompactRouter || this.SystemFamily == SystemFamily.IndustrialRouter;
 		}
 	}
 
@@ -1774,7 +1800,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		get
 		{
 			// Multi-address strings are ';'-separated. The display puts one address per line.
-			return EmailValidator.Sanitize(this.PrivateIP).Replace(';', '\n');
+			return EmailValidator.TrimSegments(this.PrivateIP).Replace(';', '\n');
 		}
 	}
 
@@ -1802,7 +1828,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 	{
 		get
 		{
-			return EmailValidator.Sanitize(this.PrivateBridgeIP).Replace(';', '\n');
+			return EmailValidator.TrimSegments(this.PrivateBridgeIP).Replace(';', '\n');
 		}
 	}
 
@@ -1829,7 +1855,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 	{
 		get
 		{
-			return EmailValidator.Sanitize(this.PrivateWANIP).Replace(';', '\n');
+			return EmailValidator.TrimSegments(this.PrivateWANIP).Replace(';', '\n');
 		}
 	}
 
@@ -1863,7 +1889,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 	{
 		get
 		{
-			return EmailValidator.Sanitize(this.NonReachableIP).Replace(ResourceStrings.Get(739810722), ResourceStrings.Get(739815225));
+			return EmailValidator.TrimSegments(this.NonReachableIP).Replace(ResourceStrings.Get(739810722), ResourceStrings.Get(739815225));
 		}
 	}
 
@@ -2400,7 +2426,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 
 	private int osBuild;
 
-	private DeviceStatus systemFamily;
+	private SystemFamily systemFamily;
 
 	private int oemId;
 
@@ -2715,7 +2741,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 			this.sessionName = sessionName;
 		}
 
-		public DesktopSession(TreeNode node) : this()
+		public DesktopSession(SessionRecord node) : this()
 		{
 			this.CopyFrom(node);
 		}
@@ -2779,7 +2805,7 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 			}
 		}
 
-		public void CopyFrom(TreeNode node)
+		public void CopyFrom(SessionRecord node)
 		{
 			this.SessionID = node.Id;
 			this.SessionName = node.Name;

@@ -32,7 +32,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         this.Device = Device;
 
         this.Device.ControlMessageReceived += Device_ControlMessageReceived;
-        this.Device.PropertyChanged += Device_PropertyChanged;
+        this.Device.VpnConnectionStateChanged += Device_PropertyChanged;
         this.Device.vpnInitiator.VpnStarted += VpnInitiator_VpnStarted;
     }
 
@@ -169,7 +169,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
         // The remote agent says the device is shared, but it only counts as mounted if the local
         // tracker agrees. Otherwise the remote share is undone so both sides end up unmounted.
-        if (_usbaForHire.IsMounted(foundDevice))
+        if (_usbaForHire.EnablePort(foundDevice))
         {
             SetDeviceStatus(foundDevice, MountState.Mounted);
         }
@@ -192,7 +192,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
     {
         // The tracker reports whether the unmount succeeded. A failure is only logged, and the
         // caller still sends the unshare request.
-        if (_usbaForHire.Unmount(selectedDevice))
+        if (_usbaForHire.ClearPortStatus(selectedDevice))
         {
             Logger.Info(string.Format(ResourceStrings.Get(739892639), selectedDevice));
             return;
@@ -314,7 +314,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
 
     void Device_PropertyChanged()
     {
-        // Any change on the device model unmounts every shared device.
+        // A change of the device's VPN connection state unmounts every shared device.
         UnmountAllMachineDevicesInBackground();
     }
 
@@ -385,7 +385,7 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
                 // The handlers are removed first, so an event arriving during teardown cannot
                 // start a second unmount-all. Only the first call does any work.
                 Device.vpnInitiator.VpnStarted -= VpnInitiator_VpnStarted;
-                Device.PropertyChanged -= Device_PropertyChanged;
+                Device.VpnConnectionStateChanged -= Device_PropertyChanged;
                 Device.ControlMessageReceived -= Device_ControlMessageReceived;
                 // Shared devices are released when the view model goes away. This runs in the
                 // background, so Dispose returns before the unmounts finish.

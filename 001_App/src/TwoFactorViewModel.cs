@@ -31,7 +31,7 @@ internal sealed partial class TwoFactorViewModel : INotifyPropertyChanged, IDisp
 	{
 		this.Forced = false;
 		this.Status = TwoFactorStatus.Deactivated;
-		ShellApplication.Manager.Subscribe(new ActionHandler(this.TwoFactorAuthenticationInitializeResponseReceived));
+		ShellApplication.Manager.AddStatusHandler(new ActionHandler(this.TwoFactorAuthenticationInitializeResponseReceived));
 	}
 	
 	/// <summary>
@@ -246,6 +246,23 @@ internal sealed partial class TwoFactorViewModel : INotifyPropertyChanged, IDisp
 		this.OTPKeyVisible = false;
 	}
 	
+	/// <summary>
+	/// The server's answer to the activation request (ActivateCommand; the hub passes every message
+	/// on, and the answer comes under the request's kind): the text of the QR code the authenticator
+	/// app reads and the key to type in by hand. The activation then waits for the first code
+	/// (SubmitOtp).
+	/// </summary>
+	private void TwoFactorAuthenticationInitializeResponseReceived(object sender, MessageReceivedArgs args)
+	{
+		if (args.Envelope.Header.Kind != RequestKind.ActivateTwoFactorAuthenticationRequest)
+			return;
+
+		TwoFactorInitializeResponse response = Serializer.Deserialize<TwoFactorInitializeResponse>(args.Envelope.Body);
+		this.Status = TwoFactorStatus.ToBeActivated;
+		this.SetQRCode(response.QRCodeText);
+		this.OTPKey = response.OTPKey;
+	}
+
 	private void SetQRCode(string text)
 	{
 		QRCodeGenerator qrGenerator = new QRCodeGenerator();
@@ -293,7 +310,7 @@ internal sealed partial class TwoFactorViewModel : INotifyPropertyChanged, IDisp
 		if (!this._isDisposed)
         {
 			if (disposing)
-				ShellApplication.Manager.Unsubscribe(new ActionHandler(this.TwoFactorAuthenticationInitializeResponseReceived));
+				ShellApplication.Manager.RemoveStatusHandler(new ActionHandler(this.TwoFactorAuthenticationInitializeResponseReceived));
 
             this._isDisposed = true;
         }

@@ -3,9 +3,186 @@ using System;
 // Types that InternalContracts' records and interfaces name and that no part declares. Each has the
 // members its callers use; the area that brings more callers in adds theirs.
 
-/// <summary>Kind of a server message; carried in <see cref="PayloadHeader.aesKeyID"/>.</summary>
+/// <summary>
+/// Kind of a server message; carried in <see cref="PayloadHeader.aesKeyID"/>. The Control Center's files
+/// call it MessageKind (the server hub), CommandCode (the hub's requests and the local service pipe) and
+/// MessageType (HostNames.cs joins the names). No part shows the numbers: the members are the ones the
+/// callers use, numbered in the order they first appear (the hub's dispatcher first, then its requests,
+/// then the other callers, the hub's protocol client and its own requests last).
+/// </summary>
 internal enum MessageType
 {
+    Notice,
+    RenameDevice,
+    Connect,
+    LoadDirectory,
+    CreateGroup,
+    SaveAccountSettings,
+    AddComputer,
+    AddAccount,
+    DeleteComputer,
+    UpdateFolder,
+    MoveComputer,
+    AssignComputers,
+    AddUserGroup,
+    DeleteAccount,
+    RemoveComputer,
+    RenameComputer,
+    SetComputerPolicy,
+    AddFirewallRule,
+    DeleteFolder,
+    JoinDomain,
+    SignIn,
+    CreateDomain,
+    Announcement,
+    UpdateDomain,
+    LoadAccountGroups,
+    LoadComputerDetails,
+    LoadUser,
+    LoadGroupAssignment,
+    LoadFolderDetails,
+    LoadPolicies,
+    AddAccountGroup,
+    SaveRuleSet,
+    DeleteRule,
+    SaveSchedule,
+    UpdateGroup,
+    UpdateRule,
+    SaveComment,
+    SaveAlert,
+    UpdateComputerGroup,
+    SaveFirewallPolicy,
+    SaveServiceSettings,
+    UpdatePartition,
+    UpdateAccountGroup,
+    LoadAssignments,
+    UpdateConnectionSettings,
+    UpdateDevicePolicy,
+    AddPolicy,
+    LoadRules,
+    SendInvitation,
+    UpdateAccount,
+    ActivateLicense,
+    DeleteAccountGroup,
+    LoadSessions,
+    ConnectionComment,
+    CopyRuleSet,
+    UpdateReport,
+    SaveReport,
+    LoadRuleDetails,
+    AssistanceRequest,
+    DeviceStatus,
+    DomainInfo,
+    DomainOptions,
+    RegisterDomain,
+    AccountList,
+    GroupList,
+    ComputerList,
+    Synchronized,
+    Statistics,
+    TestEmail,
+    SessionState,
+    UpdateUser,
+    Refresh,
+    DomainRefresh,
+    DomainUsers,
+    DomainState,
+    SessionTimeout,
+    IdleTimeout,
+    RetryCount,
+    LogLevel,
+    ConnectionLimit,
+    PolicyFlags,
+    RangeSetting,
+    TrafficLimit,
+    AdminCode,
+    AccessRights,
+    GroupFlag,
+    AssistanceRecord,
+    PortPair,
+    SizePair,
+    BoundsPair,
+    SequencePair,
+    RangeOrder,
+    CoordinatePair,
+    DeviceCredentials,
+    DeviceOwner,
+    RemoteOptions,
+    DisplayOptions,
+    DisplayRectangle,
+    HostCode,
+    DualFlags,
+    Logout,
+    PairValue,
+    SystemInfo,
+    SessionRecordRequest,
+    ErrorLog,
+    Attachment,
+    BinaryPayload,
+    RawData,
+    Endpoint,
+    DeviceName,
+    Counter,
+    Flag,
+    BufferSize,
+    Epoch,
+    Range,
+    EthernetFrame,
+    FolderRequest,
+    CapacityRequest,
+    WriteRequest,
+    TimeRange,
+    Ehf,
+    ClearARPCache,
+    ClearUEAIPAddresses,
+    AddIPAddressesToUEA,
+    SetAdapterIP,
+    DeleteAdapterAllDnsAddresses,
+    DeleteAdapterAllWinsAddresses,
+    StartSECService,
+    StartUSBService,
+    SetUEANdisDeviceType,
+    AddRoutingRules,
+    DeleteRoutingRules,
+    QueryReceivedGeolocations,
+    GUIEventMessage,
+    SelectDevice,
+    DevicePackage,
+    ChangePassword,
+    UserInfoRequest,
+    EmailActivationRequest,
+    UnregisterLicense,
+    ConnectionLogsRequest,
+    InstallUpdate,
+    // the kinds the pages, the account and device views send under the name RequestKind (PageNames.cs)
+    EditUserRequestV2,
+    ActivateTwoFactorAuthenticationRequest,
+    DeactivateTwoFactorAuthenticationRequest,
+    VerifyOTPRequest,
+    DomainLicense,
+    DomainOperationLogsRequest,
+    AccountRecoveryRequest,
+    Modify_Domain_Account,
+    CloseRequestedAssistance,
+    ScheduleUpdate,
+    AbortScheduledUpdate,
+    CreateRoutingRuleRequest,
+    EditDeviceNotesRequest,
+    EditMachineGeolocation,
+    GenerateRuntimeIndentityRequest,
+    ChatMessage,
+    SerialPortConfig,
+    USBPortListRequest,
+    USBPortListReply,
+    USBShareRequest,
+    USBShareReply,
+    USBUnshareRequest,
+    USBUnshareReply,
+    GetPHMIWebPagesListRequest,
+    GetPHMILogListRequest,
+    ExportPHMILogsRequest,
+    // the user node's request for the tree its account reaches (ProtocolClient.ResetClientDeviceId)
+    ResetClientDeviceId,
 }
 
 /// <summary>
@@ -22,6 +199,7 @@ internal enum MessageType
 internal enum LicenseKind
 {
     None = 0,
+    Undefined = 0,
     NotApplicable = 100,
     Trial = 6,
     Home = 3,
@@ -62,10 +240,16 @@ internal enum TransportKind
 {
 }
 
+/// <summary>
+/// The tag of a serial port's settings record to the device (PortConfigRecord): the request sent when the
+/// bridge opens, or the answer sent as it closes (SerialPortConfig names them AccountInfo.Request and Answer).
+/// </summary>
 internal enum SettingsField
 {
     PortSettings,
     PortStatus,
+    Request = PortSettings,
+    Answer = PortStatus,
 }
 
 [Flags]
@@ -123,7 +307,23 @@ internal struct LicenseData
     public string mKey => Key;
     public int mCount => Count;
 }
-[BinaryContract] internal struct RoutingRule { }
+/// <summary>
+/// A route the local network service adds for a VPN (NetworkConfigurator/AdapterCommandClient
+/// Add/DeleteRoutingRules): three addresses, in the order the device window's VPN client
+/// (VpnClientBase, which calls the record Bibliography) fills them from the device's rule. Its copies
+/// name them otherwise: 005's VpnConnectionBase destination, mask and gateway, App's VpnClientBase
+/// gateway, network and mask, so no part settles which address is which.
+/// </summary>
+[BinaryContract]
+internal struct RoutingRule
+{
+    [FieldId(0)]
+    public string Title;
+    [FieldId(1)]
+    public string Author;
+    [FieldId(2)]
+    public string Summary;
+}
 [BinaryContract] internal struct ErrorEvent { }
 [BinaryContract] internal struct RequestEvent { }
 [BinaryContract] internal struct ResponseEvent { [FieldId(0)] public string session; }
@@ -145,11 +345,3 @@ internal enum AddressKind
 {
 }
 
-/// <summary>
-/// The side a serial bridge takes (<see cref="RuleSnapshot.Owner"/>). The only member any part names is
-/// Client (VirtualSerialPort's connector request; 001's SerialPortConfig calls the type ConnectionRole),
-/// and no part shows its number; it comes with VirtualSerialPort in the local device tools issue.
-/// </summary>
-internal enum ClientRole
-{
-}

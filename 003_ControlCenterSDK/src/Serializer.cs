@@ -6,6 +6,9 @@ using System.Text;
 
 internal sealed class Serializer
 {
+    /// <summary>The date a record carries when its date is absent: the reader leaves it at default(DateTime).</summary>
+    public static readonly DateTime EmptyTime = default(DateTime);
+
     private static bool IsStructType(Type type)
     {
         return (!type.IsPrimitive && type.IsValueType && !type.IsGenericType && !type.IsEnum);
@@ -88,6 +91,10 @@ internal sealed class Serializer
     {
         return ValueReader.Deserialize<T>(data);
     }
+
+    public static T Parse<T>(byte[] data) => Deserialize<T>(data);
+
+    public static T Decode<T>(byte[] data) => Deserialize<T>(data);
 
     private static class ValueReader
     {

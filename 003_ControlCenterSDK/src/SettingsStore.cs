@@ -225,6 +225,8 @@ internal sealed class SettingsStore
     public static SettingsStore GetConfiguration() => GetInstance();
     public string ReadSetting(string key, string defaultValue) => this.GetText(key, defaultValue);
     public string GetValue(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public int GetValue(string key, int defaultValue) => this.GetInt(key, defaultValue);
+    public static SettingsStore Instance => GetInstance();
     public string LoadStringFromRegistry(string key, string defaultValue) => this.GetText(key, defaultValue);
     public string buc(string key, string defaultValue) => this.GetText(key, defaultValue);
     public static SettingsStore ayh() => GetInstance();
@@ -260,6 +262,9 @@ internal sealed class SettingsStore
     public string drc(string key, string defaultValue) => this.GetText(key, defaultValue);
     public void drd(string key, string value) => this.SetValue(key, value);
     public void drf() => this.SaveSettings();
+    // ... and 005's serial port base, which calls it AudioDeviceSettings.
+    public static SettingsStore got() => GetInstance();
+    public string gpd(string key, string defaultValue) => this.GetText(key, defaultValue);
 
     public void LoadSettings() {
         XmlDocument xmlDoc;

@@ -27,6 +27,14 @@ internal sealed class TimeWithOffset : IComparable, IEquatable<TimeWithOffset>
 		Offset = value.Offset;
 	}
 
+	/// <summary>The moment and the offset under the names the server hub's connection records read them by.</summary>
+	public DateTime TimeStamp => Moment;
+
+	public TimeSpan TimeZoneBias => Offset;
+
+	/// <summary>The moment under the name the device record (RemoteDevice) reads it by.</summary>
+	public DateTime Time => Moment;
+
 	public int CompareTo(object obj)
 	{
 		if (obj == null)

@@ -234,7 +234,7 @@ namespace App
                     _selectedItem.DeviceInfo.PropertyChanged -= OnDevicePropertyChanged;
                 }
                 _selectedItem = value;
-                _devicesVM.SelectedItem = value;
+                _devicesVM.SelectedItem = value as DirectoryItem;
                 if (_selectedItem != null)
                 {
                     _selectedItem.DeviceInfo.PropertyChanged += OnDevicePropertyChanged;
@@ -247,7 +247,7 @@ namespace App
         {
             if (SelectedPushpin != null)
             {
-                _devicesVM.SelectedItem = SelectedPushpinVMs.First();
+                _devicesVM.SelectedItem = SelectedPushpinVMs.First() as DirectoryItem;
                 return;
             }
             _devicesVM.SelectedItem = null;
@@ -326,6 +326,9 @@ namespace App
 
         public bool IsPushpinSelected => SelectedPushpin != null;
 
+        /// <summary>The hub's name for ResetPushpins, when the session ends.</summary>
+        public void ClearLocations() => ResetPushpins();
+
         public void ResetPushpins()
         {
             GeolocationDataUpdatedOnce = false;
@@ -338,14 +341,14 @@ namespace App
             MessageEnvelope lastServerNotification = serverNotification.LastServerNotification;
             if (lastServerNotification.Header.ServerRequest == MessageType.GUIEventMessage)
             {
-                ProtocolMessage serverNotificationEventMessage = Serializer.DeserializeObject<ProtocolMessage>(lastServerNotification.Message);
+                ProtocolMessage serverNotificationEventMessage = Serializer.Deserialize<ProtocolMessage>(lastServerNotification.Message);
                 DoGuiEventMessage(serverNotificationEventMessage);
             }
         }
 
         private void DoGuiEventMessage(ProtocolMessage notificationEvent)
         {
-            AppEnvironment.GetDispatcher().Invoke(new Action(() =>
+            AppDispatcher.GetDispatcher().Invoke(new Action(() =>
             {
                 UpdateDevices(notificationEvent.Devices);
                 if (SelectedItem != null)
@@ -362,7 +365,7 @@ namespace App
             PushpinCollection.Clear();
             foreach (DeviceRecord cliqueId in cliques)
             {
-                IGeolocalizable iGeolocalizable = _devicesVM.DeviceViewModel.FirstOrDefault((IGeolocalizable x) => ByteArrayComparer.BytesEquals(x.DeviceInfo.GUID, cliqueId.DeviceId));
+                IGeolocalizable iGeolocalizable = _devicesVM.DeviceViewModel.FirstOrDefault((IGeolocalizable x) => new ByteArrayComparer().Equals(x.DeviceInfo.GUID, cliqueId.Guid));
                 GeoLocation location = new GeoLocation(cliqueId.Latitude / 1e7, cliqueId.Longitude / 1e7, cliqueId.Accuracy);
                 CreatePushpinSetDevice(iGeolocalizable, location, cliqueId.ISP);
             }
@@ -378,14 +381,14 @@ namespace App
             {
                 setDevice.DeviceInfo.DevLocation = loc;
             }
-            if (loc.Latitude == 0.0 && loc.Longitude == 0.0)
+            if (loc.GetX() == 0.0 && loc.GetY() == 0.0)
             {
                 return;
             }
-            Pushpin pushpin = PushpinCollection.FirstOrDefault((Pushpin x) => x.Location.Longitude == loc.Longitude && x.Location.Latitude == loc.Latitude);
+            Pushpin pushpin = PushpinCollection.FirstOrDefault((Pushpin x) => x.Location.Longitude == loc.GetY() && x.Location.Latitude == loc.GetX());
             if (pushpin == null)
             {
-                Pushpin pushpin2 = new Pushpin(setDevice, loc.Latitude, loc.Longitude, isp);
+                Pushpin pushpin2 = new Pushpin(setDevice, loc.GetX(), loc.GetY(), isp);
                 PushpinCollection.Add(pushpin2);
             }
             else
@@ -470,14 +473,14 @@ namespace App
 
         private void ChangePushpinGeolocation(object parameter)
         {
-            GeolocationPickerWindow dialog = new GeolocationPickerWindow();
+            App.Views.LocationPickerDialog dialog = new App.Views.LocationPickerDialog();
             dialog.ShowDialog();
             if (dialog.FinalResult.GetValueOrDefault(false))
             {
                 GeoLocation selectedLocation = dialog.SelectedLocation;
                 if (SelectedPushpin != null)
                 {
-                    if (SelectedPushpin.Location.Latitude != selectedLocation.Latitude || SelectedPushpin.Location.Longitude != selectedLocation.Longitude)
+                    if (SelectedPushpin.Location.Latitude != selectedLocation.GetX() || SelectedPushpin.Location.Longitude != selectedLocation.GetY())
                     {
                         Pushpin pushpin = SelectedPushpin;
                         while (pushpin.DirectoryDeviceVMs.Count() != 0)

@@ -13,9 +13,9 @@ namespace App.Firewall
     /// permission, firewall association and routing rule commands, and keeps three sorted
     /// collection views in step with server notifications.
     /// </summary>
-    internal sealed class DeviceViewModel : ClipboardItem
+    internal sealed class DeviceViewModel : ClipboardItem, IGeolocalizable
     {
-        private Device deviceInfo;
+        private DeviceDetails deviceInfo;
 
         private FirewallPolicyAssociationWindow _firewallPolicyAssociationWindow;
 
@@ -59,9 +59,9 @@ namespace App.Firewall
 
         private RelayCommand _remoteControlRequestAssistanceExpirationDateCommand;
 
-        private ObservableCollection<Permission> _permissions;
+        private ObservableCollection<PermissionEntry> _permissions;
 
-        private Permission _selectedPermission;
+        private PermissionEntry _selectedPermission;
 
         private ListCollectionView _permissionsView;
 
@@ -73,25 +73,25 @@ namespace App.Firewall
 
         private ListCollectionView _routingRulesView;
 
-        public DeviceViewModel(Folder parent, DeviceNode node)
-          : base(parent.ID, node)
+        public DeviceViewModel(DeviceRecord parent, DeviceNode node)
+          : base(parent.DeviceId, node)
         {
             // The views are built over the collections once, and the collections are never
             // replaced, so bindings to the views stay valid for the object's lifetime.
             this._firewallPolicyAssociations = new ObservableCollection<FirewallRule>();
             this._firewallPolicyAssociationsView = new ListCollectionView(_firewallPolicyAssociations);
             _firewallPolicyAssociationsView.CustomSort = new FirewallPolicyAssociation_ByInheritedAndUsername_Comparer();
-            this._permissions = new ObservableCollection<Permission>();
+            this._permissions = new ObservableCollection<PermissionEntry>();
             this._permissionsView = new ListCollectionView(_permissions);
             this._permissionsView.CustomSort = new PermissionsComparer();
             this._routingRules = new ObservableCollection<RoutingRule>();
             this._routingRulesView = new ListCollectionView(_routingRules);
-            this.deviceInfo = new Device(MainApplication.Manager.ServerProtocol);
+            this.deviceInfo = new DeviceDetails(MainApplication.Manager.ServerProtocol);
             // Runs after deviceInfo is created because TryApplyRename writes into DeviceInfo.
             this.TryApplyRename(parent);
         }
 
-        public Device DeviceInfo
+        public DeviceDetails DeviceInfo
         {
             get { return this.deviceInfo; }
             private set { this.deviceInfo = value; }
@@ -117,9 +117,9 @@ namespace App.Firewall
             {
                 if (DeviceInfo.IsInstaller && !DeviceInfo.IsRouter)
                 {
-                    if (DeviceInfo.OSPlatformID == 4 && !DeviceInfo.CPUArchitecture.Equals(CPUArchitectures.X64))
+                    if (DeviceInfo.OSPlatformID == 4 && !DeviceInfo.CPUArchitecture.Equals(global::DeviceInfo.CpuArchitecture.X64))
                     {
-                        return DeviceInfo.CPUArchitecture.Equals(CPUArchitectures.X86);
+                        return DeviceInfo.CPUArchitecture.Equals(global::DeviceInfo.CpuArchitecture.X86);
                     }
 
                     return true;
@@ -165,7 +165,7 @@ namespace App.Firewall
                     // The missing-licence error is shown only when no licence source covers the
                     // device and the domain status is something other than NOT_APPLIED; with
                     // NOT_APPLIED the connection goes ahead.
-                    if (!DeviceInfo.IsBehindSameLAN && !DeviceInfo.HasValidUbiquityLicense && !MainApplication.Manager.CurrentDomainProperties.HasDomainBasicConcurrentRuntimeAccess && !MainApplication.Manager.CurrentDomainProperties.HasUbiquityXUnlimited && MainApplication.Manager.CurrentDomainProperties.UbiquityLicenseStatus != UbiquityLicenseStatuses.NOT_APPLIED)
+                    if (!DeviceInfo.IsBehindSameLAN && !DeviceInfo.HasValidUbiquityLicense && !MainApplication.Manager.CurrentDomainProperties.HasDomainBasicConcurrentRuntimeAccess && !MainApplication.Manager.CurrentDomainProperties.HasUbiquityXUnlimited && MainApplication.Manager.CurrentDomainProperties.UbiquityLicenseStatus != DomainAction.NoStatus)
                     {
                         MainApplication.MainWindow.ShowErrorMessage(HelperMessage.UBIQUITY_LICENSE_MISSING);
                         return;
@@ -182,7 +182,7 @@ namespace App.Firewall
                     Logger.DebugLog("Auto VPN choice for device ubiquity.");
                     Logger.DebugLog("Will not try desktop connection.");
 
-                    MainApplication.Manager.RequestRemoteSession(DeviceInfo.GUID, null, null, true, ConnectionOptions.ItemDescriptor.VPN);
+                    MainApplication.Manager.RequestRemoteSession(DeviceInfo.GUID, null, null, true, App.Views.DeviceWindow.PageKind.Vpn);
                 })); }
         }
 
@@ -196,13 +196,13 @@ namespace App.Firewall
                     {
                         string message = "Are you sure you want to close the current request assistance session for device '" + this.DeviceInfo.Name + "' ?";
 
-                        DeviceSelection res = DeviceProvider.ShowInformationMessageYesNo("Close request assistance", message, true, null, 0, null);
-                        if (res.IsConfirmed())
+                        FlagLabel res = InputDialogs.ShowInputDialog("Close request assistance", message, true, null, 0, null);
+                        if (res.IsEnabled())
                         {
                             CloseDeviceRequestAssistance cdar = default(CloseDeviceRequestAssistance);
                             cdar.DeviceID = this.DeviceInfo.GUID;
-                            cdar.RequestType = res.GetValue();
-                            MainApplication.Manager.Publish(MessageKind.CloseDeviceRequestAssistance, cdar);
+                            cdar.RequestType = res.GetLabel();
+                            MainApplication.Manager.SendMessage(MessageKind.CloseRequestedAssistance, cdar);
 
                             Logger.DebugLog("Closed assistance request for device " + this.DeviceInfo.Name);
                         }
@@ -307,10 +307,10 @@ namespace App.Firewall
                         string name = Name;
 
                         // 90 is passed to the name dialog along with the current name.
-                        DeviceSelection results = DeviceProvider.ShowNameEditDialog(name, 90);
-                        if (results.IsConfirmed())
+                        FlagLabel results = InputDialogs.PromptText(name, 90);
+                        if (results.IsEnabled())
                         {
-                            MainApplication.Manager.ServerProtocol.Device_Rename(this.DeviceInfo.GUID, results.GetValue(), false, false, false, PolicyAction.Allow);
+                            MainApplication.Manager.ServerProtocol.Device_Rename(this.DeviceInfo.GUID, results.GetLabel(), false, false, false, PolicyAction.Allow);
                         }
                     }
                     );
@@ -346,7 +346,7 @@ namespace App.Firewall
                             message = HelperMessage.MSG_DELETE_DEVICE;
                         }
 
-                        if (MainApplication.MainWindow.ShowErrorMessageYesNo(caption, message, MessageBoxImage.Question) == true)
+                        if (MainApplication.MainWindow.ConfirmYesNo(caption, message, MessageBoxImage.Question) == true)
                         {
                             MainApplication.Manager.SendRetryCount(this.ID);
                         }
@@ -365,51 +365,51 @@ namespace App.Firewall
         /// </summary>
         private void HandleUpdateAction()
         {
-            if ((DeviceInfo.UpdateStatus == Devices.Update_Statuses.NO_TASK) || (DeviceInfo.UpdateStatus == Devices.Update_Statuses.FAILED))
+            if ((DeviceInfo.UpdateStatus == global::DeviceInfo.UpdateStatusKind.NO_TASK) || (DeviceInfo.UpdateStatus == global::DeviceInfo.UpdateStatusKind.FAILED))
             {
-                bool isUpdate = DeviceInfo.UpdateStatus == Devices.Update_Statuses.NO_TASK;
+                bool isUpdate = DeviceInfo.UpdateStatus == global::DeviceInfo.UpdateStatusKind.NO_TASK;
                 UpdateConfigurationForm uw = new UpdateConfigurationForm();
-                uw.InitControl(isUpdate);
+                uw.ResetToNow(isUpdate);
                 uw.ShowDialog();
                 if (uw.FinalResult == true)
                 {
                     TaskOperation_Create createOperation = new TaskOperation_Create
                     {
                         DeviceIDs = new List<int> { DeviceInfo.ID },
-                        Type = (int)uw.CurrentType,
-                        When = uw.CmbWhen.SelectedIndex,
-                        DateTime = uw.StartupDate,
-                        Repeat = uw.RepeatInterval
+                        Type = (int)uw.GetChannel(),
+                        When = uw.ModeBox.SelectedIndex,
+                        DateTime = uw.StartTime,
+                        Repeat = uw.EndTime
                     };
 
-                    MainApplication.Manager.Publish(MessageKind.TaskOperationCreate, createOperation);
+                    MainApplication.Manager.SendMessage(MessageKind.ScheduleUpdate, createOperation);
                     // The device is re-synced after publishing so the new update status reaches
                     // the view.
-                    RefreshDevice();
+                    OnRefresh();
                 }
             }
-            else if (DeviceInfo.UpdateStatus == Devices.Update_Statuses.PATCH)
+            else if (DeviceInfo.UpdateStatus == global::DeviceInfo.UpdateStatusKind.PATCH)
             {
-                if (MainApplication.MainWindow.ShowErrorMessageYesNo(HelperMessage.MSG_UPDATE_DEVICE_CAPTION, HelperMessage.MSG_UPDATE_DEVICE_PATCH, MessageBoxImage.Question) == true)
+                if (MainApplication.MainWindow.ConfirmYesNo(HelperMessage.MSG_UPDATE_DEVICE_CAPTION, HelperMessage.MSG_UPDATE_DEVICE_PATCH, MessageBoxImage.Question) == true)
                 {
                     TaskOperation_InstallPatch installPatch = new TaskOperation_InstallPatch
                     {
                         DeviceIDs = new List<int> { DeviceInfo.ID }
                     };
-                    MainApplication.Manager.Publish(MessageKind.TaskOperationInstallPatch, installPatch);
-                    RefreshDevice();
+                    MainApplication.Manager.SendMessage(MessageKind.InstallUpdate, installPatch);
+                    OnRefresh();
                 }
             }
-            else if (DeviceInfo.UpdateStatus == Devices.Update_Statuses.UPDATE)
+            else if (DeviceInfo.UpdateStatus == global::DeviceInfo.UpdateStatusKind.UPDATE)
             {
-                if (MainApplication.MainWindow.ShowErrorMessageYesNo(HelperMessage.MSG_UPDATE_DEVICE_CAPTION, HelperMessage.MSG_UPDATE_DEVICE_UPDATE, MessageBoxImage.Question) == true)
+                if (MainApplication.MainWindow.ConfirmYesNo(HelperMessage.MSG_UPDATE_DEVICE_CAPTION, HelperMessage.MSG_UPDATE_DEVICE_UPDATE, MessageBoxImage.Question) == true)
                 {
                     TaskOperation_InstallPatch installUpdate = new TaskOperation_InstallPatch
                     {
                         DeviceIDs = new List<int> { DeviceInfo.ID }
                     };
-                    MainApplication.Manager.Publish(MessageKind.TaskOperationInstallPatch, installUpdate);
-                    RefreshDevice();
+                    MainApplication.Manager.SendMessage(MessageKind.InstallUpdate, installUpdate);
+                    OnRefresh();
                 }
             }
         }
@@ -442,7 +442,7 @@ namespace App.Firewall
 
             // A direct cast, so the command parameter must be a LicenseGroup.
             LicenseGroup license = (LicenseGroup)licenseGroup;
-            if (Common.IsLicenseTypeUbiquity(license.Type) == true)
+            if (LicenseRules.IsLegacyEdition(license.Type) == true)
             {
                 if (license.DevicesCount > 0)
                 {
@@ -450,7 +450,7 @@ namespace App.Firewall
                     message += Environment.NewLine;
                     message += license.DevicesCount + (license.DevicesCount == 1 ? HelperMessage.MSG_UNREGISTER_LICENSE_2_SINGLE : HelperMessage.MSG_UNREGISTER_LICENSE_2_MULTIPLE);
                     message += HelperMessage.MSG_UNREGISTER_UBIQUITY_LICENSE_3;
-                    if (MainApplication.MainWindow.ShowErrorMessageYesNo(HelperMessage.MSG_UNREGISTER_LICENSE_CAPTION, message, MessageBoxImage.Question) == true)
+                    if (MainApplication.MainWindow.ConfirmYesNo(HelperMessage.MSG_UNREGISTER_LICENSE_CAPTION, message, MessageBoxImage.Question) == true)
                     {
                         MainApplication.Manager.License_Device_Unregister(DeviceInfo.GUID, license.SerialNumber);
                     }
@@ -475,9 +475,9 @@ namespace App.Firewall
         /// </summary>
         private bool isPermissionExists(int userID)
         {
-            Func<Permission, bool> queryLocals = delegate(Permission permission)
+            Func<PermissionEntry, bool> queryLocals = delegate(PermissionEntry permission)
             {
-                return permission.PreservedUserID == userID && !permission.Inherited;
+                return permission.UserAssignmentCount == userID && !permission.Inherited;
             };
 
             return _permissions.Where(queryLocals).Count() > 0;
@@ -485,9 +485,9 @@ namespace App.Firewall
 
         private bool isPermissionExistsGroup(int groupID)
         {
-            Func<Permission, bool> queryLocals = delegate(Permission permission)
+            Func<PermissionEntry, bool> queryLocals = delegate(PermissionEntry permission)
             {
-                return permission.GroupID == groupID && !permission.Inherited;
+                return permission.GroupAssignmentCount == groupID && !permission.Inherited;
             };
 
             return _permissions.Where(queryLocals).Count() > 0;
@@ -504,17 +504,17 @@ namespace App.Firewall
 
             // The policy requests go out before the modal dialog blocks, so their replies can fill
             // the open window.
-            MainApplication.Manager.GetUserPolicies(0, this.ID);
-            MainApplication.Manager.GetUserGroupPolicies(0, this.ID);
+            MainApplication.Manager.SendCapacityRequest(0, this.ID);
+            MainApplication.Manager.SendWriteRequest(0, this.ID);
 
             _firewallPolicyAssociationWindow.ShowDialog();
 
             if (_firewallPolicyAssociationWindow.FinalResult == true)
             {
-                int policyID = _firewallPolicyAssociationWindow.SelectedPolicyID;
-                int userID = _firewallPolicyAssociationWindow.SelectedUserID;
-                int groupID = _firewallPolicyAssociationWindow.SelectedGroupID;
-                bool allow = _firewallPolicyAssociationWindow.SelectedAction == FirewallPolicyAssociationWindow.Actions.Allow;
+                int policyID = _firewallPolicyAssociationWindow.GetSelectedFirewallPolicyId();
+                int userID = _firewallPolicyAssociationWindow.GetSelectedUserId();
+                int groupID = _firewallPolicyAssociationWindow.GetSelectedGroupId();
+                bool allow = _firewallPolicyAssociationWindow.SelectedAction == FirewallPolicyAssociationWindow.PolicyAction.Allow;
 
                 if (fpa == null)
                 {
@@ -605,7 +605,7 @@ namespace App.Firewall
                             {
                                 if (isPermissionExists(ugs.UserID) == true)
                                 {
-                                    MainApplication.MainWindow.ShowErrorMessage(HelperMessage.MSG_PERMISSION_EXISTS, MessageBoxImage.Information);
+                                    MainApplication.MainWindow.ShowMessage(HelperMessage.MSG_PERMISSION_EXISTS, MessageBoxImage.Information);
                                     return;
                                 }
                             }
@@ -613,7 +613,7 @@ namespace App.Firewall
                             {
                                 if (isPermissionExistsGroup(ugs.GroupID) == true)
                                 {
-                                    MainApplication.MainWindow.ShowErrorMessage(HelperMessage.MSG_PERMISSION_EXISTS_GROUP, MessageBoxImage.Information);
+                                    MainApplication.MainWindow.ShowMessage(HelperMessage.MSG_PERMISSION_EXISTS_GROUP, MessageBoxImage.Information);
                                     return;
                                 }
                             }
@@ -637,10 +637,10 @@ namespace App.Firewall
                         {
                             // A direct cast, so a parameter of the wrong type throws instead of
                             // being ignored.
-                            Permission p = (Permission)param;
+                            PermissionEntry p = (PermissionEntry)param;
                             if (p != null)
                             {
-                                MainApplication.Manager.SendHostCode(p.ID);
+                                MainApplication.Manager.SendHostCode(p.ObjectId);
                             }
                         }
                         );
@@ -736,7 +736,7 @@ namespace App.Firewall
             get { return Parent is DeviceNode ? (Parent as DeviceNode).ParentFolder : null; }
         }
 
-        public ObservableCollection<Permission> Permissions
+        public ObservableCollection<PermissionEntry> Permissions
         {
             get { return _permissions; }
         }
@@ -750,7 +750,7 @@ namespace App.Firewall
             int index = 0;
             for (index = 0; index < _permissions.Count(); index++)
             {
-                if (_permissions[index].ID == permissionID)
+                if (_permissions[index].ObjectId == permissionID)
                 {
                     break;
                 }
@@ -762,7 +762,7 @@ namespace App.Firewall
             }
         }
 
-        public Permission SelectedPermission
+        public PermissionEntry SelectedPermission
         {
             get { return _selectedPermission; }
             set
@@ -802,15 +802,15 @@ namespace App.Firewall
 
         internal void ApplyFolderUpdate(SynchronizeDeviceInfo sdi)
         {
-            if (AddressHelper.AreBinaryEqual(sdi.GUID, DeviceInfo.GUID) == true)
+            if (AddressHelper.GuidEquals(sdi.GUID, DeviceInfo.GUID) == true)
             {
                 DeviceInfo.UpdateParameters(sdi);
             }
         }
 
-        internal void ApplyDeviceUpdate(DeviceInformation devInfo)
+        internal void ApplyDeviceUpdate(ku devInfo)
         {
-            if (AddressHelper.AreBinaryEqual(devInfo.GUID, DeviceInfo.GUID) == true)
+            if (AddressHelper.GuidEquals(devInfo.DeviceGuid, DeviceInfo.GUID) == true)
             {
                 DeviceInfo.UpdateParameters(devInfo);
             }
@@ -820,9 +820,9 @@ namespace App.Firewall
         /// Applies the folder data only when the folder's ID matches this device. Returns this on a
         /// match and null otherwise, so callers can tell whether it applied.
         /// </summary>
-        public DeviceViewModel TryApplyRename(Folder parent)
+        public DeviceViewModel TryApplyRename(DeviceRecord parent)
         {
-            if (parent.ID == ID)
+            if (parent.DeviceId == ID)
             {
                 Name = parent.Name;
                 DeviceInfo.UpdateParameters(parent);
@@ -865,7 +865,7 @@ namespace App.Firewall
         /// Sync is always requested; user permissions are fetched only with write-users rights, and
         /// group permissions plus firewall associations only with network-security rights.
         /// </summary>
-        public override void RefreshDevice()
+        public override void OnRefresh()
         {
             ServerProtocolClient sp = MainApplication.Manager.ServerProtocol;
             sp.Device_Sync(DeviceInfo.ID);
@@ -896,14 +896,14 @@ namespace App.Firewall
             for (FolderItem fvm = ParentFolder; fvm != null; fvm = fvm.ParentFolder)
             {
                 // Update association dynamic lists.
-                fvm.UpdateAssociations(nodes);
+                fvm.CollectMatches(nodes);
                 // For each folder
-                firewallFolders.AddRange(from item in fvm.ReflectionFrames.Children where item is FirewallRulesFolder select item as FirewallRulesFolder);
+                firewallFolders.AddRange(from item in fvm.PermissionCategory.Children where item is FirewallRulesFolder select item as FirewallRulesFolder);
             }
 
             if (_firewallPolicyAssociationWindow != null)
             {
-                _firewallPolicyAssociationWindow.RefreshAssociations(firewallFolders);
+                _firewallPolicyAssociationWindow.SetFirewallPolicies(firewallFolders);
             }
         }
 
@@ -917,17 +917,17 @@ namespace App.Firewall
             for (FolderItem fvm = ParentFolder; fvm != null; fvm = fvm.ParentFolder)
             {
                 // Update association dynamic lists.
-                fvm.UpdateAssociations(new List<DeviceEntry>(), false, new List<Folder>(), false, groups, true, users, true, new List<FirewallNodeInfo>(), false, false);
+                fvm.CollectMatchesInChildren(new List<DeviceEntry>(), false, new List<DeviceRecord>(), false, groups, true, users, true, new List<FirewallNodeInfo>(), false, false);
                 // For each user
-                userItems.AddRange(from item in fvm.ReflectionUsers.Children where item is UserEditor select item as UserEditor);
+                userItems.AddRange(from item in fvm.PolicyCategory.Children where item is UserEditor select item as UserEditor);
 
                 // For each device
-                deviceItems.AddRange(from item in fvm.ReflectionDevices.Children where item is DeviceLeaf select item as DeviceLeaf);
+                deviceItems.AddRange(from item in fvm.AssociationCategory.Children where item is DeviceLeaf select item as DeviceLeaf);
             }
 
             if (_firewallPolicyAssociationWindow != null)
             {
-                _firewallPolicyAssociationWindow.RefreshAssociations(userItems, deviceItems);
+                _firewallPolicyAssociationWindow.SetUserGroups(userItems, deviceItems);
             }
         }
 
@@ -961,14 +961,14 @@ namespace App.Firewall
             FirewallPolicyAssociationsView.Refresh();
         }
 
-        public void RefreshPermissions(Device_Permission_GetAll_Notify notify)
+        public void RefreshPermissions(Sheet notify)
         {
             // Reconciles local permissions with the server list by ID: IDs only in the
             // notification are added, IDs in both are updated in place, IDs only held locally are
             // removed. With incoming {1,2,3} and current {2,4}, 1 and 3 are added, 2 is updated
             // and 4 is removed.
-            HashSet<int> incomingPermissions = new HashSet<int>(notify.Permissions.Select(x => x.ID));
-            HashSet<int> currentPermissions = new HashSet<int>(Permissions.Select(p => p.ID));
+            HashSet<int> incomingPermissions = new HashSet<int>(notify.Items.Select(x => x.HDomainObjectID));
+            HashSet<int> currentPermissions = new HashSet<int>(Permissions.Select(p => p.ObjectId));
             // These Except results are lazy and are only enumerated inside the loops. The sets
             // were built before any change, so adding to _permissions during the loop does not
             // alter them.
@@ -978,25 +978,25 @@ namespace App.Firewall
             // below always finds a match.
             IEnumerable<int> toUpdate = incomingPermissions.Except(toAdd);
 
-            foreach (DeviceUser receivedPermission in notify.Permissions)
+            foreach (AccessEntryData receivedPermission in notify.Items)
             {
-                if (toAdd.Contains(receivedPermission.ID))
+                if (toAdd.Contains(receivedPermission.HDomainObjectID))
                 {
                     // ParentFolder is dereferenced here, so a notification holding new permissions
                     // needs the view model to sit under a DeviceNode with a parent folder.
-                    _permissions.Add(new Permission(receivedPermission, notify.ParentFolderIsRootFolder, notify.ParentFolderIsDefaultFolder, ParentFolder.ID == 0, false));
+                    _permissions.Add(new PermissionEntry(receivedPermission, notify.Row, notify.Column, ParentFolder.ID == 0, false));
                 }
-                else if (toUpdate.Contains(receivedPermission.ID))
+                else if (toUpdate.Contains(receivedPermission.HDomainObjectID))
                 {
-                    _permissions.First(p => p.ID == receivedPermission.ID).Update(receivedPermission);
+                    _permissions.First(p => p.ObjectId == receivedPermission.HDomainObjectID).LoadFromData(receivedPermission);
                 }
             }
 
             // Iterates over a ToList copy because removing from the ObservableCollection while
             // enumerating it directly would throw.
-            foreach (Permission p in _permissions.ToList())
+            foreach (PermissionEntry p in _permissions.ToList())
             {
-                if (toRemove.Contains(p.ID))
+                if (toRemove.Contains(p.ObjectId))
                 {
                     _permissions.Remove(p);
                 }
@@ -1011,21 +1011,21 @@ namespace App.Firewall
                 Notes = DeviceInfo.Notes
             };
 
-            MainApplication.Manager.Publish(MessageKind.DeviceNotesEdit, notesEdit);
+            MainApplication.Manager.SendMessage(MessageKind.EditDeviceNotesRequest, notesEdit);
         }
 
         public void SaveLocation()
         {
             DeviceLocationEdit locationEdit = default(DeviceLocationEdit);
             locationEdit.DeviceID = DeviceInfo.ID;
-            locationEdit.Address = DeviceInfo.DevLocation.GetAddress();
+            locationEdit.Address = DeviceInfo.DevLocation.GetCaption();
             // Coordinates are sent as whole numbers in units of 1e-7 degrees, for example
             // 48.8583701 becomes 488583701. The cast truncates toward zero, and the range of ±180
             // degrees times 1e7 still fits in an int.
-            locationEdit.Latitude = (int)(DeviceInfo.DevLocation.GetLatitude() * 1e+07);
-            locationEdit.Longitude = (int)(DeviceInfo.DevLocation.GetLongitude() * 1e+07);
+            locationEdit.Latitude = (int)(DeviceInfo.DevLocation.GetX() * 1e+07);
+            locationEdit.Longitude = (int)(DeviceInfo.DevLocation.GetY() * 1e+07);
 
-            MainApplication.Manager.Publish(MessageKind.DeviceLocationEdit, locationEdit);
+            MainApplication.Manager.SendMessage(MessageKind.EditMachineGeolocation, locationEdit);
         }
 
         /// <summary>
@@ -1046,7 +1046,7 @@ namespace App.Firewall
                 return;
             }
 
-            if (!DeviceInfo.IsBehindSameLAN && !DeviceInfo.HasValidUbiquityLicense && !MainApplication.Manager.CurrentDomainProperties.HasUbiquityXUnlimited && !MainApplication.Manager.CurrentDomainProperties.HasDomainBasicConcurrentRuntimeAccess && !DeviceInfo.IsMobileRuntime && MainApplication.Manager.CurrentDomainProperties.UbiquityLicenseStatus != UbiquityLicenseStatuses.NOT_APPLIED)
+            if (!DeviceInfo.IsBehindSameLAN && !DeviceInfo.HasValidUbiquityLicense && !MainApplication.Manager.CurrentDomainProperties.HasUbiquityXUnlimited && !MainApplication.Manager.CurrentDomainProperties.HasDomainBasicConcurrentRuntimeAccess && !DeviceInfo.IsMobileRuntime && MainApplication.Manager.CurrentDomainProperties.UbiquityLicenseStatus != DomainAction.NoStatus)
             {
                 MainApplication.MainWindow.ShowErrorMessage(HelperMessage.UBIQUITY_LICENSE_MISSING);
                 return;
@@ -1055,7 +1055,7 @@ namespace App.Firewall
             Logger.DebugLog("Auto VPN choice for device ubiquity.");
             Logger.DebugLog(Resources2.GetString(884085909));
 
-            MainApplication.Manager.RequestRemoteSession(DeviceInfo.GUID, null, null, false, ConnectionOptions.ItemDescriptor.Desktop);
+            MainApplication.Manager.RequestRemoteSession(DeviceInfo.GUID, null, null, false, App.Views.DeviceWindow.PageKind.Desktop);
         }
 
         /// <summary>
@@ -1070,7 +1070,7 @@ namespace App.Firewall
                 return;
             }
 
-            Dispatcher2.GetUIDispatcher().BeginInvoke(new Action(() =>
+            Dispatcher2.GetDispatcher().BeginInvoke(new Action(() =>
             {
                 RoutingRuleForm uw = new RoutingRuleForm(rr);
                 uw.ShowDialog();
@@ -1086,7 +1086,7 @@ namespace App.Firewall
                             GatewayIP = uw.GatewayIP
                         };
 
-                        MainApplication.Manager.Publish(MessageKind.RouterPrivateSubnetCreate, routerPrivateSubnet);
+                        MainApplication.Manager.SendMessage(MessageKind.CreateRoutingRuleRequest, routerPrivateSubnet);
                     }
                     else
                     {
@@ -1109,7 +1109,7 @@ namespace App.Firewall
             }
 
             // Async update
-            Dispatcher2.GetUIDispatcher().BeginInvoke(new Action(() =>
+            Dispatcher2.GetDispatcher().BeginInvoke(new Action(() =>
             {
                 RoutingRule rr = param as RoutingRule;
                 // Checks param rather than rr, so a non-null parameter that is not a RoutingRule
@@ -1119,7 +1119,7 @@ namespace App.Firewall
                     return;
                 }
 
-                if (MainApplication.MainWindow.ShowErrorMessageYesNo(HelperMessage.MSG_ROUTERPRIVATESUBNET_DELETE_CAPTION, HelperMessage.MSG_ROUTERPRIVATESUBNET_DELETE, MessageBoxImage.Question) == true)
+                if (MainApplication.MainWindow.ConfirmYesNo(HelperMessage.MSG_ROUTERPRIVATESUBNET_DELETE_CAPTION, HelperMessage.MSG_ROUTERPRIVATESUBNET_DELETE, MessageBoxImage.Question) == true)
                 {
                     MainApplication.Manager.SendTrafficLimit(rr.ID);
                 }

@@ -94,9 +94,9 @@ namespace App.Firewall
         private void ScheduleStateUpdate(bool flag)
         {
             StateUpdater updater = new StateUpdater();
-            updater.Owner = this;
-            updater.Flag = flag;
-            UiDispatcher.GetDispatcher().BeginInvoke(new Action(updater.Run));
+            updater.Owner2 = this;
+            updater.IsEnabled = flag;
+            UiDispatcher.GetDispatcher().BeginInvoke(new Action(updater.ApplyConnectionState));
         }
 
         /// <summary>
@@ -502,10 +502,10 @@ namespace App.Firewall
         /// </summary>
         public void SendDeviceSelection(int deviceId)
         {
-            DeviceSelection selection = DeviceProvider.PromptForDevice(StringTable.GetString(884134062), StringTable.GetString(884134018), 90);
-            if (selection.IsConfirmed())
+            FlagLabel selection = InputDialogs.PromptWithPrompt(StringTable.GetString(884134062), StringTable.GetString(884134018), 90);
+            if (selection.IsEnabled())
             {
-                protocolClient.SelectDevice(deviceId, selection.GetValue());
+                protocolClient.SelectDevice(deviceId, selection.GetLabel());
             }
         }
 
@@ -514,7 +514,7 @@ namespace App.Firewall
         /// </summary>
         public void PromptAndSendCredentials(int deviceId)
         {
-            ModifyPasswordWindow dataContext = new ModifyPasswordWindow();
+            CreateUserDialog dataContext = new CreateUserDialog();
             dataContext.ShowDialog();
             if (dataContext.FinalResult.GetValueOrDefault(false))
             {
@@ -537,12 +537,12 @@ namespace App.Firewall
         /// </summary>
         public void SendDeviceOwner(int deviceId)
         {
-            DeviceSelection selection = DeviceProvider.PromptForDevice(StringTable.GetString(884104103), StringTable.GetString(884104088), 90);
-            if (selection.IsConfirmed())
+            FlagLabel selection = InputDialogs.PromptWithPrompt(StringTable.GetString(884104103), StringTable.GetString(884104088), 90);
+            if (selection.IsEnabled())
             {
                 DeviceTimeoutRequest message = new DeviceTimeoutRequest()
                 {
-                    Timeout = selection.GetValue(),
+                    Timeout = selection.GetLabel(),
                     DeviceId = deviceId
                 };
                 SendMessage(null, CommandCode.DeviceOwner, message);
@@ -554,10 +554,10 @@ namespace App.Firewall
         /// </summary>
         public void SendDeviceGroup(int deviceId)
         {
-            DeviceSelection selection = DeviceProvider.PromptForDevice(StringTable.GetString(884104052), StringTable.GetString(884104040), 90);
-            if (selection.IsConfirmed())
+            FlagLabel selection = InputDialogs.PromptWithPrompt(StringTable.GetString(884104052), StringTable.GetString(884104040), 90);
+            if (selection.IsEnabled())
             {
-                ServerProtocol.AssignDeviceGroup(selection.GetValue(), deviceId);
+                ServerProtocol.AssignDeviceGroup(selection.GetLabel(), deviceId);
             }
         }
 
@@ -574,7 +574,7 @@ namespace App.Firewall
                 TargetSource = targetId != 0 ? BoolFlag.Explicit : BoolFlag.Inherited,
                 LimitId = limitId != 0 ? limitId : fallbackLimitId,
                 LimitState = limitId != 0 ? BoolFlag.Enabled : BoolFlag.Disabled,
-                BlockRemote = blockRemote ? DisplayFlags.Enabled : DisplayFlags.None
+                BlockRemote = blockRemote ? DisplayFlags.Allow : DisplayFlags.Deny
             };
             SendMessage(CommandCode.RemoteOptions, message);
         }
@@ -592,7 +592,7 @@ namespace App.Firewall
                 LimitId = limitId != 0 ? limitId : fallbackLimitId,
                 LimitState = limitId != 0 ? BoolFlag.Disabled : BoolFlag.Enabled,
                 ThirdOption = thirdOption,
-                BlockRemote = blockRemote ? DisplayFlags.Enabled : DisplayFlags.None
+                BlockRemote = blockRemote ? DisplayFlags.Allow : DisplayFlags.Deny
             };
             SendMessage(CommandCode.DisplayOptions, message);
         }
@@ -620,13 +620,13 @@ namespace App.Firewall
             SendMessage(null, CommandCode.HostCode, message);
         }
 
-        public void SendDualFlags(int deviceId, ConnectionFlags firstFlags, ConnectionFlags secondFlags)
+        public void SetBranchPermissions(int objectId, ConnectionFlags allowMask, ConnectionFlags denyMask)
         {
             DualFlagRequest message = new DualFlagRequest()
             {
-                DeviceId = deviceId,
-                FirstFlags = firstFlags,
-                SecondFlags = secondFlags
+                DeviceId = objectId,
+                FirstFlags = allowMask,
+                SecondFlags = denyMask
             };
             SendMessage(null, CommandCode.DualFlags, message);
         }
@@ -676,7 +676,7 @@ namespace App.Firewall
             ConnectionList.Clear();
             if (records.Count == 0)
             {
-                MainApplication.MainWindow.ShowStatusMessage("No hay log de conexiones todavia");
+                MainApplication.MainWindow.ShowMessage("No hay log de conexiones todavia");
                 return;
             }
             foreach (ConnectionRecord request in records)
@@ -713,8 +713,8 @@ namespace App.Firewall
         public void ShowComment(string command)
         {
             CommentUpdater updater = new CommentUpdater();
-            updater.CommentText = command;
-            MainApplication.MainWindow.Dispatcher.BeginInvoke(new Action(updater.Run));
+            updater.Text = command;
+            MainApplication.MainWindow.Dispatcher.BeginInvoke(new Action(updater.ShowTextDialog));
         }
 
         /// <summary>
@@ -724,11 +724,11 @@ namespace App.Firewall
         public void OnConnectionUpdated(ConnectionUpdateArgs update)
         {
             UpdateHandler handler = new UpdateHandler();
-            handler.Owner = this;
-            handler.Update = update;
-            if (handler.Update.FrameCount != 0)
+            handler.Owner2 = this;
+            handler.Settings = update;
+            if (handler.Settings.FrameCount != 0)
             {
-                UiDispatcher.GetDispatcher().BeginInvoke(new Action(handler.Run));
+                UiDispatcher.GetDispatcher().BeginInvoke(new Action(handler.CreateFolderNode));
             }
         }
 
@@ -736,8 +736,8 @@ namespace App.Firewall
         {
             DataUpdater updater = new DataUpdater();
             updater.Owner = this;
-            updater.Data2 = change;
-            UiDispatcher.GetDispatcher().BeginInvoke(new Action(updater.Run));
+            updater.Config = change;
+            UiDispatcher.GetDispatcher().BeginInvoke(new Action(updater.Execute));
         }
 
         /// <summary>
@@ -789,7 +789,7 @@ namespace App.Firewall
                 updater.Device2 = protocolClient.GetDeviceWindow(sessionId);
                 if (updater.Device2 != null && updater.Device2.DeviceWindow != null)
                 {
-                    updater.Device2.DeviceWindow.Dispatcher.BeginInvoke(new Action(updater.Run));
+                    updater.Device2.DeviceWindow.Dispatcher.BeginInvoke(new Action(updater.Execute));
                     return;
                 }
             }
@@ -823,12 +823,12 @@ namespace App.Firewall
         /// </summary>
         public void ShowAuthDialog(byte[] sessionId, int attemptId, SessionKeyStore owner)
         {
-            OwnerDialog dataContext = new OwnerDialog();
+            App.Views.InputDialog dataContext = new App.Views.InputDialog();
             dataContext.Owner = owner;
             dataContext.ShowDialog();
             if (dataContext.FinalResult.GetValueOrDefault(false))
             {
-                SendDeviceCredentials(sessionId, attemptId, dataContext.PasswordModificationWindowPassword.Text);
+                SendDeviceCredentials(sessionId, attemptId, dataContext.HostView.ValueTextBox.Text);
                 waitHandle.WaitOne(5000);
             }
         }

@@ -140,13 +140,13 @@ namespace App.Firewall
         }
         case MessageKind.LoadDirectory:
         {
-          ServerManager.DirectoryHandler handler = new ServerManager.DirectoryHandler();
+          ServerManager.DataUpdater handler = new ServerManager.DataUpdater();
           handler.Owner = this;
-          handler.Message = MessageParser.Parse<DirectoryResponse>(envelope.Body);
+          handler.Config = MessageParser.Parse<DeviceChangeArgs>(envelope.Body);
           // Only Result 1 applies the directory. Any other value is treated as a failure.
-          if (handler.Message.Result == 1)
+          if (handler.Config.Result == 1)
           {
-            Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
+            Dispatcher2.Get().BeginInvoke(new Action(handler.Execute), new object[] {});
           }
           else
           {
@@ -514,13 +514,13 @@ namespace App.Firewall
             UserName = response.UserName;
             this.AccountID = response.AccountId;
             // Domain, user name and account ID are set first, and CompleteSignIn then runs
-            // synchronously. It therefore sees the new values, and CurrentDomainProperties.Refresh
+            // synchronously. It therefore sees the new values, and CurrentDomainProperties.ResetLicenseState
             // runs only after it has returned.
             Dispatcher2.Get().Invoke(new Action(delegate
             {
-              this.CompleteSignIn();
+              this.CompleteSignIn(this.AccountID);
             }), new object[] {});
-            CurrentDomainProperties.Refresh();
+            CurrentDomainProperties.ResetLicenseState();
             break;
           }
           if (response.Result == ResultCode.AccountLocked)
@@ -641,7 +641,7 @@ namespace App.Firewall
         {
           ServerManager.ComputerDetailsHandler handler = new ServerManager.ComputerDetailsHandler();
           handler.Owner = this;
-          handler.Message = MessageDecoder.Decode<ComputerDetails>(envelope.Body);
+          handler.Message = MessageDecoder.Decode<SynchronizeDeviceInfo>(envelope.Body);
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
@@ -737,12 +737,12 @@ namespace App.Firewall
         }
         case MessageKind.UpdateGroup:
         {
-          ServerManager.UpdateGroupHandler handler = new ServerManager.UpdateGroupHandler();
-          handler.Owner = this;
-          handler.Message = MessageDecoder.Decode<UpdateGroupResponse>(envelope.Body);
-          if (handler.Message.Result != 1)
+          ServerManager.UpdateHandler handler = new ServerManager.UpdateHandler();
+          handler.Owner2 = this;
+          handler.Settings = MessageDecoder.Decode<ConnectionUpdateArgs>(envelope.Body);
+          if (handler.Settings.Result != 1)
             break;
-          Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
+          Dispatcher2.Get().BeginInvoke(new Action(handler.CreateFolderNode), new object[] {});
           break;
         }
         case MessageKind.UpdateRule:
@@ -917,7 +917,7 @@ namespace App.Firewall
           AccountUpdateResponse response = MessageDecoder.Decode<AccountUpdateResponse>(envelope.Body);
           // FirstOrDefault with the null-conditional allows an empty directory, in which case
           // account is null and only the message is shown.
-          UserEditor account = this.DirectoryViewModel.FirstOrDefault<ClipboardItem>()?.Find<UserEditor>(response.AccountId);
+          UserEditor account = this.DirectoryViewModel.FirstOrDefault()?.Find<UserEditor>(response.AccountId);
           if (response.Result == AccountUpdateResult.Success)
           {
             StringBuilder text = new StringBuilder(Resources2.GetString(884101725));
@@ -1182,9 +1182,9 @@ namespace App.Firewall
           handler.Device = this.FindDevice(handler.Message.DeviceId);
           if (handler.Device == null)
             return;
-          // Opened.Time equal to MessageParser.EmptyTime means no open time, and it becomes null.
+          // Opened.Moment equal to MessageParser.EmptyTime means no open time, and it becomes null.
           // Otherwise the time and offset are combined into a DateTimeOffset.
-          handler.Device.DeviceInfo.RequestAssistanceDateOpen = ((handler.Message.Opened.Time == MessageParser.EmptyTime ? new Nullable<DateTimeOffset>() : new Nullable<DateTimeOffset>(new DateTimeOffset(handler.Message.Opened.Time, handler.Message.Opened.Offset))));
+          handler.Device.DeviceInfo.RequestAssistanceDateOpen = ((handler.Message.Opened.Moment == MessageParser.EmptyTime ? new Nullable<DateTimeOffset>() : new Nullable<DateTimeOffset>(new DateTimeOffset(handler.Message.Opened.Moment, handler.Message.Opened.Offset))));
           handler.Device.DeviceInfo.RequestAssistanceName = handler.Message.Name;
           handler.Device.DeviceInfo.RequestAssistanceContactInformation = handler.Message.Contact;
           handler.Device.DeviceInfo.RequestAssistanceDescription = handler.Message.Description;
@@ -1233,34 +1233,20 @@ namespace App.Firewall
         }
         case MessageKind.DomainInfo:
         {
-          DomainInfo info = MessageDecoder.Decode<DomainInfo>(envelope.Body);
-          // Domain details are copied field by field, and then listeners are told through
-          // StatusEvents that the domain info was updated.
-          this.Domain = info.Domain;
-          this.CurrentDomainProperties.City = info.City;
-          this.CurrentDomainProperties.CompanyName = info.CompanyName;
-          this.CurrentDomainProperties.Address = info.Address;
-          this.CurrentDomainProperties.Country = info.Country;
-          this.CurrentDomainProperties.State = info.State;
-          this.CurrentDomainProperties.Zip = info.Zip;
-          this.CurrentDomainProperties.UbiquityLicenseStatus = info.LicenseStatus;
-          this.CurrentDomainProperties.DomainExpirationTime = info.ExpirationTime;
-          // Features go through SetFeatures rather than a plain assignment.
-          this.CurrentDomainProperties.SetFeatures(info.Features);
-          this.StatusEvents.Invoke(NotificationKind.DomainInfoUpdated, (object) null);
+          this.ApplyDomainInfo(MessageDecoder.Decode<DomainInfo>(envelope.Body));
           break;
         }
         case MessageKind.DomainOptions:
         {
           DomainOptions options = MessageDecoder.Decode<DomainOptions>(envelope.Body);
           // Domain options are copied on the calling thread, with no change event raised here.
-          CurrentDomainProperties.ConnectionCommentEnabled = options.CommentEnabled;
-          CurrentDomainProperties.ConnectionLogEnabled = options.LogEnabled;
-          CurrentDomainProperties.StrongPasswordPolicyEnabled = options.StrongPassword;
-          CurrentDomainProperties.MustChangePasswordNextLogin = options.MustChangePassword;
-          CurrentDomainProperties.AssistanceRequestNotificationEmail = options.AssistanceEmail;
-          CurrentDomainProperties.RequireInfoForAssistanceRequest = options.RequireAssistanceInfo;
-          CurrentDomainProperties.AccountingNotificationEmail = options.AccountingEmail;
+          CurrentDomainProperties.ConnectionCommentEnabled = options.ConnectionCommentEnabled;
+          CurrentDomainProperties.ConnectionLogEnabled = options.ConnectionLogEnabled;
+          CurrentDomainProperties.StrongPasswordPolicyEnabled = options.StrongPasswordPolicyEnabled;
+          CurrentDomainProperties.MustChangePasswordNextLogin = options.MustChangePasswordNextLogin;
+          CurrentDomainProperties.AssistanceRequestNotificationEmail = options.AssistanceRequestNotificationEmail;
+          CurrentDomainProperties.RequireInfoForAssistanceRequest = options.RequireInfoForAssistanceRequest;
+          CurrentDomainProperties.AccountingNotificationEmail = options.AccountingNotificationEmail;
           break;
         }
         case MessageKind.RegisterDomain:
@@ -1437,6 +1423,28 @@ namespace App.Firewall
         // exactly as it arrived here.
         this.messageReceived.Invoke(this, new MessageReceivedArgs() {Envelope = envelope});
       }
+    }
+
+    /// <summary>
+    /// Takes the domain's details from a DomainInfo reply (the dispatcher, and ScheduleServerSync's
+    /// ReplaceDomainAction on the UI thread).
+    /// </summary>
+    private void ApplyDomainInfo(DomainInfo info)
+    {
+      // Domain details are copied field by field, and then listeners are told through
+      // StatusEvents that the domain info was updated.
+      this.Domain = info.Domain;
+      this.CurrentDomainProperties.City = info.City;
+      this.CurrentDomainProperties.CompanyName = info.CompanyName;
+      this.CurrentDomainProperties.Address = info.Address;
+      this.CurrentDomainProperties.Country = info.Country;
+      this.CurrentDomainProperties.State = info.State;
+      this.CurrentDomainProperties.Zip = info.Zip;
+      this.CurrentDomainProperties.UbiquityLicenseStatus = info.LicenseStatus;
+      this.CurrentDomainProperties.DomainExpirationTime = info.ExpirationTime;
+      // Features go through LoadDomainLicenses rather than a plain assignment.
+      this.CurrentDomainProperties.LoadDomainLicenses(info.Features);
+      this.StatusEvents.Invoke(NotificationKind.DomainInfoUpdated, (object) null);
     }
   }
 }

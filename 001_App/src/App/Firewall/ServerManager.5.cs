@@ -214,9 +214,9 @@ namespace App.Firewall
         }
         public void ReleaseDevice(ChatDevice device)
         {
-            ReleaseDeviceAction action = new ReleaseDeviceAction();
+            DeviceWindowShower action = new DeviceWindowShower();
             action.Device = device;
-            Dispatcher2.GetDispatcher().BeginInvoke(new Action(action.Release));
+            Dispatcher2.GetDispatcher().BeginInvoke(new Action(action.Execute));
         }
         public void ShowDeviceError(ChatDevice device)
         {
@@ -331,33 +331,33 @@ namespace App.Firewall
             // Selection and details are cleared before the collection they point into.
             if (DirectoryViewModel.Count > 0)
             {
-                DirectoryView selected = MainApplication.MainWindow.DevicesPage.DirectoryTree.SelectedItem as DirectoryView;
+                DirectoryView selected = MainApplication.MainWindow.toolbarPanel.DirectoryTree.SelectedItem as DirectoryView;
                 if (selected != null)
                     selected.IsSelected = false;
-                MainApplication.MainWindow.DevicesPage.ClearSelection();
-                MainApplication.MainWindow.DetailsPanel.Clear();
+                MainApplication.MainWindow.toolbarPanel.ClearSelection();
+                MainApplication.MainWindow.statePanel.Clear();
                 DirectoryViewModel.Clear();
             }
-            MainApplication.MainWindow.DevicesPage.ClearDevices();
-            MainApplication.MainWindow.DevicesPage.GeoViewModel.ClearLocations();
+            MainApplication.MainWindow.toolbarPanel.ClearDevices();
+            MainApplication.MainWindow.toolbarPanel.GeoViewModel.ClearLocations();
             // A new collection and view replace the old ones. The view starts with two default
             // sort keys, the first descending.
             DeviceViewModel = new DeviceCollection<DeviceViewModel>();
             DeviceCollectionView = new ListCollectionView(DeviceViewModel);
             DeviceCollectionView.SortDescriptions.Add(new SortDescription(Resources2.GetString(884110960), ListSortDirection.Descending));
             DeviceCollectionView.SortDescriptions.Add(new SortDescription(Resources2.GetString(884115636), ListSortDirection.Ascending));
-            MainApplication.MainWindow.SetSignedIn(false);
-            MainApplication.MainWindow.LogsPage.GetViewModel().Clear();
+            MainApplication.MainWindow.SetAccountLinksVisible(false);
+            MainApplication.MainWindow.servicePanel.GetCriteria().ResetFilters();
             if (MainApplication.Manager.ConnectionList.Count > 0)
                 MainApplication.Manager.ConnectionList.Clear();
-            MainApplication.MainWindow.SearchPage.SearchTextBox.Text = string.Empty;
-            MainApplication.MainWindow.SearchPage.FilterTextBox.Text = string.Empty;
-            MainApplication.MainWindow.SearchPage.FromDatePicker.SelectedDate = DateTime.Today;
-            MainApplication.MainWindow.SearchPage.ToDatePicker.SelectedDate = DateTime.Today;
+            MainApplication.MainWindow.headerPanel.userNameBox.Text = string.Empty;
+            MainApplication.MainWindow.headerPanel.deviceNameBox.Text = string.Empty;
+            MainApplication.MainWindow.headerPanel.fromDatePicker.SelectedDate = DateTime.Today;
+            MainApplication.MainWindow.headerPanel.toDatePicker.SelectedDate = DateTime.Today;
             ClipboardItemViewModel.Instance.ClearCurrentItem();
-            MainApplication.MainWindow.AlertsPage.GetViewModel().Clear();
-            MainApplication.MainWindow.EventsPage.GetViewModel().Clear();
-            MainApplication.MainWindow.ReportsPage.Reset();
+            MainApplication.MainWindow.recordPanel.GetViewModel().ClearAccountData();
+            MainApplication.MainWindow.reportPanel.GetViewModel().ClearAccountData();
+            MainApplication.MainWindow.exportPanel.Reset();
             // Connection state returns to its default value.
             connectionState = default(ServerState);
         }
@@ -450,60 +450,60 @@ namespace App.Firewall
             if (CheckUpdateAtStartup)
                 CheckForUpdate(false);
         }
-        private sealed class PathUpdater
+        private sealed class AccountGroupHandler
         {
-            public PolicyResponse Response;
+            public AccountGroupResponse Message;
             public ServerManager Owner;
-            internal void ApplyPathUpdate()
+            internal void Apply()
             {
                 // The first directory item is treated as the root. Nothing happens while the
                 // directory is empty.
                 if (Owner.DirectoryViewModel.Count == 0)
                     return;
                 // Node type picks folder or device lookup. An id not found locally is ignored.
-                if (Response.Header.NodeType == BoolFlag.ou)
+                if (Message.Header.NodeType == BoolFlag.ou)
                 {
-                    var dlvm = Owner.DirectoryViewModel[0].GetItemById<FolderItem>(Response.Header.NodeId);
+                    var dlvm = Owner.DirectoryViewModel[0].GetItemById<FolderItem>(Message.Header.NodeId);
                     if (dlvm != null)
                     {
-                        dlvm.CollectFirewallPolicies(Response.Policies);
+                        dlvm.CollectFirewallPolicies(Message.Policies);
                     }
                 }
-                else if (Response.Header.NodeType == BoolFlag.machine)
+                else if (Message.Header.NodeType == BoolFlag.machine)
                 {
-                    var val = Owner.DirectoryViewModel[0].GetItemById<DeviceViewModel>(Response.Header.NodeId);
+                    var val = Owner.DirectoryViewModel[0].GetItemById<DeviceViewModel>(Message.Header.NodeId);
                     if (val != null)
                     {
-                        val.CollectFirewallPolicies(Response.Policies);
+                        val.CollectFirewallPolicies(Message.Policies);
                     }
                 }
             }
         }
-        private sealed class DeviceMover
+        private sealed class CreateGroupHandler
         {
-            public NodeMove Move;
+            public CreateGroupResponse Message;
             public ServerManager Owner;
-            internal void MoveDeviceEntry()
+            internal void Apply()
             {
                 if (Owner.DirectoryViewModel.Count == 0)
                     return;
-                FolderItem hostNode = Owner.DirectoryViewModel[0].GetItemById<FolderItem>(Move.ParentId);
+                FolderItem hostNode = Owner.DirectoryViewModel[0].GetItemById<FolderItem>(Message.ParentId);
                 if (hostNode == null)
                 {
-                    // Parent not present locally. Session state 0 is sent instead of moving
+                    // Parent not present locally. Session state 0 is sent instead of removing
                     // anything.
                     Owner.SendSessionState(0);
                     return;
                 }
-                FolderItem movedNode = hostNode.GetItemById<FolderItem>(Move.NodeId);
+                FolderItem movedNode = hostNode.GetItemById<FolderItem>(Message.FolderId);
                 // The parent check keeps only nodes that are direct children of hostNode. Anything
-                // else is reported with the parent id instead of being reordered.
+                // else is reported with the parent id instead of being removed.
                 if (movedNode == null || movedNode.Parent != hostNode)
                 {
-                    Owner.SendSessionState(Move.ParentId);
+                    Owner.SendSessionState(Message.ParentId);
                     return;
                 }
-                hostNode.ReorderChild(movedNode);
+                hostNode.RemoveChild(movedNode);
             }
         }
         private sealed class PermissionAdder
@@ -529,11 +529,11 @@ namespace App.Firewall
                     // entry as folder-based. New entries are never marked inherited.
                     PermissionEntry entry = new PermissionEntry(isDomainRoot, Permission.FolderId != 0)
                     {
-                        Id = Permission.Id,
-                        AccountId = Permission.AccountId,
-                        GroupId = Permission.GroupId,
-                        DeviceId = Permission.DeviceId,
-                        FolderId = Permission.FolderId,
+                        ObjectId = Permission.Id,
+                        UserAssignmentCount = Permission.AccountId,
+                        GroupAssignmentCount = Permission.GroupId,
+                        Position = Permission.DeviceId,
+                        Depth = Permission.FolderId,
                         AllowMask = Permission.AllowMask,
                         DenyMask = Permission.DenyMask,
                         LockedMask = Permission.LockedMask,
@@ -557,14 +557,14 @@ namespace App.Firewall
                 }
             }
         }
-        private sealed class MessageBoxShower
+        private sealed class DeviceStatusNotice
         {
-            public string Message;
+            public string Text;
             public MessageBoxImage Icon;
-            internal void ShowMessageBox()
+            internal void Show()
             {
                 var mMessageBox = MainApplication.MainWindow;
-                mMessageBox.DisplayMessage(this.Message, this.Icon);
+                mMessageBox.ShowOwnedMessage(this.Text, this.Icon);
             }
         }
     }
