@@ -38,10 +38,7 @@ namespace App.Views
             set { Set(ref loginByDomainAndUsername, value, nameof(LoginByDomainAndUsername)); }
         }
 
-        /// <summary>
-        /// True once the page has the web API client it is configured from (ShellApplication's
-        /// configuration, which the shell is given after start).
-        /// </summary>
+        /// <summary>True once the page has loaded its configuration (drw) and shows its first step.</summary>
         public bool IsAuthenticationPageConfigurationLoaded
         {
             get { return isAuthenticationPageConfigurationLoaded; }
@@ -74,19 +71,15 @@ namespace App.Views
         }
 
         /// <summary>
-        /// Loads the page's configuration: takes the web API client once the shell has it and then
-        /// starts the page at its first step. Until then the page stays as it is and the next visit
-        /// tries again.
+        /// Loads the page's configuration: takes the web API client if the shell has one (nothing in the
+        /// source gives it one; the page signs in through the hub without it) and starts the page at its
+        /// first step.
         /// </summary>
         public void drw()
         {
             if (configuration == null)
             {
                 configuration = ShellApplication.GetConfiguration();
-            }
-            if (configuration == null)
-            {
-                return;
             }
             IsAuthenticationPageConfigurationLoaded = true;
             drx(false);
