@@ -280,8 +280,6 @@ internal sealed class ModemProfile : INotifyPropertyChanged
 		}
 	}
 }
-	}
-}
 internal sealed class AsyncResultSource<T>
 {
 	private readonly object syncRoot = new object();
