@@ -1,14 +1,21 @@
 /// <summary>
-/// The state a close (OnExit) leaves while the virtual port's setup still runs (PausedState). No part holds
-/// its body; it is written from its place in the machine: it waits for the setup's end, as FaultState does
-/// after OnEnter, and then closes as the open port does on OnExit (OpenState) and a failed setup does
-/// (PausedState.OnError): the port that was made is removed and the physical port status is sent.
+/// The state a close (OnExit) leaves while the virtual port's setup still runs (PausedState). Its body is
+/// 005's TransitionHandler (005_App/src/CompiledFromVisualBasic.cs) under the session client's names, whose
+/// Initialize, Refresh and Close are OnEnter, OnCancel and OnError: entered again, it hands the wait for the
+/// setup's end to FaultState; at the setup's end it closes as the open port does on OnExit (OpenState) and a
+/// failed setup does (PausedState.OnError): the port that was made is removed and the physical port status
+/// is sent.
 /// </summary>
 internal sealed class RetryState : StateBase
 {
     public RetryState(SerialPortConfig state)
         : base(state)
     {
+    }
+
+    public override void OnEnter()
+    {
+        this.stateMachine.CurrentState = new FaultState(this.stateMachine);
     }
 
     public override void OnCancel()
