@@ -15,7 +15,7 @@ internal sealed class DriverInstaller
 		if (Environment.OSVersion.Platform == PlatformID.Win32NT)
 		{
 			int num = OsVersionInfo2.bgs();
-			if (num == 6 && OsVersionInfo2.bgt() == 1 && !new UpdateChecker2().blh(ResourceStrings.blv(739804186)))
+			if (num == 6 && OsVersionInfo2.bgt() == 1 && !new VirtualAdapterDetector().IsVirtualAdapterName(ResourceStrings.blv(739804186)))
 			{
 				list.Add(ResourceStrings.blv(739804186));
 			}
