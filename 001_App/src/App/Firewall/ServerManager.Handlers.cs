@@ -377,8 +377,10 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Shows who asks for assistance on the device and selects the device (ServerMessageHandler.5's
-        /// ConnectDialogCapture offers the same device to connect to or view).
+        /// Shows who asks for assistance on the device in the request dialog (DeviceAccessRequestDialog, which
+        /// ServerMessageHandler.5's ConnectDialogCapture calls DialogAction) and connects to the device or shows
+        /// it in the directory, as the user chooses. A request closed while the dialog was open is confirmed
+        /// before connecting (the copy's ConfirmCapture, whose body is in no part).
         /// </summary>
         private sealed class AssistanceRequestHandler
         {
@@ -388,9 +390,24 @@ namespace App.Firewall
 
             internal void Apply()
             {
-                MainApplication.MainWindow.ShowMessage(string.Join(Environment.NewLine, this.Device.DeviceInfo.Name, this.Message.Name, this.Message.Contact, this.Message.Description));
-                this.Device.IsExpanded = true;
-                this.Device.IsSelected = true;
+                DeviceAccessRequestDialog dialog = new DeviceAccessRequestDialog(this.Device.DeviceInfo.Name, this.Message.Name, this.Message.Contact, this.Message.Description);
+                dialog.ShowDialog();
+                switch (dialog.Result)
+                {
+                    case DeviceAccessRequestDialog.DeviceDialogAction.Connect:
+                        if (this.Device.DeviceInfo.IsAssistanceRequested || MainApplication.MainWindow.ConfirmYesNo(dialog.Title, "The device no longer requests assistance. Connect anyway?", MessageBoxImage.Question))
+                            this.Device.ConnectCommand.Execute(null);
+                        break;
+                    case DeviceAccessRequestDialog.DeviceDialogAction.ViewDevice:
+                        // While disconnected, viewing the device does nothing.
+                        if (this.Owner.ServerProtocol.ConnectionStatus != ConnectionStatus.Disconnected)
+                        {
+                            MainApplication.MainWindow.Navigation.Activate();
+                            this.Device.IsExpanded = true;
+                            this.Device.IsSelected = true;
+                        }
+                        break;
+                }
             }
         }
 
