@@ -377,8 +377,8 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Shows who asks for assistance on the device and selects the device (ServerMessageHandler.5's
-        /// ConnectDialogCapture offers the same device to connect to or view).
+        /// Shows who asks for assistance on the device and offers to connect to it or view it
+        /// (ServerMessageHandler.5's ConnectDialogCapture, whose dialog DialogAction is DeviceAccessRequestDialog).
         /// </summary>
         private sealed class AssistanceRequestHandler
         {
@@ -388,9 +388,23 @@ namespace App.Firewall
 
             internal void Apply()
             {
-                MainApplication.MainWindow.ShowMessage(string.Join(Environment.NewLine, this.Device.DeviceInfo.Name, this.Message.Name, this.Message.Contact, this.Message.Description));
-                this.Device.IsExpanded = true;
-                this.Device.IsSelected = true;
+                DeviceAccessRequestDialog dialog = new DeviceAccessRequestDialog(this.Device.DeviceInfo.Name, this.Message.Name, this.Message.Contact, this.Message.Description);
+                dialog.ShowDialog();
+                switch (dialog.Result)
+                {
+                    case DeviceAccessRequestDialog.DeviceDialogAction.Connect:
+                        this.Device.ConnectCommand.Execute(null);
+                        break;
+                    case DeviceAccessRequestDialog.DeviceDialogAction.ViewDevice:
+                        // While disconnected, choosing to view the device does nothing.
+                        if (this.Owner.protocolClient.ConnectionStatus != ConnectionStatus.Disconnected)
+                        {
+                            MainApplication.MainWindow.Navigation.Activate();
+                            this.Device.IsExpanded = true;
+                            this.Device.IsSelected = true;
+                        }
+                        break;
+                }
             }
         }
 
