@@ -377,10 +377,8 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Shows who asks for assistance on the device in the request dialog (DeviceAccessRequestDialog, which
-        /// ServerMessageHandler.5's ConnectDialogCapture calls DialogAction) and connects to the device or shows
-        /// it in the directory, as the user chooses. A request closed while the dialog was open is confirmed
-        /// before connecting (the copy's ConfirmCapture, whose body is in no part).
+        /// Shows who asks for assistance on the device and offers to connect to it or view it
+        /// (ServerMessageHandler.5's ConnectDialogCapture, whose dialog DialogAction is DeviceAccessRequestDialog).
         /// </summary>
         private sealed class AssistanceRequestHandler
         {
@@ -395,12 +393,11 @@ namespace App.Firewall
                 switch (dialog.Result)
                 {
                     case DeviceAccessRequestDialog.DeviceDialogAction.Connect:
-                        if (this.Device.DeviceInfo.IsAssistanceRequested || MainApplication.MainWindow.ConfirmYesNo(dialog.Title, "The device no longer requests assistance. Connect anyway?", MessageBoxImage.Question))
-                            this.Device.ConnectCommand.Execute(null);
+                        this.Device.ConnectCommand.Execute(null);
                         break;
                     case DeviceAccessRequestDialog.DeviceDialogAction.ViewDevice:
-                        // While disconnected, viewing the device does nothing.
-                        if (this.Owner.ServerProtocol.ConnectionStatus != ConnectionStatus.Disconnected)
+                        // While disconnected, choosing to view the device does nothing.
+                        if (this.Owner.protocolClient.ConnectionStatus != ConnectionStatus.Disconnected)
                         {
                             MainApplication.MainWindow.Navigation.Activate();
                             this.Device.IsExpanded = true;
