@@ -19,7 +19,7 @@ internal sealed class ChunkedMessage
     {
         this.group_id = groupId;
         this.expected_length = expectedLength;
-        this.last_updated_ticks = Clock.GetTicks();
+        this.last_updated_ticks = NetworkHelper.GetTickCount();
     }
 
     public Guid GetGroupId()
@@ -86,7 +86,7 @@ internal sealed class ChunkedMessage
         Buffer.BlockCopy(data, offset, this.chunks[(int)index], 0, length);
         // Each received part refreshes the timestamp that callers can use to expire incomplete
         // messages.
-        this.last_updated_ticks = Clock.GetTicks();
+        this.last_updated_ticks = NetworkHelper.GetTickCount();
     }
 
     /// <summary>

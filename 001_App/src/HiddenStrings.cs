@@ -63,6 +63,11 @@ internal static class StringResources
     public static string inz(int id) => StringDecoder.DecodeString(id);
 }
 
+internal static class StringLookup
+{
+    public static string ahn(int id) => StringDecoder.DecodeString(id);
+}
+
 namespace aa.Properies
 {
     // The resource class SerialPortConfig reads its one text from; 003's copy of the same getter

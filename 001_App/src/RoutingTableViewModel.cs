@@ -13,12 +13,12 @@ using App.Views;
 /// </summary>
 sealed class RoutingTableViewModel : INotifyPropertyChanged
 {
-    public RoutingTableViewModel(RouterConfigurationViewModel mainViewModel) {
+    public RoutingTableViewModel(RouterSettingsViewModel mainViewModel) {
         mwvm = mainViewModel;
         isEnabled = false;
-        routes = new ObservableCollection<NetworkSettings>();
+        routes = new ObservableCollection<AdapterEntry>();
         removeRouteEntry = null;
-        routeEntry = new NetworkSettings();
+        routeEntry = new AdapterEntry();
         addRouteEntry = null;
         mwvm.PropertyChanged += new PropertyChangedEventHandler(mwvm_PropertyChanged);
     }
@@ -44,7 +44,7 @@ sealed class RoutingTableViewModel : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// A USB connection always counts as supported; otherwise the router's vendor id must reach the
+    /// A USB connection always counts as supported; otherwise the router's firmware version (GetAddress) must reach the
     /// version limit. The getter has a side effect: an unsupported router collapses the panel.
     /// </summary>
     public bool IsSupported {
@@ -52,9 +52,9 @@ sealed class RoutingTableViewModel : INotifyPropertyChanged
             if (mwvm.IsUSB) return true;
 
             bool supported = false;
-            DeviceRecord router = mwvm.SelectedRouter;
+            RouterInfo router = mwvm.SelectedRouter;
             if (router != null) { 
-                supported = router.GetVendorId() >= Limits.VersionThatSupportsStaticRoutes;
+                supported = router.GetAddress() >= FirmwareLimits.RoutingMinAddress;
             }
             if (!supported) IsExpanded = false; 
             return supported;
@@ -75,12 +75,12 @@ sealed class RoutingTableViewModel : INotifyPropertyChanged
         }
     }
 
-    public ObservableCollection<NetworkSettings> RoutingTableEntries
+    public ObservableCollection<AdapterEntry> RoutingTableEntries
     {
         get { return routes; }
     }
 
-    public NetworkSettings SelectedRoutingTableEntry
+    public AdapterEntry SelectedRoutingTableEntry
     {
         get { return selectedRouteEntry; }
         set {
@@ -109,7 +109,7 @@ sealed class RoutingTableViewModel : INotifyPropertyChanged
         }
     }
 
-    public NetworkSettings CurrentRoutingTableEntry
+    public AdapterEntry CurrentRoutingTableEntry
     {
         get { return routeEntry; }
         private set {
@@ -130,17 +130,17 @@ sealed class RoutingTableViewModel : INotifyPropertyChanged
                         // Checks run in order (addresses, network prefix, the 50-route cap) and
                         // only the first failure is shown.
                         if (!routeEntry.HasValidAddresses()) {
-                            ShellApplication.Messages.ShowError("Invalid IP addresses/gateway.");
+                            AppDialogs.Messages.ShowError("Invalid IP addresses/gateway.");
                             return;
                         }
 
                         if (!routeEntry.IsNetworkAddress()) {
-                            ShellApplication.Messages.ShowError("Invalid network prefix length.");
+                            AppDialogs.Messages.ShowError("Invalid network prefix length.");
                             return;
                         }
 
                         if (RoutingTableEntries.Count >= 50) {
-                            ShellApplication.Messages.ShowError("Only 50 routes are allowed.");
+                            AppDialogs.Messages.ShowError("Only 50 routes are allowed.");
                             return;
                         }
 
@@ -148,7 +148,7 @@ sealed class RoutingTableViewModel : INotifyPropertyChanged
                         // The edited object itself goes into the table, and the form then gets a
                         // copy of it, so further typing does not alter the row just added.
                         RoutingTableEntries.Add(routeEntry);
-                        CurrentRoutingTableEntry = new NetworkSettings(routeEntry);
+                        CurrentRoutingTableEntry = new AdapterEntry(routeEntry);
                     },
                     entry => true);
             }
@@ -156,9 +156,9 @@ sealed class RoutingTableViewModel : INotifyPropertyChanged
         }
     }
 
-    public Dictionary<NetworkSettings.NetworkKind,String> NetworkInterfaceOptions
+    public Dictionary<AdapterEntry.InterfaceKind,String> NetworkInterfaceOptions
     {
-        get { return NetworkSettings.InterfaceLabels; }
+        get { return AdapterEntry.InterfaceNames; }
     }
 
     public event PropertyChangedEventHandler PropertyChanged;
@@ -177,16 +177,16 @@ sealed class RoutingTableViewModel : INotifyPropertyChanged
         IsEnabled = false;
         IsExpanded = false;
         RoutingTableEntries.Clear();
-        CurrentRoutingTableEntry = new NetworkSettings();
+        CurrentRoutingTableEntry = new AdapterEntry();
         mwvm.ApplyRoutingMode = false;
     }
 
-    private RouterConfigurationViewModel mwvm;
+    private RouterSettingsViewModel mwvm;
     private bool isExpanded;
     private bool isEnabled;
-    private ObservableCollection<NetworkSettings> routes;
-    private NetworkSettings selectedRouteEntry;
-    private NetworkSettings routeEntry;
+    private ObservableCollection<AdapterEntry> routes;
+    private AdapterEntry selectedRouteEntry;
+    private AdapterEntry routeEntry;
     private RelayCommand addRouteEntry;
     private RelayCommand removeRouteEntry;
 }

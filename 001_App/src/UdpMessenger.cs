@@ -2,7 +2,7 @@ internal sealed class UdpMessenger
 {
     private System.Collections.Generic.List<UdpMessenger.ClientEntry> clients = new System.Collections.Generic.List<UdpMessenger.ClientEntry>();
 
-    private System.Collections.Generic.Queue<Fingerprint> recentPackets = new System.Collections.Generic.Queue<Fingerprint>();
+    private System.Collections.Generic.Queue<KeyRecord> recentPackets = new System.Collections.Generic.Queue<KeyRecord>();
 
     private KeyStore keyStore = new KeyStore();
 
@@ -15,35 +15,52 @@ internal sealed class UdpMessenger
     private uint messageId = 0;
 
     private bool encryptionEnabled = false;
-    private PacketCipher cipher = new PacketCipher();
+    private AesGcmCipher cipher = new AesGcmCipher();
     private readonly byte[] hashSalt = System.Text.Encoding.ASCII.GetBytes("HASH_SALT_PLACEHOLDER");
 
-    private MessageHandler2 messageReceived;
+    private PacketHandler messageReceived;
 
     private static System.Guid broadcastId;
 
-    public void AddMessageHandler(MessageHandler2 handler)
+    /// <summary>
+    /// Both callers pass the encryption setting (SetEncryptionEnabled passes its later changes) and an
+    /// empty id, which keeps the client id above. The clean-up loop closes the sockets left idle for 4 s,
+    /// since every send opens new ones.
+    /// </summary>
+    public UdpMessenger(bool encryptionEnabled, System.Guid clientId)
     {
-        MessageHandler2 current;
-        MessageHandler2 original = messageReceived;
+        this.encryptionEnabled = encryptionEnabled;
+        if (clientId != System.Guid.Empty)
+        {
+            this.clientId = clientId;
+        }
+        System.Threading.Thread cleanup = new System.Threading.Thread(this.CleanupClients);
+        cleanup.IsBackground = true;
+        cleanup.Start();
+    }
+
+    public void AddMessageHandler(PacketHandler handler)
+    {
+        PacketHandler current;
+        PacketHandler original = messageReceived;
         do
         {
             current = original;
-            MessageHandler2 value = (MessageHandler2)System.Delegate.Combine(current, handler);
-            original = System.Threading.Interlocked.CompareExchange<MessageHandler2>(ref messageReceived, value, current);
+            PacketHandler value = (PacketHandler)System.Delegate.Combine(current, handler);
+            original = System.Threading.Interlocked.CompareExchange<PacketHandler>(ref messageReceived, value, current);
         }
         while (original != current);
     }
 
-    public void RemoveMessageHandler(MessageHandler2 handler)
+    public void RemoveMessageHandler(PacketHandler handler)
     {
-        MessageHandler2 current;
-        MessageHandler2 original = messageReceived;
+        PacketHandler current;
+        PacketHandler original = messageReceived;
         do
         {
             current = original;
-            MessageHandler2 value = (MessageHandler2)System.Delegate.Remove(current, handler);
-            original = System.Threading.Interlocked.CompareExchange<MessageHandler2>(ref messageReceived, value, current);
+            PacketHandler value = (PacketHandler)System.Delegate.Remove(current, handler);
+            original = System.Threading.Interlocked.CompareExchange<PacketHandler>(ref messageReceived, value, current);
         }
         while (original != current);
     }
@@ -91,7 +108,7 @@ internal sealed class UdpMessenger
 
     private void CleanupClients()
     {
-        while (!App.Views.ShellApplication.Manager.nqt)
+        while (!System.Environment.HasShutdownStarted)
         {
             System.Collections.Generic.List<UdpMessenger.ClientEntry> snapshot;
             lock (this.clients)
@@ -100,7 +117,7 @@ internal sealed class UdpMessenger
             }
             foreach (UdpMessenger.ClientEntry entry in snapshot)
             {
-                if (Clock.dus() - entry.LastActivityTick > 4000)
+                if (NetworkHelper.GetTickCount() - entry.LastActivityTick > 4000)
                 {
                     entry.Client.Close();
                     lock (this.clients)
@@ -126,17 +143,17 @@ internal sealed class UdpMessenger
         System.Buffer.BlockCopy(key, 0, array2, array.Length, key.Length);
         System.Buffer.BlockCopy(this.hashSalt, 0, array2, array.Length + key.Length, this.hashSalt.Length);
         byte[] array3 = System.Security.Cryptography.SHA256.Create().ComputeHash(array2);
-        this.cipher.bsy(array3, 0, array3.Length);
+        this.cipher.SetKey(array3, 0, array3.Length);
     }
 
-    public void Send(System.Guid destination, MessageType type, DefaultStream stream)
+    public void Send(System.Guid destination, MessageType type, RouterMessage stream)
     {
-        Packet packet;
-        CodecStream codec;
+        PacketHeader packet;
+        StreamWrapper codec;
         if (this.protocolVersion == 1000 || this.IsKeyExchange(type))
         {
-            packet = new Packet();
-            codec = new CodecStream(stream);
+            packet = new PacketHeader();
+            codec = new StreamWrapper(stream);
         }
         else
         {
@@ -144,79 +161,79 @@ internal sealed class UdpMessenger
             {
                 return;
             }
-            packet = new UintTriplePacket();
-            codec = new StreamAdapter(stream);
+            packet = new BinaryRecord();
+            codec = new StreamWrapper(stream);
         }
         if (type == MessageType.KeyExchange)
         {
-            string app = (string)stream.hmm[0];
-            byte[] key = (byte[])stream.hmm[1];
+            string app = (string)stream.Objects[0];
+            byte[] key = (byte[])stream.Objects[1];
             this.SetCipherKey(app, key);
         }
-        packet.kaq = this.protocolId;
-        packet.kar = (ushort)((type == MessageType.KeyExchange) ? 0 : this.protocolVersion);
-        packet.kas = this.clientId;
-        packet.kat = destination;
-        packet.kav = (ushort)type;
-        packet.kau = System.BitConverter.GetBytes(this.sequenceNumber++);
+        packet.Version = this.protocolId;
+        packet.Flags = (ushort)((type == MessageType.KeyExchange) ? 0 : this.protocolVersion);
+        packet.SourceId = this.clientId;
+        packet.TargetId = destination;
+        packet.Length = (ushort)type;
+        packet.Signature = System.BitConverter.GetBytes(this.sequenceNumber++);
         bool encrypt = type != MessageType.KeyExchange && this.protocolVersion >= 1003 || (type == MessageType.KeyExchange && !this.encryptionEnabled);
         this.SendPacket(packet, codec, encrypt);
     }
 
-    private void SendPacket(Packet packet, CodecStream codec, bool encrypt)
+    private void SendPacket(PacketHeader packet, StreamWrapper codec, bool encrypt)
     {
         byte[] buffer = new byte[0];
         int length = 0;
-        if (codec.InnerTransform == null)
+        if (codec.innerStream == null)
         {
-            System.Array.Resize<byte>(ref buffer, packet.MessageTypeId());
+            System.Array.Resize<byte>(ref buffer, packet.GetHeaderLength());
         }
         else
         {
-            length = codec.Read(ref buffer, packet.MessageTypeId(), buffer.Length);
+            length = codec.Read(ref buffer, packet.GetHeaderLength(), buffer.Length);
         }
-        if (packet.MessageTypeId() + length > packet.MessageLength())
+        if (packet.GetHeaderLength() + length > packet.GetBufferSize())
         {
             if (this.protocolVersion < 1001)
             {
                 return;
             }
-            this.SendChunked(packet, buffer, packet.MessageTypeId() + length, encrypt);
+            this.SendChunked(packet, buffer, packet.GetHeaderLength() + length, encrypt);
             return;
         }
         else
         {
-            packet.kaw = (ushort)length;
-            length = packet.kay(ref buffer, 0);
+            packet.Checksum = (ushort)length;
+            length = packet.Serialize(ref buffer, 0);
             System.Collections.Generic.List<UdpMessenger.ClientEntry> targets = this.CreateClients();
-            this.SendToAll(targets, buffer, packet.MessageTypeId() + packet.kaw, encrypt);
+            this.SendToAll(targets, buffer, packet.GetHeaderLength() + packet.Checksum, encrypt);
             return;
         }
     }
 
-    private void SendChunked(Packet packet, byte[] data, int length, bool encrypt)
+    private void SendChunked(PacketHeader packet, byte[] data, int length, bool encrypt)
     {
         System.Collections.Generic.List<UdpMessenger.ClientEntry> targets = this.CreateClients();
         System.Threading.WaitHandle[] responseEvents = System.Linq.Enumerable.ToArray<System.Threading.AutoResetEvent>(System.Linq.Enumerable.Select<UdpMessenger.ClientEntry, System.Threading.AutoResetEvent>(targets, (UdpMessenger.ClientEntry entry) => entry.ResponseEvent));
 
-        UintTriplePacket chunk = new UintTriplePacket();
-        chunk.kaq = packet.kaq;
-        chunk.kar = packet.kar;
-        chunk.kas = packet.kas;
-        chunk.kat = packet.kat;
-        chunk.kav = packet.kav;
-        chunk.major = this.messageId++;
-        chunk.build = (uint)System.Math.Ceiling((double)length / (double)(chunk.MessageLength() - chunk.MessageTypeId()));
-        byte[] buffer = new byte[chunk.MessageLength()];
+        BinaryRecord chunk = new BinaryRecord();
+        chunk.Version = packet.Version;
+        chunk.Flags = packet.Flags;
+        chunk.SourceId = packet.SourceId;
+        chunk.TargetId = packet.TargetId;
+        chunk.Length = packet.Length;
+        chunk.Version2 = this.messageId++;
+        chunk.Checksum2 = (uint)System.Math.Ceiling((double)length / (double)(chunk.GetBufferSize() - chunk.GetHeaderLength()));
+        byte[] buffer = new byte[chunk.GetBufferSize()];
         uint chunkIndex = 0u;
-        for (int offset = packet.MessageTypeId(); offset < length; offset += chunk.kaw)
+        for (int offset = packet.GetHeaderLength(); offset < length; offset += chunk.Checksum)
         {
-            chunk.kau = System.BitConverter.GetBytes(this.sequenceNumber++);
-            chunk.kaw = (ushort)System.Math.Min(length - offset, chunk.MessageLength() - chunk.MessageTypeId());
-            chunk.minor = chunkIndex;
-            chunk.kay(ref buffer, 0);
-            System.Array.Copy(data, offset, buffer, chunk.MessageTypeId(), chunk.kaw);
-            this.SendToAll(targets, buffer, chunk.MessageTypeId() + chunk.kaw, encrypt);
+            chunk.Signature = System.BitConverter.GetBytes(this.sequenceNumber++);
+            chunk.Checksum = (ushort)System.Math.Min(length - offset, chunk.GetBufferSize() - chunk.GetHeaderLength());
+            chunk.Sequence = chunkIndex;
+            chunk.Serialize(ref buffer, 0);
+            System.Array.Copy(data, offset, buffer, chunk.GetHeaderLength(), chunk.Checksum);
+            this.SendToAll(targets, buffer, chunk.GetHeaderLength() + chunk.Checksum, encrypt);
             if (System.Threading.WaitHandle.WaitAny(responseEvents, 5000) == System.Threading.WaitHandle.WaitTimeout)
             {
                 return;
@@ -242,10 +259,10 @@ internal sealed class UdpMessenger
             if (encrypt)
             {
                 byte[] array = new byte[16 + length + 16];
-                SecureRandom.bvw(ref array, 0, 16);
-                this.cipher.bsz(array, 0, 16);
+                NativeHelpers.FillRandomBytes(ref array, 0, 16);
+                this.cipher.SetIv(array, 0, 16);
                 int written;
-                if (!this.cipher.bta(data, 0, length, ref array, 16, out written, ref array, 16 + length, 16))
+                if (!this.cipher.Encrypt(data, 0, length, ref array, 16, out written, ref array, 16 + length, 16))
                 {
                     return;
                 }
@@ -255,7 +272,7 @@ internal sealed class UdpMessenger
             {
                 client.Send(data, length, remoteEP);
             }
-            entry.LastActivityTick = Clock.dus();
+            entry.LastActivityTick = NetworkHelper.GetTickCount();
         }
         catch
         {
@@ -273,7 +290,7 @@ internal sealed class UdpMessenger
             UdpMessenger.ClientEntry entry = new UdpMessenger.ClientEntry();
             entry.EndPoint = ipep;
             entry.Client = udpClient;
-            entry.LastActivityTick = Clock.dus();
+            entry.LastActivityTick = NetworkHelper.GetTickCount();
             entry.ResponseEvent = new System.Threading.AutoResetEvent(false);
             udpClient.BeginReceive(new System.AsyncCallback(this.OnReceive), entry);
             list.Add(entry);
@@ -300,7 +317,7 @@ internal sealed class UdpMessenger
                                 UdpMessenger.ClientEntry entry2 = new UdpMessenger.ClientEntry();
                                 entry2.EndPoint = ipep2;
                                 entry2.Client = udpClient2;
-                                entry2.LastActivityTick = Clock.dus();
+                                entry2.LastActivityTick = NetworkHelper.GetTickCount();
                                 entry2.ResponseEvent = new System.Threading.AutoResetEvent(false);
                                 udpClient2.BeginReceive(new System.AsyncCallback(this.OnReceive), entry2);
                                 list.Add(entry2);
@@ -347,9 +364,9 @@ internal sealed class UdpMessenger
             else
             {
                 byte[] array = new byte[data.Length - 16 - 16];
-                this.cipher.bsz(data, 0, 16);
+                this.cipher.SetIv(data, 0, 16);
                 int written;
-                if (!this.cipher.btb(data, 16, array.Length, ref array, 0, out written, data, data.Length - 16, 16))
+                if (!this.cipher.Decrypt(data, 16, array.Length, ref array, 0, out written, data, data.Length - 16, 16))
                 {
                     this.HandlePlain(data, entry);
                 }
@@ -370,12 +387,12 @@ internal sealed class UdpMessenger
 
     private void HandlePlain(byte[] data, UdpMessenger.ClientEntry entry)
     {
-        if (Packet.kbg(data, data.Length) != this.protocolId)
+        if (PacketHeader.ReadHeaderStart(data, data.Length) != this.protocolId)
         {
             throw new InvalidChunkException();
         }
-        ushort version = Packet.kbh(data, data.Length);
-        MessageType type = (MessageType)Packet.kbi(data, data.Length);
+        ushort version = PacketHeader.ReadAtOffset2(data, data.Length);
+        MessageType type = (MessageType)PacketHeader.ReadAtOffset40(data, data.Length);
         if (version == 1000 || this.IsKeyExchange(type))
         {
             this.HandleSinglePacket(data);
@@ -391,12 +408,12 @@ internal sealed class UdpMessenger
 
     private void HandleDecrypted(byte[] data, UdpMessenger.ClientEntry entry)
     {
-        if (Packet.kbg(data, data.Length) != this.protocolId)
+        if (PacketHeader.ReadHeaderStart(data, data.Length) != this.protocolId)
         {
             throw new InvalidChunkException();
         }
-        ushort version = Packet.kbh(data, data.Length);
-        MessageType type = (MessageType)Packet.kbi(data, data.Length);
+        ushort version = PacketHeader.ReadAtOffset2(data, data.Length);
+        MessageType type = (MessageType)PacketHeader.ReadAtOffset40(data, data.Length);
         if (!this.IsKeyExchange(type))
         {
             if (version >= 1003 && version <= 1012)
@@ -413,17 +430,17 @@ internal sealed class UdpMessenger
         }
     }
 
-    private bool ValidatePacket(Packet packet, byte[] data)
+    private bool ValidatePacket(PacketHeader packet, byte[] data)
     {
-        if (packet.kbc(data, 0) != packet.MessageTypeId())
+        if (packet.Deserialize(data, 0) != packet.GetHeaderLength())
         {
             throw new InvalidChunkException();
         }
-        if (packet.kat != this.clientId && UdpMessenger.GetBroadcastId() != packet.kat)
+        if (packet.TargetId != this.clientId && UdpMessenger.GetBroadcastId() != packet.TargetId)
         {
             throw new InvalidChunkException();
         }
-        return !this.IsDuplicate(packet.kas, packet.kau);
+        return !this.IsDuplicate(packet.SourceId, packet.Signature);
     }
 
     private bool IsDuplicate(System.Guid sender, byte[] sequence)
@@ -431,12 +448,12 @@ internal sealed class UdpMessenger
         bool result;
         lock (this.recentPackets)
         {
-            if (System.Linq.Enumerable.Count<Fingerprint>(System.Linq.Enumerable.Where<Fingerprint>(this.recentPackets, (Fingerprint known) => known.Id == sender && Clock.dux(known.Salt, sequence))) == 0)
+            if (System.Linq.Enumerable.Count<KeyRecord>(System.Linq.Enumerable.Where<KeyRecord>(this.recentPackets, (KeyRecord known) => known.Id == sender && ByteArrayEquality.ArraysEqual(known.Data, sequence))) == 0)
             {
-                Fingerprint item = new Fingerprint
+                KeyRecord item = new KeyRecord
                 {
                     Id = sender,
-                    Salt = sequence
+                    Data = sequence
                 };
                 this.recentPackets.Enqueue(item);
                 while (this.recentPackets.Count > 50)
@@ -455,13 +472,13 @@ internal sealed class UdpMessenger
 
     private void HandleSinglePacket(byte[] data)
     {
-        Packet packet = new Packet();
+        PacketHeader packet = new PacketHeader();
         if (!this.ValidatePacket(packet, data))
         {
             return;
         }
-        CodecStream codec = new CodecStream(null);
-        if (codec.Write(data, packet.MessageTypeId(), packet.kaw) != packet.kaw)
+        StreamWrapper codec = new StreamWrapper(null);
+        if (codec.Write(data, packet.GetHeaderLength(), packet.Checksum) != packet.Checksum)
         {
             throw new InvalidChunkException();
         }
@@ -470,33 +487,33 @@ internal sealed class UdpMessenger
 
     private void HandleChunkPacket(byte[] data, UdpMessenger.ClientEntry entry)
     {
-        UintTriplePacket packet = new UintTriplePacket();
+        BinaryRecord packet = new BinaryRecord();
         if (!this.ValidatePacket(packet, data))
         {
             return;
         }
-        if (packet.kav == 99)
+        if (packet.Length == 99)
         {
             entry.ResponseEvent.Set();
         }
-        else if (packet.build > 1u)
+        else if (packet.Checksum2 > 1u)
         {
             ChunkedMessage message = null;
             lock (this.keyStore)
             {
-                message = this.keyStore.GetOrCreate(packet.kas, packet.major);
+                message = this.keyStore.GetOrCreate(packet.SourceId, packet.Version2);
             }
-            message.SetVersion(packet.kav);
-            message.SetChunkCount(packet.build);
-            message.SetChunk(data, packet.MessageTypeId(), packet.kaw, packet.minor);
-            ushort version = Packet.kbh(data, data.Length);
+            message.SetVersion(packet.Length);
+            message.SetChunkCount(packet.Checksum2);
+            message.SetChunk(data, packet.GetHeaderLength(), packet.Checksum, packet.Sequence);
+            ushort version = PacketHeader.ReadAtOffset2(data, data.Length);
             this.SendAcknowledge(packet, entry, version);
             if (!message.AllChunksPresent())
             {
                 return;
             }
             byte[] content = message.Message;
-            StreamAdapter adapter = new StreamAdapter(null);
+            StreamWrapper adapter = new StreamWrapper(null);
             if (adapter.Write(content, 0, content.Length) != content.Length)
             {
                 throw new InvalidChunkException();
@@ -509,8 +526,8 @@ internal sealed class UdpMessenger
         }
         else
         {
-            StreamAdapter adapter2 = new StreamAdapter(null);
-            if (adapter2.Write(data, packet.MessageTypeId(), packet.kaw) != packet.kaw)
+            StreamWrapper adapter2 = new StreamWrapper(null);
+            if (adapter2.Write(data, packet.GetHeaderLength(), packet.Checksum) != packet.Checksum)
             {
                 throw new InvalidChunkException();
             }
@@ -518,39 +535,39 @@ internal sealed class UdpMessenger
         }
     }
 
-    private void RaiseMessageReceived(Packet packet, CodecStream codec)
+    private void RaiseMessageReceived(PacketHeader packet, StreamWrapper codec)
     {
         if (this.messageReceived == null)
         {
             return;
         }
-        MessageHandler2 handler = this.messageReceived;
+        PacketHandler handler = this.messageReceived;
 
-        PeerState state = new PeerState();
-        state.Port = packet.kar;
-        state.SessionId = packet.kas;
-        state.ClientId = packet.kat;
-        state.Flags = packet.kav;
-        state.Secret = packet.kau;
-        state.Policy = codec.InnerTransform;
+        Packet state = new Packet();
+        state.Version = packet.Flags;
+        state.SourceId = packet.SourceId;
+        state.TargetId = packet.TargetId;
+        state.Flags = packet.Length;
+        state.Payload = packet.Signature;
+        state.Header = codec.innerStream;
         handler(this, state);
     }
 
-    private void SendAcknowledge(UintTriplePacket packet, UdpMessenger.ClientEntry entry, ushort version)
+    private void SendAcknowledge(BinaryRecord packet, UdpMessenger.ClientEntry entry, ushort version)
     {
-        UintTriplePacket ack = new UintTriplePacket();
-        ack.kaq = this.protocolId;
-        ack.kar = version;
-        ack.kas = this.clientId;
-        ack.kat = packet.kas;
-        ack.kau = System.BitConverter.GetBytes(this.sequenceNumber++);
+        BinaryRecord ack = new BinaryRecord();
+        ack.Version = this.protocolId;
+        ack.Flags = version;
+        ack.SourceId = this.clientId;
+        ack.TargetId = packet.SourceId;
+        ack.Signature = System.BitConverter.GetBytes(this.sequenceNumber++);
 
-        ack.kav = 99;
-        ack.major = packet.major;
-        ack.minor = packet.minor;
-        ack.build = 1u;
-        byte[] array = new byte[ack.MessageTypeId()];
-        ack.kay(ref array, 0, ack.MessageTypeId());
+        ack.Length = 99;
+        ack.Version2 = packet.Version2;
+        ack.Sequence = packet.Sequence;
+        ack.Checksum2 = 1u;
+        byte[] array = new byte[ack.GetHeaderLength()];
+        ack.SerializeRange(ref array, 0, ack.GetHeaderLength());
         this.SendTo(entry, array, array.Length, version >= 1003);
     }
 

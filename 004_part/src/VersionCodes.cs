@@ -154,4 +154,22 @@ internal sealed class VersionCodes
     public static string FormatVersion(uint code) => FormatVersionCode(code);
     public static uint MultiMonitorMinVersion => VersionCode17;
     public static uint jmo => VersionCode20;
+
+    // The router configurator's names (it calls this class FirmwareLimits). The Control Center's copy of its
+    // router page makes the same checks under obfuscated names, which the same order places: jmb
+    // (VersionCode07, static routes), jmp (VersionCode21, port forwarding), jnx (VersionCode55, password
+    // policy), jny (VersionCode56, data roaming), job (VersionCode59, the user's password) and joc
+    // (VersionCode60, date and time). FIRMWARE_1_9_0 is the level its name gives. No part gives the levels
+    // of the VPN features and of port forwarding's protocol check: 0, so for firmware before build 1009
+    // the capability flags decide alone (SupportsVpn) and the sections count as supported.
+    public static uint RoutingMinAddress => VersionCode07;
+    public static uint DnatMinAddress => VersionCode21;
+    public static uint PasswordPolicyMinLevel => VersionCode55;
+    public static uint DataRoamingMinLevel => VersionCode56;
+    public static uint UserPasswordMinLevel => VersionCode59;
+    public static uint DateTimeMinLevel => VersionCode60;
+    public static uint FIRMWARE_1_9_0 => BuildVersionCode(1u, 9u, 0u);
+    public static uint LegacyVpnFirmwareRelease => 0u;
+    public static uint VPNFeatureFirmwareRelease => 0u;
+    public static uint MinimumProtocolLevel => 0u;
 }

@@ -13,6 +13,9 @@ internal sealed class DirectoryFolderResponse
 
     public Guid? ParentFolderID { get; set; }
 
+    /// <summary>The signed-in user may register (install) devices in this folder.</summary>
+    public bool IsInstaller { get; set; }
+
     public List<DirectoryFolderResponse> Folders { get; set; } = new List<DirectoryFolderResponse>();
 }
 
@@ -29,11 +32,14 @@ internal sealed class ComponentInfo
     {
         Id = folder.Id;
         Name = name ?? folder.Name;
+        IsInstaller = folder.IsInstaller;
     }
 
     public Guid Id { get; }
 
     public string Name { get; }
+
+    public bool IsInstaller { get; }
 
     public IReadOnlyList<ComponentInfo> Children => children;
 

@@ -12,6 +12,8 @@ internal sealed class MainWindow : ModernWindow
     {
         Title = LocalizationResources.AppResources.LegacyRouterConfiguratorName;
         Navigation = new WindowNavigation(this);
+        // The router settings hub is what the window's pages bind to (their layout is in no part).
+        DataContext = new RouterSettingsViewModel(Dispatcher);
     }
 
     public WindowNavigation Navigation { get; }
@@ -35,6 +37,11 @@ internal sealed class MainWindow : ModernWindow
     public void PostMessage(string text, MessageBoxImage icon)
     {
         Dispatcher.BeginInvoke(new Action(() => MessageBox.Show(this, text, Title, MessageBoxButton.OK, icon)));
+    }
+
+    public void ShowError(string text)
+    {
+        ShowMessage(text, MessageBoxImage.Hand);
     }
 
     public void PostInfo(string text)

@@ -66,7 +66,7 @@ sealed class ModemSettingsViewModel: INotifyPropertyChanged
             }
 
             // Requires the cellular-tracking bit to be set in the router's capability mask.
-            return (controller.SelectedRouter.isFlag() & DeviceCapabilities.DeviceCanDoCellularTracking) == DeviceCapabilities.DeviceCanDoCellularTracking;
+            return (controller.SelectedRouter.GetCapabilities() & DeviceCapabilities.DeviceCanDoCellularTracking) == DeviceCapabilities.DeviceCanDoCellularTracking;
         }
     }
 

@@ -353,44 +353,6 @@ internal sealed class TokenAcquirer
 }
 
 
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-internal static class ByteArrayEquality
-{
-  internal static bool ArraysEqual(byte[] left, byte[] right)
-  {
-    if ((left == null) || (right == null))
-    {
-      throw new ArgumentNullException();
-    }
-
-    if (left == right)
-    {
-      return true;
-    }
-
-    if (left.Length != right.Length)
-    {
-      return false;
-    }
-
-    for (int index = 0; index < left.Length; index++)
-    {
-      if (left[index] != right[index])
-      {
-        return false;
-      }
-    }
-
-    return true;
-  }
-}
-
-internal sealed class VersionInfo
-{
-  public static readonly ZENSATIAVersion MinimumVersion = ZENSATIAVersion.Parse("1.0.2.0460");
-  public static readonly ZENSATIAVersion MaximumVersion = ZENSATIAVersion.Parse("1.0.4.0000");
-}
-
 public sealed class AllTrueVisibilityConverter : IMultiValueConverter
 {
   public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)

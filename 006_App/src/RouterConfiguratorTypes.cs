@@ -11,22 +11,39 @@ global using ValueEncoder = SaltedHasher;
 // AppConfig is 003's settings store, and SessionHost the application (AppDialogs).
 global using AppConfig = SettingsStore;
 global using SessionHost = AppDialogs;
+// The router settings hub's transport is 001's UdpMessenger; the limits of the router's firmware are the
+// version table the Control Center calls Limits (004's VersionCodes); a malformed chunk is a protocol error.
+global using FirmwareLimits = VersionCodes;
+global using InvalidChunkException = ProtocolException;
+// The hub's sections that other files hold: the Wi-Fi section (App.Network.WiFiSettings), and 001's
+// date-time, routing and modem-status sections.
+global using WiFiConfigurationViewModel = App.Network.WiFiSettings;
+global using DateTimeConfigurationViewModel = App.Firewall.DateTimeSettings;
+global using RoutingModeModel = RoutingTableViewModel;
+global using ModemMonitor = App.Views.ModemState;
 
 using System;
 using System.Collections.Generic;
 
 /// <summary>
 /// A time zone the router knows, by its number: the number is sent to the router, compared with the
-/// router's reply and written to the configuration file.
+/// router's reply and written to the configuration file. The date-time section (DateTimeSettings) lists
+/// them with whether the zone adjusts for daylight saving and their (hidden) names.
 /// </summary>
 internal sealed class RuleSettings
 {
-    public RuleSettings(int code)
+    public RuleSettings(int code, bool autoAdjustDst, string name)
     {
         Code = code;
+        AutoAdjustDst = autoAdjustDst;
+        Name = name;
     }
 
     public int Code { get; }
+
+    public bool AutoAdjustDst { get; }
+
+    public string Name { get; }
 }
 
 /// <summary>
@@ -58,11 +75,46 @@ internal sealed class AdapterEntry
         }
     }
 
+    public AdapterEntry()
+    {
+    }
+
+    /// <summary>A copy of an entry: the routing section's form goes on with a copy of the row it added.</summary>
+    public AdapterEntry(AdapterEntry entry)
+    {
+        NetworkInterface = entry.NetworkInterface;
+        IpAddress = entry.IpAddress;
+        SubnetMask = entry.SubnetMask;
+    }
+
     public InterfaceKind NetworkInterface { get; set; }
 
     public string IpAddress { get; set; }
 
     public string SubnetMask { get; set; }
+
+    /// <summary>The address and the mask are both IPv4 addresses.</summary>
+    public bool HasValidAddresses()
+    {
+        return NetworkHelper.IsValidIPv4(IpAddress) && NetworkHelper.IsValidIPv4(SubnetMask);
+    }
+
+    /// <summary>
+    /// The mask is a prefix (ones, then zeros) and the address is the network of that prefix, with no
+    /// host bits set.
+    /// </summary>
+    public bool IsNetworkAddress()
+    {
+        uint address = NetworkHelper.IpToUInt32(IpAddress);
+        uint mask = NetworkHelper.IpToUInt32(SubnetMask);
+        return (~mask & (~mask + 1)) == 0 && (address & ~mask) == 0;
+    }
+
+    /// <summary>An entry the router is sent: valid addresses that name a network.</summary>
+    public bool IsValid()
+    {
+        return HasValidAddresses() && IsNetworkAddress();
+    }
 
     public enum InterfaceKind
     {

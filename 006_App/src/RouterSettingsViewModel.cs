@@ -17,7 +17,7 @@ using LegacyRouterConfigurator.APIClient;
 internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErrorInfo
 {
     private IEntityFactory entityFactory;
-    private UdpTransport transport;
+    private UdpMessenger transport;
     private Dispatcher dispatcher;
     private Thread applyThread;
     private string applyErrorMessage;
@@ -33,7 +33,7 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
     private string usernameToUpdate = StringTable.Get(-74259828);
     private string newPassword;
     private string confirmPassword;
-    private bool noEncryptionSupport = AppConfig.Instance().GetInt(StringTable.Get(-74259785), 0) == 1;
+    private bool noEncryptionSupport = AppConfig.Instance.GetInt(StringTable.Get(-74259785), 0) == 1;
     private byte[] authBlob;
     private IReadOnlyList<string> accessServerAddresses;
     private bool applyPassword;
@@ -107,11 +107,11 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
         this.forcePortViewModel = new ForcePortModel(this);
         this.dateTimeConfiguration = new DateTimeConfigurationViewModel(this);
 
-        this.transport = new UdpTransport(this.NoEncryptionSupport, default(Guid));
-        this.transport.AddPacketReceived(new PacketHandler(this.OnPacketReceived));
+        this.transport = new UdpMessenger(this.NoEncryptionSupport, default(Guid));
+        this.transport.AddMessageHandler(new PacketHandler(this.OnPacketReceived));
 
         this.dispatcher = dispatcher;
-        this.entityFactory = AppDialogs.Session.CreateEntityFactory();
+        this.entityFactory = AppDialogs.Session.GetApiClient();
     }
 
     private void OnWiFiConfigurationPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -131,7 +131,7 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
         this.WiFiConfiguration.DisableAndReset();
         this.RoutingModeConfiguration.Reset();
         this.ModemConfiguration.ResetToDefaults();
-        this.ModemStatus.ResetDefaults();
+        this.ModemStatus.Reset();
         this.ForcePortViewModel.Reset();
         this.VPNConfiguration.ResetState();
         this.DNATConfiguration.Reset();
@@ -455,7 +455,7 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
     {
         get
         {
-            return this.ApplyPassword && !string.IsNullOrEmpty(this.NewPassword) && PasswordPolicy.IsCompliant(this.NewPassword);
+            return this.ApplyPassword && !string.IsNullOrEmpty(this.NewPassword) && PasswordValidator.HasComplexity(this.NewPassword);
         }
     }
 
@@ -493,8 +493,8 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
             this.noEncryptionSupport = value;
             this.NotifyPropertyChanged(StringTable.Get(-74259030));
 
-            this.transport.SetAuthenticated(value);
-            AppConfig.Instance().SetValue(StringTable.Get(-74259785), this.noEncryptionSupport ? StringTable.Get(-74259120) : StringTable.Get(-74281965));
+            this.transport.SetEncryptionEnabled(value);
+            AppConfig.Instance.SetValue(StringTable.Get(-74259785), this.noEncryptionSupport ? StringTable.Get(-74259120) : StringTable.Get(-74281965));
         }
     }
 
@@ -917,9 +917,9 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
                 {
                     try
                     {
-                        this.transport.Close();
+                        this.transport.Reset();
                         this.AllRoutersShortDescriptions.Clear();
-                        this.SendCommand(UdpTransport.GetBroadcastGuid(), MessageType.Discover, this.CreateCredentialsMessage());
+                        this.SendCommand(UdpMessenger.GetBroadcastId(), MessageType.Discover, this.CreateCredentialsMessage());
                     }
                     catch
                     {
@@ -1777,11 +1777,11 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
                         }
                         if (packet.Header.Objects.Count >= 12)
                         {
-                            router.AddressText = (string)packet.Header.Objects[11];
+                            router.HardwareName = (string)packet.Header.Objects[11];
                         }
                         else
                         {
-                            router.AddressText = FirmwareLimits.FormatVersion(router.GetAddress());
+                            router.HardwareName = FirmwareLimits.FormatVersion(router.GetAddress());
                         }
                         if (packet.Header.Objects.Count >= 13)
                         {
@@ -1793,7 +1793,7 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
                         }
                         if (packet.Header.Objects.Count >= 14)
                         {
-                            router.Comment = (string)packet.Header.Objects[13];
+                            router.SoftwareID = (string)packet.Header.Objects[13];
                         }
                         if (packet.Header.Objects.Count >= 15)
                         {
@@ -2091,8 +2091,8 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
                             {
                                 return;
                             }
-                            this.ModemStatus.Status = (ModemMonitor.ModemStatus)(uint)packet.Header.Objects[1];
-                            this.ModemStatus.Error = (ModemMonitor.ErrorCode)(uint)packet.Header.Objects[2];
+                            this.ModemStatus.Status = (ModemMonitor.ConnectionStatus)(uint)packet.Header.Objects[1];
+                            this.ModemStatus.Error = (ModemMonitor.ModemError)(uint)packet.Header.Objects[2];
                             this.ModemStatus.CarrierMode = (ModemMonitor.CarrierKind)(uint)packet.Header.Objects[3];
                             this.ModemStatus.SignalStrength = (ModemMonitor.SignalLevel)(byte)packet.Header.Objects[4];
                             this.ModemStatus.Imei = (string)packet.Header.Objects[5];
@@ -2253,7 +2253,7 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
 
     private RouterMessage CreateAuthMessage(bool withBody)
     {
-        if (this.transport.GetVersion() < 1004)
+        if (this.transport.GetProtocolVersion() < 1004)
         {
             return this.CreateCredentialsMessage();
         }
@@ -2334,8 +2334,8 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
                 return;
             }
 
-            this.transport.Close();
-            this.transport.SetVersion(this.SelectedRouter.FirmwareBuild);
+            this.transport.Reset();
+            this.transport.SetProtocolVersion(this.SelectedRouter.FirmwareBuild);
             this.ResetState();
 
             if (!this.SelectedRouter.IsEnabled)
@@ -2625,9 +2625,9 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
             RouterMessage pools = new RouterMessage();
             foreach (IpPoolEntry pool in this.VPNConfiguration.IPPools)
             {
-                pools.Objects.Add(pool.StartAddress);
-                pools.Objects.Add(pool.EndAddress);
-                pools.Objects.Add(pool.SubnetMask);
+                pools.Objects.Add(pool.Destination);
+                pools.Objects.Add(pool.Source);
+                pools.Objects.Add(pool.Mask);
             }
             message.Children.Add(pools);
             this.SendCommand(this.SelectedRouter.GetRouterId(), MessageType.SetVpn, message);
@@ -2988,7 +2988,7 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
         }
 
         this.BeginFolderRequest();
-        ServiceHolder2 service = new ServiceHolder2(this.entityFactory);
+        ServiceHolder service = new ServiceHolder(this.entityFactory);
         DirectoryFolderResponse root = service.GetDirectoryFolders();
         if (root == null)
         {
@@ -3106,7 +3106,7 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
 
     private void SendCommand(Guid routerId, MessageType type, RouterMessage message)
     {
-        this.transport.SendCommand(routerId, type, message);
+        this.transport.Send(routerId, type, message);
     }
 
     public event PropertyChangedEventHandler PropertyChanged;

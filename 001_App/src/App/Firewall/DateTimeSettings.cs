@@ -19,13 +19,13 @@ namespace App.Firewall
 		private bool localNtpServerToLan;
 		private DateTime dateTime;
 		private bool autoAdjustDst;
-		private TimeZoneEntry selectedTimeZone;
-		private ObservableCollection<TimeZoneEntry> timeZones;
-		private DeviceConfig deviceConfig;
+		private RuleSettings selectedTimeZone;
+		private ObservableCollection<RuleSettings> timeZones;
+		private RouterSettingsViewModel deviceConfig;
 		private Timer timer;
-		public DateTimeSettings(DeviceConfig config)
+		public DateTimeSettings(RouterSettingsViewModel config)
 		{
-			timeZones = new ObservableCollection<TimeZoneEntry>();
+			timeZones = new ObservableCollection<RuleSettings>();
 			timer = new Timer(1000.0);
 			deviceConfig = config;
 			// When either of the watched device properties changes, the zone list is rebuilt,
@@ -302,7 +302,7 @@ namespace App.Firewall
 
 				// Routers at level 1007 and above support DST only if they report the capability
 				// flag. Lower levels are treated as always supporting it.
-				if (deviceConfig.SelectedRouter.jar >= 1007) return (deviceConfig.SelectedRouter.jch() & NetworkFlags.wtd) == NetworkFlags.wtd;
+				if (deviceConfig.SelectedRouter.FirmwareBuild >= 1007) return (deviceConfig.SelectedRouter.GetCapabilities() & DeviceCapabilities.DstSetting) == DeviceCapabilities.DstSetting;
 
 				return true;
 			}
@@ -316,7 +316,7 @@ namespace App.Firewall
 					// With no zone selected, automatic DST is reported as off.
 					return false;
 				}
-				return SelectedTimeZone.dev();
+				return SelectedTimeZone.AutoAdjustDst;
 			}
 		}
 
@@ -327,7 +327,7 @@ namespace App.Firewall
 				if (SelectedTimeZone != null)
 				{
 					// Falls back to 0 when no zone is selected.
-					return SelectedTimeZone.dje_qB6DYZFDV54JZJSVWQBPD6GSW72_ejd;
+					return SelectedTimeZone.Code;
 				}
 				else
 					return 0;
@@ -349,7 +349,7 @@ namespace App.Firewall
 				}
 			}
 		}
-		public ObservableCollection<TimeZoneEntry> TimeZones
+		public ObservableCollection<RuleSettings> TimeZones
 		{
 			get
 			{
@@ -364,7 +364,7 @@ namespace App.Firewall
 				}
 			}
 		}
-		public TimeZoneEntry SelectedTimeZone
+		public RuleSettings SelectedTimeZone
 		{
 			get
 			{
@@ -390,145 +390,145 @@ namespace App.Firewall
 		}
 		private void LoadTimeZones()
 		{
-			TimeZones = new ObservableCollection<TimeZoneEntry>
+			TimeZones = new ObservableCollection<RuleSettings>
 			{
-				new TimeZoneEntry(1230, false, StringTable.ehy(884192505)),
-				new TimeZoneEntry(1220, true, StringTable.ehy(884192478)),
-				new TimeZoneEntry(1200, true, StringTable.ehy(884192445)),
-				new TimeZoneEntry(1210, false, StringTable.ehy(884192369)),
-				new TimeZoneEntry(1340, true, StringTable.ehy(884192343)),
-				new TimeZoneEntry(1300, true, StringTable.ehy(884192280)),
-				new TimeZoneEntry(1320, true, StringTable.ehy(884193244)),
-				new TimeZoneEntry(1310, true, StringTable.ehy(884193170)),
-				new TimeZoneEntry(1330, false, StringTable.ehy(884193127)),
-				new TimeZoneEntry(1350, true, StringTable.ehy(884193101)),
-				new TimeZoneEntry(1450, true, StringTable.ehy(884193062)),
-				new TimeZoneEntry(1430, true, StringTable.ehy(884193054)),
-				new TimeZoneEntry(1460, true, StringTable.ehy(884192994)),
-				new TimeZoneEntry(1410, false, StringTable.ehy(884192989)),
-				new TimeZoneEntry(1480, true, StringTable.ehy(884192949)),
-				new TimeZoneEntry(1495, true, StringTable.ehy(884192942)),
-				new TimeZoneEntry(1400, true, StringTable.ehy(884192911)),
-				new TimeZoneEntry(1470, false, StringTable.ehy(884192872)),
-				new TimeZoneEntry(1420, true, StringTable.ehy(884192845)),
-				new TimeZoneEntry(1440, true, StringTable.ehy(884192781)),
-				new TimeZoneEntry(1455, false, StringTable.ehy(884191721)),
-				new TimeZoneEntry(1360, false, StringTable.ehy(884191687)),
-				new TimeZoneEntry(1510, false, StringTable.ehy(884191649)),
-				new TimeZoneEntry(1560, false, StringTable.ehy(884191643)),
-				new TimeZoneEntry(1500, false, StringTable.ehy(884191604)),
-				new TimeZoneEntry(1530, false, StringTable.ehy(884191575)),
-				new TimeZoneEntry(1540, false, StringTable.ehy(884191567)),
-				new TimeZoneEntry(1520, false, StringTable.ehy(884191491)),
-				new TimeZoneEntry(1550, true, StringTable.ehy(884191485)),
-				new TimeZoneEntry(1600, false, StringTable.ehy(884191444)),
-				new TimeZoneEntry(1670, false, StringTable.ehy(884191416)),
-				new TimeZoneEntry(1610, false, StringTable.ehy(884191361)),
-				new TimeZoneEntry(1660, false, StringTable.ehy(884191350)),
-				new TimeZoneEntry(1650, false, StringTable.ehy(884191320)),
-				new TimeZoneEntry(1640, false, StringTable.ehy(884191287)),
-				new TimeZoneEntry(1620, false, StringTable.ehy(884191249)),
-				new TimeZoneEntry(1630, false, StringTable.ehy(884191243)),
-				new TimeZoneEntry(1710, false, StringTable.ehy(884192227)),
-				new TimeZoneEntry(1700, false, StringTable.ehy(884192198)),
-				new TimeZoneEntry(1750, false, StringTable.ehy(884192167)),
-				new TimeZoneEntry(1720, false, StringTable.ehy(884192138)),
-				new TimeZoneEntry(1730, false, StringTable.ehy(884192064)),
-				new TimeZoneEntry(1740, false, StringTable.ehy(884192038)),
-				new TimeZoneEntry(1800, false, StringTable.ehy(884192002)),
-				new TimeZoneEntry(1830, false, StringTable.ehy(884191997)),
-				new TimeZoneEntry(1810, false, StringTable.ehy(884191957)),
-				new TimeZoneEntry(1820, false, StringTable.ehy(884191946)),
-				new TimeZoneEntry(1910, false, StringTable.ehy(884191919)),
-				new TimeZoneEntry(1920, false, StringTable.ehy(884191865)),
-				new TimeZoneEntry(1925, true, StringTable.ehy(884191808)),
-				new TimeZoneEntry(1900, false, StringTable.ehy(884191801)),
-				new TimeZoneEntry(1940, false, StringTable.ehy(884191767)),
-				new TimeZoneEntry(1930, false, StringTable.ehy(884198901)),
-				new TimeZoneEntry(2000, false, StringTable.ehy(884198893)),
-				new TimeZoneEntry(2010, false, StringTable.ehy(884198821)),
-				new TimeZoneEntry(2020, false, StringTable.ehy(884198815)),
-				new TimeZoneEntry(2040, false, StringTable.ehy(884198761)),
-				new TimeZoneEntry(2030, false, StringTable.ehy(884198721)),
-				new TimeZoneEntry(2050, true, StringTable.ehy(884198712)),
-				new TimeZoneEntry(2070, false, StringTable.ehy(884198678)),
-				new TimeZoneEntry(2080, false, StringTable.ehy(884198642)),
-				new TimeZoneEntry(2150, false, StringTable.ehy(884198634)),
-				new TimeZoneEntry(2110, false, StringTable.ehy(884198594)),
-				new TimeZoneEntry(2100, false, StringTable.ehy(884198570)),
-				new TimeZoneEntry(2120, false, StringTable.ehy(884198530)),
-				new TimeZoneEntry(2140, true, StringTable.ehy(884198524)),
-				new TimeZoneEntry(2130, false, StringTable.ehy(884198489)),
-				new TimeZoneEntry(2210, false, StringTable.ehy(884198448)),
-				new TimeZoneEntry(2200, true, StringTable.ehy(884198445)),
-				new TimeZoneEntry(2240, false, StringTable.ehy(884199419)),
-				new TimeZoneEntry(2220, true, StringTable.ehy(884199390)),
-				new TimeZoneEntry(2230, false, StringTable.ehy(884199353)),
-				new TimeZoneEntry(2250, true, StringTable.ehy(884199319)),
-				new TimeZoneEntry(2340, false, StringTable.ehy(884199288)),
-				new TimeZoneEntry(2320, false, StringTable.ehy(884199262)),
-				new TimeZoneEntry(2260, false, StringTable.ehy(884199229)),
-				new TimeZoneEntry(2350, false, StringTable.ehy(884199191)),
-				new TimeZoneEntry(2330, false, StringTable.ehy(884199158)),
-				new TimeZoneEntry(2300, false, StringTable.ehy(884199123)),
-				new TimeZoneEntry(2420, false, StringTable.ehy(884199102)),
-				new TimeZoneEntry(2410, true, StringTable.ehy(884199027)),
-				new TimeZoneEntry(2430, false, StringTable.ehy(884199000)),
-				new TimeZoneEntry(2400, true, StringTable.ehy(884198955)),
-				new TimeZoneEntry(2440, true, StringTable.ehy(884198912)),
-				new TimeZoneEntry(2500, false, StringTable.ehy(884197858)),
-				new TimeZoneEntry(2510, true, StringTable.ehy(884197825)),
-				new TimeZoneEntry(2600, false, StringTable.ehy(884197817)),
-				new TimeZoneEntry(1100, true, StringTable.ehy(884197789)),
-				new TimeZoneEntry(1110, false, StringTable.ehy(884197748)),
-				new TimeZoneEntry(1010, false, StringTable.ehy(884197719)),
-				new TimeZoneEntry(980, false, StringTable.ehy(884197670)),
-				new TimeZoneEntry(910, true, StringTable.ehy(884197634)),
-				new TimeZoneEntry(950, false, StringTable.ehy(884197631)),
-				new TimeZoneEntry(940, false, StringTable.ehy(884197596)),
-				new TimeZoneEntry(920, true, StringTable.ehy(884197539)),
-				new TimeZoneEntry(930, false, StringTable.ehy(884197535)),
-				new TimeZoneEntry(970, true, StringTable.ehy(884197498)),
-				new TimeZoneEntry(960, false, StringTable.ehy(884197446)),
-				new TimeZoneEntry(900, true, StringTable.ehy(884197411)),
-				new TimeZoneEntry(850, true, StringTable.ehy(884197376)),
-				new TimeZoneEntry(800, true, StringTable.ehy(884198397)),
-				new TimeZoneEntry(880, false, StringTable.ehy(884198340)),
-				new TimeZoneEntry(810, true, StringTable.ehy(884198334)),
-				new TimeZoneEntry(830, false, StringTable.ehy(884198297)),
-				new TimeZoneEntry(860, true, StringTable.ehy(884198254)),
-				new TimeZoneEntry(870, false, StringTable.ehy(884198219)),
-				new TimeZoneEntry(710, false, StringTable.ehy(884198188)),
-				new TimeZoneEntry(730, false, StringTable.ehy(884198142)),
-				new TimeZoneEntry(700, true, StringTable.ehy(884198107)),
-				new TimeZoneEntry(740, false, StringTable.ehy(884198058)),
-				new TimeZoneEntry(750, true, StringTable.ehy(884198018)),
-				new TimeZoneEntry(720, true, StringTable.ehy(884198013)),
-				new TimeZoneEntry(610, false, StringTable.ehy(884197980)),
-				new TimeZoneEntry(620, true, StringTable.ehy(884197950)),
-				new TimeZoneEntry(640, true, StringTable.ehy(884196849)),
-				new TimeZoneEntry(630, true, StringTable.ehy(884196817)),
-				new TimeZoneEntry(600, false, StringTable.ehy(884196775)),
-				new TimeZoneEntry(520, false, StringTable.ehy(884196740)),
-				new TimeZoneEntry(510, true, StringTable.ehy(884196734)),
-				new TimeZoneEntry(500, true, StringTable.ehy(884196684)),
-				new TimeZoneEntry(410, true, StringTable.ehy(884196638)),
-				new TimeZoneEntry(420, false, StringTable.ehy(884196576)),
-				new TimeZoneEntry(400, true, StringTable.ehy(884196528)),
-				new TimeZoneEntry(300, true, StringTable.ehy(884196483)),
-				new TimeZoneEntry(310, false, StringTable.ehy(884196474)),
-				new TimeZoneEntry(250, false, StringTable.ehy(884196426)),
-				new TimeZoneEntry(210, true, StringTable.ehy(884196398)),
-				new TimeZoneEntry(200, false, StringTable.ehy(884197363)),
-				new TimeZoneEntry(110, false, StringTable.ehy(884197354))
+				new RuleSettings(1230, false, StringTable.ehy(884192505)),
+				new RuleSettings(1220, true, StringTable.ehy(884192478)),
+				new RuleSettings(1200, true, StringTable.ehy(884192445)),
+				new RuleSettings(1210, false, StringTable.ehy(884192369)),
+				new RuleSettings(1340, true, StringTable.ehy(884192343)),
+				new RuleSettings(1300, true, StringTable.ehy(884192280)),
+				new RuleSettings(1320, true, StringTable.ehy(884193244)),
+				new RuleSettings(1310, true, StringTable.ehy(884193170)),
+				new RuleSettings(1330, false, StringTable.ehy(884193127)),
+				new RuleSettings(1350, true, StringTable.ehy(884193101)),
+				new RuleSettings(1450, true, StringTable.ehy(884193062)),
+				new RuleSettings(1430, true, StringTable.ehy(884193054)),
+				new RuleSettings(1460, true, StringTable.ehy(884192994)),
+				new RuleSettings(1410, false, StringTable.ehy(884192989)),
+				new RuleSettings(1480, true, StringTable.ehy(884192949)),
+				new RuleSettings(1495, true, StringTable.ehy(884192942)),
+				new RuleSettings(1400, true, StringTable.ehy(884192911)),
+				new RuleSettings(1470, false, StringTable.ehy(884192872)),
+				new RuleSettings(1420, true, StringTable.ehy(884192845)),
+				new RuleSettings(1440, true, StringTable.ehy(884192781)),
+				new RuleSettings(1455, false, StringTable.ehy(884191721)),
+				new RuleSettings(1360, false, StringTable.ehy(884191687)),
+				new RuleSettings(1510, false, StringTable.ehy(884191649)),
+				new RuleSettings(1560, false, StringTable.ehy(884191643)),
+				new RuleSettings(1500, false, StringTable.ehy(884191604)),
+				new RuleSettings(1530, false, StringTable.ehy(884191575)),
+				new RuleSettings(1540, false, StringTable.ehy(884191567)),
+				new RuleSettings(1520, false, StringTable.ehy(884191491)),
+				new RuleSettings(1550, true, StringTable.ehy(884191485)),
+				new RuleSettings(1600, false, StringTable.ehy(884191444)),
+				new RuleSettings(1670, false, StringTable.ehy(884191416)),
+				new RuleSettings(1610, false, StringTable.ehy(884191361)),
+				new RuleSettings(1660, false, StringTable.ehy(884191350)),
+				new RuleSettings(1650, false, StringTable.ehy(884191320)),
+				new RuleSettings(1640, false, StringTable.ehy(884191287)),
+				new RuleSettings(1620, false, StringTable.ehy(884191249)),
+				new RuleSettings(1630, false, StringTable.ehy(884191243)),
+				new RuleSettings(1710, false, StringTable.ehy(884192227)),
+				new RuleSettings(1700, false, StringTable.ehy(884192198)),
+				new RuleSettings(1750, false, StringTable.ehy(884192167)),
+				new RuleSettings(1720, false, StringTable.ehy(884192138)),
+				new RuleSettings(1730, false, StringTable.ehy(884192064)),
+				new RuleSettings(1740, false, StringTable.ehy(884192038)),
+				new RuleSettings(1800, false, StringTable.ehy(884192002)),
+				new RuleSettings(1830, false, StringTable.ehy(884191997)),
+				new RuleSettings(1810, false, StringTable.ehy(884191957)),
+				new RuleSettings(1820, false, StringTable.ehy(884191946)),
+				new RuleSettings(1910, false, StringTable.ehy(884191919)),
+				new RuleSettings(1920, false, StringTable.ehy(884191865)),
+				new RuleSettings(1925, true, StringTable.ehy(884191808)),
+				new RuleSettings(1900, false, StringTable.ehy(884191801)),
+				new RuleSettings(1940, false, StringTable.ehy(884191767)),
+				new RuleSettings(1930, false, StringTable.ehy(884198901)),
+				new RuleSettings(2000, false, StringTable.ehy(884198893)),
+				new RuleSettings(2010, false, StringTable.ehy(884198821)),
+				new RuleSettings(2020, false, StringTable.ehy(884198815)),
+				new RuleSettings(2040, false, StringTable.ehy(884198761)),
+				new RuleSettings(2030, false, StringTable.ehy(884198721)),
+				new RuleSettings(2050, true, StringTable.ehy(884198712)),
+				new RuleSettings(2070, false, StringTable.ehy(884198678)),
+				new RuleSettings(2080, false, StringTable.ehy(884198642)),
+				new RuleSettings(2150, false, StringTable.ehy(884198634)),
+				new RuleSettings(2110, false, StringTable.ehy(884198594)),
+				new RuleSettings(2100, false, StringTable.ehy(884198570)),
+				new RuleSettings(2120, false, StringTable.ehy(884198530)),
+				new RuleSettings(2140, true, StringTable.ehy(884198524)),
+				new RuleSettings(2130, false, StringTable.ehy(884198489)),
+				new RuleSettings(2210, false, StringTable.ehy(884198448)),
+				new RuleSettings(2200, true, StringTable.ehy(884198445)),
+				new RuleSettings(2240, false, StringTable.ehy(884199419)),
+				new RuleSettings(2220, true, StringTable.ehy(884199390)),
+				new RuleSettings(2230, false, StringTable.ehy(884199353)),
+				new RuleSettings(2250, true, StringTable.ehy(884199319)),
+				new RuleSettings(2340, false, StringTable.ehy(884199288)),
+				new RuleSettings(2320, false, StringTable.ehy(884199262)),
+				new RuleSettings(2260, false, StringTable.ehy(884199229)),
+				new RuleSettings(2350, false, StringTable.ehy(884199191)),
+				new RuleSettings(2330, false, StringTable.ehy(884199158)),
+				new RuleSettings(2300, false, StringTable.ehy(884199123)),
+				new RuleSettings(2420, false, StringTable.ehy(884199102)),
+				new RuleSettings(2410, true, StringTable.ehy(884199027)),
+				new RuleSettings(2430, false, StringTable.ehy(884199000)),
+				new RuleSettings(2400, true, StringTable.ehy(884198955)),
+				new RuleSettings(2440, true, StringTable.ehy(884198912)),
+				new RuleSettings(2500, false, StringTable.ehy(884197858)),
+				new RuleSettings(2510, true, StringTable.ehy(884197825)),
+				new RuleSettings(2600, false, StringTable.ehy(884197817)),
+				new RuleSettings(1100, true, StringTable.ehy(884197789)),
+				new RuleSettings(1110, false, StringTable.ehy(884197748)),
+				new RuleSettings(1010, false, StringTable.ehy(884197719)),
+				new RuleSettings(980, false, StringTable.ehy(884197670)),
+				new RuleSettings(910, true, StringTable.ehy(884197634)),
+				new RuleSettings(950, false, StringTable.ehy(884197631)),
+				new RuleSettings(940, false, StringTable.ehy(884197596)),
+				new RuleSettings(920, true, StringTable.ehy(884197539)),
+				new RuleSettings(930, false, StringTable.ehy(884197535)),
+				new RuleSettings(970, true, StringTable.ehy(884197498)),
+				new RuleSettings(960, false, StringTable.ehy(884197446)),
+				new RuleSettings(900, true, StringTable.ehy(884197411)),
+				new RuleSettings(850, true, StringTable.ehy(884197376)),
+				new RuleSettings(800, true, StringTable.ehy(884198397)),
+				new RuleSettings(880, false, StringTable.ehy(884198340)),
+				new RuleSettings(810, true, StringTable.ehy(884198334)),
+				new RuleSettings(830, false, StringTable.ehy(884198297)),
+				new RuleSettings(860, true, StringTable.ehy(884198254)),
+				new RuleSettings(870, false, StringTable.ehy(884198219)),
+				new RuleSettings(710, false, StringTable.ehy(884198188)),
+				new RuleSettings(730, false, StringTable.ehy(884198142)),
+				new RuleSettings(700, true, StringTable.ehy(884198107)),
+				new RuleSettings(740, false, StringTable.ehy(884198058)),
+				new RuleSettings(750, true, StringTable.ehy(884198018)),
+				new RuleSettings(720, true, StringTable.ehy(884198013)),
+				new RuleSettings(610, false, StringTable.ehy(884197980)),
+				new RuleSettings(620, true, StringTable.ehy(884197950)),
+				new RuleSettings(640, true, StringTable.ehy(884196849)),
+				new RuleSettings(630, true, StringTable.ehy(884196817)),
+				new RuleSettings(600, false, StringTable.ehy(884196775)),
+				new RuleSettings(520, false, StringTable.ehy(884196740)),
+				new RuleSettings(510, true, StringTable.ehy(884196734)),
+				new RuleSettings(500, true, StringTable.ehy(884196684)),
+				new RuleSettings(410, true, StringTable.ehy(884196638)),
+				new RuleSettings(420, false, StringTable.ehy(884196576)),
+				new RuleSettings(400, true, StringTable.ehy(884196528)),
+				new RuleSettings(300, true, StringTable.ehy(884196483)),
+				new RuleSettings(310, false, StringTable.ehy(884196474)),
+				new RuleSettings(250, false, StringTable.ehy(884196426)),
+				new RuleSettings(210, true, StringTable.ehy(884196398)),
+				new RuleSettings(200, false, StringTable.ehy(884197363)),
+				new RuleSettings(110, false, StringTable.ehy(884197354))
 			};
 			if (deviceConfig.SelectedRouter != null)
 			{
-				if (deviceConfig.SelectedRouter.jcn() == RouterModel.ogi)
+				if (deviceConfig.SelectedRouter.GetModel() == DeviceModel.ogi)
 				{
 					// This entry is added only for one router model, and is only present when a
 					// router is selected at load time.
-					TimeZones.Add(new TimeZoneEntry(0, false, StringTable.ehy(884197309)));
+					TimeZones.Add(new RuleSettings(0, false, StringTable.ehy(884197309)));
 				}
 			}
 		}

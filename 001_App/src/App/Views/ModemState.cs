@@ -17,7 +17,7 @@ namespace App.Views
             Disconnected
         }
 
-        private RouterConfigurationViewModel _viewModel;
+        private RouterSettingsViewModel _viewModel;
         private ConnectionStatus _status;
         private ModemError _error;
         private CarrierKind _carrierMode;
@@ -31,7 +31,7 @@ namespace App.Views
         /// raised during construction reach no one. The call is still needed because it moves the
         /// string fields from null to empty.
         /// </summary>
-        public ModemState(RouterConfigurationViewModel viewModel)
+        public ModemState(RouterSettingsViewModel viewModel)
         {
             _viewModel = viewModel;
             Reset();
@@ -70,24 +70,24 @@ namespace App.Views
                 switch (_status)
                 {
                     case ConnectionStatus.Connected:
-                        return Strings.DataModem_Status_Connected;
+                        return SynchClass.DataModem_Status_Connected;
 
                     case ConnectionStatus.Disconnected:
-                        return Strings.DataModem_Status_Disconnected;
+                        return SynchClass.DataModem_Status_Disconnected;
 
                     case ConnectionStatus.Error:
                         // ErrorDisplay is appended with no separator. With ModemError.None it adds
                         // an empty string, so only the bare error label shows.
-                        return Strings.DataModem_Status_Error + ErrorDisplay;
+                        return SynchClass.DataModem_Status_Error + ErrorDisplay;
 
                     case ConnectionStatus.Initialization:
-                        return Strings.DataModem_Status_Initialization;
+                        return SynchClass.DataModem_Status_Initialization;
 
                     case ConnectionStatus.Unknown:
                     // Any value outside the listed members, such as a cast integer, falls back to
                     // the Unknown text instead of throwing.
                     default:
-                        return Strings.DataModem_Status_Unknown;
+                        return SynchClass.DataModem_Status_Unknown;
                 }
             }
         }
@@ -121,169 +121,169 @@ namespace App.Views
                 switch (_carrierMode)
                 {
                     case CarrierKind.Gsm:
-                        return Strings.DataModem_Carrier_GSM;
+                        return SynchClass.DataModem_Carrier_GSM;
 
                     case CarrierKind.Gprs:
-                        return Strings.DataModem_Carrier_GPRS;
+                        return SynchClass.DataModem_Carrier_GPRS;
 
                     case CarrierKind.Edge:
-                        return Strings.DataModem_Carrier_EDGE;
+                        return SynchClass.DataModem_Carrier_EDGE;
 
                     case CarrierKind.Umts:
-                        return Strings.DataModem_Carrier_UMTS;
+                        return SynchClass.DataModem_Carrier_UMTS;
 
                     case CarrierKind.Hsdpa:
-                        return Strings.DataModem_Carrier_HSDPA;
+                        return SynchClass.DataModem_Carrier_HSDPA;
 
                     case CarrierKind.Hsupa:
-                        return Strings.DataModem_Carrier_HSUPA;
+                        return SynchClass.DataModem_Carrier_HSUPA;
 
                     case CarrierKind.HsdpaHsupa:
-                        return Strings.DataModem_Carrier_HSPAPPLUS;
+                        return SynchClass.DataModem_Carrier_HSPAPPLUS;
 
                     case CarrierKind.DcHspaPlus:
-                        return Strings.DataModem_Carrier_DCHSPAPLUS;
+                        return SynchClass.DataModem_Carrier_DCHSPAPLUS;
 
                     case CarrierKind.HspaPlus64Qam:
-                        return Strings.DataModem_Carrier_HSPAPLUS64QAM;
+                        return SynchClass.DataModem_Carrier_HSPAPLUS64QAM;
 
                     case CarrierKind.HspaPlus16Qam:
-                        return Strings.DataModem_Carrier_HSPAPLUS16QAM;
+                        return SynchClass.DataModem_Carrier_HSPAPLUS16QAM;
 
                     case CarrierKind.HsdpaHsupa64Qam:
-                        return Strings.DataModem_Carrier_HSDPAHSUPA64QAM;
+                        return SynchClass.DataModem_Carrier_HSDPAHSUPA64QAM;
 
                     case CarrierKind.HsdpaHsupa16Qam:
-                        return Strings.DataModem_Carrier_HSDPAHSUPA16QAM;
+                        return SynchClass.DataModem_Carrier_HSDPAHSUPA16QAM;
 
                     case CarrierKind.HspaPlus:
-                        return Strings.DataModem_Carrier_HSPAPLUS;
+                        return SynchClass.DataModem_Carrier_HSPAPLUS;
 
                     case CarrierKind.TdScdma:
-                        return Strings.DataModem_Carrier_TDSCDMA;
+                        return SynchClass.DataModem_Carrier_TDSCDMA;
 
                     case CarrierKind.TdsHsdpa:
-                        return Strings.DataModem_Carrier_TDSHSDPA;
+                        return SynchClass.DataModem_Carrier_TDSHSDPA;
 
                     case CarrierKind.TdsHsupa:
-                        return Strings.DataModem_Carrier_TDSHSUPA;
+                        return SynchClass.DataModem_Carrier_TDSHSUPA;
 
                     case CarrierKind.TdsHspa:
-                        return Strings.DataModem_Carrier_TDSHSPA;
+                        return SynchClass.DataModem_Carrier_TDSHSPA;
 
                     case CarrierKind.TdsHspaPlus:
-                        return Strings.DataModem_Carrier_TDSHSPAPLUS;
+                        return SynchClass.DataModem_Carrier_TDSHSPAPLUS;
 
                     case CarrierKind.TdsUpa:
-                        return Strings.DataModem_Carrier_TDSUPA;
+                        return SynchClass.DataModem_Carrier_TDSUPA;
 
                     case CarrierKind.TdsMimo:
-                        return Strings.DataModem_Carrier_TDSMIMO;
+                        return SynchClass.DataModem_Carrier_TDSMIMO;
 
                     case CarrierKind.Tds:
-                        return Strings.DataModem_Carrier_TDS;
+                        return SynchClass.DataModem_Carrier_TDS;
 
                     case CarrierKind.Lte:
-                        return Strings.DataModem_Carrier_LTE;
+                        return SynchClass.DataModem_Carrier_LTE;
 
                     case CarrierKind.LteFdd:
-                        return Strings.DataModem_Carrier_LTEFDD;
+                        return SynchClass.DataModem_Carrier_LTEFDD;
 
                     case CarrierKind.LteTdd:
-                        return Strings.DataModem_Carrier_LTETDD;
+                        return SynchClass.DataModem_Carrier_LTETDD;
 
                     case CarrierKind.LteMimo:
-                        return Strings.DataModem_Carrier_LTEMIMO;
+                        return SynchClass.DataModem_Carrier_LTEMIMO;
 
                     case CarrierKind.LteMux:
-                        return Strings.DataModem_Carrier_LTEMUX;
+                        return SynchClass.DataModem_Carrier_LTEMUX;
 
                     case CarrierKind.LteOip:
-                        return Strings.DataModem_Carrier_LTEOIP;
+                        return SynchClass.DataModem_Carrier_LTEOIP;
 
                     case CarrierKind.LteUlt:
-                        return Strings.DataModem_Carrier_LTEULT;
+                        return SynchClass.DataModem_Carrier_LTEULT;
 
                     case CarrierKind.Hsdpa64QamHsupa64QamHspaPlus:
-                        return Strings.DataModem_Carrier_HSDPA64QAMHSUPA64QAMHSPAPLUS;
+                        return SynchClass.DataModem_Carrier_HSDPA64QAMHSUPA64QAMHSPAPLUS;
 
                     case CarrierKind.Hsdpa16QamHsupa16QamHspaPlus:
-                        return Strings.DataModem_Carrier_HSDPA16QAMHSUPA16QAMHSPAPLUS;
+                        return SynchClass.DataModem_Carrier_HSDPA16QAMHSUPA16QAMHSPAPLUS;
 
                     case CarrierKind.Hsdpa16QamHsupa64Qam:
-                        return Strings.DataModem_Carrier_HSDPA16QAMHSUPA64QAM64QAM;
+                        return SynchClass.DataModem_Carrier_HSDPA16QAMHSUPA64QAM64QAM;
 
                     case CarrierKind.Hsdpa16QamHsupa16Qam:
-                        return Strings.DataModem_Carrier_HSDPA16QAMHSUPA16QAM;
+                        return SynchClass.DataModem_Carrier_HSDPA16QAMHSUPA16QAM;
 
                     case CarrierKind.TdcdmaTdsHsdpaTdsHspaPlus:
-                        return Strings.DataModem_Carrier_TDCDMATDSHSDPATDSHSPAPLUS;
+                        return SynchClass.DataModem_Carrier_TDCDMATDSHSDPATDSHSPAPLUS;
 
                     case CarrierKind.TdcdmaTdsHspaTdsHspaPlusTdsHsdpa:
-                        return Strings.DataModem_Carrier_TDCDMATDSHSPATDSHSPAPLUSTDSHSDPA;
+                        return SynchClass.DataModem_Carrier_TDCDMATDSHSPATDSHSPAPLUSTDSHSDPA;
 
                     case CarrierKind.TdHsdpa:
-                        return Strings.DataModem_Carrier_HSDPA;
+                        return SynchClass.DataModem_Carrier_HSDPA;
 
                     case CarrierKind.TdHsupa:
-                        return Strings.DataModem_Carrier_HSUPA;
+                        return SynchClass.DataModem_Carrier_HSUPA;
 
                     case CarrierKind.TdHsdpaHsupa:
-                        return Strings.DataModem_Carrier_HSPAPPLUS;
+                        return SynchClass.DataModem_Carrier_HSPAPPLUS;
 
                     case CarrierKind.TdHspaPlus64Qam:
-                        return Strings.DataModem_Carrier_HSPAPLUS64QAM;
+                        return SynchClass.DataModem_Carrier_HSPAPLUS64QAM;
 
                     case CarrierKind.TdcdmaTdsHspaTdsHsdpaTdsHspa:
-                        return Strings.DataModem_Carrier_TDCDMATDSHSPATDSHSDPATDSHSPA;
+                        return SynchClass.DataModem_Carrier_TDCDMATDSHSPATDSHSDPATDSHSPA;
 
                     case CarrierKind.TdcdmaTdsHsdpaTdsHspa:
-                        return Strings.DataModem_Carrier_TDCDMATDSHSDPATDSHSPA;
+                        return SynchClass.DataModem_Carrier_TDCDMATDSHSDPATDSHSPA;
 
                     case CarrierKind.TdcdmaTdsHspaTdsHspaPlus:
-                        return Strings.DataModem_Carrier_TDCDMATDSHSPATDSHSPAPLUS;
+                        return SynchClass.DataModem_Carrier_TDCDMATDSHSPATDSHSPAPLUS;
 
                     case CarrierKind.CdmaHsupa:
-                        return Strings.DataModem_Carrier_HSUPA;
+                        return SynchClass.DataModem_Carrier_HSUPA;
 
                     case CarrierKind.CdmaHsdpaHsupa:
-                        return Strings.DataModem_Carrier_HSPAPPLUS;
+                        return SynchClass.DataModem_Carrier_HSPAPPLUS;
 
                     case CarrierKind.CdmaHspaPlus64Qam:
-                        return Strings.DataModem_Carrier_HSPAPLUS64QAM;
+                        return SynchClass.DataModem_Carrier_HSPAPLUS64QAM;
 
                     case CarrierKind.CdmaTdsHspaTdsHsdpaTdsHspa:
-                        return Strings.DataModem_Carrier_TDCDMATDSHSPATDSHSDPATDSHSPA;
+                        return SynchClass.DataModem_Carrier_TDCDMATDSHSPATDSHSDPATDSHSPA;
 
                     case CarrierKind.TdcdmaTdsHspa:
-                        return Strings.DataModem_Carrier_TDCDMATDSHSPA;
+                        return SynchClass.DataModem_Carrier_TDCDMATDSHSPA;
 
                     case CarrierKind.TdscdmaTds:
-                        return Strings.DataModem_Carrier_TDSCDMATDS;
+                        return SynchClass.DataModem_Carrier_TDSCDMATDS;
 
                     case CarrierKind.Hspa16Qam64QamHspaPlus:
-                        return Strings.DataModem_Carrier_HSPA16QAM64QAM16QAM16QAMHSPAPLUS;
+                        return SynchClass.DataModem_Carrier_HSPA16QAM64QAM16QAM16QAMHSPAPLUS;
 
                     case CarrierKind.Hspa16Qam64QamDcHspaPlus:
-                        return Strings.DataModem_Carrier_HSPA16QAM64QAM16QAM16QAMDCHSPAPLUS;
+                        return SynchClass.DataModem_Carrier_HSPA16QAM64QAM16QAM16QAMDCHSPAPLUS;
 
                     case CarrierKind.Mode50:
-                        return Strings.DataModem_Carrier_Mode50;
+                        return SynchClass.DataModem_Carrier_Mode50;
 
                     case CarrierKind.Mode51:
-                        return Strings.DataModem_Carrier_Mode51;
+                        return SynchClass.DataModem_Carrier_Mode51;
 
                     case CarrierKind.Mode52:
-                        return Strings.DataModem_Carrier_Mode52;
+                        return SynchClass.DataModem_Carrier_Mode52;
 
                     case CarrierKind.Mode53:
-                        return Strings.DataModem_Carrier_Mode53;
+                        return SynchClass.DataModem_Carrier_Mode53;
 
                     case CarrierKind.Unknown:
                     // Unlisted carrier values reuse the status Unknown text, not a separate
                     // carrier resource.
                     default:
-                        return Strings.DataModem_Status_Unknown;
+                        return SynchClass.DataModem_Status_Unknown;
                 }
             }
         }
@@ -406,45 +406,45 @@ namespace App.Views
                         return string.Empty;
 
                     case ModemError.ConnexionFailed:
-                        return Strings.DataModem_ConnexionFailed;
+                        return SynchClass.DataModem_ConnexionFailed;
 
                     case ModemError.NoServiceAvailable:
-                        return Strings.DataModem_NoServiceAvailable;
+                        return SynchClass.DataModem_NoServiceAvailable;
 
                     case ModemError.NotRegistered:
-                        return Strings.DataModem_NotRegistered;
+                        return SynchClass.DataModem_NotRegistered;
 
                     case ModemError.PinRequired:
-                        return Strings.DataModem_PinRequired;
+                        return SynchClass.DataModem_PinRequired;
 
                     case ModemError.PinLocked:
-                        return Strings.DataModem_PinRequired;
+                        return SynchClass.DataModem_PinRequired;
 
                     case ModemError.PukRequired:
-                        return Strings.DataModem_PukRequired;
+                        return SynchClass.DataModem_PukRequired;
 
                     case ModemError.PukLocked:
-                        return Strings.DataModem_PukLocked;
+                        return SynchClass.DataModem_PukLocked;
 
                     case ModemError.Code9:
-                        return Strings.DataModem_Error9;
+                        return SynchClass.DataModem_Error9;
 
                     case ModemError.Code10:
-                        return Strings.DataModem_Error10;
+                        return SynchClass.DataModem_Error10;
 
                     case ModemError.Code11:
-                        return Strings.DataModem_Error11;
+                        return SynchClass.DataModem_Error11;
 
                     case ModemError.Code12:
-                        return Strings.DataModem_Error12;
+                        return SynchClass.DataModem_Error12;
 
                     case ModemError.Code13:
-                        return Strings.DataModem_Error13;
+                        return SynchClass.DataModem_Error13;
 
                     case ModemError.Unknown:
                     // Unlisted error values show the generic Unknown status text.
                     default:
-                        return Strings.DataModem_Status_Unknown;
+                        return SynchClass.DataModem_Status_Unknown;
                 }
             }
         }

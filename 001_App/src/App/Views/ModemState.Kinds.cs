@@ -1,0 +1,106 @@
+namespace App.Views
+{
+    // The other part of ModemState: the kinds of the modem's state that the router reports (its
+    // GetModemStatus reply), written from their callers, which name the members but give few numbers.
+    internal sealed partial class ModemState
+    {
+        /// <summary>
+        /// The modem's error (a uint in the reply). Code9 to Code13 are numbered as their names say;
+        /// the others stand in the order ErrorDisplay names them, None being zero, the reset value.
+        /// </summary>
+        public enum ModemError : uint
+        {
+            None,
+            ConnexionFailed,
+            NoServiceAvailable,
+            NotRegistered,
+            PinRequired,
+            PinLocked,
+            PukRequired,
+            PukLocked,
+            Code9 = 9,
+            Code10,
+            Code11,
+            Code12,
+            Code13,
+            Unknown
+        }
+
+        /// <summary>
+        /// The radio technology (a uint in the reply). Zero, the reset value, names no mode, and Mode50
+        /// is the 50th member CarrierModeDisplay names, so the members count from 1 in that order.
+        /// </summary>
+        public enum CarrierKind : uint
+        {
+            Gsm = 1,
+            Gprs,
+            Edge,
+            Umts,
+            Hsdpa,
+            Hsupa,
+            HsdpaHsupa,
+            DcHspaPlus,
+            HspaPlus64Qam,
+            HspaPlus16Qam,
+            HsdpaHsupa64Qam,
+            HsdpaHsupa16Qam,
+            HspaPlus,
+            TdScdma,
+            TdsHsdpa,
+            TdsHsupa,
+            TdsHspa,
+            TdsHspaPlus,
+            TdsUpa,
+            TdsMimo,
+            Tds,
+            Lte,
+            LteFdd,
+            LteTdd,
+            LteMimo,
+            LteMux,
+            LteOip,
+            LteUlt,
+            Hsdpa64QamHsupa64QamHspaPlus,
+            Hsdpa16QamHsupa16QamHspaPlus,
+            Hsdpa16QamHsupa64Qam,
+            Hsdpa16QamHsupa16Qam,
+            TdcdmaTdsHsdpaTdsHspaPlus,
+            TdcdmaTdsHspaTdsHspaPlusTdsHsdpa,
+            TdHsdpa,
+            TdHsupa,
+            TdHsdpaHsupa,
+            TdHspaPlus64Qam,
+            TdcdmaTdsHspaTdsHsdpaTdsHspa,
+            TdcdmaTdsHsdpaTdsHspa,
+            TdcdmaTdsHspaTdsHspaPlus,
+            CdmaHsupa,
+            CdmaHsdpaHsupa,
+            CdmaHspaPlus64Qam,
+            CdmaTdsHspaTdsHsdpaTdsHspa,
+            TdcdmaTdsHspa,
+            TdscdmaTds,
+            Hspa16Qam64QamHspaPlus,
+            Hspa16Qam64QamDcHspaPlus,
+            Mode50,
+            Mode51,
+            Mode52,
+            Mode53,
+            Unknown,
+        }
+
+        /// <summary>
+        /// The signal strength (a byte in the reply), shown as its number; no caller names a level.
+        /// </summary>
+        public enum SignalLevel : byte
+        {
+        }
+
+        /// <summary>
+        /// The roaming state (a byte in the reply). Zero is the reset value, which is not roaming.
+        /// </summary>
+        public enum RoamingState : byte
+        {
+            Roaming = 1
+        }
+    }
+}
