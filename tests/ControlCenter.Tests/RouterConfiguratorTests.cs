@@ -141,4 +141,25 @@ public class RouterConfiguratorTests
         // An empty pool list writes an empty interval.
         Assert.Equal("", XDocument.Parse(builder.ToXmlString()).Root.Element("calendar").Element("calendarInterval").Value);
     }
+
+    [Fact]
+    public void ChunkedReplyIsJoinedFromItsPartsInAnyOrder()
+    {
+        // UdpMessenger keeps each chunked reply in its KeyStore under the sender and message id.
+        var store = new router::KeyStore();
+        var sender = Guid.NewGuid();
+        var message = store.GetOrCreate(sender, 7);
+        message.SetChunkCount(3);
+        byte[] data = { 1, 2, 3, 4, 5, 6, 7 };
+        message.SetChunk(data, 4, 3, 2);
+        Assert.Same(message, store.GetOrCreate(sender, 7));
+        Assert.NotSame(message, store.GetOrCreate(sender, 8));
+        message.SetChunk(data, 0, 2, 0);
+        Assert.False(message.AllChunksPresent());
+        message.SetChunk(data, 2, 2, 1);
+        Assert.True(message.AllChunksPresent());
+        Assert.Equal(data, message.Message);
+        // A part past the count is a malformed chunk.
+        Assert.Throws<router::ProtocolException>(() => message.SetChunk(data, 0, 1, 3));
+    }
 }
