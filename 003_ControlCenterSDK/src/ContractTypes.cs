@@ -183,6 +183,8 @@ internal enum MessageType
     ExportPHMILogsRequest,
     // the user node's request for the tree its account reaches (ProtocolClient.ResetClientDeviceId)
     ResetClientDeviceId,
+    // the answer to the password change (App.Firewall.PasswordDialog)
+    ChangePasswordResult,
 }
 
 /// <summary>

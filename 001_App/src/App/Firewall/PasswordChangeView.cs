@@ -266,7 +266,7 @@ namespace App.Firewall
             string passwordError = string.Empty;
             string currentPasswordError = string.Empty;
             string confirmPasswordError = string.Empty;
-            bool flag = PasswordValidator.ewi(CurrentPasswordRequired, CurrentPasswordBox.Password, NewPasswordBox.Password, ConfirmPasswordBox.Password, out passwordError, out currentPasswordError, out confirmPasswordError);
+            bool flag = Utilities.ValidatePairDetailed(CurrentPasswordRequired, CurrentPasswordBox.Password, NewPasswordBox.Password, ConfirmPasswordBox.Password, out passwordError, out currentPasswordError, out confirmPasswordError);
             PasswordErrorMessage = passwordError;
             CurrentPasswordErrorMessage = currentPasswordError;
             ConfirmPasswordErrorMessage = confirmPasswordError;

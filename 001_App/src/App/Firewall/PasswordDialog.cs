@@ -13,7 +13,7 @@ namespace App.Firewall
     internal sealed class PasswordDialog : ModernDialog, IComponentConnector
     {
         private string enteredPassword;
-        internal dje_q7UJS9L7FGXDRCY2ZKSJ2RAKLCGEJWM9YAX4RX5L4T3KW3CFFA4CY5PE5WC5V5RHFUJ7Z5BL3XL9A3_ejd passwordBox;
+        internal PasswordChangeView passwordBox;
         private bool contentLoaded;
 
         public PasswordDialog()
@@ -32,7 +32,7 @@ namespace App.Firewall
             InitializeComponent();
             // The handler is registered here and removed in OnClosing. If that pairing breaks, the
             // manager keeps a reference to a closed dialog.
-            MainApplication.Manager.jrl(new MessageHandler(this.OnMessageReceived));
+            MainApplication.Manager.AddStatusHandler(new MessageHandler(this.OnMessageReceived));
             // This binding drives IsEnabled for OK from a property of the password box, so
             // whatever was set on line 31 only lasts until the binding takes over.
             Binding binding = new Binding(Resources2.ehy(884089531));
@@ -44,10 +44,10 @@ namespace App.Firewall
         {
             ServerManager manager = MainApplication.Manager;
             MessageKind msg = MessageKind.ChangePassword;
-            PasswordPayload value = default(PasswordPayload);
-            value.fvh = MainApplication.Manager.UserPassword;
-            value.fvg = this.passwordBox.Password;
-            manager.juu(msg, value);
+            PasswordChange value = default(PasswordChange);
+            value.CurrentPassword = MainApplication.Manager.UserPassword;
+            value.NewPassword = this.passwordBox.Password;
+            manager.SendMessage(msg, value);
             // The password is kept in a field because the reply comes back later as a separate
             // message. On success, OnMessageReceived hands this value to the manager.
             this.enteredPassword = this.passwordBox.Password;
@@ -56,34 +56,34 @@ namespace App.Firewall
 
         private void OnCancelClick(object sender, RoutedEventArgs e)
         {
-            MainApplication.Manager.jur();
+            MainApplication.Manager.ResetAccount();
         }
 
         private void OnMessageReceived(object s, MessageReceivedArgs e)
         {
-            MessageEnvelope eventArgs = e.fda;
-            MessageKind kind = eventArgs.bwq.fgb;
+            MessageEnvelope eventArgs = e.Envelope;
+            MessageKind kind = eventArgs.Header.Kind;
             // Every message the manager receives reaches this handler, and only
             // ChangePasswordResult is handled. Any reply other than Ok leaves the dialog open so
             // the operator can try again.
             if (kind == MessageKind.ChangePasswordResult)
             {
-                ResponseMessage response = MessageParser.jaa<ResponseMessage>(eventArgs.bwr);
-                if (response.cko == ResponseCode.Ok)
+                ResponseMessage response = MessageParser.Parse<ResponseMessage>(eventArgs.Body);
+                if (response.Result == ResponseCode.Ok)
                 {
                     // Close is queued through the dispatcher, since this handler may run off the
                     // UI thread. The new password is recorded right away, so the manager holds it
                     // before the dialog actually closes.
                     Dispatcher2.hqa().BeginInvoke(new Action(this.CloseDialog), new object[0]);
-                    MainApplication.Manager.juo(this.enteredPassword);
+                    MainApplication.Manager.ApplyPassword(this.enteredPassword);
                 }
-                else if (response.cko == ResponseCode.Denied)
+                else if (response.Result == ResponseCode.Denied)
                 {
                     MainApplication.MainWindow.mue(Resources2.ehy(884096867), MessageBoxImage.Hand);
                 }
-                else if (response.cko == ResponseCode.Error)
+                else if (response.Result == ResponseCode.Error)
                 {
-                    MainApplication.MainWindow.mue(Resources2.ehy(884096833) + ErrorFormatter.gmh(), MessageBoxImage.Hand);
+                    MainApplication.MainWindow.mue(Resources2.ehy(884096833) + ErrorFormatter.GetDetails(), MessageBoxImage.Hand);
                 }
                 else
                 {
@@ -94,7 +94,7 @@ namespace App.Firewall
 
         private void OnClosing(object sender, CancelEventArgs e)
         {
-            MainApplication.Manager.jrm(new MessageHandler(this.OnMessageReceived));
+            MainApplication.Manager.RemoveStatusHandler(new MessageHandler(this.OnMessageReceived));
         }
 
         [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
@@ -128,7 +128,7 @@ namespace App.Firewall
                 }
                 case 2:
                 {
-                    this.passwordBox = (dje_q7UJS9L7FGXDRCY2ZKSJ2RAKLCGEJWM9YAX4RX5L4T3KW3CFFA4CY5PE5WC5V5RHFUJ7Z5BL3XL9A3_ejd)target;
+                    this.passwordBox = (PasswordChangeView)target;
                     return;
                 }
             }

@@ -95,10 +95,8 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Shows a message of the sign-in (ScheduleMessage). ServerMessageHandler's InformationDialogOpener
-        /// shows the same message at the head of the password change dialog; that dialog is not built (its
-        /// copies need a reply record, a result kind and password checks that no part holds), so the
-        /// message is shown on its own.
+        /// Shows a message of the sign-in (ScheduleMessage) at the head of the password change dialog, as
+        /// ServerMessageHandler's InformationDialogOpener does.
         /// </summary>
         private sealed class InfoMessageDialog
         {
@@ -106,8 +104,10 @@ namespace App.Firewall
 
             internal void ShowInformation()
             {
-                // Queued on the UI thread, so the box is shown here and waited for.
-                MainApplication.MainWindow.ShowOwnedMessage(this.InformationMessage, MessageBoxImage.Information);
+                // Queued on the UI thread; ShowDialog waits until the dialog is closed.
+                PasswordDialog dialog = new PasswordDialog();
+                dialog.passwordBox.InformationMessage = this.InformationMessage;
+                dialog.ShowDialog();
             }
         }
 
