@@ -308,15 +308,6 @@ internal sealed class DeviceModel : INotifyPropertyChanged
         return outbox.TryDequeue(out message);
     }
 
-    /// <summary>
-    /// A control message the device sent, which the protocol client hands over; the pages pick theirs
-    /// by kind.
-    /// </summary>
-    public void ReceiveControlMessage(ControlMessage message)
-    {
-        ControlMessageReceived?.Invoke(this, new ControlMessageReceivedEventArgs(message));
-    }
-
     private void OnPropertyChanged(string propertyName)
     {
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

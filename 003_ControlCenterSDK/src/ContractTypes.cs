@@ -147,7 +147,6 @@ internal enum MessageType
     QueryReceivedGeolocations,
     GUIEventMessage,
     SelectDevice,
-    DevicePackage,
     ChangePassword,
     UserInfoRequest,
     EmailActivationRequest,

@@ -243,12 +243,16 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
     /// </summary>
     public int Send(byte[] header, MessageType kind, object payload, RequestFlags options)
     {
+        return SendFrame(Frame(kind, Concat(header, payload == null ? null : Serializer.Serialize(payload, false))));
+    }
+
+    private int SendFrame(byte[] frame)
+    {
         Socket current = socket;
         if (current == null)
         {
             return -1;
         }
-        byte[] frame = Frame(kind, Concat(header, payload == null ? null : Serializer.Serialize(payload, false)));
         try
         {
             lock (sendLock)
@@ -474,8 +478,8 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Takes a device session over: it is kept (GetDevice, FindDevice, GetDeviceWindow find it) and
-    /// announced to the server under its GUID.
+    /// Sends a device session's package: the session is kept (GetDevice, FindDevice, GetDeviceWindow
+    /// find it) and each control message it has queued goes out under its kind, behind the device's GUID.
     /// </summary>
     public void SendDevicePackage(ChatDevice device)
     {
@@ -486,7 +490,11 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
                 devices.Add(device);
             }
         }
-        Send(device.DeviceInfo.GUID, MessageType.DevicePackage, null, RequestFlags.None);
+        ControlMessage message;
+        while (device.TryTakeControlMessage(out message))
+        {
+            SendFrame(Frame(message.MessageHeader.MessageType, Concat(device.DeviceInfo.GUID, message.Body)));
+        }
     }
 
     /// <summary>Forgets a device session whose window closed.</summary>

@@ -48,18 +48,6 @@ namespace App.Views
         }
 
         /// <summary>
-        /// A node whose place changed is put back in order: the category of its kind sorts its view
-        /// again.
-        /// </summary>
-        public void ReorderChild(TreeItem item)
-        {
-            if (TryGetCategory(item.ItemType, out DeviceNode category, out CollectionContainer container))
-            {
-                category.ChildrenView.Refresh();
-            }
-        }
-
-        /// <summary>
         /// The property the nodes of a category are finally sorted by (the last of its sort
         /// descriptions: a category sorts by kind, then by name).
         /// </summary>
