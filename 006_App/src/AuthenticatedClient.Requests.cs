@@ -73,11 +73,3 @@ public sealed class Result<T>
 
     public string ErrorMessage { get; set; }
 }
-
-internal static class DnsResolver
-{
-    public static IPHostEntry ResolveHost(string host)
-    {
-        return Dns.GetHostEntry(host);
-    }
-}

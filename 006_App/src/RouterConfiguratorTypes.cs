@@ -10,6 +10,8 @@ global using IpPoolEntry = RouteEntry;
 global using ValueEncoder = SaltedHasher;
 // AppConfig is 003's settings store, and SessionHost the application (AppDialogs).
 global using AppConfig = SettingsStore;
+// The host lookup AuthenticatedClient calls DnsResolver: 003's DnsHelper.
+global using DnsResolver = DnsHelper;
 global using SessionHost = AppDialogs;
 // The router settings hub's transport is 001's UdpMessenger; the limits of the router's firmware are the
 // version table the Control Center calls Limits (004's VersionCodes); a malformed chunk is a protocol error.
