@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
+using System.Linq;
 using App.Views;
 
 /// <summary>
@@ -22,9 +23,10 @@ internal interface IDeviceView
 /// through the server, Status, and peer to peer, ConnectionState), the session's tools (remote display,
 /// VPN client, serial port, PHMI pages, data logger) and the control messages the window sends to the
 /// device. The hub fills the state; the window's pages read it and send through SendControlMessage,
-/// which queues the message and hands the device to the hub (SendPackage) for its protocol client.
+/// which queues the message and hands the device to the hub (SendPackage) for its protocol client. The
+/// device's own messages come back through ReceiveControlMessage.
 /// </summary>
-internal sealed class DeviceModel : INotifyPropertyChanged
+internal sealed class DeviceModel : INotifyPropertyChanged, IDisposable
 {
     private readonly DeviceManager manager;
     private readonly ConcurrentQueue<ControlMessage> outbox = new ConcurrentQueue<ControlMessage>();
@@ -163,7 +165,7 @@ internal sealed class DeviceModel : INotifyPropertyChanged
     /// <summary>
     /// The domain asks for a comment when a connection ends.
     /// </summary>
-    public bool ConnectionEndCommentEnabled { get; set; }
+    public bool ConnectionEndCommentEnabled => manager.CurrentDomainProperties.ConnectionCommentEnabled;
 
     /// <summary>
     /// The session was opened to set up the VPN: the window starts the VPN client once both links are up.
@@ -265,13 +267,13 @@ internal sealed class DeviceModel : INotifyPropertyChanged
     public string UserName => manager.UserName;
 
     /// <summary>
-    /// Asks the serial bridge to refresh its port whenever the serial page is shown on firmware that
-    /// supports it (DeviceView). No part shows the body; this refreshes the bridge's port settings,
-    /// as the page's own refresh does, but without its checks.
+    /// Asks the device for its serial port's status whenever the serial page is shown on firmware that
+    /// supports it (DeviceView): the port's settings tagged as the status (003's SendPhysicalPortStatus),
+    /// which the bridge sends as ReapplyPhysicalConfig.
     /// </summary>
     public void cln()
     {
-        serialCtrl?.Refresh(true);
+        (serialCtrl as SerialPortConfig)?.ReapplyPhysicalConfig();
     }
 
     public PhmiScreenViewModel PhmiPagesViewModel { get; set; }
@@ -299,6 +301,77 @@ internal sealed class DeviceModel : INotifyPropertyChanged
     public void SendRequest(RequestKind kind, object payload, CommandOptions options) => SendControlMessage(kind, payload, options);
 
     public void WriteMessage(RequestKind kind, object payload, CommandOptions options) => SendControlMessage(kind, payload, options);
+
+    /// <summary>
+    /// The hub calls this as it makes the session, before the window is built on it: the flags the pages
+    /// read come from the device's record, and the session's tools are made.
+    /// </summary>
+    public void CreateTools()
+    {
+        cey = DeviceInfo.ProtocolVersion;
+        cex = (uint)(DeviceInfo.FirmwareVersion?.ToNumber() ?? 0);
+        SupportsRemoteUSB = DeviceInfo.IsAvailableForRemoteUSB;
+        IsPro = DeviceInfo.Licenses.Any(license => license.Type == LicenseEdition.Pro);
+        // The VPN client (vpnInitiator) comes first: the PHMI view model watches it.
+        serialCtrl = new SerialPortConfig(this);
+        PhmiPagesViewModel = new PhmiScreenViewModel(this);
+        DataloggerViewModel = new LogExportViewModel(this);
+    }
+
+    /// <summary>The window closed: the serial bridge closes and the PHMI screen stops.</summary>
+    public void Dispose()
+    {
+        serialCtrl?.Dispose();
+        PhmiPagesViewModel?.phmiClient.Stop();
+    }
+
+    /// <summary>Both links are down: the server connection was lost, or the session ended.</summary>
+    public void SetDisconnected()
+    {
+        Status = App.ConnectionState.Disconnected;
+        ConnectionState = App.ConnectionState.Disconnected;
+    }
+
+    /// <summary>Ends the session: it is disconnected and its window closes.</summary>
+    public void EndSession()
+    {
+        SetDisconnected();
+        DeviceWindow window = DeviceWindow;
+        window?.Dispatcher.Invoke(new Action(window.Close));
+    }
+
+    /// <summary>
+    /// A control message the device sent, which the protocol client hands over: every page hears of it
+    /// (ControlMessageReceived; the USB page and the serial bridge pick theirs), and the session applies
+    /// the kinds its own tools answer. The view models leave their exceptions to the caller: a message
+    /// that fails is logged, and the connection it came on goes on.
+    /// </summary>
+    public void ReceiveControlMessage(ControlMessage message)
+    {
+        try
+        {
+            ControlMessageReceived?.Invoke(this, new ControlMessageReceivedEventArgs(message));
+            switch (message.MessageHeader.MessageType)
+            {
+                case RequestKind.ChatMessage:
+                    cdp?.Invoke(DeviceName, Serializer.Deserialize<ChatPayload>(message.Body).hue);
+                    break;
+                case RequestKind.GetPHMIWebPagesListRequest:
+                    PhmiPagesViewModel?.HandleDeviceListResult(Serializer.Deserialize<DeviceListResult>(message.Body));
+                    break;
+                case RequestKind.GetPHMILogListRequest:
+                    DataloggerViewModel?.HandleLogListResponse(Serializer.Deserialize<PHMILogListResponse>(message.Body));
+                    break;
+                case RequestKind.ExportPHMILogsRequest:
+                    DataloggerViewModel?.HandleExportResponse(Serializer.Deserialize<Checkpoint>(message.Body));
+                    break;
+            }
+        }
+        catch (Exception ex)
+        {
+            Logger.LogError(ex.Message);
+        }
+    }
 
     /// <summary>
     /// The next queued control message, for the protocol client that sends the session's package.

@@ -19,10 +19,13 @@ internal interface IServerSession
     void ScheduleDisconnectCheck();
 }
 
-/// <summary>What the protocol client calls on the hub for the device sessions it holds: releasing one.</summary>
+/// <summary>
+/// What the protocol client calls on the hub for the device sessions: a Connect reply that set a session up
+/// asks it for the session (the tree's device with the reply's id, with its window); null when there is none.
+/// </summary>
 internal interface IRemoteSessionHost
 {
-    void ReleaseDevice(ChatDevice device);
+    ChatDevice GetDirectoryItem(DeviceInfo info);
 }
 
 /// <summary>The proxy the protocol client connects through (ServerManager.LoadProxySettings fills it from the settings).</summary>
@@ -221,18 +224,18 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
 
     public void dlm() => LogOff();
 
-    /// <summary>Ends every device session: each is released through the hub and forgotten.</summary>
+    /// <summary>Ends every device session (its window closes) and forgets it.</summary>
     public void gua()
     {
-        List<ChatDevice> released;
+        List<ChatDevice> ended;
         lock (devices)
         {
-            released = new List<ChatDevice>(devices);
+            ended = new List<ChatDevice>(devices);
             devices.Clear();
         }
-        foreach (ChatDevice device in released)
+        foreach (ChatDevice device in ended)
         {
-            host.ReleaseDevice(device);
+            device.EndSession();
         }
     }
 
@@ -666,6 +669,7 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
                         ConnectionStatus = ConnectionStatus.Connected;
                     }
                 }
+                ReceiveForSessions(envelope);
                 session.HandleMessage(this, new MessageReceivedArgs { Envelope = envelope });
             }
         }
@@ -678,6 +682,86 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
             }
         }
         Lost(current);
+    }
+
+    /// <summary>
+    /// What a message read means for the device sessions, before the hub gets it: a Connect reply that set a
+    /// session up opens it, and a device's message goes to its session. The device's messages carry its GUID
+    /// before the body, as SendDevicePackage sends them; the header then names the device, so the hub's
+    /// dispatcher does not pass them on as its own.
+    /// </summary>
+    internal void ReceiveForSessions(MessageEnvelope envelope)
+    {
+        switch (envelope.Header.Kind)
+        {
+            case MessageType.Connect:
+                ConnectResponse reply = Serializer.Deserialize<ConnectResponse>(envelope.Body);
+                if (reply.SessionId > 0)
+                {
+                    OpenSession(reply);
+                }
+                break;
+            case RequestKind.ChatMessage:
+            case RequestKind.SerialPortConfig:
+            case RequestKind.USBPortListReply:
+            case RequestKind.USBShareReply:
+            case RequestKind.USBUnshareReply:
+            case RequestKind.GetPHMIWebPagesListRequest:
+            case RequestKind.GetPHMILogListRequest:
+            case RequestKind.ExportPHMILogsRequest:
+                ChatDevice device = Find(held => StartsWith(envelope.Body, held.DeviceID));
+                if (device != null)
+                {
+                    envelope.Header.DeviceId = device.DeviceInfo.ID;
+                    byte[] body = new byte[envelope.Body.Length - device.DeviceID.Length];
+                    Buffer.BlockCopy(envelope.Body, device.DeviceID.Length, body, 0, body.Length);
+                    device.ReceiveControlMessage(new ControlMessage
+                    {
+                        MessageHeader = new ControlMessageHeader { AgentID = device.DeviceID, MessageType = envelope.Header.Kind },
+                        Body = body
+                    });
+                }
+                break;
+        }
+    }
+
+    /// <summary>
+    /// The hub makes the session of the device the reply names (its window too), which is kept (a device's
+    /// session already held is taken again) and is connected under the reply's connection id.
+    /// </summary>
+    private void OpenSession(ConnectResponse reply)
+    {
+        ChatDevice device = GetDevice(reply.DeviceId) ?? host.GetDirectoryItem(new DeviceInfo { DeviceId = reply.DeviceId });
+        if (device == null)
+        {
+            return;
+        }
+        lock (devices)
+        {
+            if (!devices.Contains(device))
+            {
+                devices.Add(device);
+            }
+        }
+        device.ConnectionID = reply.SessionId;
+        device.Status = App.ConnectionState.Connected;
+        device.ConnectionState = App.ConnectionState.Connected;
+    }
+
+    private static bool StartsWith(byte[] data, byte[] prefix)
+    {
+        if (prefix == null || data.Length < prefix.Length)
+        {
+            return false;
+        }
+        for (int i = 0; i < prefix.Length; i++)
+        {
+            if (data[i] != prefix[i])
+            {
+                return false;
+            }
+        }
+        return true;
     }
 
     /// <summary>Reads one framed envelope; null when the server closed the connection.</summary>
@@ -767,6 +851,11 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
         if (current != null)
         {
             current.Close();
+        }
+        // The device sessions ran through this connection: their windows show them ended.
+        lock (devices)
+        {
+            devices.ForEach(device => device.SetDisconnected());
         }
         return true;
     }

@@ -448,10 +448,11 @@ namespace App.Firewall
             }
         }
 
-        /// <summary>A device window closed: its session is no longer held.</summary>
+        /// <summary>A device window closed: its session is no longer held, and its tools are disposed.</summary>
         public void RemoveDeviceWindow(ChatDevice device)
         {
             protocolClient.RemoveDevice(device);
+            device.Dispose();
         }
 
         /// <summary>Each time the start page shows, the sign-in texts it shows are read again.</summary>

@@ -43,7 +43,8 @@ namespace App.Firewall
         /// request asked for, which RequestRemoteSession keeps under the device's GUID (a device without
         /// one opens on the first page kind). ServerMessageHandler's DeviceWindowOpener2 is the same; there
         /// the device's record is first updated from the request, which here carries no record. When the
-        /// tree holds no such device no window is made and Window stays null.
+        /// tree holds no such device no window is made and Window stays null. The session makes its tools
+        /// before the window is built on them.
         /// </summary>
         private sealed class CreateDeviceWindowAction
         {
@@ -58,7 +59,9 @@ namespace App.Firewall
                 {
                     this.Window = new ChatDevice(this.Owner, device.DeviceInfo);
                     SessionKey page;
-                    this.Owner.sessionCache.TryGetValue(this.Window.DeviceID, out page);
+                    // Connect VPN asks for the VPN page: the window starts the VPN client once connected.
+                    this.Window.VPNSetupFlag = this.Owner.sessionCache.TryGetValue(this.Window.DeviceID, out page) && page == SessionKey.Vpn;
+                    this.Window.CreateTools();
                     this.Window.DeviceWindow = new App.Views.DeviceWindow(this.Owner, this.Window, page);
                 }
             }
