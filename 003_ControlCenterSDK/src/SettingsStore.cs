@@ -265,6 +265,10 @@ internal sealed class SettingsStore
     // ... and 005's serial port base, which calls it AudioDeviceSettings.
     public static SettingsStore got() => GetInstance();
     public string gpd(string key, string defaultValue) => this.GetText(key, defaultValue);
+    // ... and the router configurator's theme settings (AppearanceSettings), which call it AppConfig.Get().
+    public static SettingsStore Get() => GetInstance();
+    public string Read(string key, string defaultValue) => this.GetText(key, defaultValue);
+    public void Write(string key, string value) => this.SetValue(key, value);
 
     public void LoadSettings() {
         XmlDocument xmlDoc;

@@ -259,4 +259,7 @@ internal static class Logger
     public static void big(string text) => Logger.Error(text);
     public static Logger.LogMessageHandler fhx { get => Logger.messageCallback; set => Logger.messageCallback = value; }
     public static string fht => Logger.logDirectory;
+    // ... and the router configurator's log pane's (ConnectionSettings.LogView).
+    public static Logger.LogMessageHandler LogWritten { get => Logger.messageCallback; set => Logger.messageCallback = value; }
+    public static string LogDirectory => Logger.logDirectory;
 }

@@ -16,5 +16,10 @@ public sealed partial class AnyTrueConverter : IMultiValueConverter
         return values.OfType<bool>().Any(item => item is bool x && x) ? true : false;
     }
 
+    public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+    {
+        throw new NotImplementedException();
+    }
+
     #endregion
 }

@@ -34,13 +34,17 @@ internal sealed class AppDialogs : Application
         AppDialogs app = new AppDialogs();
         Session = new SettingsViewModel();
         MainWindow = new MainWindow();
+        // The settings (server, proxy, account, appearance) are kept in memory as they change and
+        // written to the settings file when the program ends.
+        app.Exit += (sender, e) => AppConfig.Instance.Save();
         app.Run(MainWindow);
     }
 }
 
 /// <summary>
-/// Runs an action once the session is signed in: at once when it already is, else when SignedIn next
-/// turns true. The sign-in page itself (namespace LegacyRouterConfigurator.Login) is in no part.
+/// Runs an action once the session is signed in: at once when it already is, else it opens the sign-in
+/// page (LegacyRouterConfigurator.Login.SignInPage) and, when SignedIn next turns true, goes back to the
+/// home page and runs the action.
 /// </summary>
 internal sealed class SignInNavigator
 {
@@ -58,6 +62,7 @@ internal sealed class SignInNavigator
             AppDialogs.Session.PropertyChanged += OnSessionChanged;
         }
         pending = then;
+        AppDialogs.MainWindow.Dispatcher.BeginInvoke(new Action(() => AppDialogs.MainWindow.Navigation.Navigate(new Uri(MainWindow.SignInPage, UriKind.Relative))));
     }
 
     // The name App.Network.SettingsViewModel calls SignInAndRun by.
@@ -72,6 +77,7 @@ internal sealed class SignInNavigator
         AppDialogs.Session.PropertyChanged -= OnSessionChanged;
         Action then = pending;
         pending = null;
+        AppDialogs.MainWindow.Navigation.Navigate(AppDialogs.MainWindow.Navigation.HomePage);
         then?.Invoke();
     }
 }

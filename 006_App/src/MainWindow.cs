@@ -1,19 +1,39 @@
 using System;
 using System.Windows;
+using FirstFloor.ModernUI.Presentation;
 using FirstFloor.ModernUI.Windows.Controls;
 
 /// <summary>
 /// The router configurator's main window, written from what its callers ask of it: message boxes,
-/// questions and notifications on the UI thread, and navigation back to the page it started on.
+/// questions and notifications on the UI thread, and navigation back to the page it started on. Its
+/// menu opens the router page (its home page), the Wi-Fi section, the sign-in page, the appearance
+/// settings and the log.
 /// </summary>
 internal sealed class MainWindow : ModernWindow
 {
+    public const string SignInPage = "/LegacyRouterConfigurator;component/src/Login/SignInPage.xaml";
+
     public MainWindow()
     {
         Title = LocalizationResources.AppResources.LegacyRouterConfiguratorName;
+        LinkGroup router = new LinkGroup { DisplayName = "Router" };
+        router.Links.Add(Page("Router", "src/Views/RouterPage.xaml"));
+        router.Links.Add(Page("Wi-Fi", "src/App/Network/SettingsWindow.xaml"));
+        LinkGroup settings = new LinkGroup { DisplayName = "Settings" };
+        settings.Links.Add(Page("Sign in", "src/Login/SignInPage.xaml"));
+        settings.Links.Add(Page("Appearance", "src/App/Network/TreeListBoxControl.xaml"));
+        settings.Links.Add(Page("Log", "src/ConnectionSettings/LogView.xaml"));
+        MenuLinkGroups.Add(router);
+        MenuLinkGroups.Add(settings);
+        ContentSource = router.Links[0].Source;
         Navigation = new WindowNavigation(this);
-        // The router settings hub is what the window's pages bind to (their layout is in no part).
+        // The router settings hub is what the window's pages bind to.
         DataContext = new RouterSettingsViewModel(Dispatcher);
+    }
+
+    private static Link Page(string name, string path)
+    {
+        return new Link { DisplayName = name, Source = new Uri("/LegacyRouterConfigurator;component/" + path, UriKind.Relative) };
     }
 
     public WindowNavigation Navigation { get; }

@@ -129,7 +129,7 @@ internal sealed class TokenAcquirer
 
       if (authInfo_.HasValue && payload.HasRefreshToken())
       {
-        tokenCache_.SaveToken(authInfo_.Value.GetCacheKey(), payload.GetRefreshToken());
+        tokenCache_.Save(authInfo_.Value.GetCacheKey(), payload.GetRefreshToken());
       }
 
       return true;
@@ -156,7 +156,7 @@ internal sealed class TokenAcquirer
       {
         string refreshToken;
 
-        if (tokenCache_.TryGetToken(authInfo_.Value.GetCacheKey(), out refreshToken) && !String.IsNullOrEmpty(refreshToken))
+        if (tokenCache_.TryLoad(authInfo_.Value.GetCacheKey(), out refreshToken) && !String.IsNullOrEmpty(refreshToken))
         {
           if (RefreshTokenFetched_(refreshToken))
           {
@@ -266,7 +266,7 @@ internal sealed class TokenAcquirer
 
         if (authInfo_.HasValue && payload.HasRefreshToken())
         {
-          tokenCache_.SaveToken(authInfo_.Value.GetCacheKey(), payload.GetRefreshToken());
+          tokenCache_.Save(authInfo_.Value.GetCacheKey(), payload.GetRefreshToken());
         }
       }
       catch (Exception ex)

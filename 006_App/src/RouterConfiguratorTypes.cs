@@ -23,9 +23,19 @@ global using WiFiConfigurationViewModel = App.Network.WiFiSettings;
 global using DateTimeConfigurationViewModel = App.Firewall.DateTimeSettings;
 global using RoutingModeModel = RoutingTableViewModel;
 global using ModemMonitor = App.Views.ModemState;
+// The sign-in's store of refresh tokens is 001's RefreshTokenStore.
+global using TokenCache = RefreshTokenStore;
 
 using System;
 using System.Collections.Generic;
+
+/// <summary>
+/// The base of the router configurator's pages (SettingsWindow): a page shown in the main window's frame,
+/// as the Control Center's tab host ModernTabPage is a UserControl.
+/// </summary>
+internal class cy : System.Windows.Controls.UserControl
+{
+}
 
 /// <summary>
 /// A time zone the router knows, by its number: the number is sent to the router, compared with the
@@ -60,8 +70,7 @@ internal sealed class IpSubnetEntry
 
 /// <summary>
 /// One entry of the routing table: the interface (by the name the router sends, upper case) with an
-/// address and mask. The interface names come from the enum, as PortMappingRule's do; no part names
-/// the interfaces the router reports.
+/// address and mask. The interface names come from the enum, as PortMappingRule's do.
 /// </summary>
 internal sealed class AdapterEntry
 {
@@ -118,7 +127,10 @@ internal sealed class AdapterEntry
         return HasValidAddresses() && IsNetworkAddress();
     }
 
+    /// <summary>The router's interfaces, as PortMappingRule.NetworkInterfaceType names them.</summary>
     public enum InterfaceKind
     {
+        LAN = 0,
+        WAN = 1
     }
 }

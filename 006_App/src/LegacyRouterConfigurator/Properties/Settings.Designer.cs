@@ -6,5 +6,22 @@ namespace LegacyRouterConfigurator.Properties {
         public static Settings GetInstance() {
             return defaultInstance;
         }
+
+        // The identity provider of the cloud sign-in (AuthContext): its address and this program's client id there.
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost:5089/")]
+        public string IdentityProviderUrl {
+            get {
+                return ((string)(this["IdentityProviderUrl"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("LegacyRouterConfigurator")]
+        public string ClientId {
+            get {
+                return ((string)(this["ClientId"]));
+            }
+        }
     }
 }
