@@ -78,9 +78,30 @@ internal sealed class TokenHttpClient
     return new TokenPayload(accessToken, idToken, refreshToken);
   }
 
+  /// <summary>
+  /// The authorization request of the interactive sign-in (ConnectOperation): the user's credentials and
+  /// the code challenge go to the authorization endpoint, whose reply carries the code; null when refused.
+  /// </summary>
+  public string RequestAuthorizationCode(string codeChallenge)
+  {
+    string form = "response_type=code&client_id=" + Uri.EscapeDataString(context_.GetClientId())
+                + "&redirect_uri=" + Uri.EscapeDataString(context_.GetRedirectUri())
+                + "&code_challenge=" + codeChallenge + "&code_challenge_method=S256"
+                + "&username=" + Uri.EscapeDataString(context_.UserName ?? String.Empty)
+                + "&domain=" + Uri.EscapeDataString(context_.Domain ?? String.Empty)
+                + "&password=" + Uri.EscapeDataString(context_.Password ?? String.Empty);
+    string code;
+    return PostForm_(context_.GetAuthorizeUrl(), form).TryGetValue("code", out code) ? code : null;
+  }
+
   private IReadOnlyDictionary<string, string> PostForm_(string form)
   {
-    Uri tokenUri = new Uri(context_.GetTokenUrl());
+    return PostForm_(context_.GetTokenUrl(), form);
+  }
+
+  private IReadOnlyDictionary<string, string> PostForm_(string url, string form)
+  {
+    Uri tokenUri = new Uri(url);
     string host = tokenUri.Host;
     int port = tokenUri.Port;
     string path = tokenUri.PathAndQuery;

@@ -9,6 +9,13 @@ using BinaryRecord = router::BinaryRecord;
 using StreamWrapper = router::StreamWrapper;
 using ConfigXmlBuilder = router::ConfigXmlBuilder;
 using PoolEntry = router::RouteEntry;
+using AdapterEntry = router::AdapterEntry;
+using AuthContext = router::AuthContext;
+using TokenHttpClient = router::TokenHttpClient;
+using IdentifierGenerator = router::IdentifierGenerator;
+using IValueResolver = router::IValueResolver;
+using ServerOptions = router::ServerOptions;
+using ProxyType = router::App.Network.ProxyType;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -161,5 +168,49 @@ public class RouterConfiguratorTests
         Assert.Equal(data, message.Message);
         // A part past the count is a malformed chunk.
         Assert.Throws<router::ProtocolException>(() => message.SetChunk(data, 0, 1, 3));
+    }
+
+    [Fact]
+    public void RoutesOfTheRoutersInterfacesAreReadAndWrittenBack()
+    {
+        // The hub reads a reported route's interface by its upper-case name and sends it back by the kind's name.
+        foreach (string reported in new[] { "lan", "WAN" })
+        {
+            AdapterEntry.InterfaceKind kind = AdapterEntry.InterfacesByName[reported.ToUpper()];
+            Assert.Equal(reported.ToUpper(), AdapterEntry.InterfaceNames[kind]);
+        }
+        Assert.False(AdapterEntry.InterfacesByName.ContainsKey("DMZ"));
+        var route = new AdapterEntry { NetworkInterface = AdapterEntry.InterfaceKind.WAN, IpAddress = "192.0.2.0", SubnetMask = "255.255.255.0" };
+        Assert.True(route.IsValid());
+        Assert.False(new AdapterEntry(route) { IpAddress = "192.0.2.1" }.IsValid());
+    }
+
+    private sealed class DirectConnection : IValueResolver
+    {
+        public ServerOptions Resolve()
+        {
+            var options = new ServerOptions();
+            options.SetProxyType(ProxyType.None);
+            return options;
+        }
+    }
+
+    [Fact]
+    public void SignInGetsTheAuthorizationCodeFromTheIdentityProvider()
+    {
+        // The interactive sign-in's request (ConnectOperation sends it through TokenHttpClient); the code's
+        // exchange for the tokens and the session's sign-in read hidden strings, so they do not run here.
+        var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        port.Start();
+        string address = "http://localhost:" + ((System.Net.IPEndPoint)port.LocalEndpoint).Port + "/";
+        port.Stop();
+        using (var provider = new IdentityProvider.IdentityProviderHost(address))
+        {
+            provider.Start();
+            var context = new AuthContext(address, "client", "user", "domain", "secret", null);
+            string challenge = IdentifierGenerator.HashIdentifier(IdentifierGenerator.NewToken());
+            string code = new TokenHttpClient(context, null, new DirectConnection()).RequestAuthorizationCode(challenge);
+            Assert.False(string.IsNullOrEmpty(code));
+        }
     }
 }
