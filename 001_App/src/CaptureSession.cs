@@ -10,10 +10,10 @@ internal abstract class CaptureBase
 
 /// <summary>
 /// Holds a capture handle's seven callbacks (CaptureSession's On* methods, in the order CaptureSession
-/// numbers them) while the handle lives: cppclient.dll keeps only their function pointers, so the
-/// delegates stay referenced here until Cleanup, which CaptureSession calls after it has closed the
-/// handle. How cppclient.dll is given them is in no part (no declaration names that entry point), so
-/// they are only kept here.
+/// numbers them) while the handle lives: cppclient.dll is given them through one entry point
+/// (PhmiNative.PHMINative_RegisterCallbacks, a name no part gives) and keeps only their function pointers,
+/// so the delegates stay referenced here until Cleanup, which CaptureSession calls after it has closed the
+/// handle.
 /// </summary>
 internal sealed class HandleRegistry
 {
@@ -31,6 +31,7 @@ internal sealed class HandleRegistry
             session.OnErrorRaised,
             session.OnIdleCheck,
         };
+        PhmiNative.PHMINative_RegisterCallbacks(handle, callbacks[0], callbacks[1], callbacks[2], callbacks[3], callbacks[4], callbacks[5], callbacks[6]);
     }
 
     public void Cleanup()

@@ -24,7 +24,7 @@ internal interface IDeviceView
 /// device. The hub fills the state; the window's pages read it and send through SendControlMessage,
 /// which queues the message and hands the device to the hub (SendPackage) for its protocol client.
 /// </summary>
-internal sealed class DeviceModel : INotifyPropertyChanged
+internal sealed partial class DeviceModel : INotifyPropertyChanged
 {
     private readonly DeviceManager manager;
     private readonly ConcurrentQueue<ControlMessage> outbox = new ConcurrentQueue<ControlMessage>();
@@ -42,6 +42,7 @@ internal sealed class DeviceModel : INotifyPropertyChanged
         DeviceInfo = deviceInfo;
         deviceName = deviceInfo.Name;
         RemoteDisplay = new RemoteDisplay();
+        InitPages();
     }
 
     public event PropertyChangedEventHandler PropertyChanged;

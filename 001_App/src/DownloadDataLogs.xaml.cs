@@ -243,7 +243,7 @@ internal sealed class LogExportViewModel : INotifyPropertyChanged
     {
         // Cleared before the result is checked so a failed export also lets a new export start.
         logsDownloadInProgress = false;
-        RaisePropertyChanged("IsDownloadInProgress");
+        RaisePropertyChanged("CanExport");
 
         // Ok means the device accepted the export; the page then switches to the busy view with
         // the device's reason text.
@@ -272,7 +272,7 @@ internal sealed class LogExportViewModel : INotifyPropertyChanged
             // clear.
             logsDownloadInProgress = true;
 
-            RaisePropertyChanged("IsDownloadInProgress");
+            RaisePropertyChanged("CanExport");
         }
     }
 

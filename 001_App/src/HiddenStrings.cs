@@ -66,6 +66,7 @@ internal static class StringResources
 internal static class StringLookup
 {
     public static string ahn(int id) => StringDecoder.DecodeString(id);
+    public static string bmj(int id) => StringDecoder.DecodeString(id);
 }
 
 namespace aa.Properies

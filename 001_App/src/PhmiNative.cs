@@ -4,7 +4,8 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// The entry points of the PHMI screen client, cppclient.dll, as CaptureSession, HandleRegistry and
 /// SafeDeviceHandle call them (their declarations are in no part; they are written from those calls).
-/// The library is not replaced here.
+/// PHMINative_RegisterCallbacks, which hands a handle its seven callbacks, is named by no part: the name is
+/// the stand-in's (stubs/native/cppclient.c).
 /// </summary>
 internal static class PhmiNative
 {
@@ -38,6 +39,10 @@ internal static class PhmiNative
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate void Callback();
+
+    [DllImport("cppclient.dll", CallingConvention = CallingConvention.Cdecl)]
+    public static extern void PHMINative_RegisterCallbacks(SafeDeviceHandle handle, Callback onTitle, Callback onStatus,
+        Callback onPageInfo, Callback onInputCompleted, Callback onFrame, Callback onError, Callback onStopped);
 
     [DllImport("cppclient.dll", CallingConvention = CallingConvention.Cdecl)]
     public static extern void PHMINative_NotifyMouseMove(SafeDeviceHandle handle, int x, int y);

@@ -1063,6 +1063,35 @@ internal sealed partial class PhmiScreenViewModel : INotifyPropertyChanged
                 return this.Width2.ToString() + ResourceStrings.Get(739872729) + this.Height2.ToString() + this.label;
             }
         }
+
+        /// <summary>
+        /// The point of the panel's screen under a point of its picture shown at shownWidth x shownHeight
+        /// (the screen page's mouse), kept on the screen.
+        /// </summary>
+        public Point ToScreen(Point position, double shownWidth, double shownHeight)
+        {
+            uint cwd = this.Width2;
+            uint cwe = this.Height2;
+            position.X = position.X * (double)cwd / shownWidth;
+            position.Y = position.Y * (double)cwe / shownHeight;
+            if (position.X < 0.0)
+            {
+                position.X = 0.0;
+            }
+            if (position.Y < 0.0)
+            {
+                position.Y = 0.0;
+            }
+            if (position.X >= (double)(cwd - 1))
+            {
+                position.X = cwd - 1;
+            }
+            if (position.Y >= (double)(cwe - 1))
+            {
+                position.Y = cwe - 1;
+            }
+            return position;
+        }
     }
 
     private sealed class IdleTimer

@@ -380,6 +380,36 @@ namespace LocalizationResources {
             }
         }
         
+        public static string MsgAreYouSureDeleteThisFile {
+            get {
+                return ResourceManager.GetString("MsgAreYouSureDeleteThisFile", resourceCulture);
+            }
+        }
+        
+        public static string MsgAreYouSureDeleteTheseFilesAndFolders {
+            get {
+                return ResourceManager.GetString("MsgAreYouSureDeleteTheseFilesAndFolders", resourceCulture);
+            }
+        }
+        
+        public static string Items {
+            get {
+                return ResourceManager.GetString("Items", resourceCulture);
+            }
+        }
+        
+        public static string Confirm {
+            get {
+                return ResourceManager.GetString("Confirm", resourceCulture);
+            }
+        }
+        
+        public static string MsgSpaceNotAvailable {
+            get {
+                return ResourceManager.GetString("MsgSpaceNotAvailable", resourceCulture);
+            }
+        }
+        
         public static string ProductWeb {
             get {
                 return ResourceManager.GetString("ProductWeb", resourceCulture);

@@ -184,6 +184,20 @@ internal enum MessageType
     ResetClientDeviceId,
     // the answer to the password change (App.Firewall.PasswordDialog)
     ChangePasswordResult,
+    // the device window's processes, files and system info pages (DevicePageRecords.cs)
+    ProcessListRequest,
+    ProcessListReply,
+    KillProcessRequest,
+    FolderListRequest,
+    FolderListReply,
+    CreateFolderRequest,
+    DeleteFilesRequest,
+    RenameFileRequest,
+    FileDownloadRequest,
+    FileDownloadReply,
+    FileUploadRequest,
+    MemoryInfoRequest,
+    MemoryInfoReply,
 }
 
 /// <summary>

@@ -154,6 +154,9 @@ internal sealed class VersionCodes
     public static string FormatVersion(uint code) => FormatVersionCode(code);
     public static uint MultiMonitorMinVersion => VersionCode17;
     public static uint jmo => VersionCode20;
+    // The file explorer copies files over 2 GB from a device from MinLargeFileVersion on; no part gives it, so
+    // it is the newest version the table holds (10.0.77).
+    public static uint MinLargeFileVersion => VersionCode51;
 
     // The router configurator's names (it calls this class FirmwareLimits). The Control Center's copy of its
     // router page makes the same checks under obfuscated names, which the same order places: jmb

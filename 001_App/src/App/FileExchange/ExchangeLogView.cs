@@ -49,10 +49,10 @@ namespace App.FileExchange
                 // The local panel binds to device.edf while the remote panel binds to the device
                 // itself.
                 LocalDevicePanel.DataContext = device.edf;
-                LocalDevicePanel.ksb(StringLookup.bmj(-1040926461));
+                LocalDevicePanel.SetStatus(StringLookup.bmj(-1040926461));
                 LocalDevicePanel.Device = device;
                 RemoteDevicePanel.DataContext = device;
-                RemoteDevicePanel.ksb(StringLookup.bmj(-1040926229));
+                RemoteDevicePanel.SetStatus(StringLookup.bmj(-1040926229));
                 RemoteDevicePanel.Device = device;
             }
         }

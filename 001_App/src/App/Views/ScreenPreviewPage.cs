@@ -11,14 +11,12 @@ using FirstFloor.ModernUI.Windows.Navigation;
 
 namespace App.Views
 {
-    internal sealed class ScreenPreviewPage : UserControl, IContent, IComponentConnector
+    /// <summary>
+    /// The panel (PHMI) screen page of the device window, served at the panel app link: the screen the
+    /// session's capture client receives, and the mouse on it forwarded to the panel.
+    /// </summary>
+    internal sealed partial class ScreenPreviewPage : UserControl, IContent
     {
-        internal ScrollViewer PreviewScroller;
-
-        internal Image PreviewImage;
-
-        private bool _contentLoaded;
-
         public ScreenPreviewPage()
         {
             InitializeComponent();
@@ -29,7 +27,7 @@ namespace App.Views
             ScreenViewModel viewModel = (ScreenViewModel)base.DataContext;
             Point position = e.GetPosition(PreviewImage);
             ScaleToScreen(ref position);
-            viewModel.cub.iax((int)position.X, (int)position.Y);
+            viewModel.phmiClient.SendMouseMove((int)position.X, (int)position.Y);
         }
 
         private void OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -37,7 +35,7 @@ namespace App.Views
             ScreenViewModel viewModel = (ScreenViewModel)base.DataContext;
             Point position = e.GetPosition(PreviewImage);
             ScaleToScreen(ref position);
-            viewModel.cub.iay((int)position.X, (int)position.Y);
+            viewModel.phmiClient.SendMouseDown((int)position.X, (int)position.Y);
         }
 
         private void OnPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -45,32 +43,13 @@ namespace App.Views
             ScreenViewModel viewModel = (ScreenViewModel)base.DataContext;
             Point position = e.GetPosition(PreviewImage);
             ScaleToScreen(ref position);
-            viewModel.cub.iaz((int)position.X, (int)position.Y);
+            viewModel.phmiClient.SendMouseUp((int)position.X, (int)position.Y);
         }
 
         private void ScaleToScreen(ref Point position)
         {
             ScreenViewModel viewModel = (ScreenViewModel)base.DataContext;
-            uint cwd = viewModel.ScreenResolution.cwd;
-            uint cwe = viewModel.ScreenResolution.cwe;
-            position.X = position.X * (double)cwd / PreviewImage.ActualWidth;
-            position.Y = position.Y * (double)cwd / PreviewImage.ActualWidth;
-            if (position.X < 0.0)
-            {
-                position.X = 0.0;
-            }
-            if (position.Y < 0.0)
-            {
-                position.Y = 0.0;
-            }
-            if (position.X >= (double)(cwd - 1))
-            {
-                position.X = cwd - 1;
-            }
-            if (position.Y >= (double)(cwe - 1))
-            {
-                position.Y = cwe - 1;
-            }
+            position = viewModel.ScreenResolution.ToScreen(position, PreviewImage.ActualWidth, PreviewImage.ActualHeight);
         }
 
         private void OnPreviewScrollerSizeChanged(object sender, SizeChangedEventArgs e)
@@ -82,12 +61,12 @@ namespace App.Views
 
         public void OnNavigatedTo(NavigationEventArgs e)
         {
-            ((ScreenViewModel)base.DataContext).cul();
+            ((ScreenViewModel)base.DataContext).UpdateConnectionPoll();
         }
 
         public void OnNavigatedFrom(NavigationEventArgs e)
         {
-            ((ScreenViewModel)base.DataContext).cum();
+            ((ScreenViewModel)base.DataContext).ResetIdleTimer();
         }
 
         public void OnNavigatingFrom(NavigatingCancelEventArgs e)
@@ -96,41 +75,6 @@ namespace App.Views
 
         public void OnFragmentNavigation(FragmentNavigationEventArgs e)
         {
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!_contentLoaded)
-            {
-                _contentLoaded = true;
-                Uri resourceLocator = new Uri(StringResources.htg(-1781209060), UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    PreviewScroller = (ScrollViewer)target;
-                    PreviewScroller.SizeChanged += OnPreviewScrollerSizeChanged;
-                    break;
-                case 2:
-                    PreviewImage = (Image)target;
-                    PreviewImage.MouseMove += OnPreviewMouseMove;
-                    PreviewImage.MouseLeftButtonDown += OnPreviewMouseLeftButtonDown;
-                    PreviewImage.MouseLeftButtonUp += OnPreviewMouseLeftButtonUp;
-                    break;
-                default:
-                    _contentLoaded = true;
-                    break;
-            }
         }
     }
 }
