@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using System.Windows.Media.Imaging;
 
 /// <summary>
@@ -8,37 +7,32 @@ using System.Windows.Media.Imaging;
 internal delegate void DeviceHandle(BitmapSource frame);
 
 /// <summary>
-/// A device session's remote display (DeviceModel.RemoteDisplay): whether it runs in real time, and
-/// where its frames go. The device window switches real time on once both links are up and off when
-/// it closes, and points DisplayHandler back at the docked view when full screen ends.
+/// A device session's remote display (DeviceModel.RemoteDisplay): where its frames go, and whether they
+/// are shown. The device window switches real time on once both links are up and off when it closes, and
+/// points DisplayHandler back at the docked view when full screen ends. No part shows where the device's
+/// desktop frames come from (the hub asks the server for the session, RequestRemoteDesktop, but no
+/// message carries a frame), so nothing calls ShowFrame here.
 /// </summary>
-internal sealed class RemoteDisplay : INotifyPropertyChanged
+internal sealed class RemoteDisplay
 {
-    private bool isRealTime;
+    private bool realTime;
 
     public DeviceHandle DisplayHandler { get; set; }
 
-    public bool IsRealTime
+    /// <summary>Hands a frame of the device's screen to the display while it runs in real time.</summary>
+    public void ShowFrame(BitmapSource frame)
     {
-        get { return isRealTime; }
-        private set
-        {
-            if (isRealTime == value)
-                return;
-            isRealTime = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsRealTime)));
-        }
+        if (realTime)
+            DisplayHandler?.Invoke(frame);
     }
 
     public void SwitchRealTime()
     {
-        IsRealTime = true;
+        realTime = true;
     }
 
     public void SwitchRealTimeOff()
     {
-        IsRealTime = false;
+        realTime = false;
     }
-
-    public event PropertyChangedEventHandler PropertyChanged;
 }
