@@ -26,7 +26,7 @@ internal interface IDeviceView
 /// which queues the message and hands the device to the hub (SendPackage) for its protocol client. The
 /// device's own messages come back through ReceiveControlMessage.
 /// </summary>
-internal sealed class DeviceModel : INotifyPropertyChanged, IDisposable
+internal sealed partial class DeviceModel : INotifyPropertyChanged, IDisposable
 {
     private readonly DeviceManager manager;
     private readonly ConcurrentQueue<ControlMessage> outbox = new ConcurrentQueue<ControlMessage>();
@@ -44,6 +44,7 @@ internal sealed class DeviceModel : INotifyPropertyChanged, IDisposable
         DeviceInfo = deviceInfo;
         deviceName = deviceInfo.Name;
         RemoteDisplay = new RemoteDisplay();
+        InitPages();
     }
 
     public event PropertyChangedEventHandler PropertyChanged;

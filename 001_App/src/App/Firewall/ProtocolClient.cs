@@ -709,6 +709,10 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
             case RequestKind.GetPHMIWebPagesListRequest:
             case RequestKind.GetPHMILogListRequest:
             case RequestKind.ExportPHMILogsRequest:
+            case RequestKind.ProcessListReply:
+            case RequestKind.FolderListReply:
+            case RequestKind.FileDownloadReply:
+            case RequestKind.MemoryInfoReply:
                 ChatDevice device = Find(held => StartsWith(envelope.Body, held.DeviceID));
                 if (device != null)
                 {
