@@ -42,6 +42,7 @@ internal sealed class DeviceModel : INotifyPropertyChanged
         DeviceInfo = deviceInfo;
         deviceName = deviceInfo.Name;
         RemoteDisplay = new RemoteDisplay();
+        vpnInitiator = new VpnInitiator(this, manager);
     }
 
     public event PropertyChangedEventHandler PropertyChanged;
@@ -183,7 +184,10 @@ internal sealed class DeviceModel : INotifyPropertyChanged
 
     public bool IsPro { get; set; }
 
-    public bool SupportsRemoteUSB { get; set; }
+    /// <summary>
+    /// The device reports remote USB (its record: serial and USB access, not a mobile runtime).
+    /// </summary>
+    public bool SupportsRemoteUSB => DeviceInfo.IsAvailableForRemoteUSB;
 
     public bool SupportMultipleUserTapIPs { get; set; }
 
@@ -306,6 +310,12 @@ internal sealed class DeviceModel : INotifyPropertyChanged
     public bool TryTakeControlMessage(out ControlMessage message)
     {
         return outbox.TryDequeue(out message);
+    }
+
+    /// <summary>The session's VPN client tells the pages that its link went up or down.</summary>
+    public void RaiseVpnConnectionStateChanged()
+    {
+        VpnConnectionStateChanged?.Invoke();
     }
 
     private void OnPropertyChanged(string propertyName)

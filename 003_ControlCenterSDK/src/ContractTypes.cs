@@ -184,6 +184,8 @@ internal enum MessageType
     ResetClientDeviceId,
     // the answer to the password change (App.Firewall.PasswordDialog)
     ChangePasswordResult,
+    // the address the device session's VPN adapter took at run time, with the device's UDP state (App.Views.VpnInitiator)
+    VpnTapAddress,
 }
 
 /// <summary>

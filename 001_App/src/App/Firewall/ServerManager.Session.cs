@@ -462,7 +462,7 @@ namespace App.Firewall
         }
 
         /// <summary>The device of the tree with this id, or null.</summary>
-        private DeviceViewModel FindDevice(int deviceId)
+        internal DeviceViewModel FindDevice(int deviceId)
         {
             if (DirectoryViewModel.Count == 0)
             {

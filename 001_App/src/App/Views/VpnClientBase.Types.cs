@@ -1,3 +1,9 @@
+// The host a VPN client runs in (VpnClientBase's Host) is the server hub, which holds the device tree with
+// the device's routing rules and the VPN transport setting; the progress listener the client's pair
+// OnEventReceived/OnEventProcessed adds and removes (ConnectionEvent2) is told each ConnectionProgress.
+global using ClientHost = App.Firewall.ServerManager;
+global using ConnectionEvent2 = System.IProgress<int>;
+
 using System;
 using System.Collections.Generic;
 
@@ -59,21 +65,5 @@ namespace App.Views
         public string gze;
         public string gzf;
         public string gzg;
-    }
-
-    /// <summary>
-    /// The host a VPN client runs in (VpnClientBase's constructor). The VPN clients that use it are in
-    /// no part.
-    /// </summary>
-    internal sealed class ClientHost
-    {
-    }
-
-    /// <summary>
-    /// An event of a VPN connection (VpnClientBase.OnEventReceived and OnEventProcessed). The VPN
-    /// clients that raise and handle it are in no part.
-    /// </summary>
-    internal sealed class ConnectionEvent2
-    {
     }
 }
