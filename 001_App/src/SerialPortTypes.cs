@@ -47,3 +47,14 @@ internal struct PortConfigRecord
     [FieldId(9)]
     public int FlowControl;
 }
+
+/// <summary>
+/// The device's answer to a serial port's settings sent as the request (RequestKind.SerialPortConfig):
+/// whether it took them. No part shows the answer; it is named after what it carries.
+/// </summary>
+[BinaryContract]
+internal struct PortConfigAnswer
+{
+    [FieldId(0)]
+    public bool Accepted;
+}

@@ -25,9 +25,15 @@ public enum EncapsulationMode
     DataPortConfig = 2,
 }
 
-/// <summary>The flow control of a bridged port; no caller names a member.</summary>
+/// <summary>
+/// The flow control of a bridged port: the serial page offers the Control Center's own flow controls
+/// (App.Views.FlowControl) by name.
+/// </summary>
 public enum FlowControlMode
 {
+    None,
+    XonXoff,
+    Hardware,
 }
 
 /// <summary>A port to create: its name, the device's address and port, and the serial line's settings.</summary>

@@ -53,6 +53,32 @@ namespace App.Views
 		{
 			portRegistry = new PortRegistry();
 			currentState = new ConfirmState(this);
+			device.ControlMessageReceived += OnControlMessageReceived;
+		}
+
+		/// <summary>
+		/// The device's answer to the settings sent as a request (SendPhysicalConfig), a PortConfigAnswer
+		/// under the request's kind: accepted, the bridge goes on to make the virtual port (OnPause);
+		/// refused, it falls back to idle (OnResume). Under stateLock, as every state change.
+		/// </summary>
+		private void OnControlMessageReceived(object sender, ControlMessageReceivedEventArgs e)
+		{
+			if (e.ControlMessage.MessageHeader.MessageType != RequestKind.SerialPortConfig)
+			{
+				return;
+			}
+			bool accepted = Serializer.Deserialize<PortConfigAnswer>(e.ControlMessage.Body).Accepted;
+			lock (stateLock)
+			{
+				if (accepted)
+				{
+					CurrentState.OnPause();
+				}
+				else
+				{
+					CurrentState.OnResume();
+				}
+			}
 		}
 
 		public IList<DataPortItem> EncapsulationTypes
@@ -629,6 +655,7 @@ namespace App.Views
 				AwaitIdle();
 			}
 			disposed = true;
+			Device.ControlMessageReceived -= OnControlMessageReceived;
 			base.Dispose(directClose);
 		}
 
