@@ -5,9 +5,7 @@ using System.Threading;
 /// The other half of AdapterCommandClient: the records its requests carry over the pipe and the reply
 /// handlers OnProcessCommand routes to. The records are binary contracts like the SDK's (Serializer
 /// writes structs only), with the fields in the order the requests fill them; the copies of this client
-/// (005's RouteManager, 003's NetworkConfigurator) send the same fields in the same order. They are
-/// nested here because 003's NetworkConfigurator takes its own AdapterIpRequest and DeviceTypeRequest
-/// from the SECCommon library, which a global type of the same name would hide.
+/// (005's RouteManager, 003's NetworkConfigurator, neither built) send the same fields in the same order.
 /// </summary>
 sealed partial class AdapterCommandClient
 {
