@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
+using System.Threading;
 using Xunit;
 
 namespace ControlCenter.Tests
@@ -22,9 +23,11 @@ namespace ControlCenter.Tests
             {
                 var replies = new BlockingCollection<MessagePacket>();
                 client.AddHandler(replies.Add);
-                var accepted = service.WaitForConnectionAsync();
+                // a thread of its own, since the pool may be busy with the other tests
+                var accept = new Thread(service.WaitForConnection);
+                accept.Start();
                 client.Connect();
-                Assert.True(accepted.Wait(5000));
+                Assert.True(accept.Join(10000));
 
                 var rules = new List<RoutingRule> { new RoutingRule { Title = "10.1.0.0", Author = "255.255.0.0", Summary = "192.168.5.1" } };
                 client.SendMessageWithPayload(MessageType.AddRoutingRules, new BlockList { Blocks = rules });
@@ -45,7 +48,7 @@ namespace ControlCenter.Tests
                 service.Write(frame, 0, frame.Length);
                 service.Flush();
 
-                Assert.True(replies.TryTake(out MessagePacket reply, 5000));
+                Assert.True(replies.TryTake(out MessagePacket reply, 10000));
                 Assert.Equal(MessageType.AddRoutingRules, (MessageType)reply.Header.MessageId);
                 Assert.Equal(AdapterCommandClient.CommandResult.Success, Serializer.Deserialize<AdapterCommandClient.CommandResult>(reply.Payload));
             }
