@@ -314,15 +314,17 @@ internal sealed partial class DeviceModel : INotifyPropertyChanged, IDisposable
         SupportsRemoteUSB = DeviceInfo.IsAvailableForRemoteUSB;
         IsPro = DeviceInfo.Licenses.Any(license => license.Type == LicenseEdition.Pro);
         // The VPN client (vpnInitiator) comes first: the PHMI view model watches it.
+        vpnInitiator = new VpnInitiator(this, manager);
         serialCtrl = new SerialPortConfig(this);
         PhmiPagesViewModel = new PhmiScreenViewModel(this);
         DataloggerViewModel = new LogExportViewModel(this);
     }
 
-    /// <summary>The window closed: the serial bridge closes and the PHMI screen stops.</summary>
+    /// <summary>The window closed: the serial bridge closes, the VPN client disconnects and the PHMI screen stops.</summary>
     public void Dispose()
     {
         serialCtrl?.Dispose();
+        vpnInitiator?.Dispose();
         PhmiPagesViewModel?.phmiClient.Stop();
     }
 
@@ -380,6 +382,12 @@ internal sealed partial class DeviceModel : INotifyPropertyChanged, IDisposable
     public bool TryTakeControlMessage(out ControlMessage message)
     {
         return outbox.TryDequeue(out message);
+    }
+
+    /// <summary>The session's VPN client tells the pages that its link went up or down.</summary>
+    public void RaiseVpnConnectionStateChanged()
+    {
+        VpnConnectionStateChanged?.Invoke();
     }
 
     private void OnPropertyChanged(string propertyName)

@@ -198,6 +198,8 @@ internal enum MessageType
     FileUploadRequest,
     MemoryInfoRequest,
     MemoryInfoReply,
+    // the address the device session's VPN adapter took at run time, with the device's UDP state (App.Views.VpnInitiator)
+    VpnTapAddress,
 }
 
 /// <summary>

@@ -713,6 +713,7 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
             case RequestKind.FolderListReply:
             case RequestKind.FileDownloadReply:
             case RequestKind.MemoryInfoReply:
+            case RequestKind.VpnTapAddress:
                 ChatDevice device = Find(held => StartsWith(envelope.Body, held.DeviceID));
                 if (device != null)
                 {
