@@ -1,21 +1,11 @@
 namespace App.Firewall
 {
     using System;
-    using System.CodeDom.Compiler;
-    using System.ComponentModel;
-    using System.Diagnostics;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Markup;
 
-    public sealed class PasswordChangeView : UserControl, IComponentConnector
+    public sealed partial class PasswordChangeView : UserControl
     {
-        internal PasswordBox CurrentPasswordBox;
-
-        internal PasswordBox NewPasswordBox;
-
-        internal PasswordBox ConfirmPasswordBox;
-
         public PasswordChangeView()
         {
             DataContext = this;
@@ -233,6 +223,11 @@ namespace App.Firewall
             }
         }
 
+        private void OnCurrentPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            Validate();
+        }
+
         /// <summary>
         /// Password change event handler.
         /// </summary>
@@ -270,68 +265,10 @@ namespace App.Firewall
             PasswordErrorMessage = passwordError;
             CurrentPasswordErrorMessage = currentPasswordError;
             ConfirmPasswordErrorMessage = confirmPasswordError;
+            // The dialog sends the new password it reads here (PasswordDialog.OnOkClick).
+            Password = NewPasswordBox.Password;
             IsValid = flag;
         }
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (contentLoaded)
-            {
-                return;
-            }
-            contentLoaded = true;
-            Uri resourceLocator = new Uri(Resources2.ehy(884204596), UriKind.Relative);
-            Application.LoadComponent(this, resourceLocator);
-        }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    CurrentPasswordBox = (PasswordBox)target;
-                    CurrentPasswordBox.PasswordChanged += delegate(object sender, RoutedEventArgs e)
-                    {
-                        Validate();
-                    };
-                    return;
-                case 2:
-                    NewPasswordBox = (PasswordBox)target;
-                    NewPasswordBox.PasswordChanged += OnNewPasswordChanged;
-                    return;
-                case 3:
-                    ConfirmPasswordBox = (PasswordBox)target;
-                    ConfirmPasswordBox.PasswordChanged += OnConfirmPasswordChanged;
-                    return;
-                default:
-                    contentLoaded = true;
-                    return;
-            }
-        }
-
-        /// <summary>
-        /// Creates a <see cref="T:System.Delegate"/> of the given type from the given method name on the current object.
-        /// </summary>
-        /// <returns>
-        /// The created delegate.
-        /// </returns>
-        /// <param name="delegateType">
-        /// The type of the created delegate.
-        /// </param><param name="handler">
-        /// The name of the method that will be represented by the delegate.
-        /// </param>
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-        internal Delegate CreateEventDelegate(Type delegateType, string handler)
-        {
-            return Delegate.CreateDelegate(delegateType, this, handler);
-        }
-
-        private bool contentLoaded;
     }
 
 }

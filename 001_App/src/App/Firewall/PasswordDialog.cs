@@ -1,20 +1,15 @@
 using System;
-using System.CodeDom.Compiler;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Markup;
 using FirstFloor.ModernUI.Windows.Controls;
 
 namespace App.Firewall
 {
-    internal sealed class PasswordDialog : ModernDialog, IComponentConnector
+    internal sealed partial class PasswordDialog : ModernDialog
     {
         private string enteredPassword;
-        internal PasswordChangeView passwordBox;
-        private bool contentLoaded;
 
         public PasswordDialog()
         {
@@ -95,44 +90,6 @@ namespace App.Firewall
         private void OnClosing(object sender, CancelEventArgs e)
         {
             MainApplication.Manager.RemoveStatusHandler(new MessageHandler(this.OnMessageReceived));
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (this.contentLoaded)
-            {
-                return;
-            }
-            this.contentLoaded = true;
-            Uri resourceLocator = new Uri(Resources2.ehy(884096779), UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocator);
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        internal Delegate CreateEventHandler(Type delegateType, string handler)
-        {
-            return Delegate.CreateDelegate(delegateType, this, handler);
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                // Connection IDs follow the order of the elements in the compiled XAML.
-                case 1:
-                {
-                    ((PasswordDialog)target).Closing += new CancelEventHandler(this.OnClosing);
-                    return;
-                }
-                case 2:
-                {
-                    this.passwordBox = (PasswordChangeView)target;
-                    return;
-                }
-            }
-            this.contentLoaded = true;
         }
 
         private void CloseDialog()

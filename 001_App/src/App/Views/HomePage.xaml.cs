@@ -59,8 +59,8 @@ namespace App.Views
 		{
 			if (e.Key == Key.Return)
 			{
-				// Copies the typed text into Manager before submitting; the Next button path
-				// submits without this copy.
+				// The box's binding copies its text into Manager when it loses focus; Return
+				// submits while it has the focus, so the text is copied here first.
 				ShellApplication.Manager.EMail = ((TextBox)e.OriginalSource).Text;
 				this.SubmitIdentity();
 			}
@@ -95,7 +95,7 @@ namespace App.Views
 
 		private void Login()
 		{
-			this.viewModel.drn(null);
+			this.viewModel.drn(this.PasswordBox.Password);
 		}
 
 		private void OnForgotPasswordClick(object sender, RoutedEventArgs e)

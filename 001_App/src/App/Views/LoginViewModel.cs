@@ -5,10 +5,10 @@ namespace App.Views
     /// <summary>
     /// The login page's state (HomePage): how the user names the account (an e-mail address, or a
     /// domain and a user name), the step the page is at (the account first, then the password) and
-    /// what is wrong with the account given. The names and the password are the hub's (EMail, Domain,
-    /// UserName, UserPassword), which the page's fields set, and the hub signs in with them. The page
-    /// calls the steps by its own names: drw loads the page's configuration, drx goes back to the
-    /// first step, dro submits the account, drn signs in.
+    /// what is wrong with the account given. The names are the hub's (EMail, Domain, UserName), which the
+    /// page's boxes are bound to; the page hands the typed password to drn, and the hub signs in with
+    /// them. The page calls the steps by its own names: drw loads the page's configuration, drx goes
+    /// back to the first step, dro submits the account, drn signs in.
     /// </summary>
     internal sealed class LoginViewModel : INotifyPropertyChanged
     {
@@ -87,8 +87,8 @@ namespace App.Views
 
         /// <summary>
         /// Goes back to the first step: the password is asked again and the account's errors are
-        /// cleared. The page names the account the way the last sign-in did: by domain and user
-        /// name when the hub keeps a domain. With reload the configuration is loaded again first.
+        /// cleared. The page names the account by domain and user name: the sign-in request carries
+        /// no e-mail address. With reload the configuration is loaded again first.
         /// </summary>
         public void drx(bool reload)
         {
@@ -103,7 +103,7 @@ namespace App.Views
             IsDomainMissing = false;
             IsUserNameMissing = false;
             IsEmailInvalid = false;
-            LoginByDomainAndUsername = !string.IsNullOrWhiteSpace(manager.Domain);
+            LoginByDomainAndUsername = true;
         }
 
         /// <summary>
@@ -127,13 +127,10 @@ namespace App.Views
             IsPasswordStep = !IsDomainMissing && !IsUserNameMissing && !IsEmailInvalid;
         }
 
-        /// <summary>
-        /// Signs in through the hub with the account and the password; without one (the page passes
-        /// none) the hub signs in with the password it holds, which the page's password field sets.
-        /// </summary>
+        /// <summary>Signs in through the hub with the account and the password typed on the page.</summary>
         public void drn(string password)
         {
-            manager.ApplyPassword(password ?? manager.UserPassword);
+            manager.ApplyPassword(password);
         }
 
         private void Set(ref bool field, bool value, string propertyName)
