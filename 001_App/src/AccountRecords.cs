@@ -73,3 +73,18 @@ internal struct TwoFactorInitializeResponse
     [FieldId(1)]
     public string OTPKey;
 }
+
+/// <summary>
+/// The server's answer to the first code (RequestKind.VerifyOTPRequest) and to a deactivation
+/// (RequestKind.DeactivateTwoFactorAuthenticationRequest): the account's two-factor state after it and
+/// whether the domain forces two-factor sign-in on the user. No part shows this answer; it carries what
+/// TwoFactorViewModel shows of it.
+/// </summary>
+[BinaryContract]
+internal struct TwoFactorStatusResponse
+{
+    [FieldId(0)]
+    public TwoFactorStatus Status;
+    [FieldId(1)]
+    public bool Forced;
+}

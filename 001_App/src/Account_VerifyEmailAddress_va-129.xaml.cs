@@ -35,8 +35,8 @@ internal sealed partial class AccountViewModel : INotifyPropertyChanged
         // not lost.
         _CT_ClientDataManager.SetAccountResultCallBack(new ActionHandler(this.HandleAccountRequestResult));
 
-        // Fires every 30000 ms (30 s) on a thread-pool thread rather than the UI thread; it is
-        // never started here, only stopped.
+        // Fires every 30000 ms (30 s) on a thread-pool thread rather than the UI thread; the request
+        // for the activation mail starts it (Request_Email_Activation).
         TIMER = new System.Timers.Timer(30000);
         TIMER.AutoReset = true;
         // Each tick only asks for fresh user info; the reply arrives later through the account
@@ -369,7 +369,7 @@ internal sealed partial class AccountViewModel : INotifyPropertyChanged
     private void Change_Password(object anObj)
     {
         this._CT_ClientDataManager.Change_Password(this.CurrentPassword, this.NewPassword);
-        // Keeps the requested password, whatever the server's answer turns out to be.
+        // Kept until the server answers: on success it becomes the hub's password (OnPasswordChangeResult).
         this.NEW_PASSWORD = this.NewPassword;
     }
 
@@ -436,9 +436,14 @@ internal sealed partial class AccountViewModel : INotifyPropertyChanged
         }
     }
 
+    /// <summary>
+    /// Asks for the activation mail, then refreshes the account every 30 s until the server reports the
+    /// address activated or the user edits it.
+    /// </summary>
     private void Request_Email_Activation()
     {
         this._CT_ClientDataManager.Request_Email_Activation();
+        this.TIMER.Start();
     }
 
     private void Initialize_OTP(object parameter)
@@ -448,13 +453,35 @@ internal sealed partial class AccountViewModel : INotifyPropertyChanged
 
     /// <summary>
     /// The hub calls it with the server's answers to the account's requests (Request_User_Info and
-    /// AccountRequest), whose body is the account as the server now holds it. They arrive on the
-    /// connection's thread, so the fields the pages bind are set on the UI thread.
+    /// AccountRequest): the answer to the password change (ChangePasswordResult) carries its result, every
+    /// other answer the account as the server now holds it. They arrive on the connection's thread, so
+    /// the fields the pages bind are set on the UI thread.
     /// </summary>
     private void HandleAccountRequestResult(object sender, MessageReceivedArgs args)
     {
+        if (args.Envelope.Header.Kind == MessageKind.ChangePasswordResult)
+        {
+            ResponseMessage response = Serializer.Deserialize<ResponseMessage>(args.Envelope.Body);
+            AppDispatcher.GetDispatcher().BeginInvoke(new Action(() => this.OnPasswordChangeResult(response.Result)));
+            return;
+        }
         UserProfile profile = Serializer.Deserialize<UserProfile>(args.Envelope.Body);
         AppDispatcher.GetDispatcher().BeginInvoke(new Action(() => this.OnAccountRequestResult(profile)));
+    }
+
+    /// <summary>
+    /// The server changed the password: the hub keeps the new one for the next sign-in and the boxes are
+    /// emptied. A refusal or an error keeps the old password and the boxes, and tells the user why.
+    /// </summary>
+    private void OnPasswordChangeResult(ResponseCode result)
+    {
+        if (result == ResponseCode.Ok)
+        {
+            this._CT_ClientDataManager.UserPassword = this.NEW_PASSWORD;
+            this.ClearChangePasswordFields();
+            return;
+        }
+        App.Firewall.PasswordDialog.ShowFailure(result);
     }
 
     private void OnAccountRequestResult(UserProfile requestResult)

@@ -77,3 +77,9 @@ namespace aa.Properies
         public static string ResourcePortAssignStatusServerRunning => StringDecoder.DecodeString(1400926106);
     }
 }
+
+// The accessor 007's PasswordBoxHelper calls (compiled here by Link for the account pages' password boxes).
+internal static partial class StringDecoder
+{
+    internal static string eai(int id) => DecodeString(id);
+}

@@ -254,6 +254,18 @@ internal sealed partial class TwoFactorViewModel : INotifyPropertyChanged, IDisp
 	/// </summary>
 	private void TwoFactorAuthenticationInitializeResponseReceived(object sender, MessageReceivedArgs args)
 	{
+		// The answers to the first code and to a deactivation give the state after them; a code the
+		// server refuses leaves the activation waiting, with the error shown.
+		if (args.Envelope.Header.Kind == RequestKind.VerifyOTPRequest || args.Envelope.Header.Kind == RequestKind.DeactivateTwoFactorAuthenticationRequest)
+		{
+			TwoFactorStatusResponse state = Serializer.Deserialize<TwoFactorStatusResponse>(args.Envelope.Body);
+			this.ShowInvalidOTPError = args.Envelope.Header.Kind == RequestKind.VerifyOTPRequest && state.Status != TwoFactorStatus.Activated;
+			this.Forced = state.Forced;
+			this.Status = state.Status;
+			if (this.Status != TwoFactorStatus.ToBeActivated)
+				this.Reset();
+			return;
+		}
 		if (args.Envelope.Header.Kind != RequestKind.ActivateTwoFactorAuthenticationRequest)
 			return;
 

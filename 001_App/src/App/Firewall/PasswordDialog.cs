@@ -72,18 +72,30 @@ namespace App.Firewall
                     Dispatcher2.hqa().BeginInvoke(new Action(this.CloseDialog), new object[0]);
                     MainApplication.Manager.ApplyPassword(this.enteredPassword);
                 }
-                else if (response.Result == ResponseCode.Denied)
-                {
-                    MainApplication.MainWindow.mue(Resources2.ehy(884096867), MessageBoxImage.Hand);
-                }
-                else if (response.Result == ResponseCode.Error)
-                {
-                    MainApplication.MainWindow.mue(Resources2.ehy(884096833) + ErrorFormatter.GetDetails(), MessageBoxImage.Hand);
-                }
                 else
                 {
-                    MainApplication.MainWindow.mue(Resources2.ehy(884096806), MessageBoxImage.Hand);
+                    ShowFailure(response.Result);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Tells the user why the server refused a password change: this dialog and the account page
+        /// (AccountViewModel) show the same messages.
+        /// </summary>
+        internal static void ShowFailure(ResponseCode result)
+        {
+            if (result == ResponseCode.Denied)
+            {
+                MainApplication.MainWindow.mue(Resources2.ehy(884096867), MessageBoxImage.Hand);
+            }
+            else if (result == ResponseCode.Error)
+            {
+                MainApplication.MainWindow.mue(Resources2.ehy(884096833) + ErrorFormatter.GetDetails(), MessageBoxImage.Hand);
+            }
+            else
+            {
+                MainApplication.MainWindow.mue(Resources2.ehy(884096806), MessageBoxImage.Hand);
             }
         }
 

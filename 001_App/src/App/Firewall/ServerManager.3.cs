@@ -31,7 +31,9 @@ namespace App.Firewall {
             record.hwm = RecordSeverity.All;
             record.hwn = new OffsetTimestamp(start.DateTime, start.Offset);
             record.hwo = new OffsetTimestamp(until.DateTime, until.Offset);
-            MainApplication.MainWindow.reportPanel.GetViewModel().ClearAccountData();
+            // The records share the operation log query's shape (author, target, operation, result,
+            // time span), so the log page is cleared before they come.
+            MainApplication.MainWindow.servicePanel.GetCriteria().ResetFilters();
             // The request is sent before the reports panel is shown.
             MainApplication.Manager.SendMessage(MessageKind.SessionRecordRequest, (object)record);
             MainApplication.MainWindow.mup(PanelKind.DeviceGroup.Reports);

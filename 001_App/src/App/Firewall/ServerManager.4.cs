@@ -1395,7 +1395,8 @@ namespace App.Firewall
               case SessionStatus.Rejected:
               {
                 // A rejected session is reset first, and then given a reason in LastServerError.
-                // Any other state that is not Restored is reset without a reason.
+                // Any other state that is not Restored is reset, then HandleSessionState acts on it
+                // (where the server asks for a new password, the password change dialog opens).
                 this.ResetSession();
                 this.LastServerError = Resources2.GetString(884111782);
                 break;
@@ -1403,6 +1404,7 @@ namespace App.Firewall
               default:
               {
                 this.ResetSession();
+                this.HandleSessionState(message.State);
                 break;
               }
             }

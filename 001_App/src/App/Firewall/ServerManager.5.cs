@@ -116,6 +116,10 @@ namespace App.Firewall
             action.Description = description;
             Dispatcher2.GetDispatcher().BeginInvoke(new Action(action.EditName));
         }
+        /// <summary>
+        /// The session states the dispatcher's SessionState case does not handle itself: where the server
+        /// asks for a new password (ServerMessage), the password change dialog opens (ScheduleMessage).
+        /// </summary>
         public void HandleSessionState(SessionStatus result)
         {
             switch (result)

@@ -280,8 +280,13 @@ namespace App.Firewall
             SendMessage(kind, request);
         }
 
+        /// <summary>The account page's password change: its answer comes as ChangePasswordResult, which goes to the account callback too.</summary>
         public void Change_Password(string currentPassword, string newPassword)
         {
+            lock (accountRequestKinds)
+            {
+                accountRequestKinds.Add(MessageKind.ChangePasswordResult);
+            }
             AccountRequest(MessageKind.ChangePassword, new PasswordChange { CurrentPassword = currentPassword, NewPassword = newPassword });
         }
 

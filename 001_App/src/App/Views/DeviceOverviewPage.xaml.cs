@@ -3,8 +3,9 @@ namespace App.Views
     using System.Windows.Controls;
 
     /// <summary>
-    /// An account page (MainWindow.exportPanel). It shares its view model with DeviceDetailsPage and
-    /// ViewModelPage, so the three show one state; the view model is its data context.
+    /// An account page (MainWindow.exportPanel), two-factor sign-in. It shares its view model with
+    /// DeviceDetailsPage and ViewModelPage, so the three show one state; the view model is its data
+    /// context.
     /// </summary>
     internal sealed partial class DeviceOverviewPage : UserControl
     {
