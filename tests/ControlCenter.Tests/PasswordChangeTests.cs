@@ -27,5 +27,15 @@ namespace ControlCenter.Tests
             Assert.False(Utilities.ValidatePairDetailed(false, "", "          ", "          ", out string pw, out _, out _));
             Assert.Equal(LocalizationLookup.USERFORM_ERROR_PASSWORD_LENGTH_TOO_SHORT, pw);
         }
+
+        [Fact]
+        public void OkIsOnlyOnceTheNewPasswordIsRepeatedTheSame()
+        {
+            Assert.False(Utilities.ValidatePairDetailed(false, "", "longenough", "longenougH", out string pw, out _, out string repeat));
+            Assert.Equal(LocalizationLookup.USERFORM_ERROR_NO_MATCH, repeat);
+            Assert.Equal("", pw);
+            Assert.True(Utilities.ValidatePairDetailed(false, "", "longenough", "longenough", out _, out _, out repeat));
+            Assert.Equal("", repeat);
+        }
     }
 }
