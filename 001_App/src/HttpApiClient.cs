@@ -59,6 +59,44 @@ internal sealed class HttpApiClient : ComponentHost, va
 		}
 	}
 
+	/// <summary>
+	/// GETs the path below the web API's address and reads the JSON answer. An address CheckConnection
+	/// refuses (it logs why) gives an invalid result without a text.
+	/// </summary>
+	public ValidationResult<T> Get<T>(string path)
+	{
+		return CheckConnection(path) ? Send<T>(path, null) : CreateResult<T>(false, 0, null);
+	}
+
+	/// <summary>POSTs the body as JSON to the path below the web API's address and reads the JSON answer.</summary>
+	public ValidationResult<T> Post<T>(string path, object body)
+	{
+		return CheckConnection(path) ? Send<T>(path, body) : CreateResult<T>(false, 0, null);
+	}
+
+	/// <summary>The hub's reply with the web API's address (CommandHost's request).</summary>
+	void va.OnUrlReceived(string value)
+	{
+		OnUrlReceived(value);
+	}
+
+	/// <summary>
+	/// Sends the request through ControlCenter0 (https when the address says so, 30 s at most): a GET when
+	/// there is no body, else a POST of the body as JSON. The status and the answer make the result.
+	/// </summary>
+	private ValidationResult<T> Send<T>(string path, object body)
+	{
+		Uri uri = new Uri(GetUrl());
+		string target = uri.AbsolutePath.TrimEnd('/') + "/" + path.TrimStart('/');
+		int protocol = uri.Scheme == Uri.UriSchemeHttps ? 1 : 0;
+		int statusCode;
+		string response;
+		bool success = body == null
+			? HttpGet(protocol, uri.Host, uri.Port, target, null, null, 30000, null, null, out statusCode, out response)
+			: HttpPost(protocol, uri.Host, uri.Port, target, null, null, 30000, null, "application/json", JsonConvert.SerializeObject(body), out statusCode, out response);
+		return CreateResult<T>(success, statusCode, response);
+	}
+
 	private void OnUrlReceived(string value)
 	{
 		// An empty reply keeps the previous address but still releases the waiter, so GetUrl can

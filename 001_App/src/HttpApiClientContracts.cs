@@ -1,15 +1,19 @@
 // Types HttpApiClient (HttpApiClient.cs) is declared with, which no part of the source holds, written from
-// their callers. NewsNotifier and UpdateChecker take the client as a ComponentHost and HttpApiClient also
-// implements va; none of them calls a member of either. CommandHost is the connection HttpApiClient asks for
-// its server address (RequestUrl): the one member it calls. The class behind it, the server hub, is not in
-// the source, so this is the contract it is handed by.
+// their callers. ComponentHost is the web API as NewsNotifier, UpdateChecker and RecoveryService use it: a
+// GET or a POST of a path below the web API's address, whose JSON answer comes back as a ValidationResult.
+// CommandHost is the connection HttpApiClient asks for that address (RequestUrl): the server hub, which
+// asks the access server; va is how the hub's reply hands the address back (OnUrlReceived).
 
 internal interface ComponentHost
 {
+	ValidationResult<T> Get<T>(string path);
+
+	ValidationResult<T> Post<T>(string path, object body);
 }
 
 internal interface va
 {
+	void OnUrlReceived(string value);
 }
 
 internal interface CommandHost

@@ -86,7 +86,7 @@ internal sealed partial class UpdateChecker
 		Task.Factory.StartNew(job.Run);
 	}
 
-	private string FormatVersion(Version version)
+	private static string FormatVersion(Version version)
 	{
 		string text = ((version.Major != -1) ? string.Format(ResourceStrings.GetString(739814025), version.Major) : string.Empty);
 		string text2 = ((version.Minor != -1) ? string.Format(ResourceStrings.GetString(739814076), version.Minor) : string.Empty);

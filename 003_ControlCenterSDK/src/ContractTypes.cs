@@ -160,7 +160,6 @@ internal enum MessageType
     VerifyOTPRequest,
     DomainLicense,
     DomainOperationLogsRequest,
-    AccountRecoveryRequest,
     Modify_Domain_Account,
     CloseRequestedAssistance,
     ScheduleUpdate,
@@ -184,6 +183,8 @@ internal enum MessageType
     ResetClientDeviceId,
     // the answer to the password change (App.Firewall.PasswordDialog)
     ChangePasswordResult,
+    // the web API's address, asked by the web API client (HttpApiClient) through the hub and given by the access server
+    WebApiUrl,
 }
 
 /// <summary>

@@ -249,6 +249,8 @@ internal static class Logger
     public static void WriteInfo(string text) => Logger.Info(text);
     public static void Write(string text) => Logger.Info(text);
     public static void fid(string text) => Logger.Info(text);
+    public static void dfa(string text) => Logger.Info(text);
+    public static void dfc(string text) => Logger.Error(text);
     public static void cez(string text) => Logger.Info(text);
     public static void DebugLog(string text) => Logger.WriteEntry(Logger.Open(LogLevel.Debug), text);
     // ... and the proxy settings program's (which also calls this class ho).

@@ -307,6 +307,20 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
         Open(true, true, delegate { Send(null, MessageType.CreateDomain, request, RequestFlags.None); });
     }
 
+    /// <summary>
+    /// Asks the access server for the web API's address (MessageType.WebApiUrl, no record): over the
+    /// connection when there is one, else, as CreateAccount does, on a connection made without signing in.
+    /// </summary>
+    public void RequestWebApiUrl()
+    {
+        if (socket != null)
+        {
+            Send(null, MessageType.WebApiUrl, null, RequestFlags.None);
+            return;
+        }
+        Open(false, true, delegate { Send(null, MessageType.WebApiUrl, null, RequestFlags.None); });
+    }
+
     public void CreateOrModifyDomain(DomainContact contact)
     {
         Send(null, MessageType.UpdateDomain, contact, RequestFlags.None);

@@ -1409,6 +1409,21 @@ namespace App.Firewall
           }
           break;
         }
+        case MessageKind.WebApiUrl:
+        {
+          // The web API's address the client asked for (CommandHost); a connection made only to ask
+          // for it is closed again.
+          va client = MainApplication.GetConfiguration();
+          if (client != null)
+          {
+            client.OnUrlReceived(MessageParser.Parse<TextPacket>(envelope.Body).Text);
+          }
+          if (this.IsSendingMessagesBeforeLogin && !this.SignedIn)
+          {
+            ServerProtocol.Disconnect(true);
+          }
+          break;
+        }
         default:
         {
           break;

@@ -532,25 +532,6 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Asks the server to install the available update on the selected devices (the update button is
-        /// enabled only while the selected device allows update actions).
-        /// </summary>
-        private void StartUpdate()
-        {
-            IList selected = SelectedDevices;
-            if (selected == null || selected.Count == 0)
-            {
-                return;
-            }
-            DeviceIdBatch batch = new DeviceIdBatch { DeviceIds = new List<int>() };
-            foreach (DeviceViewModel device in selected.OfType<DeviceViewModel>())
-            {
-                batch.DeviceIds.Add(device.DeviceInfo.ID);
-            }
-            SendMessage(MessageKind.InstallUpdate, batch);
-        }
-
-        /// <summary>
         /// While the connection is down although nobody ended it, the hub signs in again with the stored
         /// credentials; ConnectionIssue shows it is retrying.
         /// </summary>

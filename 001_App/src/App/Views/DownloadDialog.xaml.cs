@@ -68,6 +68,9 @@ namespace App.Views
         {
             this.succeeded = value;
         }
+        /// <summary>GetSucceeded and GetTargetPath under the names the update prompt (UpdateChecker) calls them by.</summary>
+        public bool IsSucceeded() => GetSucceeded();
+        public string GetTempFilePath() => GetTargetPath();
         public string GetTargetPath()
         {
             return this.targetPath;

@@ -12,10 +12,12 @@ namespace App.Views
             DataContext = viewModel;
 
             InitializeComponent();
+            // The action to ask for: a password reset, the user name of an e-mail address, or a two-factor reset.
+            ActionBox.ItemsSource = System.Enum.GetValues(typeof(UserMessageType));
             OkButton.Content = "Send";
 
-            // The Send button stays disabled until the view model reports IsConnected.
-            var b = new Binding("IsConnected");
+            // The Send button stays disabled until the view model finds the fields the action needs.
+            var b = new Binding("UserInfoValidated");
             b.Source = viewModel;
             OkButton.SetBinding(IsEnabledProperty, b);
 
@@ -26,6 +28,11 @@ namespace App.Views
 
             // Replaces the default dialog buttons with Send and Cancel.
             Buttons = new Button[] { OkButton, CancelButton };
+        }
+
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((RecoveryViewModel)DataContext).Password = PasswordBox.Password;
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)

@@ -67,6 +67,9 @@ namespace App.Views {
         /// </summary>
         public MainWindow() {
             ShellApplication.Manager = new DeviceManager();
+            // The web API client asks the hub for its address; the hub's product update check runs through it.
+            ShellApplication.SetConfiguration(new HttpApiClient(ShellApplication.Manager, ShellApplication.AppTitle));
+            ShellApplication.Manager.VersionController = new UpdateChecker(ShellApplication.GetConfiguration());
             ShellApplication.shellWindow = this;
             AppDispatcher.bnl(Dispatcher);
 

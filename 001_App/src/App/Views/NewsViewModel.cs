@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -6,26 +7,38 @@ using ControlCenter.APIClient;
 namespace App.Views
 {
     /// <summary>
-    /// The product news the login page's news panel lists (NewsPanel, whose links open in the browser).
-    /// The news come from the web API's news service through NewsNotifier, whose worker is not in this
-    /// source, nor are the web API client's requests, so nothing fetches news here yet.
+    /// The product news the login page's news panel lists (NewsPanel, whose links open in the browser),
+    /// read from the web API (ShellApplication.GetConfiguration) by NewsNotifier.
     /// </summary>
     internal sealed class NewsViewModel
     {
+        private readonly NewsNotifier notifier = new NewsNotifier(ShellApplication.GetConfiguration());
+
         public ObservableCollection<ProductNews> News { get; } = new ObservableCollection<ProductNews>();
 
-        /// <summary>
-        /// Called each time the login page is shown: lists the news again, newest first, so each item
-        /// takes its place by date and its date text is read again.
-        /// </summary>
+        public NewsViewModel()
+        {
+            notifier.AddNewsHandler(OnNewsReceived);
+            notifier.AddMessageHandler(Logger.Error);
+        }
+
+        /// <summary>Called each time the login page is shown: reads the news again.</summary>
         public void RefreshNewsIndicators()
         {
-            List<ProductNews> items = News.OrderByDescending(item => item.Date).ToList();
-            News.Clear();
-            foreach (ProductNews item in items)
+            notifier.StartWorker();
+        }
+
+        /// <summary>The list read replaces the one shown, newest first, on the UI thread.</summary>
+        private void OnNewsReceived(List<ProductNews> items)
+        {
+            AppDispatcher.GetDispatcher().BeginInvoke(new Action(() =>
             {
-                News.Add(item);
-            }
+                News.Clear();
+                foreach (ProductNews item in items.OrderByDescending(item => item.Date))
+                {
+                    News.Add(item);
+                }
+            }));
         }
     }
 }

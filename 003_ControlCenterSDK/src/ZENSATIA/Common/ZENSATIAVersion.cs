@@ -18,7 +18,9 @@ namespace ZENSATIA.Common
             Build = version % 10000;
         }
 
-        private ZENSATIAVersion(int major, int minor, int build, int revision)
+        /// <summary>The four numbers; the web API's update record (ComponentUpdate) gives them by name in JSON.</summary>
+        [Newtonsoft.Json.JsonConstructor]
+        internal ZENSATIAVersion(int major, int minor, int build, int revision)
         {
             Major = major;
             Minor = minor;
