@@ -37,15 +37,16 @@ internal sealed class RecoveryService
 
     private void Send(JObject request)
     {
-        Task.Factory.StartNew(() =>
+        Task.Factory.StartNew(() => Report(host.Post<string>("AccountRecovery", request)));
+    }
+
+    private static void Report(ValidationResult<string> answer)
+    {
+        if (answer.IsValid())
         {
-            ValidationResult<string> answer = host.Post<string>("AccountRecovery", request);
-            if (answer.IsValid())
-            {
-                ShellApplication.Messages.ShowMessage(answer.GetValue(), MessageBoxImage.Asterisk);
-                return;
-            }
-            ShellApplication.Messages.ShowMessage(answer.ErrorMessage, MessageBoxImage.Hand);
-        });
+            ShellApplication.Messages.ShowMessage(answer.GetValue(), MessageBoxImage.Asterisk);
+            return;
+        }
+        ShellApplication.Messages.ShowMessage(answer.ErrorMessage, MessageBoxImage.Hand);
     }
 }
