@@ -160,7 +160,6 @@ internal enum MessageType
     VerifyOTPRequest,
     DomainLicense,
     DomainOperationLogsRequest,
-    AccountRecoveryRequest,
     Modify_Domain_Account,
     CloseRequestedAssistance,
     ScheduleUpdate,
@@ -200,6 +199,8 @@ internal enum MessageType
     MemoryInfoReply,
     // the address the device session's VPN adapter took at run time, with the device's UDP state (App.Views.VpnInitiator)
     VpnTapAddress,
+    // the web API's address, asked by the web API client (HttpApiClient) through the hub and given by the access server
+    WebApiUrl,
 }
 
 /// <summary>
