@@ -29,4 +29,9 @@ internal sealed partial class MultiValueVisibilityConverter : IMultiValueConvert
         }
         return Visibility.Visible;
     }
+
+    public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+    {
+        throw new NotSupportedException();
+    }
 }

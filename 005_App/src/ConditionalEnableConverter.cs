@@ -37,5 +37,10 @@ public sealed partial class ConditionalEnableConverter : IMultiValueConverter
 
         return false;
     }
+
+    public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
+    {
+        throw new NotSupportedException();
+    }
 }
 #endregion

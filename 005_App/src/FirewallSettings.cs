@@ -1,4 +1,6 @@
-public sealed partial class FirewallSettings
+using App.ServerMessages;
+
+internal sealed partial class FirewallSettings
 {
     /// <summary>
     /// Plain settable values with no validation on either one.
