@@ -22,7 +22,7 @@ using PushpinData = App.Pushpin;
 
 namespace App.Views
 {
-    internal sealed partial class MainView : PageBase, INotifyPropertyChanged, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    internal sealed partial class MainView : PageBase, INotifyPropertyChanged
     {
         private DirectoryItem.DeviceFilterFlags filterCriteria;
         private bool zoomOnNextUpdate = true;
@@ -32,24 +32,6 @@ namespace App.Views
         private bool isDeviceRoutingRulesExpanderExpanded;
         private bool isFolderPermissionExpanderExpanded;
         private bool isFolderFirewallExpanderExpanded;
-        internal TextBox SearchTextBox;
-        internal RadioButton NoLocationRadio;
-        internal RadioButton CurrentLocationRadio;
-        internal Grid OptionsGrid;
-        internal ToggleButton FilterTwoToggle;
-        internal ToggleButton FilterOneToggle;
-        internal SearchInput SearchField;
-        internal Grid ContentGrid;
-        internal TreeView DirectoryTree;
-        internal Grid GeoPanelGrid;
-        internal ComboBox ViewCombo;
-        internal Map GeoMap;
-        internal MapLayer PrimaryLayer;
-        internal MapLayer SecondaryLayer;
-        internal Grid PushpinInfoPanel;
-        internal TextBlock PushpinNameText;
-        internal TextBlock PushpinIspText;
-        private bool contentLoaded;
 
         public MainView(DomainManager manager, MapViewModel geoViewModel)
         {
@@ -784,6 +766,84 @@ namespace App.Views
             expander.SetBinding(Expander.IsExpandedProperty, binding);
         }
 
+        private void OnDeviceFirewallExpanderInitialized(object sender, EventArgs e)
+        {
+            var expander = (Expander)sender;
+            var binding = new Binding(StringTable.GetString(739826876));
+            binding.Source = this;
+            expander.SetBinding(Expander.IsExpandedProperty, binding);
+        }
+
+        private void OnDeviceRemoteDesktopExpanderInitialized(object sender, EventArgs e)
+        {
+            var expander = (Expander)sender;
+            var binding = new Binding(StringTable.GetString(739826832));
+            binding.Source = this;
+            expander.SetBinding(Expander.IsExpandedProperty, binding);
+        }
+
+        private void OnFolderPermissionExpanderInitialized(object sender, EventArgs e)
+        {
+            var expander = (Expander)sender;
+            var binding = new Binding(StringTable.GetString(739826706));
+            binding.Source = this;
+            expander.SetBinding(Expander.IsExpandedProperty, binding);
+        }
+
+        private void OnCurrentLocationChecked(object sender, RoutedEventArgs e)
+        {
+            if (GeoViewModel.GeolocationDataUpdatedOnce)
+            {
+                UpdateMapCenter();
+            }
+            else
+            {
+                ShellApplication.Manager.UpdateGeolocation();
+            }
+        }
+
+        private void OnPushpinMouseEnter(object sender, MouseEventArgs e)
+        {
+            if (sender is FrameworkElement element)
+            {
+                MapLayer.SetPosition(PushpinInfoPanel, MapLayer.GetPosition(element));
+                MapLayer.SetPositionOffset(PushpinInfoPanel, new Point(20, -20));
+                var device = (PushpinData)element.Tag;
+                PushpinNameText.Text = device.Name;
+                PushpinIspText.Text = StringTable.GetString(739827126) + device.ISP;
+                PushpinInfoPanel.Visibility = Visibility.Visible;
+            }
+        }
+
+        /// <summary>The device's notes box: what was typed goes to the server when the box is left.</summary>
+        private void OnNotesLostFocus(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is DeviceViewModel device)
+            {
+                device.SaveNotes();
+            }
+        }
+
+        private void OnAssistanceExpirationChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is DeviceViewModel device)
+            {
+                device.RequestAssistanceExpirationDateCommand.Execute(null);
+            }
+        }
+
+        /// <summary>The user's two password boxes (a password box has no binding): the second is the confirmation.</summary>
+        private void OnUserPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DirectoryTree.SelectedItem is DirectoryUser user && sender is PasswordBox box)
+            {
+                if (box.Tag == null)
+                    user.Password = box.Password;
+                else
+                    user.ConfirmPassword = box.Password;
+            }
+        }
+
         private void OnGeoViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             var propertyName = e.PropertyName;
@@ -856,218 +916,6 @@ namespace App.Views
             if (DirectoryTree.SelectedItem is FirewallFolder folder)
             {
                 folder.PasteCommand.Execute(null);
-            }
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (contentLoaded)
-            {
-                return;
-            }
-
-            contentLoaded = true;
-
-            var uri = new Uri(StringTable.GetString(739827606), UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, uri);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate CreateEventHandler(System.Type delegateType, string handler)
-        {
-            var delegateInstance = System.Delegate.CreateDelegate(delegateType, this, handler);
-            return delegateInstance;
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    ((System.Windows.Controls.MenuItem)(target)).Click += OnChangePushpinLocationClick;
-                    return;
-                case 3:
-                    SearchTextBox = ((System.Windows.Controls.TextBox)(target));
-                    return;
-                case 4:
-                    NoLocationRadio = ((System.Windows.Controls.RadioButton)(target));
-                    return;
-                case 5:
-                    CurrentLocationRadio = ((System.Windows.Controls.RadioButton)(target));
-                    CurrentLocationRadio.Checked += (sender, e) =>
-                    {
-                        if (GeoViewModel.GeolocationDataUpdatedOnce)
-                        {
-                            UpdateMapCenter();
-                        }
-                        else
-                        {
-                            ShellApplication.Manager.UpdateGeolocation();
-                        }
-                    };
-                    return;
-                case 6:
-                    OptionsGrid = ((System.Windows.Controls.Grid)(target));
-                    return;
-                case 7:
-                    FilterTwoToggle = ((System.Windows.Controls.Primitives.ToggleButton)(target));
-                    FilterTwoToggle.Click += OnFilterTwoClick;
-                    FilterTwoToggle.IsVisibleChanged += OnFilterTwoVisibleChanged;
-                    return;
-                case 8:
-                    FilterOneToggle = ((System.Windows.Controls.Primitives.ToggleButton)(target));
-                    FilterOneToggle.Click += OnFilterOneClick;
-                    return;
-                case 9:
-                    SearchField = ((SearchInput)(target));
-                    return;
-                case 19:
-                    ContentGrid = ((System.Windows.Controls.Grid)(target));
-                    return;
-                case 20:
-                    ((System.Windows.Controls.Button)(target)).Click += OnEditClick;
-                    return;
-                case 21:
-                    ((System.Windows.Controls.Button)(target)).Click += OnRefreshClick;
-                    return;
-                case 22:
-                    DirectoryTree = ((System.Windows.Controls.TreeView)(target));
-                    DirectoryTree.PreviewMouseRightButtonDown += OnTreePreviewRightMouseDown;
-                    DirectoryTree.SelectedItemChanged += OnTreeSelectedItemChanged;
-                    return;
-                case 31:
-                    GeoPanelGrid = ((System.Windows.Controls.Grid)(target));
-                    return;
-                case 32:
-                    ViewCombo = ((System.Windows.Controls.ComboBox)(target));
-                    return;
-                case 33:
-                    GeoMap = ((Microsoft.Maps.MapControl.WPF.Map)(target));
-                    GeoMap.MouseDown += OnMapMouseDown;
-                    return;
-                case 34:
-                    PrimaryLayer = ((Microsoft.Maps.MapControl.WPF.MapLayer)(target));
-                    return;
-                case 35:
-                    ((System.Windows.Controls.StackPanel)(target)).MouseRightButtonDown += OnMapPanelRightClick;
-                    return;
-                case 36:
-                    SecondaryLayer = ((Microsoft.Maps.MapControl.WPF.MapLayer)(target));
-                    return;
-                case 37:
-                    PushpinInfoPanel = ((System.Windows.Controls.Grid)(target));
-                    return;
-                case 38:
-                    PushpinNameText = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-                case 39:
-                    PushpinIspText = ((System.Windows.Controls.TextBlock)(target));
-                    return;
-            }
-
-            contentLoaded = true;
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 2:
-                    ((Microsoft.Maps.MapControl.WPF.Pushpin)(target)).MouseEnter += (sender, e) =>
-                    {
-                        if (sender is FrameworkElement element)
-                        {
-                            MapLayer.SetPosition(PushpinInfoPanel, MapLayer.GetPosition(element));
-                            MapLayer.SetPositionOffset(PushpinInfoPanel, new Point(20, -20));
-                            var device = (PushpinData)element.Tag;
-                            PushpinNameText.Text = device.Name;
-                            PushpinIspText.Text = StringTable.GetString(739827126) + device.ISP;
-                            PushpinInfoPanel.Visibility = Visibility.Visible;
-                        }
-                    };
-                    ((Microsoft.Maps.MapControl.WPF.Pushpin)(target)).MouseLeave += OnPushpinMouseLeave;
-                    return;
-                case 10:
-                    ((System.Windows.Controls.Expander)(target)).Initialized += OnDevicePermissionExpanderInitialized;
-                    return;
-                case 11:
-                    ((System.Windows.Controls.Button)(target)).Click += OnAddPermissionClick;
-                    return;
-                case 12:
-                    ((System.Windows.Controls.Expander)(target)).Initialized += (sender, e) =>
-                    {
-                        var expander = (Expander)sender;
-                        var binding = new Binding(StringTable.GetString(739826876));
-                        binding.Source = this;
-                        expander.SetBinding(Expander.IsExpandedProperty, binding);
-                    };
-                    return;
-                case 13:
-                    ((System.Windows.Controls.Expander)(target)).Initialized += OnDeviceRoutingRulesExpanderInitialized;
-                    return;
-                case 14:
-                    ((System.Windows.Controls.Expander)(target)).Initialized += (sender, e) =>
-                    {
-                        var expander = (Expander)sender;
-                        var binding = new Binding(StringTable.GetString(739826832));
-                        binding.Source = this;
-                        expander.SetBinding(Expander.IsExpandedProperty, binding);
-                    };
-                    return;
-                case 15:
-                    ((System.Windows.Controls.Expander)(target)).Initialized += (sender, e) =>
-                    {
-                        var expander = (Expander)sender;
-                        var binding = new Binding(StringTable.GetString(739826706));
-                        binding.Source = this;
-                        expander.SetBinding(Expander.IsExpandedProperty, binding);
-                    };
-                    return;
-                case 16:
-                    ((System.Windows.Controls.Button)(target)).Click += OnAddPermissionClick;
-                    return;
-                case 17:
-                    ((System.Windows.Controls.Expander)(target)).Initialized += OnFolderFirewallExpanderInitialized;
-                    return;
-                case 18:
-                    ((System.Windows.Controls.Button)(target)).Click += OnAddUserClick;
-                    return;
-                case 23:
-                    ((System.Windows.Controls.MenuItem)(target)).Click += OnEditFolderClick;
-                    return;
-                case 24:
-                    ((System.Windows.Controls.MenuItem)(target)).Click += OnShowStateClick;
-                    return;
-                case 25:
-                    ((System.Windows.Controls.MenuItem)(target)).Click += OnShowOnMapClick;
-                    return;
-                case 26:
-                    ((System.Windows.Controls.MenuItem)(target)).Click += OnEditDeviceClick;
-                    return;
-                case 27:
-                    ((System.Windows.Controls.MenuItem)(target)).Click += OnEditUserClick;
-                    return;
-                case 28:
-                    ((System.Windows.Controls.MenuItem)(target)).Click += OnEditGroupClick;
-                    return;
-                case 29:
-                    ((System.Windows.Controls.MenuItem)(target)).Click += OnEditPolicyClick;
-                    return;
-                case 30:
-                    System.Windows.EventSetter eventSetter = new System.Windows.EventSetter();
-                    eventSetter.Event = System.Windows.Controls.Control.MouseDoubleClickEvent;
-                    eventSetter.Handler = new System.Windows.Input.MouseButtonEventHandler(this.OnTreeItemDoubleClick);
-                    ((System.Windows.Style)(target)).Setters.Add(eventSetter);
-                    return;
             }
         }
     }
