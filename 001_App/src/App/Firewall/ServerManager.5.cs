@@ -410,9 +410,11 @@ namespace App.Firewall
         private void DisconnectAfterCheck()
         {
             InvokeOnDispatcher();
-            // A non-interactive disconnect updates state. An interactive one only refreshes.
+            // A non-interactive disconnect (the connection was lost) tells the window (ConnectionLost)
+            // and starts the reconnect timer. An interactive one only refreshes.
             if (!ServerProtocol.IsLastDisconnectionInteractive)
             {
+                ScheduleSignInCheck();
                 ScheduleStateUpdate(true);
                 return;
             }

@@ -89,6 +89,8 @@ namespace App.Views {
 
             CreateLinks();
             CreatePages();
+            // The login page (HomePage) opens first.
+            NavigateTo(PageTarget.ManageAccount);
 
             // Messages raised while IsSendingMessagesBeforeLogin is set are dropped. No menu or
             // logo changes happen until that flag clears.
