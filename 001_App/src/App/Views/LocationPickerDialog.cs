@@ -10,13 +10,9 @@ using FirstFloor.ModernUI.Windows.Controls;
 
 namespace App.Views
 {
-	internal sealed class LocationPickerDialog : ModernDialog, INotifyPropertyChanged, IComponentConnector
+	internal sealed partial class LocationPickerDialog : ModernDialog, INotifyPropertyChanged
 	{
 		private GeoPoint _selectedLocation;
-
-		internal LocationSearchControl locationView;
-
-		private bool _contentLoaded;
 
 		public LocationPickerDialog()
 		{
@@ -69,39 +65,6 @@ namespace App.Views
 			{
 				propertyChanged(this, new PropertyChangedEventArgs(propertyName));
 			}
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			Uri uri = new Uri(StringTable.GetString(739781787), UriKind.Relative);
-			Application.LoadComponent(this, uri);
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal Delegate CreateEventHandler(Type delegateType, string handler)
-		{
-			return Delegate.CreateDelegate(delegateType, this, handler);
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			if (connectionId != 1)
-			{
-				this._contentLoaded = true;
-				return;
-			}
-			this.locationView = (LocationSearchControl)target;
 		}
 	}
 }
