@@ -439,6 +439,27 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        case MessageKind.FolderRequest:
+        {
+          ServerManager.FolderPolicyListHandler handler = new ServerManager.FolderPolicyListHandler();
+          handler.Owner = this;
+          handler.Message = MessageParser.Parse<FolderRequestResponse>(envelope.Body);
+          // A failed answer gives the picker an empty list, so it does not wait for ever.
+          if (handler.Message.Result == 0)
+            handler.Message.Policies = new List<FirewallNodeInfo>();
+          Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
+          break;
+        }
+        case MessageKind.ResetClientDeviceId:
+        {
+          ServerManager.UserTreeHandler handler = new ServerManager.UserTreeHandler();
+          handler.Owner = this;
+          handler.Message = MessageParser.Parse<UserTreeResponse>(envelope.Body);
+          if (handler.Message.Result == 0)
+            break;
+          Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
+          break;
+        }
         case MessageKind.DeleteFolder:
         {
           ServerManager.DeleteFolderHandler handler = new ServerManager.DeleteFolderHandler();

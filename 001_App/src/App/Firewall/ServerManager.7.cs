@@ -71,9 +71,9 @@ namespace App.Firewall
             }
         }
 
-        private sealed class AddFirewallRuleHandler
+        private sealed class MoveComputerHandler
         {
-            public AddFirewallRuleResponse Message;
+            public MoveComputerResponse Message;
 
             public ServerManager Owner;
 

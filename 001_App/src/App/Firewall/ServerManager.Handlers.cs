@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Windows;
 
 namespace App.Firewall
@@ -190,9 +191,9 @@ namespace App.Firewall
         /// Adds the saved firewall rule to its rule set; nothing checks for a rule with the same id
         /// (ServerMessageHandler.3's FirewallRuleAdder).
         /// </summary>
-        private sealed class MoveComputerHandler
+        private sealed class AddFirewallRuleHandler
         {
-            public MoveComputerResponse Message;
+            public AddFirewallRuleResponse Message;
             public ServerManager Owner;
 
             internal void Apply()
@@ -243,6 +244,57 @@ namespace App.Firewall
                         return;
                     device.CollectRoutingRules(this.Message.Users, this.Message.Groups);
                 }
+            }
+        }
+
+        /// <summary>Hands the policies a folder can import to its open import picker (FirewallFolder.ShowPermissionPicker).</summary>
+        private sealed class FolderPolicyListHandler
+        {
+            public FolderRequestResponse Message;
+            public ServerManager Owner;
+
+            internal void Apply()
+            {
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                    return;
+                FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Message.FolderId);
+                if (folder == null)
+                    return;
+                folder.ShowPermissionPicker(this.Message.Policies);
+            }
+        }
+
+        /// <summary>
+        /// Builds the tree a user reaches, from its domain's folder down, and gives it to the user's open
+        /// preview (AccountTreeItem.BindGroupTree; ServerMessageHandler.5's DomainTreeCapture). Its nodes
+        /// do not reload when they are selected.
+        /// </summary>
+        private sealed class UserTreeHandler
+        {
+            public UserTreeResponse Message;
+            public ServerManager Owner;
+
+            internal void Apply()
+            {
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                    return;
+                UserEditor user = this.Owner.DirectoryViewModel[0].FindDescendant<UserEditor>(this.Message.UserId);
+                if (user == null)
+                    return;
+                ObservableCollection<DirectoryItem> items = new ObservableCollection<DirectoryItem>();
+                DeviceChangeArgs tree = this.Message.Tree;
+                int index = tree.Entries.FindIndex(entry => entry.fwg == 0);
+                if (index != -1)
+                {
+                    DeviceEntry domain = tree.Entries[index];
+                    domain.Domain = this.Owner.Domain;
+                    tree.Entries[index] = domain;
+                    FolderItem root = new FolderItem(domain, null);
+                    root.ApplyChanges(tree.Entries, false, tree.Devices, false, tree.Groups, false, tree.Users, false, tree.FirewallNodes, false, true);
+                    items.Add(root);
+                    root.ForEachNode<DirectoryItem>(node => node.RefreshOnSelected = false);
+                }
+                user.BindGroupTree(items);
             }
         }
 

@@ -198,7 +198,7 @@ internal struct EthernetFramePayload
     public ushort ilq;
 
     // The names the hub's rule handlers read them by, when the server returns the rule (UpdateRuleResponse,
-    // MoveComputerResponse).
+    // AddFirewallRuleResponse).
     public int Id => ikz;
     public int RuleSetId => ila;
     public bool MacChanged => ilb;

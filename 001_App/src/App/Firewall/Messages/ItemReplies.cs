@@ -48,7 +48,10 @@ internal struct AddUserGroupResponse
     public GroupAssignment Group;
 }
 
-/// <summary>The device DeviceId moved from the folder SourceFolderId to TargetFolderId.</summary>
+/// <summary>
+/// A packet-filter rule the server saved: the rule as the client sent it (the rule set and every value)
+/// and the id the server gave it; a refused rule says whether the limit (Used of Allowed) was reached.
+/// </summary>
 [BinaryContract]
 internal struct AddFirewallRuleResponse
 {
@@ -61,11 +64,9 @@ internal struct AddFirewallRuleResponse
     [FieldId(3)]
     public int Allowed;
     [FieldId(4)]
-    public int DeviceId;
+    public EthernetFramePayload Rule;
     [FieldId(5)]
-    public int SourceFolderId;
-    [FieldId(6)]
-    public int TargetFolderId;
+    public int RuleId;
 }
 
 [BinaryContract]

@@ -55,19 +55,18 @@ internal struct DeleteAccountResponse
     public int AccountId;
 }
 
-/// <summary>
-/// A packet-filter rule the server saved: the rule as the client sent it (the rule set and every value)
-/// and the id the server gave it.
-/// </summary>
+/// <summary>The device DeviceId moved from the folder SourceFolderId to TargetFolderId.</summary>
 [BinaryContract]
 internal struct MoveComputerResponse
 {
     [FieldId(0)]
     public int Result;
     [FieldId(1)]
-    public EthernetFramePayload Rule;
+    public int DeviceId;
     [FieldId(2)]
-    public int RuleId;
+    public int SourceFolderId;
+    [FieldId(3)]
+    public int TargetFolderId;
 }
 
 /// <summary>The groups the account AccountId belongs to now.</summary>
@@ -227,6 +226,36 @@ internal struct AccountGroupResponse
     public PolicyResponseHeader Header;
     [FieldId(2)]
     public List<FirewallNodeInfo> Policies;
+}
+
+/// <summary>
+/// The answer to SendFolderRequest: the firewall policies the folder FolderId can import (its import
+/// picker lists them).
+/// </summary>
+[BinaryContract]
+internal struct FolderRequestResponse
+{
+    [FieldId(0)]
+    public int Result;
+    [FieldId(1)]
+    public int FolderId;
+    [FieldId(2)]
+    public List<FirewallNodeInfo> Policies;
+}
+
+/// <summary>
+/// The answer to ProtocolClient.ResetClientDeviceId: the part of the directory the user UserId reaches,
+/// as a directory load (its domain's folder is the entry without a parent).
+/// </summary>
+[BinaryContract]
+internal struct UserTreeResponse
+{
+    [FieldId(0)]
+    public int Result;
+    [FieldId(1)]
+    public int UserId;
+    [FieldId(2)]
+    public DeviceChangeArgs Tree;
 }
 
 /// <summary>The firewall associations of a folder (the other targets are not applied).</summary>
