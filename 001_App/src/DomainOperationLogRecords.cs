@@ -6,7 +6,8 @@ using App.Views;
 
 /// <summary>
 /// A query of the domain's operation log: the author (by name, or by id for one author's history, -1 for
-/// any), the target's type and name, the operation, the result and the time span.
+/// any), the target's type, its name and its id (for one target's history, -1 for any), the operation, the
+/// result and the time span.
 /// </summary>
 [BinaryContract]
 internal struct DomainOperationLogFilter
@@ -20,12 +21,14 @@ internal struct DomainOperationLogFilter
     [FieldId(3)]
     public string TargetName;
     [FieldId(4)]
-    public AuditActionType Operation;
+    public int TargetId;
     [FieldId(5)]
-    public AuditResult Result;
+    public AuditActionType Operation;
     [FieldId(6)]
-    public RequestContext StartTimestamp;
+    public AuditResult Result;
     [FieldId(7)]
+    public RequestContext StartTimestamp;
+    [FieldId(8)]
     public RequestContext EndTimestamp;
 }
 

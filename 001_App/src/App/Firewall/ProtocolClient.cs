@@ -127,6 +127,12 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
         get { return connectionStatus == ConnectionStatus.Connected; }
     }
 
+    /// <summary>No connection and none being made (the domain pages clear their data then).</summary>
+    public bool IsDisconnected
+    {
+        get { return connectionStatus == ConnectionStatus.Disconnected; }
+    }
+
     /// <summary>The public address the server saw this client at when it signed in (a device at the same
     /// address is behind the same LAN).</summary>
     public string PublicIP { get; private set; }

@@ -1128,6 +1128,17 @@ namespace App.Firewall
           this.SetConnectionComment(comment.ConnectionId, comment.Comment);
           break;
         }
+        case MessageKind.ConnectionLogsRequest:
+          // The events of the connection the details page shows (ConnectionLogViewModel.RequestLogs).
+          this.ScheduleStatusUpdate(MessageDecoder.Decode<StatusUpdate>(envelope.Body));
+          break;
+        case MessageKind.DomainOperationLogsRequest:
+        {
+          // The answer to the operation log's query or to a history it asked for, listed on its page.
+          DomainOperationLogsResponse logs = MessageDecoder.Decode<DomainOperationLogsResponse>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(() => MainApplication.MainWindow.servicePanel.GetCriteria().HandleLoadResponse(logs)));
+          break;
+        }
         case MessageKind.CopyRuleSet:
         {
           ServerManager.RuleSetCopyHandler handler = new ServerManager.RuleSetCopyHandler();

@@ -1,17 +1,37 @@
 namespace App.Views
 {
-    using System.Windows.Controls;
+    using FirstFloor.ModernUI.Windows.Navigation;
 
     /// <summary>
-    /// A page of the domain's settings (MainWindow.detailPanel). It shares its view model with
-    /// DomainPage, so both show one state; the view model is its data context.
+    /// The domain's options page (MainWindow.detailPanel). It shares its view model with DomainPage, so
+    /// both show one state.
     /// </summary>
-    internal sealed partial class OptionsPage : UserControl
+    internal sealed partial class OptionsPage : PageBase
     {
+        private DomainSettingsViewModel viewModel;
+
         public OptionsPage(DomainSettingsViewModel viewModel)
         {
-            InitializeComponent();
-            DataContext = viewModel;
+            this.viewModel = viewModel;
+            this.InitializeComponent();
+            base.DataContext = viewModel;
+        }
+
+        /// <summary>
+        /// When disconnected, the cached domain properties are handled first; domain state is
+        /// requested only while connected and with the administrator in the root folder, so
+        /// otherwise the page shows whatever it already has.
+        /// </summary>
+        public override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            if (MainApplication.Manager.ServerProtocol.IsDisconnected)
+            {
+                MainApplication.Manager.CurrentDomainProperties.ResetLicenseState();
+            }
+            if (MainApplication.Manager.ServerProtocol.IsConnected && MainApplication.Manager.IsAdministratorInRootFolder)
+            {
+                MainApplication.Manager.RequestDomainState();
+            }
         }
     }
 }

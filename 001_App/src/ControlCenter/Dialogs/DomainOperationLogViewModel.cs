@@ -437,6 +437,14 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
 
     private void OnQueryCommand(object o)
     {
+        // The request is only sent here. Results arrive later through HandleLoadResponse, which
+        // refills DomainOperationLogsList.
+        ShellApplication.Manager.SendCommand(RequestKind.DomainOperationLogsRequest, BuildQuery());
+    }
+
+    /// <summary>The query of the filters on screen, for any author and any target id.</summary>
+    internal DomainOperationLogFilter BuildQuery()
+    {
         var start = FromDate;
         // Moves the end to the last second of ToDate, so a single-day range (both dates today)
         // covers that whole day, e.g. 00:00:00 to 23:59:59. Sub-second times after 23:59:59 fall
@@ -452,15 +460,14 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
             AuthorId = -1,
             TargetType = TargetType,
             TargetName = (TargetName == null) ? string.Empty : TargetName,
+            TargetId = -1,
             Operation = Operation,
             Result = Result,
             StartTimestamp = new RequestContext(dto_start.DateTime, dto_start.Offset),
             EndTimestamp = new RequestContext(dto_end.DateTime, dto_end.Offset)
         };
 
-        // The request is only sent here. Results arrive later through HandleLoadResponse, which
-        // refills DomainOperationLogsList.
-        ShellApplication.Manager.SendCommand(RequestKind.DomainOperationLogsRequest, data);
+        return data;
     }
 
     private void OnExportCommand(object o)
@@ -553,19 +560,34 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
 
     private void OnShowAuthorHistoryCommand(object o)
     {
-        // The author's history is always requested as a User target, whatever type the selected
-        // row's target has.
-        ShowHistory(SelectedDomainOperationLog.AuthorId, AuditTargetType.User);
+        ShowHistory(AuthorHistoryQuery());
     }
 
     private void OnShowTargetHistoryCommand(object o)
     {
-        // This assumes CanShowHistory was true. A row with a null TargetType would throw here,
-        // because the command's can-execute always returns true.
-        ShowHistory(SelectedDomainOperationLog.TargetId, SelectedDomainOperationLog.TargetType.Type);
+        ShowHistory(TargetHistoryQuery());
     }
 
-    private void ShowHistory(int id, AuditTargetType targetType)
+    /// <summary>
+    /// The selected row's author's history: that author, any target id. It is always requested as a
+    /// User target, whatever type the selected row's target has.
+    /// </summary>
+    internal DomainOperationLogFilter AuthorHistoryQuery()
+    {
+        return HistoryQuery(SelectedDomainOperationLog.AuthorId, -1, AuditTargetType.User);
+    }
+
+    /// <summary>
+    /// The selected row's target's history: any author, that target. This assumes CanShowHistory was
+    /// true. A row with a null TargetType would throw here, because the command's can-execute always
+    /// returns true.
+    /// </summary>
+    internal DomainOperationLogFilter TargetHistoryQuery()
+    {
+        return HistoryQuery(-1, SelectedDomainOperationLog.TargetId, SelectedDomainOperationLog.TargetType.Type);
+    }
+
+    private static DomainOperationLogFilter HistoryQuery(int authorId, int targetId, AuditTargetType targetType)
     {
         // The upper bound is one day minus one second after the current moment, so entries stamped
         // a little in the future still match.
@@ -574,20 +596,26 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
         // DateTime and zero Offset go out unchanged.
         var dto_start = DateTimeOffset.MinValue;
         var dto_end = new DateTimeOffset(end);
-        // The history query ignores every on-screen filter except the id and target type passed
+        // The history query ignores every on-screen filter except the ids and target type passed
         // in. Operation and result are forced to All.
         var data = new DomainOperationLogFilter
         {
             AuthorName = string.Empty,
-            AuthorId = id,
+            AuthorId = authorId,
             TargetType = targetType,
             TargetName = string.Empty,
+            TargetId = targetId,
             Operation = AuditActionType.All,
             Result = AuditResult.All,
             StartTimestamp = new RequestContext(dto_start.DateTime, dto_start.Offset),
             EndTimestamp = new RequestContext(dto_end.DateTime, dto_end.Offset)
         };
 
+        return data;
+    }
+
+    private void ShowHistory(DomainOperationLogFilter data)
+    {
         // Filters are reset before sending, so the on-screen fields do not describe the history
         // results that are about to arrive. The list is also cleared now, ahead of the response.
         ResetFilters();
