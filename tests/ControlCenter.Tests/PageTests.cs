@@ -60,5 +60,58 @@ namespace ControlCenter.Tests
             Assert.Equal(string.Empty, log.TargetName);
             Assert.Equal(DateTime.Today, log.FromDate);
         }
+        [Fact]
+        public void TheOperationLogQueryCarriesTheFiltersForAnyAuthorAndTargetUpToTheEndOfTheLastDay()
+        {
+            var log = new DomainOperationLogViewModel
+            {
+                AuthorName = "ann",
+                TargetType = AuditTargetType.Folder,
+                TargetName = "sales",
+                Operation = AuditActionType.RenameFolder,
+                Result = AuditResult.Failure,
+                FromDate = new DateTime(2025, 3, 1),
+                ToDate = new DateTime(2025, 3, 2),
+            };
+
+            DomainOperationLogFilter query = log.BuildQuery();
+
+            Assert.Equal("ann", query.AuthorName);
+            Assert.Equal(-1, query.AuthorId);
+            Assert.Equal(AuditTargetType.Folder, query.TargetType);
+            Assert.Equal("sales", query.TargetName);
+            Assert.Equal(-1, query.TargetId);
+            Assert.Equal(AuditActionType.RenameFolder, query.Operation);
+            Assert.Equal(AuditResult.Failure, query.Result);
+            Assert.Equal(new DateTime(2025, 3, 1), query.StartTimestamp.Moment);
+            Assert.Equal(new DateTime(2025, 3, 2, 23, 59, 59), query.EndTimestamp.Moment);
+            Assert.Equal(string.Empty, new DomainOperationLogViewModel().BuildQuery().AuthorName);
+        }
+
+        [Fact]
+        public void ARowsHistoriesAskForItsTargetByAnyAuthorAndForItsAuthorOnAnyTarget()
+        {
+            var log = new DomainOperationLogViewModel
+            {
+                SelectedDomainOperationLog = new DomainOperationLog
+                {
+                    AuthorId = 5,
+                    TargetId = 9,
+                    TargetType = new TargetTypeEntry(AuditTargetType.Machine, "Machine"),
+                },
+            };
+
+            DomainOperationLogFilter target = log.TargetHistoryQuery();
+            DomainOperationLogFilter author = log.AuthorHistoryQuery();
+
+            Assert.Equal(-1, target.AuthorId);
+            Assert.Equal(9, target.TargetId);
+            Assert.Equal(AuditTargetType.Machine, target.TargetType);
+            Assert.Equal(AuditActionType.All, target.Operation);
+            Assert.Equal(DateTimeOffset.MinValue.DateTime, target.StartTimestamp.Moment);
+            Assert.Equal(5, author.AuthorId);
+            Assert.Equal(-1, author.TargetId);
+            Assert.Equal(AuditTargetType.User, author.TargetType);
+        }
     }
 }

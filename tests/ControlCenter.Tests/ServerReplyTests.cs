@@ -81,5 +81,45 @@ namespace ControlCenter.Tests
             Assert.Equal(TimeSpan.FromHours(2), listed.Timestamp.Offset);
             Assert.Equal("opened", listed.Description);
         }
+        [Fact]
+        public void AnOperationLogAnswerIsListedWithItsNamesIdsTextsAndDescription()
+        {
+            var reply = new DomainOperationLogsResponse
+            {
+                Result = ResponseStatus.Success,
+                Logs = new List<DomainOperationLogEntry>
+                {
+                    new DomainOperationLogEntry
+                    {
+                        TargetRef = App.Views.AuditActionType.RenameFolder,
+                        OwnerRef = App.Views.AuditTargetType.Folder,
+                        SourceRef = App.Views.AuditResult.Success,
+                        Tags = new List<string> { "ann", "sales", "north" },
+                        Start = 5,
+                        End = 9,
+                        Route = new TimeWithOffset(new DateTime(2025, 3, 1, 8, 30, 0), TimeSpan.FromHours(2)),
+                        Count = 31,
+                    },
+                },
+                DescriptionMessages = new List<DescriptionMessage>
+                {
+                    new DescriptionMessage { ModuleCode = 31, Text = "{0} renamed {1} to {2}" },
+                },
+            };
+            var log = new DomainOperationLogViewModel();
+
+            log.ListLogs(Serializer.Decode<DomainOperationLogsResponse>(Serializer.Serialize(reply, false)));
+
+            DomainOperationLog row = Assert.Single(log.DomainOperationLogsList);
+            Assert.Equal("ann", row.AuthorName);
+            Assert.Equal(5, row.AuthorId);
+            Assert.Equal("sales", row.TargetName);
+            Assert.Equal(9, row.TargetId);
+            Assert.Equal(App.Views.AuditTargetType.Folder, row.TargetType.Type);
+            Assert.Equal(App.Views.AuditActionType.RenameFolder, row.Operation.Type);
+            Assert.Equal(App.Views.AuditResult.Success, row.Result.Type);
+            Assert.Equal(new DateTimeOffset(2025, 3, 1, 8, 30, 0, TimeSpan.FromHours(2)), row.Time);
+            Assert.Equal("ann renamed sales to north", row.Description);
+        }
     }
 }

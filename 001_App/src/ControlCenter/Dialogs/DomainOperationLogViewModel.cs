@@ -701,6 +701,12 @@ internal sealed class DomainOperationLogViewModel : INotifyPropertyChanged
             return;
         }
 
+        ListLogs(response);
+    }
+
+    /// <summary>Adds a row to DomainOperationLogsList for each entry of the answer.</summary>
+    internal void ListLogs(DomainOperationLogsResponse response)
+    {
         foreach (var entity in response.Logs)
         {
             // 수신된 Enum 형식을 기준으로 알맞은 ComboBoxItem을 찾는 과정이다.
