@@ -13,6 +13,8 @@ internal sealed class AppDialogs : Application
 
     public static SettingsViewModel Settings => Session;
 
+    public static SettingsViewModel Manager => Session;
+
     public static new MainWindow MainWindow { get; private set; }
 
     public static MainWindow Messages => MainWindow;

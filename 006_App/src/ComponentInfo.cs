@@ -41,7 +41,11 @@ internal sealed class ComponentInfo
 
     public bool IsInstaller { get; }
 
-    public IReadOnlyList<ComponentInfo> Children => children;
+    /// <summary>
+    /// The folder's categories, as the picker reads a folder (Children[0].Children): the first holds its
+    /// subfolders.
+    /// </summary>
+    public IReadOnlyList<FolderCategory> Children => new[] { new FolderCategory(children) };
 
     public string Path
     {
@@ -79,4 +83,15 @@ internal sealed class ComponentInfo
         }
         return null;
     }
+}
+
+/// <summary>The category of a folder's subfolders.</summary>
+internal sealed class FolderCategory
+{
+    public FolderCategory(IReadOnlyList<ComponentInfo> children)
+    {
+        Children = children;
+    }
+
+    public IReadOnlyList<ComponentInfo> Children { get; }
 }

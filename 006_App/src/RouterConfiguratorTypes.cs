@@ -25,6 +25,13 @@ global using RoutingModeModel = RoutingTableViewModel;
 global using ModemMonitor = App.Views.ModemState;
 // The sign-in's store of refresh tokens is 001's RefreshTokenStore.
 global using TokenCache = RefreshTokenStore;
+// The registration folder's picker is 001's folder-tree picker (001_App/src/App/Views/FolderPickerDialog.2.xaml),
+// reading the session as AppHost.Manager: its folders are the session's ComponentInfo, and its node, 001's
+// FolderNode, is this part's own copy ComponentNode, which keeps the folders' Guid ids.
+global using FolderPickerDialog = App.Views.FolderPickerDialog;
+global using AppHost = AppDialogs;
+global using DirectoryItem = ComponentInfo;
+global using FolderNode = App.Network.ComponentNode;
 
 using System;
 using System.Collections.Generic;
