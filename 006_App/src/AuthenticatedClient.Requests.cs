@@ -5,13 +5,14 @@ using Newtonsoft.Json;
 /// <summary>
 /// The requests of IEntityFactory, through Tools0's HTTP entry points: the path is taken below the
 /// server URL that StoreToken keeps, parameters go as a JSON body, and the reply's JSON is read into T.
-/// The proxy is the one the resolver reads from the settings, the certificate folder the one the client
-/// was made with.
 /// Fetch and Lookup carry the signed-in JWT as the bearer token (HttpAuthenticatedPost/Get); Load and
 /// Query go without it (HttpPost/Get). Each request first checks the server URL (ValidateTokenHost).
 /// </summary>
 internal sealed partial class AuthenticatedClient
 {
+    private const int RequestTimeout = 30000;
+    private const string JsonContentType = "application/json";
+
     public void SaveToken(JwtToken token)
     {
         SetJwtToken(token);
@@ -35,25 +36,21 @@ internal sealed partial class AuthenticatedClient
         {
             return CreateResult<T>(false, (int)HttpStatusCode.Unauthorized, null, default(T));
         }
-        // Tools0 takes the request as UrlEncodedPost does: the proxy (from the resolver), the host, port and
-        // path, then the body, the certificate folder and the bearer token.
-        Uri uri = new Uri(_token.TrimEnd('/') + "/" + path.TrimStart('/'));
-        ServerOptions proxy = _IependentFactory.Resolve();
-        int type = (int)proxy.GetProxyType();
+        string url = _token.TrimEnd('/') + "/" + path.TrimStart('/');
         int status;
         string reply;
         bool sent;
         if (content == null)
         {
             sent = authenticated
-                ? HttpAuthenticatedGet(type, proxy.GetProxyHost(), proxy.GetProxyPort(), proxy.GetProxyUser(), proxy.GetProxyPassword(), uri.Host, uri.Port, uri.PathAndQuery, _RouterHttpAddress, _jwtToken.Token, out status, out reply)
-                : HttpGet(type, proxy.GetProxyHost(), proxy.GetProxyPort(), proxy.GetProxyUser(), proxy.GetProxyPassword(), uri.Host, uri.Port, uri.PathAndQuery, _RouterHttpAddress, out status, out reply);
+                ? HttpAuthenticatedGet(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, _jwtToken.Token, out status, out reply)
+                : HttpGet(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, out status, out reply);
         }
         else
         {
             sent = authenticated
-                ? HttpAuthenticatedPost(type, proxy.GetProxyHost(), proxy.GetProxyPort(), proxy.GetProxyUser(), proxy.GetProxyPassword(), uri.Host, uri.Port, uri.PathAndQuery, content, _RouterHttpAddress, _jwtToken.Token, out status, out reply)
-                : HttpPost(type, proxy.GetProxyHost(), proxy.GetProxyPort(), proxy.GetProxyUser(), proxy.GetProxyPassword(), uri.Host, uri.Port, uri.PathAndQuery, content, _RouterHttpAddress, out status, out reply);
+                ? HttpAuthenticatedPost(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, content, _jwtToken.Token, out status, out reply)
+                : HttpPost(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, content, out status, out reply);
         }
         if (!sent || !IsSuccessCode(status))
         {
