@@ -320,9 +320,10 @@ internal sealed partial class DeviceModel : INotifyPropertyChanged, IDisposable
         DataloggerViewModel = new LogExportViewModel(this);
     }
 
-    /// <summary>The window closed: the serial bridge closes, the VPN client disconnects and the PHMI screen stops.</summary>
+    /// <summary>The window closed: the memory poll stops, the serial bridge closes, the VPN client disconnects and the PHMI screen stops.</summary>
     public void Dispose()
     {
+        EnableMemoryPolling = false;
         serialCtrl?.Dispose();
         vpnInitiator?.Dispose();
         PhmiPagesViewModel?.phmiClient.Stop();

@@ -501,18 +501,12 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Sends a device session's package: the session is kept (GetDevice, FindDevice, GetDeviceWindow
-    /// find it) and each control message it has queued goes out under its kind, behind the device's GUID.
+    /// Sends a device session's package: each control message it has queued goes out under its kind,
+    /// behind the device's GUID. The session is held from its Connect reply (OpenSession) until its window
+    /// closes; what a closed session still sends (its tools closing) does not hold it again.
     /// </summary>
     public void SendDevicePackage(ChatDevice device)
     {
-        lock (devices)
-        {
-            if (!devices.Contains(device))
-            {
-                devices.Add(device);
-            }
-        }
         ControlMessage message;
         while (device.TryTakeControlMessage(out message))
         {
