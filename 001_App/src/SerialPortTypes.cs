@@ -50,11 +50,15 @@ internal struct PortConfigRecord
 
 /// <summary>
 /// The device's answer to a serial port's settings sent as the request (RequestKind.SerialPortConfig):
-/// whether it took them. No part shows the answer; it is named after what it carries.
+/// whether it took them. It leads with the tag of what it answers, as PortConfigRecord does, since the
+/// device's report of its port (asked for by the settings tagged as the status, DeviceModel.cln) comes
+/// under the same kind. No part shows the answer; it is named after what it carries.
 /// </summary>
 [BinaryContract]
 internal struct PortConfigAnswer
 {
     [FieldId(0)]
+    public SettingsField Kind;
+    [FieldId(1)]
     public bool Accepted;
 }

@@ -58,7 +58,8 @@ namespace App.Views
 
 		/// <summary>
 		/// The device's answer to the settings sent as a request (SendPhysicalConfig), a PortConfigAnswer
-		/// under the request's kind: accepted, the bridge goes on to make the virtual port (OnPause);
+		/// under the request's kind, tagged as the request's answer (the device's report of its port, under
+		/// the same kind, is not): accepted, the bridge goes on to make the virtual port (OnPause);
 		/// refused, it falls back to idle (OnResume). Under stateLock, as every state change.
 		/// </summary>
 		private void OnControlMessageReceived(object sender, ControlMessageReceivedEventArgs e)
@@ -67,10 +68,14 @@ namespace App.Views
 			{
 				return;
 			}
-			bool accepted = Serializer.Deserialize<PortConfigAnswer>(e.ControlMessage.Body).Accepted;
+			PortConfigAnswer answer = Serializer.Deserialize<PortConfigAnswer>(e.ControlMessage.Body);
+			if (answer.Kind != AccountInfo.Request)
+			{
+				return;
+			}
 			lock (stateLock)
 			{
-				if (accepted)
+				if (answer.Accepted)
 				{
 					CurrentState.OnPause();
 				}
