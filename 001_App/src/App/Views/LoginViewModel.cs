@@ -71,9 +71,8 @@ namespace App.Views
         }
 
         /// <summary>
-        /// Loads the page's configuration: takes the web API client if the shell has one (nothing in the
-        /// source gives it one; the page signs in through the hub without it) and starts the page at its
-        /// first step.
+        /// Loads the page's configuration: takes the shell's web API client (the start makes it) when it has
+        /// none, and starts the page at its first step; the page signs in through the hub.
         /// </summary>
         public void drw()
         {
