@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using App.Views;
 namespace App.Services {
     /// <summary>
     /// Maps each FlowControl member to a list position: None is 0, XonXoff is 1, Hardware is 2.
