@@ -5,14 +5,12 @@ using Newtonsoft.Json;
 /// <summary>
 /// The requests of IEntityFactory, through Tools0's HTTP entry points: the path is taken below the
 /// server URL that StoreToken keeps, parameters go as a JSON body, and the reply's JSON is read into T.
+/// Each goes through the proxy the resolver names, with the certificate folder (_RouterHttpAddress).
 /// Fetch and Lookup carry the signed-in JWT as the bearer token (HttpAuthenticatedPost/Get); Load and
 /// Query go without it (HttpPost/Get). Each request first checks the server URL (ValidateTokenHost).
 /// </summary>
 internal sealed partial class AuthenticatedClient
 {
-    private const int RequestTimeout = 30000;
-    private const string JsonContentType = "application/json";
-
     public void SaveToken(JwtToken token)
     {
         SetJwtToken(token);
@@ -36,21 +34,24 @@ internal sealed partial class AuthenticatedClient
         {
             return CreateResult<T>(false, (int)HttpStatusCode.Unauthorized, null, default(T));
         }
-        string url = _token.TrimEnd('/') + "/" + path.TrimStart('/');
+        // Tools0's entries take their arguments in the order TokenHttpClient passes HttpUrlEncodedPost's:
+        // the proxy, the server's host, port and path, the body, the certificate folder, then the token.
+        Uri url = new Uri(_token.TrimEnd('/') + "/" + path.TrimStart('/'));
+        ServerOptions proxy = _IependentFactory.Resolve();
         int status;
         string reply;
         bool sent;
         if (content == null)
         {
             sent = authenticated
-                ? HttpAuthenticatedGet(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, _jwtToken.Token, out status, out reply)
-                : HttpGet(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, out status, out reply);
+                ? HttpAuthenticatedGet((int)proxy.GetProxyType(), proxy.GetProxyHost(), proxy.GetProxyPort(), proxy.GetProxyUser(), proxy.GetProxyPassword(), url.Host, url.Port, url.PathAndQuery, _RouterHttpAddress, _jwtToken.Token, out status, out reply)
+                : HttpGet((int)proxy.GetProxyType(), proxy.GetProxyHost(), proxy.GetProxyPort(), proxy.GetProxyUser(), proxy.GetProxyPassword(), url.Host, url.Port, url.PathAndQuery, _RouterHttpAddress, out status, out reply);
         }
         else
         {
             sent = authenticated
-                ? HttpAuthenticatedPost(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, content, _jwtToken.Token, out status, out reply)
-                : HttpPost(1, url, RequestTimeout, null, null, null, 0, null, JsonContentType, content, out status, out reply);
+                ? HttpAuthenticatedPost((int)proxy.GetProxyType(), proxy.GetProxyHost(), proxy.GetProxyPort(), proxy.GetProxyUser(), proxy.GetProxyPassword(), url.Host, url.Port, url.PathAndQuery, content, _RouterHttpAddress, _jwtToken.Token, out status, out reply)
+                : HttpPost((int)proxy.GetProxyType(), proxy.GetProxyHost(), proxy.GetProxyPort(), proxy.GetProxyUser(), proxy.GetProxyPassword(), url.Host, url.Port, url.PathAndQuery, content, _RouterHttpAddress, out status, out reply);
         }
         if (!sent || !IsSuccessCode(status))
         {

@@ -147,15 +147,24 @@ int http_perform(const http_request *rq, int *status, uint16_t **response)
     return ok;
 }
 
+/* A request to host:port/path through the proxy the caller names: https on port 443, or on any port but
+ * 80 when a certificate location (the CA file or folder) is given. */
+int http_to_host(int proxyType, const char *proxyHost, int proxyPort, const char *proxyUser, const char *proxyPassword,
+                 const char *host, int port, const char *path, const char *contentType, const char *body,
+                 const char *certificates, const char *authorization, int *status, uint16_t **response)
+{
+    int tls = port == 443 || (port != 80 && has(certificates));
+    http_request rq = { proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, NULL, tls, host, port, path,
+                        NULL, NULL, 0, NULL, contentType, body, authorization, certificates };
+    return http_perform(&rq, status, response);
+}
+
 /* ControlCenter0 and Tools0: POST form (already URL-encoded by the caller) as
- * application/x-www-form-urlencoded; certificates is the CA file or folder the caller names. */
+ * application/x-www-form-urlencoded. */
 EXPORT int HttpUrlEncodedPost(int proxyType, const char *proxyHost, int proxyPort, const char *proxyUser,
                               const char *proxyPassword, const char *host, int port, const char *path,
                               const char *form, const char *certificates, int *status, uint16_t **response)
 {
-    /* https on port 443, or on any port but 80 when a certificate location is given */
-    int tls = port == 443 || (port != 80 && has(certificates));
-    http_request rq = { proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, NULL, tls, host, port, path,
-                        NULL, NULL, 0, NULL, "application/x-www-form-urlencoded", form ? form : "", NULL, certificates };
-    return http_perform(&rq, status, response);
+    return http_to_host(proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, host, port, path,
+                        "application/x-www-form-urlencoded", form ? form : "", certificates, NULL, status, response);
 }

@@ -20,5 +20,8 @@ typedef struct {
 } http_request;
 
 int http_perform(const http_request *rq, int *status, uint16_t **response);
+int http_to_host(int proxyType, const char *proxyHost, int proxyPort, const char *proxyUser, const char *proxyPassword,
+                 const char *host, int port, const char *path, const char *contentType, const char *body,
+                 const char *certificates, const char *authorization, int *status, uint16_t **response);
 
 #endif
