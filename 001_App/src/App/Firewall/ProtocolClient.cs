@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 /// <summary>
@@ -65,8 +66,9 @@ internal sealed class ProxySettings
 /// <summary>
 /// The hub's connection to the central server (the files also call it ServerProtocolClient and
 /// ServerConnection). It connects to the configured server address (ServerAddress, then ServerAddress2) at
-/// the "server_port" setting (443 when unset), through the SOCKS5 proxy when one is set, signs in, and
-/// hands every message the server sends to the hub's dispatcher.
+/// the port chosen in the proxy settings (else the "server_port" setting, 443 when unset), through the
+/// SOCKS5 or HTTP proxy when one is set, signs in, and hands every message the server sends to the hub's
+/// dispatcher.
 ///
 /// On the wire each message is the SDK's CipherEnvelope (its PayloadHeader carries the kind and the length
 /// of the body, the body is the record serialized by Serializer), framed by SerializationHelper as a
@@ -609,10 +611,17 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
         Read(current);
     }
 
-    /// <summary>Tries the first server address, then the second.</summary>
+    /// <summary>
+    /// Tries the first server address, then the second, at the port chosen in the proxy settings
+    /// ("CloudConnectionPorts", the port itself, or 0 for Auto, which is the "server_port" setting).
+    /// </summary>
     private Socket OpenSocket()
     {
-        int port = AppConfig.GetInstance().GetInt("server_port", 443);
+        int port = AppConfig.GetInstance().GetInt("CloudConnectionPorts", 0);
+        if (port == 0)
+        {
+            port = AppConfig.GetInstance().GetInt("server_port", 443);
+        }
         try
         {
             return OpenSocket(ServerAddress, port);
@@ -633,10 +642,16 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
             {
                 return Socks5Client.ConnectThroughSocks5(socket, ProxySettings.Address, ProxySettings.Port, address, port);
             }
-            new SocketConnector(socket, new IPEndPoint(Resolve(address), port), ConnectTimeout).Connect();
+            bool http = ProxySettings.Type == ProxyKind.HTTP && !string.IsNullOrEmpty(ProxySettings.Address);
+            IPEndPoint endPoint = http ? new IPEndPoint(Resolve(ProxySettings.Address), ProxySettings.Port) : new IPEndPoint(Resolve(address), port);
+            new SocketConnector(socket, endPoint, ConnectTimeout).Connect();
             if (!socket.Connected)
             {
                 throw new SocketException((int)SocketError.TimedOut);
+            }
+            if (http)
+            {
+                ConnectThroughHttpProxy(socket, address, port);
             }
             return socket;
         }
@@ -644,6 +659,33 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
         {
             socket.Close();
             throw;
+        }
+    }
+
+    /// <summary>
+    /// Asks the HTTP proxy the socket is connected to for a tunnel to the server (CONNECT), with basic
+    /// credentials when a user is set. The answer's head is read byte by byte, so nothing the server sends
+    /// through the tunnel is taken; any status but 2xx refuses the connection.
+    /// </summary>
+    private void ConnectThroughHttpProxy(Socket socket, string address, int port)
+    {
+        string target = address + ":" + port;
+        string request = "CONNECT " + target + " HTTP/1.1\r\nHost: " + target + "\r\n";
+        if (!string.IsNullOrEmpty(ProxySettings.UserName))
+        {
+            request += "Proxy-Authorization: Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(ProxySettings.UserName + ":" + ProxySettings.Password)) + "\r\n";
+        }
+        socket.Send(Encoding.ASCII.GetBytes(request + "\r\n"));
+        StringBuilder answer = new StringBuilder();
+        byte[] one = new byte[1];
+        while (!answer.ToString().EndsWith("\r\n\r\n") && socket.Receive(one) == 1)
+        {
+            answer.Append((char)one[0]);
+        }
+        string[] status = answer.ToString().Split(' ');
+        if (status.Length < 2 || !status[1].StartsWith("2"))
+        {
+            throw new ProxyException("The proxy server refused the connection: " + answer.ToString().Split('\r')[0]);
         }
     }
 
