@@ -544,6 +544,9 @@ namespace App.Firewall
             CurrentDomainProperties.ResetLicenseState();
             break;
           }
+          // A refused sign-in signs out as the user's sign-out does (ResetAccount): the connection
+          // closes and is not retried. The error is set after it, for the sign-in view to show.
+          this.ResetAccount();
           if (response.Result == ResultCode.AccountLocked)
           {
             MainApplication.MainWindow.ShowMessage(Resources2.GetString(884113097));
@@ -576,10 +579,6 @@ namespace App.Firewall
           {
             this.LastServerError = Resources2.GetString(884112903);
           }
-          // Every result other than SignedIn reaches this line, so a failed sign-in always drops
-          // the connection. Some results only set LastServerError rather than showing a box, which
-          // leaves the text for the sign-in view to show.
-          ServerProtocol.Disconnect(false);
           break;
         }
         case MessageKind.CreateDomain:

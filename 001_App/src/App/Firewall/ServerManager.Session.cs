@@ -538,12 +538,12 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// While the connection is down although nobody ended it, the hub signs in again with the stored
-        /// credentials; ConnectionIssue shows it is retrying.
+        /// While the connection of a signed-in session is down although nobody ended it, the hub signs in
+        /// again with the stored credentials; ConnectionIssue shows it is retrying.
         /// </summary>
         private void OnReconnectTimer(object sender, System.Timers.ElapsedEventArgs e)
         {
-            if (protocolClient.ConnectionStatus != ConnectionStatus.Disconnected || protocolClient.IsLoggedOut)
+            if (protocolClient.ConnectionStatus != ConnectionStatus.Disconnected || protocolClient.IsLoggedOut || !SignedIn)
             {
                 return;
             }
