@@ -2,7 +2,9 @@
 // written from this project's callers. A ModernWindow shows a logo, its title links and menu link groups (a
 // link click opens the link's page), and a ModernFrame named "ContentFrame" showing ContentSource. A
 // ModernDialog shows its content above its Buttons; OK and Yes close it with DialogResult true, No and Cancel
-// with false, Close without one (the callers record which button was pressed in their own Click handlers).
+// with false, Close without one. The buttons close it through their Command, as the library's do, so a caller
+// that clears or replaces a button's Command keeps the dialog open or closes it itself (the callers record
+// which button was pressed in their own Click handlers, which run before the Command).
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -108,18 +110,35 @@ namespace FirstFloor.ModernUI.Windows.Controls
 
         private Button MakeButton(string text, bool? dialogResult)
         {
-            var button = new Button { Content = text, MinWidth = 80, Margin = new Thickness(4, 0, 0, 0) };
-            button.Click += (s, e) =>
+            return new Button { Content = text, MinWidth = 80, Margin = new Thickness(4, 0, 0, 0), Command = new CloseCommand(this, dialogResult) };
+        }
+
+        /// <summary>A dialog button's Command: closes the dialog with the button's answer.</summary>
+        private sealed class CloseCommand : ICommand
+        {
+            private readonly ModernDialog dialog;
+            private readonly bool? dialogResult;
+
+            public CloseCommand(ModernDialog dialog, bool? dialogResult)
+            {
+                this.dialog = dialog;
+                this.dialogResult = dialogResult;
+            }
+
+            public event EventHandler CanExecuteChanged { add { } remove { } }
+
+            public bool CanExecute(object parameter) => true;
+
+            public void Execute(object parameter)
             {
                 if (dialogResult.HasValue)
                 {
                     // Setting DialogResult closes a dialog shown with ShowDialog; a window shown with Show refuses it.
-                    try { DialogResult = dialogResult; return; }
+                    try { dialog.DialogResult = dialogResult; return; }
                     catch (InvalidOperationException) { }
                 }
-                Close();
-            };
-            return button;
+                dialog.Close();
+            }
         }
     }
 }

@@ -142,7 +142,9 @@ namespace App.Firewall
             bool accountAnswer;
             lock (accountRequestKinds)
             {
-                accountAnswer = accountRequestKinds.Contains(args.Envelope.Header.Kind);
+                // A password change is answered once: its kind goes with the answer, so a later change at
+                // sign-in (PasswordDialog) is answered to the dialog alone.
+                accountAnswer = args.Envelope.Header.Kind == MessageKind.ChangePasswordResult ? accountRequestKinds.Remove(MessageKind.ChangePasswordResult) : accountRequestKinds.Contains(args.Envelope.Header.Kind);
             }
             if (accountAnswer && callback != null)
             {
