@@ -52,8 +52,8 @@ internal sealed class HttpApiClient : ComponentHost, va
 				return url;
 			}
 			RequestUrl();
-			// Blocks without a timeout until OnUrlReceived signals; if the reply never comes, this
-			// thread and every caller queued on the lock wait forever.
+			// Blocks until OnUrlReceived signals: the hub hands it the address, or no address where its
+			// request cannot go out.
 			urlReceived.WaitOne();
 			return url;
 		}

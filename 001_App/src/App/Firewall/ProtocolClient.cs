@@ -319,15 +319,38 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
     /// <summary>
     /// Asks the access server for the web API's address (MessageType.WebApiUrl, no record): over the
     /// connection when there is one, else, as CreateAccount does, on a connection made without signing in.
+    /// Where the request cannot go out (a connection is still being made, none can be made, or the send
+    /// fails), the web API client is answered with no address, so that it does not wait for one.
     /// </summary>
     public void RequestWebApiUrl()
     {
         if (socket != null)
         {
-            Send(null, MessageType.WebApiUrl, null, RequestFlags.None);
+            SendWebApiUrlRequest();
             return;
         }
-        Open(false, true, delegate { Send(null, MessageType.WebApiUrl, null, RequestFlags.None); });
+        if (!Open(false, true, SendWebApiUrlRequest, NoWebApiUrl))
+        {
+            NoWebApiUrl();
+        }
+    }
+
+    private void SendWebApiUrlRequest()
+    {
+        if (Send(null, MessageType.WebApiUrl, null, RequestFlags.None) < 0)
+        {
+            NoWebApiUrl();
+        }
+    }
+
+    /// <summary>The empty answer the web API client takes as "no address" (as the dispatcher hands it the address).</summary>
+    private static void NoWebApiUrl()
+    {
+        va client = MainApplication.GetConfiguration();
+        if (client != null)
+        {
+            client.OnUrlReceived(null);
+        }
     }
 
     public void CreateOrModifyDomain(DomainContact contact)
@@ -555,15 +578,16 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
 
     /// <summary>
     /// Starts a connection on a background thread: connect, then run the first send, then read until
-    /// the connection ends. beforeLogin marks a connection that sends without signing in.
+    /// the connection ends. beforeLogin marks a connection that sends without signing in. False when a
+    /// connection exists or is being made; failed runs when the connection cannot be made.
     /// </summary>
-    private void Open(bool interactive, bool beforeLogin, Action first)
+    private bool Open(bool interactive, bool beforeLogin, Action first, Action failed = null)
     {
         lock (sync)
         {
             if (connectionStatus != ConnectionStatus.Disconnected)
             {
-                return;
+                return false;
             }
             IsLoggedOut = false;
             IsLastConnectionInteractive = interactive;
@@ -571,12 +595,13 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
             IsSendingMessagesBeforeLogin = beforeLogin;
             ConnectionStatus = ConnectionStatus.Connecting;
         }
-        Thread thread = new Thread(() => Run(first));
+        Thread thread = new Thread(() => Run(first, failed));
         thread.IsBackground = true;
         thread.Start();
+        return true;
     }
 
-    private void Run(Action first)
+    private void Run(Action first, Action failed)
     {
         Socket current;
         try
@@ -592,6 +617,7 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
                 IsSendingMessagesBeforeLogin = false;
             }
             session.SetLastServerError(ex.Message);
+            failed?.Invoke();
             return;
         }
         lock (sync)
@@ -600,6 +626,7 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
             if (connectionStatus != ConnectionStatus.Connecting)
             {
                 current.Close();
+                failed?.Invoke();
                 return;
             }
             socket = current;
