@@ -313,10 +313,12 @@ internal sealed partial class DeviceModel : INotifyPropertyChanged, IDisposable
         cex = (uint)(DeviceInfo.FirmwareVersion?.ToNumber() ?? 0);
         SupportsRemoteUSB = DeviceInfo.IsAvailableForRemoteUSB;
         IsPro = DeviceInfo.Licenses.Any(license => license.Type == LicenseEdition.Pro);
-        // The VPN client (vpnInitiator) comes first: the PHMI view model watches it.
+        // The VPN client (vpnInitiator) comes first: the PHMI view model watches it. That view model
+        // serves the web pages' links, which only a device with web pages gets (DeviceWindow).
         vpnInitiator = new VpnInitiator(this, manager);
         serialCtrl = new SerialPortConfig(this);
-        PhmiPagesViewModel = new PhmiScreenViewModel(this);
+        if (DeviceInfo.IsAvailableForWebpages)
+            PhmiPagesViewModel = new PhmiScreenViewModel(this);
         DataloggerViewModel = new LogExportViewModel(this);
     }
 
