@@ -92,8 +92,8 @@ internal sealed partial class DeviceModel : IFileBrowser
         private set { fileExchangeLog = value; OnPropertyChanged(nameof(FileExchangeLog)); }
     }
 
-    /// <summary>The device's client version, below Limits.MinLargeFileVersion files over 2 GB are not copied from it.</summary>
-    public uint Version => cey;
+    /// <summary>The device's firmware version (packed as Limits packs it): below Limits.MinLargeFileVersion files over 2 GB are not copied from it.</summary>
+    public uint Version => cex;
 
     public ListChangeHandler ListChangedHandler
     {
