@@ -49,6 +49,9 @@ namespace App.Views
                 SidePanel.Device = value;
                 if (value != null)
                     value.RemoteDisplay.DisplayHandler = new DeviceHandle(RemoteDisplayView.HandleDisplayUpdate);
+                // Where the device allows chat, the display's expand button opens and closes the chat panel.
+                if (value != null && value.DeviceInfo.IsRemoteAccessChat)
+                    RemoteDisplayView.ExpandButtonPressed += TogglePanel;
             }
         }
 

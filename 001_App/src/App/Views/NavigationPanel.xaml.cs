@@ -7,8 +7,8 @@ namespace App.Views
 {
     /// <summary>
     /// The remote display of a device (DevicePage.RemoteDisplayView, in the docked window and in the
-    /// full-screen RemoteDisplayWindow): the device's screen, its page selector, the full-screen buttons
-    /// and the connection indicators. Its DataContext is the device session.
+    /// full-screen RemoteDisplayWindow): the device's screen, its page selector, the full-screen buttons,
+    /// the chat panel's expand button and the connection indicators. Its DataContext is the device session.
     /// </summary>
     internal sealed partial class NavigationPanel : UserControl
     {
@@ -16,6 +16,11 @@ namespace App.Views
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// Raised by the expand button: the page opens or closes its chat side panel.
+        /// </summary>
+        public event Action ExpandButtonPressed;
 
         /// <summary>
         /// Set while the device window copies the selection from the other view, so that the copy is
@@ -58,6 +63,11 @@ namespace App.Views
         private void OnFullScreenButtonClick(object sender, RoutedEventArgs e)
         {
             ((DeviceModel)DataContext).DeviceWindow.ToggleRemoteDisplay();
+        }
+
+        private void OnExpandButtonClick(object sender, RoutedEventArgs e)
+        {
+            ExpandButtonPressed?.Invoke();
         }
     }
 }
