@@ -142,7 +142,9 @@ namespace App.Firewall
             bool accountAnswer;
             lock (accountRequestKinds)
             {
-                accountAnswer = accountRequestKinds.Contains(args.Envelope.Header.Kind);
+                // A password change is answered once: its kind goes with the answer, so a later change at
+                // sign-in (PasswordDialog) is answered to the dialog alone.
+                accountAnswer = args.Envelope.Header.Kind == MessageKind.ChangePasswordResult ? accountRequestKinds.Remove(MessageKind.ChangePasswordResult) : accountRequestKinds.Contains(args.Envelope.Header.Kind);
             }
             if (accountAnswer && callback != null)
             {
@@ -538,12 +540,12 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// While the connection is down although nobody ended it, the hub signs in again with the stored
-        /// credentials; ConnectionIssue shows it is retrying.
+        /// While the connection of a signed-in session is down although nobody ended it, the hub signs in
+        /// again with the stored credentials; ConnectionIssue shows it is retrying.
         /// </summary>
         private void OnReconnectTimer(object sender, System.Timers.ElapsedEventArgs e)
         {
-            if (protocolClient.ConnectionStatus != ConnectionStatus.Disconnected || protocolClient.IsLoggedOut)
+            if (protocolClient.ConnectionStatus != ConnectionStatus.Disconnected || protocolClient.IsLoggedOut || !SignedIn)
             {
                 return;
             }
