@@ -147,13 +147,15 @@ int http_perform(const http_request *rq, int *status, uint16_t **response)
     return ok;
 }
 
-/* A request to host:port/path through the proxy the caller names: https on port 443, or on any port but
- * 80 when a certificate location (the CA file or folder) is given. */
+/* A request to host:port/path through the proxy the caller names. The callers split their address (a Uri)
+ * into host, port and path, so the port is what shows its scheme: https on port 443, the port of an https
+ * address that names none, and http on any other. The certificate location (the CA file or folder) that
+ * the callers always pass verifies the server of an https request. */
 int http_to_host(int proxyType, const char *proxyHost, int proxyPort, const char *proxyUser, const char *proxyPassword,
                  const char *host, int port, const char *path, const char *contentType, const char *body,
                  const char *certificates, const char *authorization, int *status, uint16_t **response)
 {
-    int tls = port == 443 || (port != 80 && has(certificates));
+    int tls = port == 443;
     http_request rq = { proxyType, proxyHost, proxyPort, proxyUser, proxyPassword, NULL, tls, host, port, path,
                         NULL, NULL, 0, NULL, contentType, body, authorization, certificates };
     return http_perform(&rq, status, response);

@@ -198,8 +198,10 @@ public class RouterConfiguratorTests
     [Fact]
     public void SignInGetsTheAuthorizationCodeFromTheIdentityProvider()
     {
-        // The interactive sign-in's request (ConnectOperation sends it through TokenHttpClient); the code's
-        // exchange for the tokens and the session's sign-in read hidden strings, so they do not run here.
+        // The interactive sign-in's request as the page makes it (ConnectOperation sends it through
+        // TokenHttpClient with the session's certificate folder, whose name below the program's folder is a
+        // hidden string); the code's exchange for the tokens and the session's sign-in read hidden strings,
+        // so they do not run here.
         var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         port.Start();
         string address = "http://localhost:" + ((System.Net.IPEndPoint)port.LocalEndpoint).Port + "/";
@@ -207,10 +209,16 @@ public class RouterConfiguratorTests
         using (var provider = new IdentityProvider.IdentityProviderHost(address))
         {
             provider.Start();
-            var context = new AuthContext(address, "client", "user", "domain", "secret", null);
             string challenge = IdentifierGenerator.HashIdentifier(IdentifierGenerator.NewToken());
-            string code = new TokenHttpClient(context, null, new DirectConnection()).RequestAuthorizationCode(challenge);
+            var context = new AuthContext(address, "client", "user", "domain", "secret", NetworkHelper.GetAppDirectory());
+            string code = new TokenHttpClient(context, context.CertificateDir, new DirectConnection()).RequestAuthorizationCode(challenge);
             Assert.False(string.IsNullOrEmpty(code));
+
+            // An empty password gets no code (the refusal's log line reads a hidden string, which stops there).
+            context = new AuthContext(address, "client", "user", "domain", "", NetworkHelper.GetAppDirectory());
+            string refused = null;
+            Record.Exception(() => refused = new TokenHttpClient(context, context.CertificateDir, new DirectConnection()).RequestAuthorizationCode(challenge));
+            Assert.Null(refused);
         }
     }
 }
