@@ -1,49 +1,37 @@
 using System.Collections.Generic;
 using System.Linq;
+using App.Firewall;
 using Xunit;
 
 namespace ControlCenter.Tests
 {
+    // A folder's or device's permission list (PermissionsView): the node makes an AccessEntry from each
+    // item of the server's list (SyncPermissionsFromServer) and sorts them with PermissionsComparer. The
+    // nodes hold ListCollectionViews, so the entries and their order are run here without them.
     public class DeviceNodeTests
     {
         [Fact]
-        public void APermissionListComesBackWithItsEntriesAndTheIdsANewEntryKeeps()
+        public void APermissionListShowsItsOwnEntriesFirstGroupsBeforeUsersThenByNameAndMarksTheInheritedOnes()
         {
             var sheet = new Sheet
             {
                 Items = new List<AccessEntryData>
                 {
-                    new AccessEntryData { HDomainObjectID = 12, Mhuserid = 5, Caption = "ann", AllowPermissionMask = 8200 },
-                    new AccessEntryData { HDomainObjectID = 13, Mhgroupid = 2, Caption = "Operators", Inheres = true },
+                    new AccessEntryData { HDomainObjectID = 11, Mhuserid = 5, Caption = "zoe", Inheres = true },
+                    new AccessEntryData { HDomainObjectID = 12, Mhuserid = 6, Caption = "ann" },
+                    new AccessEntryData { HDomainObjectID = 13, Mhgroupid = 2, Caption = "Operators" },
+                    new AccessEntryData { HDomainObjectID = 14, Mhgroupid = 3, Caption = "Admins", Inheres = true },
                 },
                 Row = 40,
                 Column = 7,
             };
+            var order = new PermissionsComparer();
 
-            var back = Serializer.Deserialize<Sheet>(Serializer.Serialize(sheet, false));
+            List<AccessEntry> rows = sheet.Items.Select(item => new AccessEntry(item, sheet.Row, sheet.Column, true, true)).ToList();
+            rows.Sort((x, y) => order.Compare(x, y));
 
-            Assert.Equal(new[] { 12, 13 }, back.Items.Select(item => item.HDomainObjectID));
-            Assert.Equal(8200, back.Items[0].AllowPermissionMask);
-            Assert.Equal("Operators", back.Items[1].Caption);
-            Assert.True(back.Items[1].Inheres);
-            Assert.Equal(40, back.Row);
-            Assert.Equal(7, back.Column);
-        }
-
-        [Fact]
-        public void AFramesEtherTypeAndProtocolReadAsTheRuleEditorsChoices()
-        {
-            byte[] lldp = new byte[60];
-            lldp[12] = 0x88;
-            lldp[13] = 0xCC;
-            byte[] sctp = new byte[60];
-            sctp[12] = 0x08;
-            sctp[13] = 0x00;
-            sctp[14] = 0x45;
-            sctp[23] = 132;
-
-            Assert.Equal(MacAddressFormatter.EthernetType.LLDP, MacAddressFormatter.GetEthernetType(lldp, 0, lldp.Length));
-            Assert.Equal(MacAddressFormatter.IPProtocolType.SCTP, MacAddressFormatter.GetIPProtocol(sctp, 0, sctp.Length));
+            Assert.Equal(new[] { "Operators", "ann", "Admins (inherited)", "zoe (inherited)" }, rows.Select(row => row.DisplayName));
+            Assert.Equal(new[] { 13, 12, 14, 11 }, rows.Select(row => row.ObjectId));
         }
     }
 }

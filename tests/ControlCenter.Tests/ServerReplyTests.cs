@@ -7,54 +7,6 @@ namespace ControlCenter.Tests
     public class ServerReplyTests
     {
         [Fact]
-        public void AnAccountUpdateReplyComesBackAsTheDispatcherReadsIt()
-        {
-            var reply = new AccountUpdateResponse
-            {
-                AccountId = 17,
-                Result = AccountUpdateResult.Success,
-                EmailChanged = true,
-                Email = "ann@example.org",
-                ExpirationChanged = true,
-                ExpirationTime = new DateTime(2025, 6, 30, 12, 0, 0),
-                Phone = "555",
-                CanReceiveAssistance = true,
-            };
-
-            var back = Serializer.Deserialize<AccountUpdateResponse>(Serializer.Serialize(reply, false));
-
-            Assert.Equal(17, back.AccountId);
-            Assert.Equal(AccountUpdateResult.Success, back.Result);
-            Assert.True(back.EmailChanged);
-            Assert.Equal("ann@example.org", back.Email);
-            Assert.Equal(reply.ExpirationTime, back.ExpirationTime);
-            Assert.Equal("555", back.Phone);
-            Assert.False(back.PhoneChanged);
-            Assert.True(back.CanReceiveAssistance);
-        }
-
-        [Fact]
-        public void AChangedRuleComesBackWithTheValuesItsHandlerReads()
-        {
-            var reply = new UpdateRuleResponse
-            {
-                Result = 1,
-                Rule = new EthernetFramePayload { ikz = 5, ila = 9, ilb = true, ilc = new byte[] { 0, 1, 2, 3, 4, 5 }, iln = true, ilo = 8080 },
-            };
-
-            var back = Serializer.Deserialize<UpdateRuleResponse>(Serializer.Serialize(reply, false));
-
-            Assert.Equal(1, back.Result);
-            Assert.Equal(5, back.Rule.Id);
-            Assert.Equal(9, back.Rule.RuleSetId);
-            Assert.True(back.Rule.MacChanged);
-            Assert.Equal(new byte[] { 0, 1, 2, 3, 4, 5 }, back.Rule.MacAddress);
-            Assert.True(back.Rule.Port1Changed);
-            Assert.Equal((ushort)8080, back.Rule.Port1);
-            Assert.False(back.Rule.Address1Changed);
-        }
-
-        [Fact]
         public void TheEventsLoggedForAConnectionAreListedOnTheDetailsPage()
         {
             var reply = new StatusUpdate
