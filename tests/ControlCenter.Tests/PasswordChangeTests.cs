@@ -22,9 +22,11 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
-        public void ANewPasswordOfSpacesIsRefusedWhateverItsLength()
+        public void ANewPasswordShorterThanEightOrOfSpacesIsRefused()
         {
-            Assert.False(Utilities.ValidatePairDetailed(false, "", "          ", "          ", out string pw, out _, out _));
+            Assert.False(Utilities.ValidatePairDetailed(false, "", "short", "short", out string pw, out _, out _));
+            Assert.Equal(LocalizationLookup.USERFORM_ERROR_PASSWORD_LENGTH_TOO_SHORT, pw);
+            Assert.False(Utilities.ValidatePairDetailed(false, "", "          ", "          ", out pw, out _, out _));
             Assert.Equal(LocalizationLookup.USERFORM_ERROR_PASSWORD_LENGTH_TOO_SHORT, pw);
         }
 

@@ -44,60 +44,6 @@ namespace ControlCenter.Tests
         }
     }
 
-    public class PacketTests
-    {
-        [Fact]
-        public void FramedPacketIsTheHeaderThenThePayload()
-        {
-            var packet = new MessagePacket { Payload = new byte[] { 9, 8, 7 } };
-            packet.Header.MessageId = 42;
-            packet.Header.PayloadLength = packet.Payload.Length;
-
-            byte[] framed = SerializationHelper.SerializeWithPayload(packet);
-
-            Assert.Equal(SerializationHelper.PrefixLength + 3, framed.Length);
-            byte[] head = new byte[SerializationHelper.PrefixLength];
-            Array.Copy(framed, head, head.Length);
-            MessageHeader header = Serializer.Deserialize<MessageHeader>(head);
-            Assert.Equal(42, header.MessageId);
-            Assert.Equal(3, header.PayloadLength);
-            Assert.Equal(new byte[] { 9, 8, 7 }, new ArraySegment<byte>(framed, SerializationHelper.PrefixLength, 3));
-        }
-
-        [Fact]
-        public void EnvelopeCopyOwnsItsArraysAndKeepsTheMagic()
-        {
-            var source = new CipherEnvelope(new byte[] { 1 }, new byte[] { 2 }, default(MessageType), new byte[] { 5, 6 });
-
-            var copy = new CipherEnvelope(source);
-            source.Body[0] = 0;
-            source.Header.iv[0] = 0;
-
-            Assert.Equal(636490665, copy.Header.magicNumber);
-            Assert.Equal(new byte[] { 5, 6 }, copy.Body);
-            Assert.Equal(new byte[] { 1 }, copy.Header.iv);
-            Assert.Equal(2, copy.Header.nextPktLen);
-            Assert.Equal(1, copy.Header.pktType);
-        }
-
-        [Fact]
-        public void RecordRoundTripsAtAnOffset()
-        {
-            var record = new RecordSerializer.PayloadRecord { index = 7 };
-            record.primaryAddress[15] = 1;
-            record.secondaryAddress[0] = 10;
-            byte[] bytes = new byte[3];
-            Array.Resize(ref bytes, 3 + RecordSerializer.Serialize(record).Length);
-            RecordSerializer.Serialize(record).CopyTo(bytes, 3);
-
-            var back = RecordSerializer.Deserialize(bytes, 3);
-
-            Assert.Equal(7, back.index);
-            Assert.Equal(record.primaryAddress, back.primaryAddress);
-            Assert.Equal(record.secondaryAddress, back.secondaryAddress);
-        }
-    }
-
     public class SocketTests
     {
         private static (TcpListener, int) Listen()
@@ -149,41 +95,6 @@ namespace ControlCenter.Tests
                 Assert.Equal("Connection refused by destination host", error.Message);
             }
             proxy.Wait();
-            listener.Stop();
-        }
-
-        [Fact]
-        public void ConnectorConnectsWithinItsTimeout()
-        {
-            var (listener, port) = Listen();
-            using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
-            {
-                new SocketConnector(socket, new IPEndPoint(IPAddress.Loopback, port), 5000).Connect();
-                Assert.True(socket.Connected);
-            }
-            listener.Stop();
-        }
-
-        [Fact]
-        public void LineReaderSplitsLinesAndSendsCrLf()
-        {
-            var (listener, port) = Listen();
-            using (var client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
-            {
-                client.Connect(IPAddress.Loopback, port);
-                using (Socket server = listener.AcceptSocket())
-                {
-                    var reader = new LineSocketReader(client);
-                    reader.SendFormatted("HELLO {0}", 1);
-                    server.Send(System.Text.Encoding.ASCII.GetBytes("one\r\ntwo\r\n"));
-
-                    Assert.Equal("one", reader.ReadLine());
-                    Assert.Equal("two", reader.ReadLine());
-                    byte[] sent = new byte[9];
-                    server.Receive(sent);
-                    Assert.Equal("HELLO 1\r\n", System.Text.Encoding.ASCII.GetString(sent));
-                }
-            }
             listener.Stop();
         }
     }

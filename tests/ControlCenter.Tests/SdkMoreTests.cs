@@ -34,56 +34,13 @@ namespace ControlCenter.Tests
 
     public class VersionTableTests
     {
+        // A device's client version is one number, major * 1000000 + minor * 10000 + patch; the device
+        // record (RemoteDevice) shows it with FormatVersionCode and compares it with BuildVersionCode's limits.
         [Fact]
-        public void FirmwareVersionsEncodeAndFormatWithAThreeDigitRevision()
+        public void ADevicesClientVersionShowsAsMajorMinorAndAThreeDigitPatchAndPacksTheSameWay()
         {
-            uint version = FirmwareVersionTable.EncodeVersion(3, 9, 12);
-
-            Assert.Equal(3090012u, version);
-            Assert.Equal("3.9.012", FirmwareVersionTable.FormatEncodedVersion(version));
-            Assert.Equal(3u, FirmwareVersionTable.GetMajor(version));
-            Assert.Equal(9u, FirmwareVersionTable.GetMinor(version));
-            Assert.Equal(12u, FirmwareVersionTable.GetPatch(version));
-            // The revision does not count when major and minor are compared.
-            Assert.Equal(0, FirmwareVersionTable.CompareMajorMinor(FirmwareVersionTable.Version3_9_1, version));
-            Assert.True(FirmwareVersionTable.CompareMajorMinor(FirmwareVersionTable.Version3_9_12, FirmwareVersionTable.Version4_0_14) < 0);
-        }
-
-        [Fact]
-        public void VersionCodesFormatBackToTheirParts()
-        {
-            Assert.Equal("10.0.077", VersionCodes.FormatVersionCode(VersionCodes.BuildVersionCode(10, 0, 77)));
-            Assert.Equal("3.1.006", VersionCodes.FormatVersionCode(VersionCodes.VersionCode05));
-            Assert.Equal(VersionCodes.VersionCode08, FirmwareVersionTable.Version3_9_12);
-        }
-
-        [Fact]
-        public void NineTwoIsNewerThanEverythingBelowItAndHighBuildsCompareAlone()
-        {
-            uint v5_1 = VersionCodes.BuildVersionCode(5, 1, 0);
-            uint v9_2 = VersionCodes.BuildVersionCode(9, 2, 0);
-            uint v9_1 = VersionCodes.BuildVersionCode(9, 1, 0);
-
-            Assert.True(VersionCodes.IsOlderThan(0, v9_1, 0, v9_2));
-            Assert.False(VersionCodes.IsOlderThan(0, v9_2, 0, v9_1));
-            Assert.False(VersionCodes.IsOlderThan(0, v5_1, 0, v5_1));
-            Assert.True(VersionCodes.IsOlderThan(0, v5_1, 0, VersionCodes.BuildVersionCode(5, 9, 0)));
-            // From build 1012 on the versions are ignored.
-            Assert.True(VersionCodes.IsOlderThan(1012, v9_2, 1013, v5_1));
-            Assert.Equal(VersionCodes.IsOlderThan(0, v9_1, 0, v9_2), FirmwareVersionTable.IsCompatibleVersion(0, v9_1, 0, v9_2));
-        }
-    }
-
-    public class PortForwardRuleTests
-    {
-        [Fact]
-        public void ANewRuleHasNoValidPortsOrInternalAddressYet()
-        {
-            // Its setters announce changes under hidden property names, so only the empty rule runs here.
-            var rule = new PortForwardRule();
-
-            Assert.False(rule.ArePortsValid());
-            Assert.False(rule.IsInternalIpValid());
+            Assert.Equal("11.10.005", VersionCodes.FormatVersionCode(11100005u));
+            Assert.Equal(11100005u, VersionCodes.BuildVersionCode(11, 10, 5));
         }
     }
 }

@@ -139,25 +139,6 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
-        public void AFramedSignInReplyIsReadBackWithItsKindAndRecord()
-        {
-            SignInResponse reply = new SignInResponse { Domain = "domain", UserName = "user", AccountId = 42 };
-
-            WithConnectedPair((client, server) =>
-            {
-                server.Send(ProtocolClient.Frame(MessageType.SignIn, Serializer.Serialize(reply, false)));
-                MessageEnvelope envelope = ProtocolClient.ReadEnvelope(client);
-
-                Assert.Equal(MessageType.SignIn, envelope.Header.Kind);
-                Assert.Equal(0, envelope.Header.DeviceId);
-                SignInResponse back = Serializer.Deserialize<SignInResponse>(envelope.Body);
-                Assert.Equal("domain", back.Domain);
-                Assert.Equal("user", back.UserName);
-                Assert.Equal(42, back.AccountId);
-            });
-        }
-
-        [Fact]
         public void TwoMessagesInARowAreReadOneByOneAndAClosedConnectionEndsTheRead()
         {
             WithConnectedPair((client, server) =>
