@@ -201,6 +201,8 @@ internal enum MessageType
     VpnTapAddress,
     // the web API's address, asked by the web API client (HttpApiClient) through the hub and given by the access server
     WebApiUrl,
+    // a device's routing rule list, asked for when its details load (App.Firewall.DeviceViewModel.OnRefresh)
+    RoutingRulesRequest,
 }
 
 /// <summary>

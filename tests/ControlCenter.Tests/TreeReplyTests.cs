@@ -40,6 +40,22 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
+        public void TheRoutingRuleListAnswerNamesTheDeviceAndEachRuleWithItsSubnetMaskAndGateway()
+        {
+            var back = ReadBack(new RoutingSource
+            {
+                fer = 40,
+                fes = new List<RouteDefinition> { new RouteDefinition { hqz = 5, hra = "192.168.10.0", hrb = "255.255.255.0", hrc = "10.0.0.1" }, new RouteDefinition { hqz = 6, hra = "172.16.0.0" } },
+            });
+
+            Assert.Equal(40, back.fer);
+            Assert.Equal(new[] { 5, 6 }, back.fes.Select(route => route.hqz));
+            Assert.Equal("255.255.255.0", back.fes[0].hrb);
+            Assert.Equal("10.0.0.1", back.fes[0].hrc);
+            Assert.Equal("172.16.0.0", back.fes[1].hra);
+        }
+
+        [Fact]
         public void AnAddRuleAnswerCarriesTheSavedRuleWithItsPolicyAndIdOrTheLimitThatRefusedIt()
         {
             var saved = ReadBack(new AddFirewallRuleResponse

@@ -172,37 +172,6 @@ namespace App
             }
         }
 
-        private sealed class RoutingRulesReplacer
-        {
-            public RoutingSource Source;
-            public ServerMessageHandler Owner;
-
-            internal void ReplaceRoutingRules()
-            {
-                if (Owner.DirectoryViewModel.Count > 0)
-                {
-                    dje_qXP29ET4FUXSEN8R97XVY2ZTRY656A9UHKP9CNLYUHEFLA2A9J8Q4Y6PZHDBJB9RDS7GDQXSW3HLE5_ejd device = Owner.DirectoryViewModel[0].hcj<dje_qXP29ET4FUXSEN8R97XVY2ZTRY656A9UHKP9CNLYUHEFLA2A9J8Q4Y6PZHDBJB9RDS7GDQXSW3HLE5_ejd>(Source.fer);
-                    if (device == null)
-                    {
-                        return;
-                    }
-                    // This is a full replacement: old rules are cleared before the new ones are
-                    // added. An empty route list leaves the device with no routing rules. If the
-                    // device is not found, the existing rules stay untouched.
-                    device.RoutingRules.Clear();
-                    foreach (RouteDefinition route in Source.fes)
-                    {
-                        device.RoutingRules.Add(new RoutingRule(route.hqz)
-                        {
-                            SubnetIP = route.hra,
-                            SubnetMask = route.hrb,
-                            GatewayIP = route.hrc
-                        });
-                    }
-                }
-            }
-        }
-
         private sealed class PolicyApplier
         {
             public DeviceStateInfo Policy;
@@ -363,32 +332,6 @@ namespace App
             internal bool MatchesRule(FilterRule rule)
             {
                 return rule.ID == Source.jao.bap;
-            }
-        }
-
-        private sealed class RoutingRuleAdder
-        {
-            public RoutingRequest Source;
-            public ServerMessageHandler Owner;
-
-            internal void AddRoutingRule()
-            {
-                if (Owner.DirectoryViewModel.Count == 0)
-                {
-                    return;
-                }
-                dje_qXP29ET4FUXSEN8R97XVY2ZTRY656A9UHKP9CNLYUHEFLA2A9J8Q4Y6PZHDBJB9RDS7GDQXSW3HLE5_ejd device = Owner.DirectoryViewModel[0].hcj<dje_qXP29ET4FUXSEN8R97XVY2ZTRY656A9UHKP9CNLYUHEFLA2A9J8Q4Y6PZHDBJB9RDS7GDQXSW3HLE5_ejd>(Source.dba);
-                if (device == null)
-                {
-                    return;
-                }
-                // The rule is added whether or not a rule with the same ID already exists.
-                device.RoutingRules.Add(new RoutingRule(Source.daz)
-                {
-                    SubnetIP = Source.dbb,
-                    SubnetMask = Source.dbc,
-                    GatewayIP = Source.dbd
-                });
             }
         }
 

@@ -882,6 +882,11 @@ namespace App.Firewall
             {
                 MainApplication.Manager.FirewallPolicy_Association_GetAll(this.ID);
             }
+            // The routing rules are asked for under the same right; VpnInitiator routes what they list.
+            if (DeviceInfo.IsNetworkSecurity == true)
+            {
+                MainApplication.Manager.SendMessage(MessageKind.RoutingRulesRequest, new ObjectRequest { Id = this.ID });
+            }
         }
 
         /// <summary>

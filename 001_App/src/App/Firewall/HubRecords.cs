@@ -42,6 +42,46 @@ internal struct oi
     public int dwp;
 }
 
+/// <summary>The whole routing rule list <see cref="fes"/> of device <see cref="fer"/>.</summary>
+[BinaryContract]
+internal struct RoutingSource
+{
+    [FieldId(0)]
+    public int fer;
+    [FieldId(1)]
+    public List<RouteDefinition> fes;
+}
+
+/// <summary>One routing rule of a list: its id, then the subnet, its mask and the gateway.</summary>
+[BinaryContract]
+internal struct RouteDefinition
+{
+    [FieldId(0)]
+    public int hqz;
+    [FieldId(1)]
+    public string hra;
+    [FieldId(2)]
+    public string hrb;
+    [FieldId(3)]
+    public string hrc;
+}
+
+/// <summary>A routing rule <see cref="daz"/> created on device <see cref="dba"/>: the subnet, its mask and the gateway.</summary>
+[BinaryContract]
+internal struct RoutingRequest
+{
+    [FieldId(0)]
+    public int daz;
+    [FieldId(1)]
+    public int dba;
+    [FieldId(2)]
+    public string dbb;
+    [FieldId(3)]
+    public string dbc;
+    [FieldId(4)]
+    public string dbd;
+}
+
 /// <summary>A firewall rule of a rule list, with the fields of the client's EthernetFramePayload.</summary>
 [BinaryContract]
 internal struct fl

@@ -825,6 +825,32 @@ namespace App.Firewall
           MainApplication.MainWindow.ShowMessage(Resources2.GetString(884106750));
           break;
         }
+        // A device's routing rules: the rule the server created, the whole list when the device's
+        // details load, and the rule it removed. Each comes back under its request's kind.
+        case MessageKind.CreateRoutingRuleRequest:
+        {
+          ServerManager.RoutingRuleAdder handler = new ServerManager.RoutingRuleAdder();
+          handler.Owner = this;
+          handler.Source = MessageDecoder.Decode<RoutingRequest>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(handler.AddRoutingRule), new object[] {});
+          break;
+        }
+        case MessageKind.RoutingRulesRequest:
+        {
+          ServerManager.RoutingRulesReplacer handler = new ServerManager.RoutingRulesReplacer();
+          handler.Owner = this;
+          handler.Source = MessageDecoder.Decode<RoutingSource>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(handler.ReplaceRoutingRules), new object[] {});
+          break;
+        }
+        case MessageKind.TrafficLimit:
+        {
+          ServerManager.RoutingRuleRemover handler = new ServerManager.RoutingRuleRemover();
+          handler.Owner = this;
+          handler.Args = MessageDecoder.Decode<oi>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(handler.RemoveRoutingRule), new object[] {});
+          break;
+        }
         case MessageKind.SaveServiceSettings:
         {
           ServerManager.ServiceSettingsHandler handler = new ServerManager.ServiceSettingsHandler();

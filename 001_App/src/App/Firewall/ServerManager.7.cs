@@ -441,6 +441,63 @@ namespace App.Firewall
             }
         }
 
+        private sealed class RoutingRulesReplacer
+        {
+            public RoutingSource Source;
+            public ServerMessageHandler Owner;
+
+            internal void ReplaceRoutingRules()
+            {
+                if (Owner.DirectoryViewModel.Count > 0)
+                {
+                    DeviceViewModel device = Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(Source.fer);
+                    if (device == null)
+                    {
+                        return;
+                    }
+                    // This is a full replacement: old rules are cleared before the new ones are
+                    // added. An empty route list leaves the device with no routing rules. If the
+                    // device is not found, the existing rules stay untouched.
+                    device.RoutingRules.Clear();
+                    foreach (RouteDefinition route in Source.fes)
+                    {
+                        device.RoutingRules.Add(new RoutingRule(route.hqz)
+                        {
+                            SubnetIP = route.hra,
+                            SubnetMask = route.hrb,
+                            GatewayIP = route.hrc
+                        });
+                    }
+                }
+            }
+        }
+
+        private sealed class RoutingRuleAdder
+        {
+            public RoutingRequest Source;
+            public ServerMessageHandler Owner;
+
+            internal void AddRoutingRule()
+            {
+                if (Owner.DirectoryViewModel.Count == 0)
+                {
+                    return;
+                }
+                DeviceViewModel device = Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(Source.dba);
+                if (device == null)
+                {
+                    return;
+                }
+                // The rule is added whether or not a rule with the same ID already exists.
+                device.RoutingRules.Add(new RoutingRule(Source.daz)
+                {
+                    SubnetIP = Source.dbb,
+                    SubnetMask = Source.dbc,
+                    GatewayIP = Source.dbd
+                });
+            }
+        }
+
         private sealed class RuleDetailsHandler
         {
             public RuleDetails Message;
