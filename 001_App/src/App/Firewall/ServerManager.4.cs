@@ -419,6 +419,31 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // A permission the server added (the answer to SendDisplayRectangle) and one it removed (the
+        // answer to SendHostCode, the removed permission's record). In both a nonzero folder id wins
+        // over the device id.
+        case MessageKind.DisplayRectangle:
+        {
+          ServerManager.PermissionAdder handler = new ServerManager.PermissionAdder();
+          handler.Owner = this;
+          handler.Permission = MessageParser.Parse<PermissionRecord>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(handler.AddPermissionEntry), new object[] {});
+          break;
+        }
+        case MessageKind.HostCode:
+        {
+          PermissionRecord removed = MessageParser.Parse<PermissionRecord>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(delegate
+          {
+            if (this.DirectoryViewModel.Count == 0)
+              return;
+            if (removed.FolderId != 0)
+              this.DirectoryViewModel[0].FindDescendant<FolderItem>(removed.FolderId)?.RemovePermissionById(removed.Id);
+            else if (removed.DeviceId != 0)
+              this.DirectoryViewModel[0].FindDescendant<DeviceViewModel>(removed.DeviceId)?.RemovePermissionById(removed.Id);
+          }), new object[] {});
+          break;
+        }
         case MessageKind.AddFirewallRule:
         {
           ServerManager.AddFirewallRuleHandler handler = new ServerManager.AddFirewallRuleHandler();
