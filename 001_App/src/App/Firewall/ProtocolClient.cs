@@ -359,10 +359,13 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
         Send(null, MessageType.Logout, new DeviceRequest { DeviceId = deviceId }, RequestFlags.None);
     }
 
-    /// <summary>Sends the text the hub's device prompt returned for a device's group.</summary>
+    /// <summary>
+    /// Creates a firewall policy under the name the hub's prompt returned in the folder deviceId, as a pasted
+    /// one is made (dmb); the reply (MessageKind.SaveRuleSet, RuleSetHandler) adds its node to the folder.
+    /// </summary>
     public void AssignDeviceGroup(string value, int deviceId)
     {
-        Send(null, MessageType.UpdateComputerGroup, new DeviceValueRequest { DeviceId = deviceId, Value = value }, RequestFlags.None);
+        dmb(value, deviceId);
     }
 
     /// <summary>Sends the text the hub's device prompt returned for a device.</summary>
