@@ -1332,6 +1332,10 @@ namespace App.Firewall
           CurrentDomainProperties.AccountingNotificationEmail = options.AccountingNotificationEmail;
           break;
         }
+        // The domain pages' licence register and renew (DomainLicense) and unregister (UnregisterLicense)
+        // are answered as a registration is.
+        case MessageKind.DomainLicense:
+        case MessageKind.UnregisterLicense:
         case MessageKind.RegisterDomain:
         {
           StatusResponse response = MessageDecoder.Decode<StatusResponse>(envelope.Body);
