@@ -167,18 +167,18 @@ namespace App.Firewall
         }
         case MessageKind.CreateGroup:
         {
-          ServerManager.CreateGroupHandler handler = new ServerManager.CreateGroupHandler();
+          ServerManager.DeviceMover handler = new ServerManager.DeviceMover();
           handler.Owner = this;
-          handler.Message = MessageParser.Parse<CreateGroupResponse>(envelope.Body);
+          handler.Move = MessageParser.Parse<NodeMove>(envelope.Body);
           // Result 0 shows an error and Result 1 applies the change. Any other value does nothing.
-          if (handler.Message.Result == 0)
+          if (handler.Move.Result == 0)
           {
             MainApplication.MainWindow.ShowMessage(Resources2.GetString(884106585));
             break;
           }
-          if (handler.Message.Result != 1)
+          if (handler.Move.Result != 1)
             break;
-          Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
+          Dispatcher2.Get().BeginInvoke(new Action(handler.MoveDeviceEntry), new object[] {});
           break;
         }
         case MessageKind.SaveAccountSettings:

@@ -485,31 +485,31 @@ namespace App.Firewall
                 }
             }
         }
-        private sealed class CreateGroupHandler
+        private sealed class DeviceMover
         {
-            public CreateGroupResponse Message;
+            public NodeMove Move;
             public ServerManager Owner;
-            internal void Apply()
+            internal void MoveDeviceEntry()
             {
                 if (Owner.DirectoryViewModel.Count == 0)
                     return;
-                FolderItem hostNode = Owner.DirectoryViewModel[0].GetItemById<FolderItem>(Message.ParentId);
+                FolderItem hostNode = Owner.DirectoryViewModel[0].GetItemById<FolderItem>(Move.ParentId);
                 if (hostNode == null)
                 {
-                    // Parent not present locally. Session state 0 is sent instead of removing
+                    // Parent not present locally. Session state 0 is sent instead of moving
                     // anything.
                     Owner.SendSessionState(0);
                     return;
                 }
-                FolderItem movedNode = hostNode.GetItemById<FolderItem>(Message.FolderId);
+                FolderItem movedNode = hostNode.GetItemById<FolderItem>(Move.NodeId);
                 // The parent check keeps only nodes that are direct children of hostNode. Anything
-                // else is reported with the parent id instead of being removed.
+                // else is reported with the parent id instead of being reordered.
                 if (movedNode == null || movedNode.Parent != hostNode)
                 {
-                    Owner.SendSessionState(Message.ParentId);
+                    Owner.SendSessionState(Move.ParentId);
                     return;
                 }
-                hostNode.RemoveChild(movedNode);
+                hostNode.ReorderChild(movedNode);
             }
         }
         private sealed class PermissionAdder

@@ -31,6 +31,9 @@ namespace App.Views
 
         public void RemoveChild(TreeItem item) => RemoveChildNode(item);
 
+        /// <summary>Takes a child folder out of this one, as the CreateGroup answer (DeviceMover) asks.</summary>
+        public void ReorderChild(TreeItem item) => RemoveChildNode(item);
+
         public void ApplyChanges(List<DeviceEntry> folders, bool removeMissingFolders, List<DeviceRecord> devices, bool removeMissingDevices, List<GroupAssignment> groups, bool removeMissingGroups, List<UserInfo> users, bool removeMissingUsers, List<FirewallNodeInfo> policies, bool removeMissingPolicies, bool recurse) =>
             CollectMatchesInChildren(folders, removeMissingFolders, devices, removeMissingDevices, groups, removeMissingGroups, users, removeMissingUsers, policies, removeMissingPolicies, recurse);
 

@@ -14,16 +14,16 @@ internal struct DirectoryResponse
     public int Result;
 }
 
-/// <summary>A folder FolderId taken out of its parent ParentId: its node leaves the parent's.</summary>
+/// <summary>A folder NodeId taken out of its parent ParentId (MessageKind.CreateGroup): its node leaves the parent's.</summary>
 [BinaryContract]
-internal struct CreateGroupResponse
+internal struct NodeMove
 {
     [FieldId(0)]
     public int Result;
     [FieldId(1)]
     public int ParentId;
     [FieldId(2)]
-    public int FolderId;
+    public int NodeId;
 }
 
 /// <summary>
