@@ -167,18 +167,18 @@ namespace App.Firewall
         }
         case MessageKind.CreateGroup:
         {
-          ServerManager.CreateGroupHandler handler = new ServerManager.CreateGroupHandler();
+          ServerManager.DeviceMover handler = new ServerManager.DeviceMover();
           handler.Owner = this;
-          handler.Message = MessageParser.Parse<CreateGroupResponse>(envelope.Body);
+          handler.Move = MessageParser.Parse<NodeMove>(envelope.Body);
           // Result 0 shows an error and Result 1 applies the change. Any other value does nothing.
-          if (handler.Message.Result == 0)
+          if (handler.Move.Result == 0)
           {
             MainApplication.MainWindow.ShowMessage(Resources2.GetString(884106585));
             break;
           }
-          if (handler.Message.Result != 1)
+          if (handler.Move.Result != 1)
             break;
-          Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
+          Dispatcher2.Get().BeginInvoke(new Action(handler.MoveDeviceEntry), new object[] {});
           break;
         }
         case MessageKind.SaveAccountSettings:
@@ -417,6 +417,31 @@ namespace App.Firewall
           if (handler.Message.Result != 1)
             break;
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
+          break;
+        }
+        // A permission the server added (the answer to SendDisplayRectangle) and one it removed (the
+        // answer to SendHostCode, the removed permission's record). In both a nonzero folder id wins
+        // over the device id.
+        case MessageKind.DisplayRectangle:
+        {
+          ServerManager.PermissionAdder handler = new ServerManager.PermissionAdder();
+          handler.Owner = this;
+          handler.Permission = MessageParser.Parse<PermissionRecord>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(handler.AddPermissionEntry), new object[] {});
+          break;
+        }
+        case MessageKind.HostCode:
+        {
+          PermissionRecord removed = MessageParser.Parse<PermissionRecord>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(delegate
+          {
+            if (this.DirectoryViewModel.Count == 0)
+              return;
+            if (removed.FolderId != 0)
+              this.DirectoryViewModel[0].FindDescendant<FolderItem>(removed.FolderId)?.RemovePermissionById(removed.Id);
+            else if (removed.DeviceId != 0)
+              this.DirectoryViewModel[0].FindDescendant<DeviceViewModel>(removed.DeviceId)?.RemovePermissionById(removed.Id);
+          }), new object[] {});
           break;
         }
         case MessageKind.AddFirewallRule:
@@ -822,6 +847,32 @@ namespace App.Firewall
             break;
           }
           MainApplication.MainWindow.ShowMessage(Resources2.GetString(884106750));
+          break;
+        }
+        // A device's routing rules: the rule the server created, the whole list when the device's
+        // details load, and the rule it removed. Each comes back under its request's kind.
+        case MessageKind.CreateRoutingRuleRequest:
+        {
+          ServerManager.RoutingRuleAdder handler = new ServerManager.RoutingRuleAdder();
+          handler.Owner = this;
+          handler.Source = MessageDecoder.Decode<RoutingRequest>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(handler.AddRoutingRule), new object[] {});
+          break;
+        }
+        case MessageKind.RoutingRulesRequest:
+        {
+          ServerManager.RoutingRulesReplacer handler = new ServerManager.RoutingRulesReplacer();
+          handler.Owner = this;
+          handler.Source = MessageDecoder.Decode<RoutingSource>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(handler.ReplaceRoutingRules), new object[] {});
+          break;
+        }
+        case MessageKind.TrafficLimit:
+        {
+          ServerManager.RoutingRuleRemover handler = new ServerManager.RoutingRuleRemover();
+          handler.Owner = this;
+          handler.Args = MessageDecoder.Decode<oi>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(handler.RemoveRoutingRule), new object[] {});
           break;
         }
         case MessageKind.SaveServiceSettings:
@@ -1280,6 +1331,10 @@ namespace App.Firewall
           CurrentDomainProperties.AccountingNotificationEmail = options.AccountingNotificationEmail;
           break;
         }
+        // The domain pages' licence register and renew (DomainLicense) and unregister (UnregisterLicense)
+        // are answered as a registration is.
+        case MessageKind.DomainLicense:
+        case MessageKind.UnregisterLicense:
         case MessageKind.RegisterDomain:
         {
           StatusResponse response = MessageDecoder.Decode<StatusResponse>(envelope.Body);
