@@ -156,7 +156,7 @@ sealed class RoutingTableViewModel : INotifyPropertyChanged
         }
     }
 
-    public Dictionary<AdapterEntry.InterfaceKind,String> NetworkInterfaceOptions
+    public Dictionary<AdapterEntry.LanWanInterface,String> NetworkInterfaceOptions
     {
         get { return AdapterEntry.InterfaceNames; }
     }

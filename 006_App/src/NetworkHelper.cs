@@ -12,6 +12,10 @@ internal static partial class NetworkHelper
 {
     public static bool IsValidIPv4(string ip) => IsValidIpv4Address(ip);
 
+    public static bool IsValid(string ip) => IsValidIpv4Address(ip);
+
+    public static uint ToUInt32(string ip) => IpToUInt32(ip);
+
     public static uint ToIpNumber(IPAddress address) => IpToUInt32(address.ToString());
 
     /// <summary>

@@ -32,9 +32,10 @@ global using FolderPickerDialog = App.Views.FolderPickerDialog;
 global using AppHost = AppDialogs;
 global using DirectoryItem = ComponentInfo;
 global using FolderNode = App.Network.ComponentNode;
-
-using System;
-using System.Collections.Generic;
+// A route of the routing table is 001's RndisSettings (its LAN/WAN interface, address and mask), checked by the
+// router configurator's IP helpers, which that class calls AddressHelper.
+global using AdapterEntry = App.Firewall.RndisSettings;
+global using AddressHelper = NetworkHelper;
 
 /// <summary>
 /// The base of the router configurator's pages (SettingsWindow): a page shown in the main window's frame,
@@ -73,71 +74,4 @@ internal sealed class IpSubnetEntry
     public string IpAddress { get; set; }
 
     public string SubnetMask { get; set; }
-}
-
-/// <summary>
-/// One entry of the routing table: the interface (by the name the router sends, upper case) with an
-/// address and mask. The interface names come from the enum, as PortMappingRule's do.
-/// </summary>
-internal sealed class AdapterEntry
-{
-    public static readonly Dictionary<InterfaceKind, string> InterfaceNames = new Dictionary<InterfaceKind, string>();
-    public static readonly Dictionary<string, InterfaceKind> InterfacesByName = new Dictionary<string, InterfaceKind>();
-
-    static AdapterEntry()
-    {
-        foreach (InterfaceKind kind in (InterfaceKind[])Enum.GetValues(typeof(InterfaceKind)))
-        {
-            InterfaceNames.Add(kind, kind.ToString());
-            InterfacesByName.Add(kind.ToString().ToUpper(), kind);
-        }
-    }
-
-    public AdapterEntry()
-    {
-    }
-
-    /// <summary>A copy of an entry: the routing section's form goes on with a copy of the row it added.</summary>
-    public AdapterEntry(AdapterEntry entry)
-    {
-        NetworkInterface = entry.NetworkInterface;
-        IpAddress = entry.IpAddress;
-        SubnetMask = entry.SubnetMask;
-    }
-
-    public InterfaceKind NetworkInterface { get; set; }
-
-    public string IpAddress { get; set; }
-
-    public string SubnetMask { get; set; }
-
-    /// <summary>The address and the mask are both IPv4 addresses.</summary>
-    public bool HasValidAddresses()
-    {
-        return NetworkHelper.IsValidIPv4(IpAddress) && NetworkHelper.IsValidIPv4(SubnetMask);
-    }
-
-    /// <summary>
-    /// The mask is a prefix (ones, then zeros) and the address is the network of that prefix, with no
-    /// host bits set.
-    /// </summary>
-    public bool IsNetworkAddress()
-    {
-        uint address = NetworkHelper.IpToUInt32(IpAddress);
-        uint mask = NetworkHelper.IpToUInt32(SubnetMask);
-        return (~mask & (~mask + 1)) == 0 && (address & ~mask) == 0;
-    }
-
-    /// <summary>An entry the router is sent: valid addresses that name a network.</summary>
-    public bool IsValid()
-    {
-        return HasValidAddresses() && IsNetworkAddress();
-    }
-
-    /// <summary>The router's interfaces, as PortMappingRule.NetworkInterfaceType names them.</summary>
-    public enum InterfaceKind
-    {
-        LAN = 0,
-        WAN = 1
-    }
 }

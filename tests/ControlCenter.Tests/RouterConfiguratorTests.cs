@@ -9,7 +9,7 @@ using BinaryRecord = router::BinaryRecord;
 using StreamWrapper = router::StreamWrapper;
 using ConfigXmlBuilder = router::ConfigXmlBuilder;
 using PoolEntry = router::RouteEntry;
-using AdapterEntry = router::AdapterEntry;
+using AdapterEntry = router::App.Firewall.RndisSettings;
 using AuthContext = router::AuthContext;
 using TokenHttpClient = router::TokenHttpClient;
 using IdentifierGenerator = router::IdentifierGenerator;
@@ -176,13 +176,14 @@ public class RouterConfiguratorTests
         // The hub reads a reported route's interface by its upper-case name and sends it back by the kind's name.
         foreach (string reported in new[] { "lan", "WAN" })
         {
-            AdapterEntry.InterfaceKind kind = AdapterEntry.InterfacesByName[reported.ToUpper()];
+            AdapterEntry.LanWanInterface kind = AdapterEntry.InterfacesByName[reported.ToUpper()];
             Assert.Equal(reported.ToUpper(), AdapterEntry.InterfaceNames[kind]);
         }
         Assert.False(AdapterEntry.InterfacesByName.ContainsKey("DMZ"));
-        var route = new AdapterEntry { NetworkInterface = AdapterEntry.InterfaceKind.WAN, IpAddress = "192.0.2.0", SubnetMask = "255.255.255.0" };
-        Assert.True(route.IsValid());
-        Assert.False(new AdapterEntry(route) { IpAddress = "192.0.2.1" }.IsValid());
+        var route = new AdapterEntry { NetworkInterface = AdapterEntry.LanWanInterface.WAN, IpAddress = "192.0.2.0", SubnetMask = "255.255.255.0" };
+        Assert.True(route.IsValid() && route.IsNetworkAddress());
+        Assert.False(new AdapterEntry(route) { IpAddress = "192.0.2.1" }.IsNetworkAddress());
+        Assert.False(new AdapterEntry(route) { SubnetMask = "255.255.255" }.IsValid());
     }
 
     private sealed class DirectConnection : IValueResolver
