@@ -24,7 +24,7 @@ global using RemoteDisplayWindow = App.Views.CommandPlayerWindow;
 global using ChatDevice = DeviceModel;
 global using DeviceInfo2 = DeviceModel;
 global using DeviceDetails = RemoteDevice;
-global using AssignmentMode = App.Views.IpAssignmentMode;
+global using AssignmentMode = App.SettingsScope;
 global using DialogHelper = App.Views.MainWindow;
 // The server hub's protocol types under the names its files give them: the message kinds and command codes
 // are the SDK's MessageType, a pipe command is the SDK's MessagePacket, the send options are RequestFlags,

@@ -3,6 +3,9 @@
 // OnEventReceived/OnEventProcessed adds and removes (ConnectionEvent2) is told each ConnectionProgress.
 global using ClientHost = App.Firewall.ServerManager;
 global using ConnectionEvent2 = System.IProgress<int>;
+// How the VPN adapter gets its address (at run time, or the one the user entered), stored as its number in
+// the device's settings: 005's App.SettingsScope.
+global using IpAssignmentMode = App.SettingsScope;
 
 using System;
 using System.Collections.Generic;
@@ -33,16 +36,6 @@ namespace App.Views
             UDPProblem = 3,
             UDP = 4,
         }
-    }
-
-    /// <summary>
-    /// How the VPN adapter gets its address: given at run time, or the one the user entered. It is
-    /// stored as its number in the device's settings.
-    /// </summary>
-    internal enum IpAssignmentMode
-    {
-        Runtime,
-        User,
     }
 
     /// <summary>
