@@ -42,6 +42,21 @@ internal sealed class ChunkedMessage
         return this.expected_length;
     }
 
+    /// <summary>
+    /// The sender's id: with the serial, the key under which KeyStore (through IdentityComparer) finds
+    /// the message.
+    /// </summary>
+    public Guid GetId()
+    {
+        return this.group_id;
+    }
+
+    /// <summary>The message's number, which KeyStore passes as the expected length.</summary>
+    public uint GetSerial()
+    {
+        return this.expected_length;
+    }
+
     public uint GetChunkCount()
     {
         return this.chunk_count;

@@ -36,6 +36,9 @@ global using FolderNode = App.Network.ComponentNode;
 // router configurator's IP helpers, which that class calls AddressHelper.
 global using AdapterEntry = App.Firewall.RndisSettings;
 global using AddressHelper = NetworkHelper;
+// KeyStore keys a chunked message by its sender's id and its number: the identity IdentityComparer compares.
+global using KeyComparer = IdentityComparer;
+global using DeviceIdentity = ChunkedMessage;
 
 /// <summary>
 /// The base of the router configurator's pages (SettingsWindow): a page shown in the main window's frame,
