@@ -12,7 +12,7 @@ namespace App {
 			InputProperty = RegisterPixelShaderSamplerProperty(StringResources.inz(-2001877285), typeof(BrushShaderEffect), 0);
 
 			shader = new PixelShader();
-			shader.UriSource = ImageLoader.bdk(StringResources.inz(-2001877265));
+			shader.UriSource = ResourceUriHelper.BuildResourceUri(StringResources.inz(-2001877265));
 			shader.Freeze();
 		}
 		private static PixelShader shader;
