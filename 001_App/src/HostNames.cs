@@ -67,3 +67,6 @@ global using wr = App.Firewall.RoutingRule;
 global using Bibliography = RoutingRule;
 // A place found by address (LocationSearchControl, LocationPickerDialog): the device map's GeoLocation.
 global using GeoPoint = LabeledPoint;
+// The serializer's marks as 005's records name them: a record ([Record]) and a field's place in it ([Order]).
+global using RecordAttribute = BinaryContractAttribute;
+global using OrderAttribute = FieldIdAttribute;
