@@ -775,5 +775,17 @@ namespace LocalizationResources {
                 return ResourceManager.GetString("TestWebUrl", resourceCulture);
             }
         }
+        
+        public static string IsNotificationVisible {
+            get {
+                return ResourceManager.GetString("IsNotificationVisible", resourceCulture);
+            }
+        }
+        
+        public static string NotificationText {
+            get {
+                return ResourceManager.GetString("NotificationText", resourceCulture);
+            }
+        }
     }
 }
