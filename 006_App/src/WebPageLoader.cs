@@ -3,6 +3,9 @@ using System.Windows.Threading;
 using FirstFloor.ModernUI.Presentation;
 using System.Threading.Tasks;
 using App.Network;
+// The window whose page is swapped for the wait page and back (its ContentSource): a ModernWindow, as the
+// router configurator's MainWindow is.
+using ContentControl = FirstFloor.ModernUI.Windows.Controls.ModernWindow;
 
 /// <summary>
 /// Swaps the content to a wait page and restores the previous page on Refresh. The flag and fields
@@ -62,6 +65,10 @@ internal sealed class WebPageLoader : IBrowserHost
         // Throws if called when no page is saved, such as before Dispatch or after Close.
         return (uri.ToString() == _curlock.ToString());
     }
+
+    bool IBrowserHost.IsOpen() => IsBusyNavigate();
+
+    bool IBrowserHost.CanNavigate(Uri uri) => IsSourceUri(uri);
 
     /// <summary>
     /// The saved action runs on the thread pool, not the UI thread, so it must marshal any UI work
