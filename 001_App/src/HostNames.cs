@@ -24,7 +24,7 @@ global using RemoteDisplayWindow = App.Views.CommandPlayerWindow;
 global using ChatDevice = DeviceModel;
 global using DeviceInfo2 = DeviceModel;
 global using DeviceDetails = RemoteDevice;
-global using AssignmentMode = App.Views.IpAssignmentMode;
+global using AssignmentMode = App.SettingsScope;
 global using DialogHelper = App.Views.MainWindow;
 // The server hub's protocol types under the names its files give them: the message kinds and command codes
 // are the SDK's MessageType, a pipe command is the SDK's MessagePacket, the send options are RequestFlags,
@@ -67,3 +67,6 @@ global using wr = App.Firewall.RoutingRule;
 global using Bibliography = RoutingRule;
 // A place found by address (LocationSearchControl, LocationPickerDialog): the device map's GeoLocation.
 global using GeoPoint = LabeledPoint;
+// The serializer's marks as 005's records name them: a record ([Record]) and a field's place in it ([Order]).
+global using RecordAttribute = BinaryContractAttribute;
+global using OrderAttribute = FieldIdAttribute;
