@@ -11,7 +11,7 @@ internal static class DefaultValues
     public static readonly ushort IPPort1 = PacketFilter.MinPortValue;
     public static readonly ushort IPPort2 = PacketFilter.MaxPortValue;
 
-    // The rule editor's names for the same four (it calls the class Defaults).
+    // The same four as the rule editor (FilterRuleDialog) reads them.
     public static uint fss => IPAddress1;
     public static uint fst => IPAddress2;
     public static ushort fsu => IPPort1;

@@ -326,7 +326,7 @@ namespace App
 
         public bool IsPushpinSelected => SelectedPushpin != null;
 
-        /// <summary>The hub's name for ResetPushpins, when the session ends.</summary>
+        /// <summary>Clears the map's pins when the session ends (ResetPushpins).</summary>
         public void ClearLocations() => ResetPushpins();
 
         public void ResetPushpins()

@@ -8,7 +8,7 @@ namespace App
     /// <summary>
     /// One pin of the device map (MapViewModel.PushpinCollection): a place, the devices located there
     /// and the provider the first of them was seen through. The map's pin control binds to it and
-    /// holds it in its Tag, which MainView calls PushpinData.
+    /// holds it in its Tag, where MainView reads it back.
     /// </summary>
     internal sealed class Pushpin : INotifyPropertyChanged
     {

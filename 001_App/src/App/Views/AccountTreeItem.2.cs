@@ -5,10 +5,9 @@ using App.Firewall;
 namespace App.Views
 {
     /// <summary>
-    /// The user node's members that AccountTreeItem.cs does not hold and its twin, the Firewall pass's
-    /// UserEditor (001_App/src/App/Firewall/UserEditor.cs, not built), does: the hub (which calls this
-    /// class UserEditor) rebuilds the user's groups with SetGroups and reverts an edit with
-    /// RevertChanges; the domain preview opens the tree picker and shows the picked node.
+    /// The user node's edits from the hub and its domain preview: the hub rebuilds the user's groups
+    /// with SetGroups and reverts an edit with RevertChanges; the domain preview opens the tree picker
+    /// and shows the picked node.
     /// </summary>
     sealed partial class AccountTreeItem
     {

@@ -3,8 +3,7 @@ namespace App.Views
     using System.Windows.Controls;
 
     /// <summary>
-    /// A pane of the shell that MainWindow builds once in CreatePages; no caller gives it content
-    /// or reads anything from it.
+    /// An empty pane of the shell that MainWindow builds once in CreatePages.
     /// </summary>
     internal sealed partial class ContentPanelControl : UserControl
     {

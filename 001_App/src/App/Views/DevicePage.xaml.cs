@@ -7,7 +7,7 @@ namespace App.Views
     /// <summary>
     /// The remote desktop page of the device window (DeviceWindow.RemoteView, and the PanelHost of the
     /// full-screen RemoteDisplayWindow): the device's remote display with a chat side panel that opens and
-    /// closes beside it. The Administration pass holds the same page as RemoteSessionPage.
+    /// closes beside it.
     /// </summary>
     internal sealed partial class DevicePage : UserControl
     {

@@ -3,10 +3,10 @@ namespace App.Views
     internal sealed partial class DeviceWindow
     {
         /// <summary>
-        /// The pages of the device window (NavigateToPage), in the order its switch names them. Callers of
-        /// other passes name three of them otherwise: Desktop and Vpn (the device tree's Connect commands),
-        /// CompanionLogin and CompanionApp (the PHMI view model's two ePortal links, upload first); the log
-        /// export's Busy is the waiting page, which shows the device's busy message.
+        /// The pages of the device window (NavigateToPage), in the order its switch names them. The device
+        /// tree's Connect commands open Desktop and Vpn, the PHMI view model's two ePortal links
+        /// CompanionLogin and CompanionApp (upload first); the log export's Busy is the waiting page, which
+        /// shows the device's busy message.
         /// </summary>
         internal enum PageKind
         {

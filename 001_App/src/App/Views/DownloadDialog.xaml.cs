@@ -68,7 +68,7 @@ namespace App.Views
         {
             this.succeeded = value;
         }
-        /// <summary>GetSucceeded and GetTargetPath under the names the update prompt (UpdateChecker) calls them by.</summary>
+        /// <summary>Whether the download succeeded and the file it went to, for the update prompt (UpdateChecker).</summary>
         public bool IsSucceeded() => GetSucceeded();
         public string GetTempFilePath() => GetTargetPath();
         public string GetTargetPath()

@@ -7,16 +7,15 @@ using App.Firewall;
 namespace App.Views
 {
     /// <summary>
-    /// The folder node's members that the server hub calls and no part holds, and the names the hub
-    /// (which calls this class FolderItem) gives the others.
+    /// The folder node's members that the server hub calls: its categories, adding and removing
+    /// children, applying a directory load, refreshing and sorting.
     /// </summary>
     internal sealed partial class FirewallFolder
     {
         /// <summary>The category that holds the subfolders, where the hub adds a new one.</summary>
         public DeviceNode myf => FolderCategory;
 
-        /// <summary>The categories under the names the Firewall pass gives them: firewall policies,
-        /// users and groups.</summary>
+        /// <summary>The categories of firewall policies, users and groups.</summary>
         public DeviceNode ReflectionFrames => PermissionCategory;
 
         public DeviceNode ReflectionUsers => PolicyCategory;

@@ -5,10 +5,9 @@ namespace App.Views
     /// <summary>
     /// The login page's state (HomePage): how the user names the account (an e-mail address, or a
     /// domain and a user name), the step the page is at (the account first, then the password) and
-    /// what is wrong with the account given. The names are the hub's (EMail, Domain, UserName), which the
-    /// page's boxes are bound to; the page hands the typed password to drn, and the hub signs in with
-    /// them. The page calls the steps by its own names: drw loads the page's configuration, drx goes
-    /// back to the first step, dro submits the account, drn signs in.
+    /// what is wrong with the account given. The page's boxes are bound to EMail, Domain and UserName,
+    /// the page hands the typed password to drn, and the hub signs in with them. The steps: drw loads
+    /// the page's configuration, drx goes back to the first step, dro submits the account, drn signs in.
     /// </summary>
     internal sealed class LoginViewModel : INotifyPropertyChanged
     {

@@ -539,8 +539,7 @@ namespace App.Views {
         }
 
         /// <summary>
-        /// ShowMessage under the names the hub's pass gives it (the sign-in check's result, the clipboard's
-        /// paste error).
+        /// ShowMessage for the hub: the sign-in check's result, the clipboard's paste error.
         /// </summary>
         public void mue(string message, MessageBoxImage image = MessageBoxImage.Asterisk) {
             ShowMessage(message, image);
@@ -591,7 +590,7 @@ namespace App.Views {
             // If the dialog is closed without an answer, the null result counts as "no".
             return ShowYesNoDialog(this, title, message, false, image).GetValueOrDefault(false);
         }
-        /// <summary>ConfirmYesNo under the names the directory tree's nodes give it.</summary>
+        /// <summary>ConfirmYesNo for the directory tree's nodes.</summary>
         public bool mug(string title, string message, MessageBoxImage image) {
             return ConfirmYesNo(title, message, image);
         }
@@ -735,7 +734,7 @@ namespace App.Views {
 
         /// <summary>
         /// Opens a page of the main menu (MainMenuGroup): the hub goes Home after creating a domain and to
-        /// Reports after asking for a session's records. mup is the name the hub's pass gives it.
+        /// Reports after asking for a session's records.
         /// </summary>
         public void ShowPanel(PanelKind.DeviceGroup panel) {
             ContentSource = (panel == PanelKind.DeviceGroup.Reports ? ReportsLink : HomeLink).Source;
@@ -746,14 +745,12 @@ namespace App.Views {
         }
 
         /// <summary>
-        /// The directory page as the user node brings it up before it selects a node there (the copies'
-        /// ExplorerPanel.Activate).
+        /// The directory page as the user node brings it up before it selects a node there.
         /// </summary>
         public PageLink Navigation => new PageLink(this, PageTarget.Map);
 
         /// <summary>
-        /// The notices the hub adds for the user (NotificationAdder). No part shows the page that lists
-        /// them; the list is kept for it.
+        /// The notices the hub adds for the user (NotificationAdder), kept in a list.
         /// </summary>
         public NotificationPanel NotificationPanel { get; } = new NotificationPanel();
 
@@ -768,8 +765,8 @@ namespace App.Views {
 
         /// <summary>
         /// Runs a command the hub names. RefreshLicenseAssignedCount (a device's licence was released)
-        /// counts the devices again, the licensed ones among them, which the window shows; no caller names
-        /// another.
+        /// counts the devices again, the licensed ones among them, which the window shows; other commands
+        /// do nothing.
         /// </summary>
         public void ExecuteCommand(string command) {
             if (command == "RefreshLicenseAssignedCount") {

@@ -4,7 +4,7 @@ namespace App.Views
 
     /// <summary>
     /// The notices the hub adds for the user (MainWindow.NotificationPanel; NotificationAdder adds to
-    /// GetList). No part shows the page that lists them.
+    /// GetList).
     /// </summary>
     internal sealed class NotificationPanel
     {

@@ -1,12 +1,11 @@
 namespace App.Views
 {
-    // The other part of ModemState: the kinds of the modem's state that the router reports (its
-    // GetModemStatus reply), written from their callers, which name the members but give few numbers.
+    // The kinds of the modem's state that the router reports (its GetModemStatus reply).
     internal sealed partial class ModemState
     {
         /// <summary>
-        /// The modem's error (a uint in the reply). Code9 to Code13 are numbered as their names say;
-        /// the others stand in the order ErrorDisplay names them, None being zero, the reset value.
+        /// The modem's error (a uint in the reply). None is zero, the reset value; Code9 to Code13
+        /// carry the numbers their names say.
         /// </summary>
         public enum ModemError : uint
         {
@@ -27,8 +26,8 @@ namespace App.Views
         }
 
         /// <summary>
-        /// The radio technology (a uint in the reply). Zero, the reset value, names no mode, and Mode50
-        /// is the 50th member CarrierModeDisplay names, so the members count from 1 in that order.
+        /// The radio technology (a uint in the reply). Zero, the reset value, names no mode; the members
+        /// count from 1, so Mode50 is 50.
         /// </summary>
         public enum CarrierKind : uint
         {
@@ -89,7 +88,7 @@ namespace App.Views
         }
 
         /// <summary>
-        /// The signal strength (a byte in the reply), shown as its number; no caller names a level.
+        /// The signal strength (a byte in the reply), shown as its number.
         /// </summary>
         public enum SignalLevel : byte
         {

@@ -9,8 +9,8 @@ namespace App.Views
     /// <summary>
     /// Serves the device window's frame (DeviceWindow.ContentLoader) with the pages the window built once
     /// in SetupDataContexts, so a page keeps its state between visits. The window's links and
-    /// NavigateToPage name its pages by the /Appz/*.xaml URIs; no layout of that name exists, so each URI
-    /// is mapped to the built page that does its job: the panel login (the PHMI view model's login link, the
+    /// NavigateToPage name its pages by the /Appz/*.xaml URIs, and each URI is mapped to the window's
+    /// page that does its job: the panel login (the PHMI view model's login link, the
     /// first ePortal link) and the panel screen (its app link), the
     /// data logger, the VPN status, the serial port, USB, system info, processes, the file explorer (also
     /// the micro devices' File Explorer entry, the logger menu), the remote desktop and the chat, and the

@@ -2,8 +2,7 @@ namespace App.Views
 {
     /// <summary>
     /// Knows which device session's window holds the keyboard focus: the device window's focus timer
-    /// reports each gain and loss once per transition (its older twin DeviceShell calls the same service
-    /// FocusLockService, with Lock and Unlock).
+    /// reports each gain and loss once per transition.
     /// </summary>
     internal sealed class PresenceService
     {

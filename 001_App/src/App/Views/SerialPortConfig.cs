@@ -44,9 +44,9 @@ namespace App.Views
 		private StopBits stopBits = StopBits.One;
 
 		/// <summary>
-		/// No part holds the constructor: the base takes the session's device, the driver's library is
-		/// opened here (the members that add and remove the virtual port use it), and the machine starts in
-		/// ConfirmState, the idle state that connects on Start, which must be made with the machine.
+		/// The base takes the session's device, the driver's library is opened here (the members that add
+		/// and remove the virtual port use it), and the machine starts in ConfirmState, the idle state that
+		/// connects on Start, which must be made with the machine.
 		/// </summary>
 		public SerialPortConfig(DeviceModel device)
 			: base(device)

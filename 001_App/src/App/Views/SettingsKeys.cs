@@ -1,8 +1,8 @@
 namespace App.Views
 {
     /// <summary>
-    /// Settings keys of the start. The silent-mode flag, whose value 0 lets the start check for a
-    /// running instance, is the hidden key that the older start (App/g.i.cs) reads for the same check.
+    /// Settings keys of the start. The silent-mode flag's value 0 lets the start check for a running
+    /// instance.
     /// </summary>
     internal static class CheckSettingsStrings
     {
@@ -10,9 +10,8 @@ namespace App.Views
     }
 
     /// <summary>
-    /// The machine GUID that the start writes to the log. No other file names this key, so it is written
-    /// plainly from the member's name, as this pass writes its other keys ("DeviceWindowTop",
-    /// "CleaningClientOccupiedPrivatePorts"); with no value stored the log gets an empty GUID.
+    /// The machine GUID that the start writes to the log; with no value stored the log gets an empty
+    /// GUID.
     /// </summary>
     internal static class SettingsString
     {

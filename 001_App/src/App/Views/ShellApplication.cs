@@ -37,15 +37,12 @@ namespace App.Views
         public static readonly string AppTitle = LocalizationResources.AppResources.ControlCenterName;
 
         /// <summary>
-        /// The main window under the name the hub's files use (MainApplication.MainWindow): the shell
-        /// window, not WPF's instance property of the same name.
+        /// The shell window (MainApplication.MainWindow), not WPF's instance property of the same name.
         /// </summary>
         public static new MainWindow MainWindow => shellWindow;
 
         /// <summary>
-        /// The program's message boxes (005's MessageBoxes) under the names the files call them by:
-        /// ShellApplication.Messages and MainApplication.MessageBoxHelper. The input prompt is the main
-        /// window's.
+        /// The program's message boxes (005's MessageBoxes). The input prompt is the main window's.
         /// </summary>
         internal abstract class Messages : MessageBoxes
         {

@@ -25,9 +25,8 @@ namespace App.Views
         }
 
         /// <summary>
-        /// The VPN's transport. The values are those the other copies of this class give (App's
-        /// VpnClientBase: DirectUdp, DirectLocal, RelayTcp, RelayUdp; 005's VpnConnectionBase), matched
-        /// by what IsDirect, IsUDPConnected and HasUDPProblem test.
+        /// The VPN's transport: direct over UDP, direct on the local network, relayed over TCP where UDP
+        /// has a problem, relayed over UDP. IsDirect, IsUDPConnected and HasUDPProblem test it.
         /// </summary>
         public enum TransportKind
         {

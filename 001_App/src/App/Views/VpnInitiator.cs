@@ -8,8 +8,7 @@ using System.Threading.Tasks;
 namespace App.Views
 {
     /// <summary>
-    /// The device session's VPN client (DeviceModel.vpnInitiator; the SerialDevicePage pass names the
-    /// type VpnInitiator), written from VpnClientBase and its callers, since no part holds a subclass.
+    /// The device session's VPN client (DeviceModel.vpnInitiator).
     /// Connect configures the virtual adapter through the local helper service (AdapterCommandClient):
     /// with the user's addresses in user mode, by DHCP at run time, where the device reports the address
     /// the adapter took (HandleRequest). It then applies the routing rules of the device's node in the
@@ -263,7 +262,7 @@ namespace App.Views
 
     /// <summary>
     /// The device's VPN report (RequestKind.VpnTapAddress): the address its VPN adapter took at run time,
-    /// and whether UDP is blocked on its side. No part shows the message; it is named after what it carries.
+    /// and whether UDP is blocked on its side.
     /// </summary>
     [BinaryContract]
     internal struct TapAddressRecord
