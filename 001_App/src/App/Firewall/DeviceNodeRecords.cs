@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 
 // The records the device node (App.Firewall.DeviceViewModel) sends through the hub, and the permission
-// list a folder or a device gets back, written like the SDK's records: each field in the order the code
-// fills or reads it. The App/Views copy of the device node names the same requests CloseAssistanceRequest,
-// DeviceNotesRequest and GeolocationRequest.
+// list a folder or a device gets back.
 
 /// <summary>Ends the assistance request a device has open (MessageKind.CloseRequestedAssistance): the
 /// device's GUID and the text the operator gave when closing it.</summary>

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 
 // The requests the device node (App.Firewall.DeviceViewModel) sends through the hub for its device:
-// an update task, the install of a pending patch or update, and a new routing rule of a router. Written
-// like the SDK's records, each field in the order the node sets it.
+// an update task, the install of a pending patch or update, and a new routing rule of a router.
 
 /// <summary>
 /// Schedules an update task (MessageKind.ScheduleUpdate) for the listed devices: the task's type,
-/// when it runs (the schedule form's choice), its start and the repeat date the form gives (the other
-/// passes' schedule dialogs give a start and an end time in the same places).
+/// when it runs (the schedule form's choice), and its start and repeat date.
 /// </summary>
 [BinaryContract]
 internal struct TaskOperation_Create

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 
 // The directory records the server sends the hub (App.Firewall.ServerManager) and the tree items read:
 // folders, devices, firewall policies, the directory load that carries them, a new folder's notice and a
-// device's connection state. Written like the SDK's records, each field in the order the code reads it (a
-// reply's Result first); the other passes name the same records CatalogItem (folder), CatalogEntry2
-// (device) and VersionPair (policy), and their folder record's fields hrp..hru are fwe..fwj here.
+// device's connection state. A reply's Result comes first.
 
 /// <summary>A folder of the domain: fwe its ID, fwf its name, fwg its parent folder's ID (0 at the root),
 /// fwh the permission mask the signed-in account holds on it, fwi whether it stops inheriting firewall
@@ -30,8 +28,8 @@ internal struct DeviceEntry
 
 /// <summary>A device of the domain, with the folder that holds it and the last location reported for it
 /// (latitude and longitude in units of 1e-7 degrees, the place's text and the provider it was seen
-/// through), then the device's details that its record (RemoteDevice.UpdateFromDetails, which calls it
-/// CatalogEntry2) takes from each load, in the order it reads them.</summary>
+/// through), then the device's details that its record (RemoteDevice.UpdateFromDetails) takes from each
+/// load.</summary>
 [BinaryContract]
 internal struct DeviceRecord
 {

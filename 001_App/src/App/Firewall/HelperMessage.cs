@@ -1,7 +1,6 @@
 /// <summary>
 /// The message texts the device node (App.Firewall.DeviceViewModel) shows under names. They are hidden
-/// strings: each name forwards to the string the App/Views copy of the device node shows at the same place
-/// (ResourceStrings.Get with that copy's id), so none of them is decoded or written here.
+/// strings: each name reads its text through ResourceStrings.Get.
 /// </summary>
 internal static class HelperMessage
 {

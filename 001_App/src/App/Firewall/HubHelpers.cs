@@ -4,13 +4,11 @@ using System.IO;
 using System.Reflection;
 using LocalizationResources;
 
-// Small helpers the server hub (App.Firewall.ServerManager) calls by name and no part declares. The hub
-// copy in App/Views (FirewallViewModel, left out of the build) names the same calls readably where noted.
+// Small helpers the server hub (App.Firewall.ServerManager) calls.
 
 /// <summary>
-/// The server port and mode given to the program from outside (the hub copy in App/Views calls them
-/// ServerSettings.Port and PortType): zero means not given. ServerManager.ApplyRegistrySettings stores a
-/// given value in the settings. No part of the source sets them, so they stay zero until one does.
+/// The server port and mode given to the program from outside: zero means not given.
+/// ServerManager.ApplyRegistrySettings stores a given value in the settings.
 /// </summary>
 internal static class ProxyEnvironment
 {
@@ -34,7 +32,7 @@ internal static class RemoteServers
     public static string TestWebUrl => AppResources.TestWebUrl;
 }
 
-/// <summary>The texts the hub puts in front of, or shows for, a server error (the root hub's ProductInfo and SupportText).</summary>
+/// <summary>The texts the hub puts in front of, or shows for, a server error.</summary>
 internal static class ErrorFormatter
 {
     /// <summary>The product's name, which the version messages start with.</summary>
@@ -51,8 +49,8 @@ internal static class ErrorFormatter
 }
 
 /// <summary>
-/// What an uploaded error log says about where it was written (the hub copy in App/Views calls it
-/// ReportStore: GetMachineName, GetOsVersion, GetAppVersion and GetReportFile).
+/// What an uploaded error log says about where it was written: the machine's name, the OS version, the
+/// program's version and the program file.
 /// </summary>
 internal static class LogFileReader
 {
@@ -118,9 +116,8 @@ internal static class ProductsTreeViewResources
 }
 
 /// <summary>
-/// The texts the main window shows for the hub's sign-in check (ServerManager.ShowLoginResult): the other
-/// pass's copy of the check (FirewallViewModel.2's ShowLoginConfirmation) shows these two hidden strings for
-/// an accepted and a refused sign-in.
+/// The texts the main window shows for the hub's sign-in check (ServerManager.ShowLoginResult): two hidden
+/// strings, for an accepted and a refused sign-in.
 /// </summary>
 internal static class One_EULA
 {

@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using App.Views;
 
-// Server records that only the hub's tree and dialog updaters (ServerManager.7.cs) read, under the
-// obfuscated names those updaters give them. No part declares them under a readable name. Each holds
-// the members the updaters use; the field numbers follow the order of the obfuscated names, which the
-// obfuscator gave in declaration order. The replies whose handlers read them under readable names are the
-// dispatcher's records in Messages/ (a changed rule, for one, wraps the EthernetFramePayload the client
-// sends: the server returns the change to every administrator).
+// Server records that only the hub's tree and dialog updaters (ServerManager.7.cs) read. The other
+// replies are the dispatcher's records in Messages/ (a changed rule, for one, wraps the
+// EthernetFramePayload the client sends: the server returns the change to every administrator).
 
 /// <summary>A question the server asks: MessageDialog.Show's caption, text, image and buttons.</summary>
 [BinaryContract]

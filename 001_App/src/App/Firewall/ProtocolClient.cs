@@ -64,17 +64,15 @@ internal sealed class ProxySettings
 }
 
 /// <summary>
-/// The hub's connection to the central server (the files also call it ServerProtocolClient and
-/// ServerConnection). It connects to the configured server address (ServerAddress, then ServerAddress2) at
-/// the port chosen in the proxy settings (else the "server_port" setting, 443 when unset), through the
-/// SOCKS5 or HTTP proxy when one is set, signs in, and hands every message the server sends to the hub's
-/// dispatcher.
+/// The hub's connection to the central server. It connects to the configured server address
+/// (ServerAddress, then ServerAddress2) at the port chosen in the proxy settings (else the "server_port"
+/// setting, 443 when unset), through the SOCKS5 or HTTP proxy when one is set, signs in, and hands every
+/// message the server sends to the hub's dispatcher.
 ///
 /// On the wire each message is the SDK's CipherEnvelope (its PayloadHeader carries the kind and the length
 /// of the body, the body is the record serialized by Serializer), framed by SerializationHelper as a
 /// MessagePacket whose MessageId is the kind and whose payload is the serialized header followed by the
-/// body. The SDK holds these pieces but not the server, so this is how they are put together here; the
-/// envelope goes unencrypted (no part shows the key exchange AES-GCM would need).
+/// body. The envelope goes unencrypted.
 /// </summary>
 internal sealed class ProtocolClient : INotifyPropertyChanged
 {
@@ -506,8 +504,7 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Asks for the tree a user's account reaches; the user node's picker waits for it (the copies call
-    /// the request by several names, and no part shows its kind, so it goes under its own).
+    /// Asks for the tree a user's account reaches; the user node's picker waits for it.
     /// </summary>
     public void ResetClientDeviceId(int userId)
     {

@@ -2,8 +2,8 @@ namespace App.Firewall
 {
     /// <summary>
     /// A routing rule of a device (DeviceViewModel.RoutingRules): the subnet behind the device, its mask
-    /// and the gateway, under the rule's server id. The hub's rule updaters call it wr. The SDK's
-    /// RoutingRule struct is another thing: a route the local network service adds for a VPN.
+    /// and the gateway, under the rule's server id. The SDK's RoutingRule struct is another thing: a
+    /// route the local network service adds for a VPN.
     /// </summary>
     internal sealed class RoutingRule
     {

@@ -14,13 +14,12 @@ namespace App.Firewall
     }
 
     /// <summary>
-    /// The handlers HandleMessage queues on the UI thread whose bodies are not among ServerManager.5-.7's
-    /// classes. Each keeps the reply it was built for (Message) and the hub (Owner). Where another rendering
-    /// of the dispatcher shows the body (ServerMessageHandler.3-.5, FirewallViewModel.3), it is noted.
+    /// Handlers HandleMessage queues on the UI thread. Each keeps the reply it was built for (Message) and
+    /// the hub (Owner).
     /// </summary>
     internal sealed partial class ServerManager
     {
-        /// <summary>Copies a device's new name and settings onto the tree device with the reply's GUID (FirewallViewModel.3's DeviceSettingsHandler).</summary>
+        /// <summary>Copies a device's new name and settings onto the tree device with the reply's GUID.</summary>
         private sealed class RenameDeviceHandler
         {
             public RenameDeviceResponse Message;
@@ -58,8 +57,7 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Hands the permission list to the folder or device the reply names; a nonzero folder id wins
-        /// (FirewallViewModel.3's ConnectionChangedHandler).
+        /// Hands the permission list to the folder or device the reply names; a nonzero folder id wins.
         /// </summary>
         private sealed class ComputerPolicyHandler
         {
@@ -90,7 +88,7 @@ namespace App.Firewall
 
         /// <summary>
         /// Updates a folder's association lists from the entries in the reply; only folder targets are
-        /// handled (FirewallViewModel.3's StatusChangedHandler, ServerMessageHandler.5's EndpointCapture).
+        /// handled.
         /// </summary>
         private sealed class ConnectionSettingsHandler
         {
@@ -110,7 +108,7 @@ namespace App.Firewall
             }
         }
 
-        /// <summary>Adds the rule set the server saved to its folder (ServerMessageHandler.4's HostNodeCreator).</summary>
+        /// <summary>Adds the rule set the server saved to its folder.</summary>
         private sealed class RuleSetHandler
         {
             public RuleSetResponse Message;
@@ -149,7 +147,7 @@ namespace App.Firewall
             node.IsSelected = true;
         }
 
-        /// <summary>Picks the tree item the deleted computer's id names (ServerMessageHandler.3's IdMatcher).</summary>
+        /// <summary>Picks the tree item the deleted computer's id names.</summary>
         private sealed class DeleteComputerMatcher
         {
             public DeleteComputerResponse Message;
@@ -162,7 +160,7 @@ namespace App.Firewall
 
         /// <summary>
         /// Moves a folder under another one and leaves it expanded and selected; when any of the three is
-        /// missing, session state 0 is sent instead (ServerMessageHandler.4's TreeNodeMover). DirectoryViewModel[0] must exist.
+        /// missing, session state 0 is sent instead. DirectoryViewModel[0] must exist.
         /// </summary>
         private sealed class AddComputerHandler
         {
@@ -188,8 +186,7 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Adds the saved firewall rule to its rule set; nothing checks for a rule with the same id
-        /// (ServerMessageHandler.3's FirewallRuleAdder).
+        /// Adds the saved firewall rule to its rule set; nothing checks for a rule with the same id.
         /// </summary>
         private sealed class AddFirewallRuleHandler
         {
@@ -218,8 +215,8 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Hands the users and groups in the reply to the folder or device it names (ServerMessageHandler.4's
-        /// DeviceEntryUpdater). A failed load arrives with both lists empty.
+        /// Hands the users and groups in the reply to the folder or device it names. A failed load arrives
+        /// with both lists empty.
         /// </summary>
         private sealed class AssignmentListHandler
         {
@@ -266,8 +263,7 @@ namespace App.Firewall
 
         /// <summary>
         /// Builds the tree a user reaches, from its domain's folder down, and gives it to the user's open
-        /// preview (AccountTreeItem.BindGroupTree; ServerMessageHandler.5's DomainTreeCapture). Its nodes
-        /// do not reload when they are selected.
+        /// preview (AccountTreeItem.BindGroupTree). Its nodes do not reload when they are selected.
         /// </summary>
         private sealed class UserTreeHandler
         {
@@ -429,8 +425,8 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Shows who asks for assistance on the device and offers to connect to it or view it
-        /// (ServerMessageHandler.5's ConnectDialogCapture, whose dialog DialogAction is DeviceAccessRequestDialog).
+        /// Shows who asks for assistance on the device (DeviceAccessRequestDialog) and offers to connect to
+        /// it or view it.
         /// </summary>
         private sealed class AssistanceRequestHandler
         {

@@ -15,17 +15,16 @@ using ControlCenter;
 namespace App.Firewall
 {
     /// <summary>
-    /// The part of the server hub that no file held: the state its other parts share, its construction
-    /// (the protocol client, the collections the views bind, the settings it restores) and the members its
-    /// other parts and the pages call that no part declares. The main window subscribes to StatusEvents;
-    /// the dispatcher (ServerManager.4) and the session part (ServerManager.5) raise it.
+    /// The server hub's shared state, its construction (the protocol client, the collections the views
+    /// bind, the settings it restores) and the members its other parts and the pages call. The main window
+    /// subscribes to StatusEvents; the dispatcher (ServerManager.4) and the session part (ServerManager.5)
+    /// raise it.
     /// </summary>
     internal sealed partial class ServerManager
     {
         /// <summary>
         /// What the main window refreshes when the session is reset (MainWindow.OnPolicyApplied calls
-        /// its one method). No part shows its type, what sets it or what the method does, so it stays
-        /// unset and the call does nothing here.
+        /// its one method). Nothing sets it, so the call does nothing.
         /// </summary>
         public SessionResetTarget nqe;
 
@@ -254,7 +253,7 @@ namespace App.Firewall
             OnPropertyChanged("DomainStatistics");
         }
 
-        /// <summary>Subscribes a handler to the messages the dispatcher passes on (MapViewModel's name for AddStatusHandler).</summary>
+        /// <summary>Subscribes a handler to the messages the dispatcher passes on (AddStatusHandler, as MapViewModel calls it).</summary>
         public void AddEventHandler(MessageHandler handler)
         {
             AddStatusHandler(handler);
@@ -667,7 +666,7 @@ namespace App.Firewall
     }
 }
 
-/// <summary>The type of ServerManager.nqe, written from its one caller (MainWindow.OnPolicyApplied).</summary>
+/// <summary>What ServerManager.nqe holds: the method MainWindow.OnPolicyApplied calls on a session reset.</summary>
 internal interface SessionResetTarget
 {
     void __n5b2698022342846c8b2ff71b();

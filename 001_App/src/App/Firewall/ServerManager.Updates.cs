@@ -8,8 +8,7 @@ namespace App.Firewall
     /// <summary>
     /// The hub as the web API client's CommandHost (the client asks it for the web API's address, which the
     /// access server gives: MessageKind.WebApiUrl, whose reply the dispatcher hands to the client), and the
-    /// update of the selected devices as the root copy prompts it (ShowUpdatePrompt in
-    /// 001_App/src/App/ClientLicenseWindow.xaml.cs).
+    /// update of the selected devices (UpdateCommand).
     /// </summary>
     internal sealed partial class ServerManager : CommandHost
     {

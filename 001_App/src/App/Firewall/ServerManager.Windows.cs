@@ -5,8 +5,7 @@ namespace App.Firewall
     internal sealed partial class ServerManager
     {
         /// <summary>
-        /// Shows a device's error and then closes its window (ShowDeviceError). The other copy of the
-        /// hub (ServerMessageHandler's DeviceWindowCloser) does the same: the message first, then the
+        /// Shows a device's error and then closes its window (ShowDeviceError): the message first, then the
         /// close, which is skipped when the device has no window.
         /// </summary>
         private sealed class CloseWindowAction
@@ -41,10 +40,9 @@ namespace App.Firewall
         /// Opens the window of a device session that starts (GetDirectoryItem): the tree's device with the
         /// id the server names gets a session (ChatDevice) and a window on the page its remote-session
         /// request asked for, which RequestRemoteSession keeps under the device's GUID (a device without
-        /// one opens on the first page kind). ServerMessageHandler's DeviceWindowOpener2 is the same; there
-        /// the device's record is first updated from the request, which here carries no record. When the
-        /// tree holds no such device no window is made and Window stays null. The session makes its tools
-        /// before the window is built on them.
+        /// one opens on the first page kind). The request carries no record, so the device's record is
+        /// not updated. When the tree holds no such device no window is made and Window stays null. The
+        /// session makes its tools before the window is built on them.
         /// </summary>
         private sealed class CreateDeviceWindowAction
         {
@@ -71,8 +69,7 @@ namespace App.Firewall
         /// Asks the user to edit a sign-in name (ScheduleCredentialUpdate): the text prompt offers the name,
         /// with the description as its message. OK signs in again under the edited name, as ApplyPassword
         /// does with a new password; cancelling resets the account, as the account prompt's cancel does
-        /// (ShowAddAccountWindow). ServerMessageHandler's DeviceEditHandler has the same shape (a dialog over
-        /// the name and description whose view model is applied on OK); that view model is in no part.
+        /// (ShowAddAccountWindow).
         /// </summary>
         private sealed class EditNameDialogAction
         {
@@ -98,8 +95,7 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Shows a message of the sign-in (ScheduleMessage) at the head of the password change dialog, as
-        /// ServerMessageHandler's InformationDialogOpener does.
+        /// Shows a message of the sign-in (ScheduleMessage) at the head of the password change dialog.
         /// </summary>
         private sealed class InfoMessageDialog
         {
@@ -116,8 +112,7 @@ namespace App.Firewall
 
         /// <summary>
         /// Takes a domain's details on the UI thread (ScheduleServerSync), as the dispatcher does with a
-        /// DomainInfo reply. ServerMessageHandler's ServerInfoApplier stands in the same place; its body is
-        /// in no part.
+        /// DomainInfo reply.
         /// </summary>
         private sealed class ReplaceDomainAction
         {
@@ -132,8 +127,7 @@ namespace App.Firewall
 
         /// <summary>
         /// A folder changed (ScheduleFolderUpdate): the directory is asked for again, as after a new group
-        /// (AddAccountGroupHandler). ServerMessageHandler's ReloadAction (ExecuteReload) stands in the same
-        /// place; its body is in no part, and FolderChange carries no field to apply.
+        /// (AddAccountGroupHandler); FolderChange carries no field to apply.
         /// </summary>
         private sealed class FolderUpdateAction
         {
@@ -147,9 +141,8 @@ namespace App.Firewall
 
         /// <summary>
         /// Lists the events the server logged for a connection on the connection details page
-        /// (ScheduleStatusUpdate). Both copies (ServerMessageHandler's and FirewallViewModel.3's
-        /// PolicyApplier) hand the reply to the view model of the page in filterPanel's place, whose
-        /// events come through HandleLogsResponse.
+        /// (ScheduleStatusUpdate): the reply goes to the view model of the page in filterPanel's place,
+        /// which takes the events through HandleLogsResponse.
         /// </summary>
         private sealed class RefreshTreeAction
         {

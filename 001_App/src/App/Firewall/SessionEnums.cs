@@ -1,10 +1,8 @@
-// The small enums of the server hub (App.Firewall.ServerManager) and its protocol client that no part
-// declares. Each has the members its callers use; where the code shows no numbers, the members are
-// numbered in the order the callers name them.
+// The small enums of the server hub (App.Firewall.ServerManager) and its protocol client.
 
 /// <summary>
 /// A registry mode the hub reads as a number: 1 gives Basic, 2 gives Full and anything else None
-/// (ServerManager.GetAuthenticationMode and GetPasswordPolicyMode), so the numbers are these.
+/// (ServerManager.GetAuthenticationMode and GetPasswordPolicyMode).
 /// </summary>
 internal enum AuthMode
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using ControlCenter;
 
 // Records the server hub (App.Firewall.ServerManager) and its protocol client send to the server or read
-// from its replies, written like the SDK's records (InternalContracts.cs): each field's FieldId is its
-// place in the binary form, in the order the hub writes or reads the fields. Each has the fields its
-// callers use; the server is not in the source, so nothing else about them is known.
+// from its replies; each field's FieldId is its place in the binary form.
 
 /// <summary>
 /// A change to a user record (MessageKind.UpdateUser). Each Has* flag tells whether the value after it
@@ -425,8 +423,8 @@ internal struct RuleSetRequest
 
 /// <summary>
 /// A change to a device's settings (MessageKind.RenameDevice): its name (blank keeps it), and each
-/// setting with the flag that says it is sent. The reply of the same kind carries the same values, as
-/// the hub's RenameDeviceHandler and the other copy's DeviceSettings read them.
+/// setting with the flag that says it is sent. The reply of the same kind carries the same values, which
+/// the hub's RenameDeviceHandler reads.
 /// </summary>
 [BinaryContract]
 internal struct DeviceSettingsRequest

@@ -1,5 +1,5 @@
 // The directory tree that the server hub (App.Firewall.ServerManager) keeps and MainView shows, under the
-// names the passes give its classes. The node base is TreeNodeViewModel (the hub's DirectoryView) and the
+// names its callers use. The node base is TreeNodeViewModel (the hub's DirectoryView) and the
 // item base TreeItem (the hub's DirectoryItem, the Firewall items' ClipboardItem: HostNames.cs); the
 // folder node is App.Views.FirewallFolder, which the hub and the Firewall items call FolderItem, and the
 // user node App.Views.AccountTreeItem, which they call UserEditor. A device's location is LabeledPoint

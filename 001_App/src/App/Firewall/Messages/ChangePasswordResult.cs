@@ -11,8 +11,8 @@ internal struct ResponseMessage
 }
 
 /// <summary>
-/// The result of a password change (ResponseMessage). No part shows the numbers: the members are the ones
-/// the dialog tells apart, numbered in the order it names them; any other value is an unknown failure.
+/// The result of a password change (ResponseMessage): the results the dialog tells apart; any other value
+/// is an unknown failure.
 /// </summary>
 internal enum ResponseCode
 {

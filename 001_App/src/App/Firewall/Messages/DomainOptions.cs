@@ -1,6 +1,6 @@
 /// <summary>
 /// The domain's policy options. The hub sends them (ServerManager.SaveDomainOptions) and the server sends
-/// them back (MessageKind.DomainOptions); the fields are in the order the replies are read.
+/// them back (MessageKind.DomainOptions).
 /// </summary>
 [BinaryContract]
 internal struct DomainOptions

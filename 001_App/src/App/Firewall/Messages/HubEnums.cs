@@ -1,5 +1,4 @@
-// The small enums the server hub's records carry. Each has the members its callers use; the code shows
-// no numbers, so the members are numbered in the order the callers first name them.
+// The small enums the server hub's records carry.
 
 /// <summary>
 /// The one enum the hub's records use for both of their two-way markers (a value set on the item,

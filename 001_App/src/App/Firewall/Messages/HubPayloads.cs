@@ -1,8 +1,4 @@
-// The payloads the server hub (App.Firewall.ServerManager) sends under the names the obfuscated pass gave
-// their fields, written like the SDK's records (InternalContracts.cs). That pass named the fields of a type
-// one after the other (ikz, ila, ilb ...), so the names give the order they were declared in, and each
-// field's FieldId follows it; where the hub writes them in another order (ConfigPayload,
-// EthernetFramePayload), the names' order is kept. Each has the fields the hub fills.
+// The payloads the server hub (App.Firewall.ServerManager) sends.
 
 /// <summary>
 /// A request for the records of one object over a time window (MessageKind.SessionRecordRequest): hwi the
@@ -31,9 +27,9 @@ internal struct TimeWindowRecord
 }
 
 /// <summary>
-/// One error log the hub uploads (MessageKind.ErrorLog): dgs the log's text, the others the values the
-/// hub takes from LogFileReader (dgt, dgx and dgy from one ghm() result: the file's name, version and
-/// date, as the other copy's ReportStore.ReportFile gives them). The other values are taken as text.
+/// One error log the hub uploads (MessageKind.ErrorLog): dgs the log's text, then what LogFileReader
+/// gives: dgw the machine's name, dgu the OS version, dgv the program's version, and dgt, dgx and dgy
+/// the program file's name, version and date.
 /// </summary>
 [BinaryContract]
 internal struct ConfigPayload

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using App.Views;
 
 // The records the server sends the server hub (App.Firewall.ServerManager) and that the hub hands to the
-// tree and the pages, written like the SDK's records (InternalContracts.cs): each field's FieldId is its
-// place in the binary form, in the order the hub and the tree items read the fields. Each has the fields
-// its readers use; the server is not in the source, so nothing else about them is known.
+// tree and the pages; each field's FieldId is its place in the binary form.
 
 /// <summary>
 /// One connection of the history (the hub's RefreshConnectionList makes a ConnectionInfo row of each): UID
@@ -89,7 +87,7 @@ internal struct PermissionRecord
 }
 
 /// <summary>
-/// One permission of a folder's or a device's list as a PermissionEntry (AccessEntry) loads it: its id,
+/// One permission of a folder's or a device's list as a PermissionEntry loads it: its id,
 /// the group and the account it is for (one of them 0), its name, and the allowed, denied and locked
 /// rights as numbers.
 /// </summary>

@@ -1,7 +1,5 @@
 // The requests the server hub (App.Firewall.ServerManager) builds and sends through SendMessage and its
-// protocol client, written like the SDK's records (InternalContracts.cs): each field's FieldId is its place
-// in the binary form, in the order the hub writes the fields. Each has the fields the hub fills; the
-// server is not in the source, so nothing else about them is known.
+// protocol client; each field's FieldId is its place in the binary form.
 
 /// <summary>The domain's name, company and contact (CommandCode.DomainInfo).</summary>
 [BinaryContract]
@@ -193,7 +191,7 @@ internal struct SequencePair
     public int Second;
 }
 
-/// <summary>The hub writes Value before Id, so Value comes first.</summary>
+/// <summary>A value, then the id of the item it is for.</summary>
 [BinaryContract]
 internal struct RangeOrder
 {

@@ -198,9 +198,9 @@ internal struct UpdateFolderResponse
 /// <summary>
 /// A device joined to the domain. When the server neither joined nor refused it, a private server's
 /// client connects to Address and Port. On a join the device with the GUID DeviceGuid takes the update
-/// (DeviceViewModel.ApplyDeviceUpdate, which names the record ku): the device's status, which its record
-/// takes (RemoteDevice.UpdateFromStatus, DeviceStatusRecord): name, versions and flags, addresses, whether
-/// it is online and its last log-in and log-off, in the order the device record reads them.
+/// (DeviceViewModel.ApplyDeviceUpdate): the device's status, which its record takes
+/// (RemoteDevice.UpdateFromStatus): name, versions and flags, addresses, whether it is online and its
+/// last log-in and log-off.
 /// </summary>
 [BinaryContract]
 internal struct JoinDomainResponse

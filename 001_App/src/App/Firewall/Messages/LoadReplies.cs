@@ -3,9 +3,7 @@ using App.Views;
 
 // The server's load replies that the hub's dispatcher (App.Firewall.ServerManager.HandleMessage) decodes
 // without a result check and hands on whole, to a handler that applies it on the UI thread or to one of the
-// hub's Apply methods. The fields are the ones the handlers read, in the order of the obfuscated names
-// where a copy of the handler shows them, else in the order the handler reads them; a reply whose reader
-// reads nothing has no fields yet.
+// hub's Apply methods.
 
 /// <summary>The users (Users) of the group GroupId (MessageKind.LoadAccountGroups).</summary>
 [BinaryContract]

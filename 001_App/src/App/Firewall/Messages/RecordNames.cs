@@ -1,7 +1,7 @@
-// The names the server hub's files give to classes that are built under another name: the SDK's time
+// The names the server hub's files give to classes declared under another name: the SDK's time
 // with its offset (OffsetTimestamp), the SDK's reader of Ethernet frames, whose nested EtherType and IP
 // protocol enums the hub's packet-filter rules use (EthernetFrameType), a folder's or a device's
-// permission entry (PermissionEntry, which the tree items' other pass calls AccessEntry) and its rights
+// permission entry (PermissionEntry: AccessEntry) and its rights
 // (DomainBranchPermissions, App.Views.PermissionFlags), and the directory's drag handler (ConnectionLog,
 // which the hub serves as DirectoryDragHandler), and the device update DeviceViewModel.ApplyDeviceUpdate
 // takes (ku), which is the join reply whose handler hands it there (JoinDomainResponse).

@@ -1,6 +1,5 @@
 // The result codes that the server's replies carry and that the hub's dispatcher
-// (App.Firewall.ServerManager.HandleMessage) tells apart. No part shows their numbers, so the members are
-// the ones the dispatcher names, numbered in the order it first names them.
+// (App.Firewall.ServerManager.HandleMessage) tells apart.
 
 /// <summary>
 /// The result of a sign-in reply (SignInResponse) and of a server notice (NoticeMessage): the

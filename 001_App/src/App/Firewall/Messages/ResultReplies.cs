@@ -4,8 +4,7 @@ using System.Collections.Generic;
 // a handler (ServerManager.5-.7, ServerManager.Handlers.cs), which reads the rest. The dispatcher compares
 // the result with numbers: 1 is success for most of them, AddComputerResponse tells 0 and -1 apart,
 // StatusResponse 2 and 3, and a domain registration casts StatusResponse's result to RegistrationResult.
-// The result comes first; the other fields follow the order of the obfuscated names where a copy of the
-// handler shows them, else the order the handler reads them.
+// The result comes first.
 
 [BinaryContract]
 internal struct DirectoryResponse
