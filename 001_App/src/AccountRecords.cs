@@ -77,8 +77,7 @@ internal struct TwoFactorInitializeResponse
 /// <summary>
 /// The server's answer to the first code (RequestKind.VerifyOTPRequest) and to a deactivation
 /// (RequestKind.DeactivateTwoFactorAuthenticationRequest): the account's two-factor state after it and
-/// whether the domain forces two-factor sign-in on the user. No part shows this answer; it carries what
-/// TwoFactorViewModel shows of it.
+/// whether the domain forces two-factor sign-in on the user, as TwoFactorViewModel shows them.
 /// </summary>
 [BinaryContract]
 internal struct TwoFactorStatusResponse

@@ -4,8 +4,7 @@ using System.Threading;
 /// <summary>
 /// The other half of AdapterCommandClient: the records its requests carry over the pipe and the reply
 /// handlers OnProcessCommand routes to. The records are binary contracts like the SDK's (Serializer
-/// writes structs only), with the fields in the order the requests fill them; the copies of this client
-/// (005's RouteManager, 003's NetworkConfigurator, neither built) send the same fields in the same order.
+/// writes structs only), with the fields in the order the requests fill them.
 /// </summary>
 sealed partial class AdapterCommandClient
 {

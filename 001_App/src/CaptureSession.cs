@@ -1,8 +1,8 @@
-// CaptureSession's pieces that DesktopDuplicationControl.xaml.cs, which holds the session, names but no
-// part holds: its base and the registry of its native callbacks.
+// CaptureSession's base and the registry of its native callbacks (DesktopDuplicationControl.xaml.cs holds
+// the session).
 
 /// <summary>
-/// CaptureSession's base. No part shows a member of it, and CaptureSession and its callers use none.
+/// CaptureSession's base: it holds nothing that CaptureSession or its callers use.
 /// </summary>
 internal abstract class CaptureBase
 {
@@ -11,7 +11,7 @@ internal abstract class CaptureBase
 /// <summary>
 /// Holds a capture handle's seven callbacks (CaptureSession's On* methods, in the order CaptureSession
 /// numbers them) while the handle lives: cppclient.dll is given them through one entry point
-/// (PhmiNative.PHMINative_RegisterCallbacks, a name no part gives) and keeps only their function pointers,
+/// (PhmiNative.PHMINative_RegisterCallbacks) and keeps only their function pointers,
 /// so the delegates stay referenced here until Cleanup, which CaptureSession calls after it has closed the
 /// handle.
 /// </summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-// The Control Center's members of the obfuscator's utility class Clock (its other part,
+// The Control Center's members of the utility class Clock (its other part,
 // 003_ControlCenterSDK/src/StringDecoderSupport.cs, is shared with the other programs).
 internal static partial class Clock
 {
@@ -13,16 +13,15 @@ internal static partial class Clock
 
     /// <summary>
     /// Tells whether the system is Windows 10 or later, where MainWindow hands the virtual adapter the NDIS
-    /// device type from the settings. No part shows this check; it follows the other checks of the
-    /// adapter and USB services (UsbDeviceNative.ShouldUseService, RemoteUsbViewModel), which ask for 10.
+    /// device type from the settings, as the other checks of the adapter and USB services
+    /// (UsbDeviceNative.ShouldUseService, RemoteUsbViewModel) ask for 10.
     /// </summary>
     public static bool duk() => OsVersionInfo2.GetMajorVersion() >= 10;
 
     /// <summary>The folder the product is installed in, which holds its tools and installers.</summary>
     public static string duq() => StartupApplication.GetInstallPath();
 
-    /// <summary>An id as hyphen-separated hex ("0A-1B-2C"), as the device record shows its GUID (one pass
-    /// of the device node strips the dashes from it to name a file).</summary>
+    /// <summary>An id as hyphen-separated hex ("0A-1B-2C"), as the device record shows its GUID.</summary>
     public static string ToHexString(byte[] bytes) => BitConverter.ToString(bytes);
     /// <summary>
     /// Tells whether the system can share USB devices: Windows 7 (NT 6.1) or later. Windows 7 is the

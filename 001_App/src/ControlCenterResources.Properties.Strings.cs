@@ -1,6 +1,6 @@
-// Stands in for the Properties.Strings class of the ControlCenterResources resource assembly, which the
-// source does not hold: each member forwards to its key in 002's AppResources (as ControlCenterResources.
-// SResources does for the SDK). The device map (App.MapViewModel) names its two map modes with them.
+// The Properties.Strings class of the ControlCenterResources resource assembly: each member forwards to its
+// key in 002's AppResources (as ControlCenterResources.SResources does for the SDK). The device map
+// (App.MapViewModel) names its two map modes with them.
 namespace ControlCenterResources.Properties
 {
     internal static class Strings

@@ -1,9 +1,8 @@
 using System;
 
 /// <summary>
-/// The date a licence record carries when it has no expiry (DomainLicense, LicenseSettings). 005's copy of
-/// the domain settings calls it DateValues.MaxDate, so it is the largest date; DomainLicense takes a record's
-/// DateTime.MinValue as the same "no expiry".
+/// The date a licence record carries when it has no expiry (DomainLicense, LicenseSettings): the largest
+/// date; DomainLicense takes a record's DateTime.MinValue as the same "no expiry".
 /// </summary>
 internal static class DateDefaults
 {
@@ -12,7 +11,7 @@ internal static class DateDefaults
   /// <summary>
   /// The date a device record (RemoteDevice) carries when it has none: what Serializer reads for an absent
   /// date (the hub compares the same dates with Serializer.EmptyTime). InvalidDate is the other end, which
-  /// the device record shows as no date either; 005's copy calls the two DateValues.Minimum and Maximum.
+  /// the device record shows as no date either.
   /// </summary>
   public static readonly DateTime NoDate = Serializer.EmptyTime;
 

@@ -25,11 +25,8 @@ internal sealed class DeviceInfo
         UpdateAvailable,
         Updating,
         UpdateFailed,
-        // The device node's (App.Firewall.DeviceViewModel) names for the same states, matched by what its
-        // update command does with them: it opens the schedule form for NO_TASK and FAILED, the states
-        // UpdateActionDisplay gives its other label (FAILED is 0, as in the root copy's check), and installs
-        // at once for PATCH and UPDATE, the states whose action UpdateActionDisplay labels with the text
-        // that captions the install confirmation.
+        // The device node's (App.Firewall.DeviceViewModel) names for the same states: its update command
+        // opens the schedule form for NO_TASK and FAILED and installs at once for PATCH and UPDATE.
         NO_TASK = UpToDate,
         FAILED = Unknown,
         PATCH = UpdateAvailable,

@@ -18,13 +18,12 @@ internal interface IDeviceView
 }
 
 /// <summary>
-/// One device session as the device window sees it (the hub calls it ChatDevice, the older passes
-/// DeviceInfo2 and Device): the device's record (DeviceInfo), the state of its two links (to the device
-/// through the server, Status, and peer to peer, ConnectionState), the session's tools (remote display,
-/// VPN client, serial port, PHMI pages, data logger) and the control messages the window sends to the
-/// device. The hub fills the state; the window's pages read it and send through SendControlMessage,
-/// which queues the message and hands the device to the hub (SendPackage) for its protocol client. The
-/// device's own messages come back through ReceiveControlMessage.
+/// One device session as the device window sees it: the device's record (DeviceInfo), the state of its
+/// two links (to the device through the server, Status, and peer to peer, ConnectionState), the session's
+/// tools (remote display, VPN client, serial port, PHMI pages, data logger) and the control messages the
+/// window sends to the device. The hub fills the state; the window's pages read it and send through
+/// SendControlMessage, which queues the message and hands the device to the hub (SendPackage) for its
+/// protocol client. The device's own messages come back through ReceiveControlMessage.
 /// </summary>
 internal sealed partial class DeviceModel : INotifyPropertyChanged, IDisposable
 {
@@ -269,8 +268,8 @@ internal sealed partial class DeviceModel : INotifyPropertyChanged, IDisposable
 
     /// <summary>
     /// Asks the device for its serial port's status whenever the serial page is shown on firmware that
-    /// supports it (DeviceView): the port's settings tagged as the status (003's SendPhysicalPortStatus),
-    /// which the bridge sends as ReapplyPhysicalConfig.
+    /// supports it (DeviceView): the bridge sends the port's settings tagged as the status
+    /// (ReapplyPhysicalConfig).
     /// </summary>
     public void cln()
     {

@@ -4,7 +4,7 @@
 // SynchronizeDeviceInfo, as the hub decodes the computer details reply), the status (DeviceStatusRecord, the
 // node's ku: the join reply JoinDomainResponse, RecordNames.cs), the directory entry of a folder's load
 // (CatalogEntry2, the node's DeviceRecord) and the full record (DeviceFullDetails, the node's Router: 003's
-// DeviceConfiguration, whose fields 003's copy of RemoteDevice reads by position). Its licences are 003's
+// DeviceConfiguration). Its licences are 003's
 // LicenseInfo (the node's LicenseGroup), its OS name 005's WindowsVersion (OsVersionInfo).
 global using DeviceConnection = ProtocolClient;
 global using DeviceRecord2 = SynchronizeDeviceInfo;

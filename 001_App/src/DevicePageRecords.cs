@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-// The messages of the device window's processes, files and system info pages. No part shows them: each
-// is named after what it carries, and its kind (RequestKind) after the record. A device answers a change
-// of its files (new folder, delete, rename, upload) with the changed folder's listing.
+// The messages of the device window's processes, files and system info pages, each sent under the
+// RequestKind of its name. A device answers a change of its files (new folder, delete, rename, upload)
+// with the changed folder's listing.
 
 /// <summary>
 /// One process of the device's process list, with the values 003's ControlCenterSDK.ProcessInfo holds

@@ -1,9 +1,8 @@
 using App.Views;
 
 /// <summary>
-/// The kind of device a record reports (RemoteDevice.SystemFamily; the records carry it as a number). The
-/// members are the ones RemoteDevice names, in the order its display switch lists them; no part gives
-/// their numbers (003's copy calls the type KeyCode and 005's names the members otherwise).
+/// The kind of device a record reports (RemoteDevice.SystemFamily; the records carry it as a number), in
+/// the order RemoteDevice's display switch lists them.
 /// </summary>
 internal enum SystemFamily
 {
@@ -68,8 +67,8 @@ internal struct SynchronizeDeviceInfo
 /// <summary>
 /// A device as a peer announces it (RemoteDevice's first constructor): the permissions granted, the
 /// protocol version and flags, the client version, the device kind and OS platform, the private, bridge
-/// and WAN addresses, the TAP mode and the firmware version. The field names are the pass's; what each
-/// carries is the device field RemoteDevice copies it to. In the order the constructor reads them.
+/// and WAN addresses, the TAP mode and the firmware version, in the order the constructor reads them. Each
+/// field carries the device field RemoteDevice copies it to, whatever its name.
 /// </summary>
 [BinaryContract]
 internal struct Transfer
@@ -100,8 +99,7 @@ internal struct Transfer
 
 /// <summary>
 /// A desktop session on the device (RemoteDevice.DesktopSession): its ID, its name and, as Path, the user
-/// signed in to it. The device record's file called it TreeNode, which is 003's tree of names; 003's copy
-/// calls it SessionRecord and 005's SessionInfo (SessionId, SessionName, UserName).
+/// signed in to it.
 /// </summary>
 [BinaryContract]
 internal struct SessionRecord
@@ -115,9 +113,7 @@ internal struct SessionRecord
 }
 
 /// <summary>
-/// The rights the signed-in account now holds on a device (RemoteDevice.UpdatePermissions). The device
-/// record's file called it PermissionRecord, which is the hub's record of a permission entry added to a
-/// folder or a device; 003's copy calls it PermissionUpdate.
+/// The rights the signed-in account now holds on a device (RemoteDevice.UpdatePermissions).
 /// </summary>
 [BinaryContract]
 internal struct PermissionUpdate
@@ -127,10 +123,9 @@ internal struct PermissionUpdate
 }
 
 /// <summary>
-/// 003's DeviceConfiguration is the device's full record (RemoteDevice.UpdateFromFullDetails, the device
-/// node's Router): 003's copy of RemoteDevice copies its fields by position, and these are the device
-/// names RemoteDevice reads them by. Its Notes field is the assistance request's name; the device's own
-/// notes are its Location.
+/// 003's DeviceConfiguration, the device's full record (RemoteDevice.UpdateFromFullDetails, the device
+/// node's Router), under the names RemoteDevice reads its fields by. Its Notes field is the assistance
+/// request's name; the device's own notes are its Location.
 /// </summary>
 internal partial struct DeviceConfiguration
 {

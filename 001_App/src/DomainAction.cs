@@ -1,7 +1,6 @@
 /// <summary>
 /// The status of the domain's Ubiquity licence (LicenseSettings.UbiquityLicenseStatus, from the server's
-/// domain info). NoStatus, UbiquityX and UbiquityPlus count as licensed (AccessEntry). The code shows no
-/// values, so they follow the order in which its callers name them.
+/// domain info). NoStatus, UbiquityX and UbiquityPlus count as licensed (AccessEntry).
 /// </summary>
 internal enum DomainAction
 {

@@ -1,7 +1,6 @@
 /// <summary>
-/// The helper class the files call Clock (003's StringDecoderSupport.cs holds its other member): the
-/// check of a domain name the domain pages create or rename (DomainSettingsViewModel), before its
-/// length rules.
+/// The utility class Clock's check of a domain name the domain pages create or rename
+/// (DomainSettingsViewModel), before its length rules.
 /// </summary>
 internal static partial class Clock
 {

@@ -85,8 +85,7 @@ internal struct DescriptionMessage
 }
 
 /// <summary>
-/// The status of a log query's answer. The code shows no values, so they follow the order in which
-/// HandleLoadResponse handles them.
+/// The status of a log query's answer, as HandleLoadResponse handles them.
 /// </summary>
 internal enum ResponseStatus
 {

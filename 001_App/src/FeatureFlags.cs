@@ -2,9 +2,8 @@ using System.Globalization;
 using System.Text;
 
 /// <summary>
-/// The address conversions the IP and MAC address boxes call (their pass named the class FeatureFlags): a
-/// dotted IPv4 address and its number, first octet in the high byte, and a MAC address and its hex digits,
-/// two per byte.
+/// The address conversions the IP and MAC address boxes call: a dotted IPv4 address and its number, first
+/// octet in the high byte, and a MAC address and its hex digits, two per byte.
 /// </summary>
 internal static class FeatureFlags
 {

@@ -7,8 +7,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
-// The file browser the file explorer page's panes (FileManagerTreeViewControl) drive, written from the
-// pane's and FolderEntry's calls: the local pane is FileExplorer, the remote one the device session
+// The file browser the file explorer page's panes (FileManagerTreeViewControl) and their folder nodes
+// (FolderEntry) drive: the local pane is FileExplorer, the remote one the device session
 // (DeviceModel), which browses through RemoteFileBrowser.
 
 /// <summary>

@@ -1,4 +1,4 @@
-// The hidden-string accessors that the files of 001 and 005 call under their passes' names. Each member
+// The hidden-string accessors that the files of 001 and 005 call, under each of their names. Each member
 // forwards to the one decoder, StringDecoder.DecodeString; no string is decoded or written here.
 
 internal static class ResourceStrings
@@ -71,8 +71,8 @@ internal static class StringLookup
 
 namespace aa.Properies
 {
-    // The resource class SerialPortConfig reads its one text from; 003's copy of the same getter
-    // (VirtualSerialPort.ConfigProblemDisplay) reads it as hidden string 1400926106.
+    // The resource class SerialPortConfig reads its one text from: the hidden string that
+    // VirtualSerialPort.ConfigProblemDisplay reads too.
     internal static class Resources
     {
         public static string ResourcePortAssignStatusServerRunning => StringDecoder.DecodeString(1400926106);

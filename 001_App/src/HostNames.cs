@@ -10,14 +10,14 @@ global using DispatcherProvider = StartupApplication;
 global using DeviceManager = App.Firewall.ServerManager;
 global using DomainManager = App.Firewall.ServerManager;
 // The application, App.Views.ShellApplication, and its main window, App.Views.MainWindow, under the names
-// older files give them.
+// other files give them.
 global using ControlCenterView = App.Views.MainWindow;
 global using MainApplication = App.Views.ShellApplication;
 // The base of the hub's tree items (DeviceLeaf, DeviceViewModel, UserEditor, FirewallRulesFolder): the hub
 // holds its tree as DirectoryItems and its dispatcher and ClipboardItemViewModel take them as ClipboardItem.
 global using ClipboardItem = TreeItem;
-// The device window's pieces under the names other passes give them: its full-screen window
-// (CommandPlayerWindow), its device session (the hub's ChatDevice, the older DeviceInfo2), the device's
+// The device window's pieces under the names other files give them: its full-screen window
+// (CommandPlayerWindow), its device session (the hub's ChatDevice, DeviceInfo2), the device's
 // record (DeviceDetails, which the device tree calls DeviceInfo) and the VPN adapter's address mode
 // (NetworkInterfaceOption's AssignmentMode).
 global using RemoteDisplayWindow = App.Views.CommandPlayerWindow;
@@ -40,7 +40,7 @@ global using ServerMessageHandler = App.Firewall.ServerManager;
 global using ProxyKind = App.Views.ProxyType;
 global using SessionKeyStore = System.Windows.Window;
 // The "session" a remote-session request names (RequestRemoteSession, which keeps it under the device's GUID
-// until the window opens) is the page the device window opens on: the other hub's copy keeps a PageKind there.
+// until the window opens) is the page the device window opens on.
 global using SessionKey = App.Views.DeviceWindow.PageKind;
 // The hub's UI dispatcher (003's StartupApplication) and its message readers (003's Serializer).
 global using Dispatcher2 = StartupApplication;

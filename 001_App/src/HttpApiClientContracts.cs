@@ -1,6 +1,6 @@
-// Types HttpApiClient (HttpApiClient.cs) is declared with, which no part of the source holds, written from
-// their callers. ComponentHost is the web API as NewsNotifier, UpdateChecker and RecoveryService use it: a
-// GET or a POST of a path below the web API's address, whose JSON answer comes back as a ValidationResult.
+// The types HttpApiClient (HttpApiClient.cs) is declared with. ComponentHost is the web API as NewsNotifier,
+// UpdateChecker and RecoveryService use it: a GET or a POST of a path below the web API's address, whose
+// JSON answer comes back as a ValidationResult.
 // CommandHost is the connection HttpApiClient asks for that address (RequestUrl): the server hub, which
 // asks the access server; va is how the hub's reply hands the address back (OnUrlReceived).
 

@@ -3,8 +3,7 @@ using System.IO;
 /// <summary>
 /// The folder of the program's local files: the CA certificates that the native HTTP calls are given
 /// (AuthFlow) and the registration file sent to a router (RouterConfigurationViewModel,
-/// XmlDocumentBuilder). It is the "crt" folder inside the program's data folder, as the router
-/// configurator's readable copy names its certificate folder.
+/// XmlDocumentBuilder). It is the "crt" folder inside the program's data folder.
 /// </summary>
 internal sealed class LocalStore
 {

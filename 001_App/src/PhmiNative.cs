@@ -3,9 +3,7 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// The entry points of the PHMI screen client, cppclient.dll, as CaptureSession, HandleRegistry and
-/// SafeDeviceHandle call them (their declarations are in no part; they are written from those calls).
-/// PHMINative_RegisterCallbacks, which hands a handle its seven callbacks, is named by no part: the name is
-/// the stand-in's (stubs/native/cppclient.c).
+/// SafeDeviceHandle call them. PHMINative_RegisterCallbacks hands a handle its seven callbacks.
 /// </summary>
 internal static class PhmiNative
 {

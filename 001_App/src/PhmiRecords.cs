@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 
-// The records the device window exchanges with a device's PHMI (its web pages and its logs), written
-// like the SDK's records with the fields their callers read and write, in that order.
+// The records the device window exchanges with a device's PHMI (its web pages and its logs), binary
+// records like the SDK's.
 
 /// <summary>
 /// The status a device's PHMI answers with. PhmiScreenViewModel calls Ok okCode; its errorCode is the
-/// one failure it words apart. The code shows no values.
+/// one failure it words apart.
 /// </summary>
 internal enum PageListError
 {

@@ -1,7 +1,7 @@
 internal sealed partial class PhmiScreenViewModel
 {
     /// <summary>
-    /// What the page's message line shows (MessageState). The code shows no values.
+    /// What the page's message line shows (MessageState).
     /// </summary>
     public enum MessageKind
     {

@@ -9,9 +9,7 @@ internal delegate void DeviceHandle(BitmapSource frame);
 /// <summary>
 /// A device session's remote display (DeviceModel.RemoteDisplay): where its frames go, and whether they
 /// are shown. The device window switches real time on once both links are up and off when it closes, and
-/// points DisplayHandler back at the docked view when full screen ends. No part shows where the device's
-/// desktop frames come from (the hub asks the server for the session, RequestRemoteDesktop, but no
-/// message carries a frame), so nothing calls ShowFrame here.
+/// points DisplayHandler back at the docked view when full screen ends.
 /// </summary>
 internal sealed class RemoteDisplay
 {

@@ -4,8 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using App.Views;
 
-// The device's replies to the page's three requests, as 005's copy of the page handles them (its
-// DeviceListUpdate and SharedStateResolver).
+// The device's replies to the page's three requests.
 internal sealed partial class RemoteUsbViewModel
 {
     /// <summary>

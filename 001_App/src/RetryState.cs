@@ -1,10 +1,8 @@
 /// <summary>
-/// The state a close (OnExit) leaves while the virtual port's setup still runs (PausedState). Its body is
-/// 005's TransitionHandler (005_App/src/CompiledFromVisualBasic.cs) under the session client's names, whose
-/// Initialize, Refresh and Close are OnEnter, OnCancel and OnError: entered again, it hands the wait for the
-/// setup's end to FaultState; at the setup's end it closes as the open port does on OnExit (OpenState) and a
-/// failed setup does (PausedState.OnError): the port that was made is removed and the physical port status
-/// is sent.
+/// The state a close (OnExit) leaves while the virtual port's setup still runs (PausedState). Entered again
+/// (OnEnter), it hands the wait for the setup's end to FaultState; at the setup's end it closes as the open
+/// port does on OnExit (OpenState) and a failed setup does (PausedState.OnError): the physical port status
+/// is sent, after OnCancel has removed the port that was made.
 /// </summary>
 internal sealed class RetryState : StateBase
 {

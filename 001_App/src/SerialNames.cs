@@ -1,5 +1,5 @@
 // The serial bridge of a device session (App.Views.SerialPortConfig, DeviceModel.serialCtrl) and what it rests
-// on, under the names the other passes give them. Its states and 003's EncapsulationModes name it without its
+// on, under the names other files give them. Its states and 003's EncapsulationModes name it without its
 // namespace. Its base SerialPortBase is 005's SerialDeviceBase, whose IsVersion2 asks for it as
 // ExplorerController; the bridge's state is SerialState (005: SerialConnectionState) and its setup error
 // SerialErrorCode (SerialPortConfig: StartupStatus). The encapsulation options (DataPortMapper, DataPortItem)

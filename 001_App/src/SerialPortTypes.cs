@@ -1,9 +1,8 @@
 /// <summary>
 /// Why the setup of a session's virtual serial port stopped (SerialPortBase's errorCode, which
-/// SerialPortConfig sets as StartupState). 005's SerialDeviceBase shows a text for each of its first seven;
-/// the code shows no numbers. SerialPortConfig's Failed is the port that exists and is held elsewhere (003's
-/// copy: VirtualPortExistError), its Offline the bridge to the device that could not be made (no address, or
-/// the driver did not create the port; 003's copy: PortBridgeError).
+/// SerialPortConfig sets as StartupState); 005's SerialDeviceBase shows a text for each of the first seven.
+/// SerialPortConfig's Failed is the port that exists and is held elsewhere, its Offline the bridge to the
+/// device that could not be made (no address, or the driver did not create the port).
 /// </summary>
 internal enum SerialErrorCode
 {
@@ -20,8 +19,8 @@ internal enum SerialErrorCode
 
 /// <summary>
 /// A serial port's settings, sent to the device (RequestKind.SerialPortConfig): tagged as the request when
-/// the bridge opens, as the answer when it closes. Written like the SDK's records; the fields are in the
-/// order SerialPortConfig writes them, which is the order of 003's obfuscated names for them (gqk ... gqt).
+/// the bridge opens, as the answer when it closes. A binary record like the SDK's, with the fields in the
+/// order SerialPortConfig writes them.
 /// </summary>
 [BinaryContract]
 internal struct PortConfigRecord
@@ -52,7 +51,7 @@ internal struct PortConfigRecord
 /// The device's answer to a serial port's settings sent as the request (RequestKind.SerialPortConfig):
 /// whether it took them. It leads with the tag of what it answers, as PortConfigRecord does, since the
 /// device's report of its port (asked for by the settings tagged as the status, DeviceModel.cln) comes
-/// under the same kind. No part shows the answer; it is named after what it carries.
+/// under the same kind.
 /// </summary>
 [BinaryContract]
 internal struct PortConfigAnswer

@@ -1,14 +1,12 @@
-// The remote USB page's names for 005's copies: a listed device is 005's UsbPortItem, the mount tracker
+// The remote USB page's names for 005's classes: a listed device is 005's UsbPortItem, the mount tracker
 // on u2ec_32.dll is 005's UsbPortSession.
 global using PortDeviceInfo = UsbPortItem;
 global using UsbMountTracker = UsbPortSession;
 
 using System.Collections.Generic;
 
-// The records of the remote USB page (RemoteUsbViewModel) and its mapper (UsbInfoMapper), written from
-// them. 005 holds the same records under obfuscated names (DeviceInfoMapper2: PortDescriptor = Package,
-// PortIdentity = Section, ca = SectionHeader, PortDetails = UsbPortInfo); the field numbers follow the
-// order in which both mappers read and write them.
+// The records of the remote USB page (RemoteUsbViewModel) and its mapper (UsbInfoMapper), with the field
+// numbers in the order in which the mapper reads and writes them.
 
 /// <summary>
 /// The two keys the device gives a USB port, in the order the records carry them. The page compares
@@ -75,7 +73,7 @@ internal struct Section
 
 /// <summary>
 /// The state the device gives a port in its port list: a device that is free to share (Disconnected)
-/// or connected shows as Unmounted, one that is unavailable as NotAvailable. No part shows the values.
+/// or connected shows as Unmounted, one that is unavailable as NotAvailable.
 /// </summary>
 internal enum PortConnectionStatus
 {

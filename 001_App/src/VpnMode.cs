@@ -1,7 +1,5 @@
 /// <summary>
-/// How a device session's VPN runs (DeviceModel.vpnMode): as this computer's VPN client, or direct
-/// (the older Firewall status view names its progress bar for this mode DirectModeProgress). The code
-/// shows no values.
+/// How a device session's VPN runs (DeviceModel.vpnMode): as this computer's VPN client, or direct.
 /// </summary>
 internal enum VpnMode
 {

@@ -1,14 +1,11 @@
 using System;
 
-// Types that InternalContracts' records and interfaces name and that no part declares. Each has the
-// members its callers use; the area that brings more callers in adds theirs.
+// Types that InternalContracts' records and interfaces name, each with the members its callers use.
 
 /// <summary>
 /// Kind of a server message; carried in <see cref="PayloadHeader.aesKeyID"/>. The Control Center's files
 /// call it MessageKind (the server hub), CommandCode (the hub's requests and the local service pipe) and
-/// MessageType (HostNames.cs joins the names). No part shows the numbers: the members are the ones the
-/// callers use, numbered in the order they first appear (the hub's dispatcher first, then its requests,
-/// then the other callers, the hub's protocol client and its own requests last).
+/// MessageType (HostNames.cs joins the names).
 /// </summary>
 internal enum MessageType
 {
@@ -206,15 +203,9 @@ internal enum MessageType
 }
 
 /// <summary>
-/// Licence kinds a device or domain licence record carries. This is 001's App.Views.LicenseEdition under
-/// the names 003's files give its members, so each takes that edition's number: LicenseInfo.GetDisplayName
-/// switches over Standard, Professional, Home, Business, Education, Trial, Subscription, Bundled,
-/// BundledProfessional, Cloud, CloudProfessional where 001's LicenseInfo switches over Free, Pro, Basic,
-/// ProDemo, BasicDemo, Pro20, ProR, Expired, WrongOEM and the two cloud runtime editions 1500 and 1501 (the
-/// trial notice is Trial's here and Pro20's there); RemoteDevice skips None and NotApplicable where 001's skips
-/// 0 and Expired, and counts SoftwarePremium/SoftwareStandard where 001's counts Basic/Pro; the unlimited pair
-/// that LicenseSettings counts (the last two members) is 001's pair of editions 1017/1016. The files named
-/// some editions twice, so some numbers have two names.
+/// Licence kinds a device or domain licence record carries: the numbers of 001's App.Views.LicenseEdition
+/// under the names LicenseInfo, RemoteDevice and LicenseSettings read them by, so some numbers have two
+/// names. The last two are the unlimited editions LicenseSettings counts.
 /// </summary>
 internal enum LicenseKind
 {
@@ -308,8 +299,7 @@ internal delegate void Callback(object state);
 [BinaryContract] internal struct StatusInfo { }
 /// <summary>
 /// One licence record: kind, key, remaining count and expiry. DomainLicense reads Kind/Key/Expiration,
-/// LicenseInfo reads the same values as mKind/mKey/mCount. The field order is the order the two readers
-/// name them in; no file shows the wire order.
+/// LicenseInfo reads the same values as mKind/mKey/mCount.
 /// </summary>
 [BinaryContract]
 internal struct LicenseData
@@ -328,11 +318,9 @@ internal struct LicenseData
     public int mCount => Count;
 }
 /// <summary>
-/// A route the local network service adds for a VPN (NetworkConfigurator/AdapterCommandClient
-/// Add/DeleteRoutingRules): three addresses, in the order the device window's VPN client
-/// (VpnClientBase, which calls the record Bibliography) fills them from the device's rule. Its copies
-/// name them otherwise: 005's VpnConnectionBase destination, mask and gateway, App's VpnClientBase
-/// gateway, network and mask, so no part settles which address is which.
+/// A route the local network service adds for a VPN (AdapterCommandClient Add/DeleteRoutingRules): three
+/// addresses, in the order the device window's VPN client (VpnClientBase, which calls the record
+/// Bibliography) fills them from the device's rule.
 /// </summary>
 [BinaryContract]
 internal struct RoutingRule

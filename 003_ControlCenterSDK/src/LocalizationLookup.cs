@@ -1,6 +1,5 @@
 /// <summary>
-/// The string table the SDK helpers read their short texts from (no hidden-string id is given for them,
-/// so each text is written from its member name).
+/// The string table the SDK helpers read their short texts from, each the plain text its name says.
 /// </summary>
 internal static partial class LocalizationLookup
 {

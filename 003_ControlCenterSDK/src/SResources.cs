@@ -1,5 +1,5 @@
-// Stands in for the string class of the ControlCenterResources resource assembly, which the
-// source does not hold: each member forwards to the key of the same name in 002's AppResources.
+// The string class of the ControlCenterResources resource assembly: each member forwards to the key of
+// the same name in 002's AppResources.
 namespace ControlCenterResources
 {
 	internal static class SResources

@@ -1,9 +1,8 @@
 using System;
 
-// The obfuscator's runtime pieces that StringDecoder names: an integer sequence with its enumerator
-// (IntRange, ISequenceSource, IValueProvider over IDataSource/INotifyingSource), the clock it reads and
-// its flag set. The decoder's resource is not in this build, so DecodeString stops before it reaches
-// them; they are here so that the decoder compiles, and they decode nothing.
+// The runtime pieces that StringDecoder names: an integer sequence with its enumerator (IntRange,
+// ISequenceSource, IValueProvider over IDataSource/INotifyingSource), the clock it reads and its flag set.
+// They decode nothing: without its resource, DecodeString stops before it reaches them.
 
 [Flags]
 internal enum ReaderFlags

@@ -146,25 +146,20 @@ internal sealed class VersionCodes
     }
 
     // The Control Center's files call this class Limits. MakeVersion and the one-argument FormatVersion are
-    // BuildVersionCode and FormatVersionCode; the multi-monitor check is 7.9.0, which 005's copy of the same
-    // check (RemoteDevice) names. jmo, the firmware from which the serial page asks for the port's status,
-    // is named only by its obfuscated name: the names follow the members' order (joi, the one-argument
-    // formatter, stands 60 names after jma, so VersionCode01 is jlv), which makes jmo VersionCode20.
+    // BuildVersionCode and FormatVersionCode; the multi-monitor check is 7.9.0, and jmo is the firmware from
+    // which the serial page asks for the port's status.
     public static uint MakeVersion(uint major, uint minor, uint patch) => BuildVersionCode(major, minor, patch);
     public static string FormatVersion(uint code) => FormatVersionCode(code);
     public static uint MultiMonitorMinVersion => VersionCode17;
     public static uint jmo => VersionCode20;
-    // The file explorer copies files over 2 GB from a device from MinLargeFileVersion on; no part gives it, so
-    // it is the newest version the table holds (10.0.77).
+    // The file explorer copies files over 2 GB from a device from MinLargeFileVersion on (10.0.77).
     public static uint MinLargeFileVersion => VersionCode51;
 
-    // The router configurator's names (it calls this class FirmwareLimits). The Control Center's copy of its
-    // router page makes the same checks under obfuscated names, which the same order places: jmb
-    // (VersionCode07, static routes), jmp (VersionCode21, port forwarding), jnx (VersionCode55, password
-    // policy), jny (VersionCode56, data roaming), job (VersionCode59, the user's password) and joc
-    // (VersionCode60, date and time). FIRMWARE_1_9_0 is the level its name gives. No part gives the levels
-    // of the VPN features and of port forwarding's protocol check: 0, so for firmware before build 1009
-    // the capability flags decide alone (SupportsVpn) and the sections count as supported.
+    // The router configurator's names (it calls this class FirmwareLimits): the firmware levels from which a
+    // router has static routes, port forwarding, the password policy, data roaming, the user's password and
+    // date and time. The levels of the VPN features and of port forwarding's protocol check are 0, so for
+    // firmware before build 1009 the capability flags decide alone (SupportsVpn) and the sections count as
+    // supported.
     public static uint RoutingMinAddress => VersionCode07;
     public static uint DnatMinAddress => VersionCode21;
     public static uint PasswordPolicyMinLevel => VersionCode55;

@@ -4,10 +4,9 @@ using FirstFloor.ModernUI.Presentation;
 using FirstFloor.ModernUI.Windows.Controls;
 
 /// <summary>
-/// The router configurator's main window, written from what its callers ask of it: message boxes,
-/// questions and notifications on the UI thread, and navigation back to the page it started on. Its
-/// menu opens the router page (its home page), the Wi-Fi section, the sign-in page, the appearance
-/// settings and the log.
+/// The router configurator's main window: what its callers ask of it (message boxes, questions and
+/// notifications on the UI thread, and navigation back to the page it started on). Its menu opens the
+/// router page (its home page), the Wi-Fi section, the sign-in page, the appearance settings and the log.
 /// </summary>
 internal sealed class MainWindow : ModernWindow
 {

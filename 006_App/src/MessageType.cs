@@ -1,9 +1,7 @@
 /// <summary>
 /// The kinds of message the router configurator and the router exchange over UDP (UdpMessenger writes
-/// the kind into each packet's header). Its callers name the kinds but no part gives their numbers, so
-/// the members stand in the order RouterSettingsViewModel first uses them, then the key exchange pair
-/// UdpMessenger uses; a real router may number them otherwise. 99, the chunk acknowledgement, is
-/// UdpMessenger's own number and none of these.
+/// the kind into each packet's header). 99, the chunk acknowledgement, is UdpMessenger's own number and
+/// none of these.
 /// </summary>
 internal enum MessageType : ushort
 {

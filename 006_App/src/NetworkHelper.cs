@@ -6,7 +6,7 @@ using System.Text;
 
 /// <summary>
 /// The members of NetworkHelper that its callers use beside the IP checks in GlobalUtil.cs (the same
-/// class, written there as IpAddressHelper).
+/// class, declared there as IpAddressHelper).
 /// </summary>
 internal static partial class NetworkHelper
 {

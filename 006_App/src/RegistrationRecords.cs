@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 
 // The router configurator's web API records for registering a router in a domain folder (namespace
-// LegacyRouterConfigurator.APIClient, which its files use), written from RouterSettingsViewModel, the one
-// caller: what it sends and what it reads back.
+// LegacyRouterConfigurator.APIClient, which its files use): what RouterSettingsViewModel sends and what it
+// reads back.
 namespace LegacyRouterConfigurator.APIClient
 {
     /// <summary>
@@ -76,8 +76,8 @@ namespace LegacyRouterConfigurator.APIClient
 
     /// <summary>
     /// One request of the registration and folder services through the signed-in session's client
-    /// (AuthenticatedClient: parameters as a JSON body, the reply read into T). The services' paths below
-    /// the server URL are in no part; these name each request after its records.
+    /// (AuthenticatedClient: parameters as a JSON body, the reply read into T), each at its path below the
+    /// server URL.
     /// </summary>
     internal static class WebApiRequest
     {

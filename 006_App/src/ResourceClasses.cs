@@ -1,6 +1,6 @@
 // The router configurator's own string resources, read as the generated resource classes read them:
-// by name from Resources2's ResourceManager. Its base name is a hidden string and the resource is in no
-// part, so these strings stay hidden (a read stops at the hidden name).
+// by name from Resources2's ResourceManager. Its base name is a hidden string, so these strings stay
+// hidden (a read stops at the hidden name).
 
 internal static class SynchClass
 {

@@ -1,10 +1,10 @@
-// Names the router configurator's files use for classes that other files hold (joined here), and the
-// small records that no part holds, written from their callers.
+// Names the router configurator's files use for classes that other files hold, and the small records its
+// callers use.
 
 // LegacyRouterConfigurator.Login.JwtToken is 001's token wrapper (001_App/src/ControlCenter/ExternalAuthentication/JWTToken.cs).
 global using JwtToken = ControlCenter.ExternalAuthentication.JWTToken;
-// The VPN static pool entry (start, end, mask) is 001's RouteEntry (Destination, Source, Mask), the
-// copy of 003's NetworkRange with plain strings; both compare by value.
+// The VPN static pool entry (start, end, mask) is 001's RouteEntry (Destination, Source, Mask), which holds
+// 003's NetworkRange's values as plain strings; both compare by value.
 global using IpPoolEntry = RouteEntry;
 // The keyed digest that AddFilterRule writes is 003's SaltedHasher.
 global using ValueEncoder = SaltedHasher;
@@ -27,7 +27,7 @@ global using ModemMonitor = App.Views.ModemState;
 global using TokenCache = RefreshTokenStore;
 // The registration folder's picker is 001's folder-tree picker (001_App/src/App/Views/FolderPickerDialog.2.xaml),
 // reading the session as AppHost.Manager: its folders are the session's ComponentInfo, and its node, 001's
-// FolderNode, is this part's own copy ComponentNode, which keeps the folders' Guid ids.
+// FolderNode, is this part's ComponentNode, which keeps the folders' Guid ids.
 global using FolderPickerDialog = App.Views.FolderPickerDialog;
 global using AppHost = AppDialogs;
 global using DirectoryItem = ComponentInfo;

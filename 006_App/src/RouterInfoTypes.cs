@@ -1,7 +1,6 @@
 using System;
 
-// The kinds RouterInfo (the discovered router) keeps, written from their callers. The router sends each
-// as a number; no part gives the numbers, so the members stand in the order their callers first use them.
+// The kinds RouterInfo (the discovered router) keeps; the router sends each as a number.
 
 /// <summary>
 /// The router's model, which the discovery reply carries (a ushort) and the cloud registration sends.
@@ -12,14 +11,12 @@ internal enum DeviceModel : ushort
     Unknown,
     CellularRouter,
     WiredRouter,
-    // The one model for which the date-time section adds the extra time zone (code 0); that section
-    // names it only by its obfuscated name.
+    // The one model for which the date-time section adds the extra time zone (code 0).
     ogi
 }
 
 /// <summary>
-/// What the router says it can do, as bits of one number in the discovery reply (a uint): one bit each,
-/// in the order the sections first ask for them.
+/// What the router says it can do, as bits of one number in the discovery reply (a uint): one bit each.
 /// </summary>
 [Flags]
 internal enum DeviceCapabilities : uint

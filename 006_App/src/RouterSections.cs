@@ -2,9 +2,9 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 
-// The sections of the router settings hub (RouterSettingsViewModel) that no part holds, written from what
-// the hub reads and writes of them, in the style of its WAN section: each setter marks its section for
-// applying, and Reset clears the values and then the mark.
+// The sections of the router settings hub (RouterSettingsViewModel) that hold the values it reads and
+// writes, in the style of its WAN section: each setter marks its section for applying, and Reset clears the
+// values and then the mark.
 
 /// <summary>
 /// The router's host name, sent with the system options (so a change marks the options for applying).
@@ -115,8 +115,8 @@ internal sealed class ForcePortModel : INotifyPropertyChanged
 
     /// <summary>
     /// The USB stick's file always carries the port, and so does the system options message of firmware
-    /// from build 1011, where it stands before the host name (the hub reads and writes it there). Which
-    /// older routers take it with their options no part shows, so they count as without it.
+    /// from build 1011, where it stands before the host name (the hub reads and writes it there). Older
+    /// routers count as without it.
     /// </summary>
     public bool IsSupported
     {

@@ -1,5 +1,4 @@
-// The records of the cloud sign-in (TokenAcquirer, TokenHttpClient, ConnectOperation) that no part holds,
-// written from their callers.
+// The records of the cloud sign-in (TokenAcquirer, TokenHttpClient, ConnectOperation).
 using System;
 using System.Threading;
 

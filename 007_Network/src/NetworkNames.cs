@@ -1,4 +1,4 @@
-// The names this program's files give to classes that are built under another name, each the one copy the
+// The names this program's files give to classes that are built under another name, each the one file the
 // Control Center builds too (compiled by Link): the settings store (003's SettingsStore, which holds the keys
 // the Control Center reads), the logger (005's Logger), the folder of local files where the Control Center
 // takes its CA certificates from (001's LocalStore), the command (003's RelayCommand), the holder of the UI

@@ -1,5 +1,5 @@
-// Stand-in for FirstFloor.ModernUI's ModernFrame (FirstFloor.ModernUI.Windows.Controls), written from this
-// project's callers: a content control that shows the page its Source names, tells the pages (IContent) about
+// Stand-in for FirstFloor.ModernUI's ModernFrame (FirstFloor.ModernUI.Windows.Controls), with the members
+// this project calls: a content control that shows the page its Source names, tells the pages (IContent) about
 // the navigation, and keeps a history that callers clear.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for FirstFloor.ModernUI's ModernWindow and ModernDialog (FirstFloor.ModernUI.Windows.Controls),
-// written from this project's callers. A ModernWindow shows a logo, its title links and menu link groups (a
+// with the members this project calls. A ModernWindow shows a logo, its title links and menu link groups (a
 // link click opens the link's page), and a ModernFrame named "ContentFrame" showing ContentSource. A
 // ModernDialog shows its content above its Buttons; OK and Yes close it with DialogResult true, No and Cancel
 // with false, Close without one. The buttons close it through their Command, as the library's do, so a caller

@@ -1,5 +1,5 @@
-// Stand-in for FirstFloor.ModernUI (FirstFloor.ModernUI.Windows and .Windows.Navigation), written from this
-// project's callers: the page interface a ModernFrame calls while it navigates, the content loader a window or
+// Stand-in for FirstFloor.ModernUI (FirstFloor.ModernUI.Windows and .Windows.Navigation), with the members
+// this project calls: the page interface a ModernFrame calls while it navigates, the content loader a window or
 // tab can be given, and the navigation event arguments.
 using System;
 using System.Threading;

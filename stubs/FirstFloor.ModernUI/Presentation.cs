@@ -1,4 +1,4 @@
-// Stand-in for FirstFloor.ModernUI (FirstFloor.ModernUI.Presentation), written from this project's callers:
+// Stand-in for FirstFloor.ModernUI (FirstFloor.ModernUI.Presentation), with the members this project calls:
 // the view-model base, the menu links and the appearance settings that ThemeSettings and AppearanceSettings use.
 using System;
 using System.Collections.ObjectModel;

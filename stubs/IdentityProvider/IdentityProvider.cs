@@ -1,10 +1,10 @@
 // Stand-in for the identity provider of the router configurator's cloud sign-in (006 ConnectOperation,
-// DeviceCodeAuthStrategy and TokenHttpClient), which is a host this project does not hold. It serves, at the
+// DeviceCodeAuthStrategy and TokenHttpClient), a host outside this project. It serves, at the
 // address it is started on (the program's IdentityProviderUrl setting points at it; default
 // http://localhost:5089/), the two requests the sign-in sends, with the paths the router configurator names:
 // - authorize: a form (POST, or the query of a browser's GET) with client_id, redirect_uri and a PKCE S256
 //   code_challenge (and, posted, username and password) answers {"code": ...}. Any user with a password is
-//   let in: the sign-in service itself is not rebuilt.
+//   let in: the stand-in keeps no accounts.
 // - token: grant_type=authorization_code (code, client_id, redirect_uri, code_verifier, checked against the
 //   code's challenge) or grant_type=refresh_token (refresh_token, client_id) answers access_token (an
 //   unsigned JWT with the user and an expiry an hour on), id_token and a new refresh_token.

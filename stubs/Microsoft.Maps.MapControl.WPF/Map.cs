@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Maps.MapControl.WPF, written from this project's callers. The real control draws a
+// Stand-in for Microsoft.Maps.MapControl.WPF, with the members this project calls. The real control draws a
 // map from an online service; this one draws none: a Map holds its layers and keeps its centre and zoom level,
 // a MapLayer keeps each child's geographic position, a Pushpin keeps its location.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for System.Windows.Interactivity's TriggerAction<T>, written from this project's callers
+// Stand-in for System.Windows.Interactivity's TriggerAction<T>, with the members this project's triggers call
 // (CommandTrigger, CommandTriggerAction): an action attached to an element, that its trigger invokes.
 namespace System.Windows.Interactivity
 {

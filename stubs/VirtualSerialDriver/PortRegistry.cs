@@ -1,10 +1,9 @@
 // Stand-in for the library of the virtual serial port driver, which creates and removes the COM ports that
-// the Control Center bridges to a device's serial port over the network (SerialPortConfig calls it
-// PortRegistry; 003's VirtualSerialPort calls it SerialDeviceConnector). The library is not in the source
-// and no registry serves it. This stand-in keeps the ports it is asked for in memory, for the whole process
-// as the driver does for the machine: CreatePort holds a port under its name, RemovePort lets it go (a name
-// it does not hold is nothing to remove). No COM port appears in the system's list (SerialPort.GetPortNames),
-// so a bridge set up through it ends on SerialPortConfig's "not created" path.
+// the Control Center bridges to a device's serial port over the network (SerialPortConfig's PortRegistry).
+// This stand-in keeps the ports it is asked for in memory, for the whole process as the driver does for the
+// machine: CreatePort holds a port under its name, RemovePort lets it go (a name it does not hold is nothing
+// to remove). No COM port appears in the system's list (SerialPort.GetPortNames), so a bridge set up through
+// it ends on SerialPortConfig's "not created" path.
 using System.Collections.Generic;
 using System.IO.Ports;
 
@@ -16,7 +15,7 @@ public enum ConnectionRole
 
 /// <summary>
 /// What the bridge carries besides the data: nothing, the port settings, or the settings and the control
-/// signals. The numbers are those of the SDK's EncapsulationType, the only ones any part shows.
+/// signals. The numbers are those of the SDK's EncapsulationType.
 /// </summary>
 public enum EncapsulationMode
 {

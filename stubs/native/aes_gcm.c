@@ -1,5 +1,5 @@
 /* Stand-in for the AES-256-GCM part of the native libraries ControlCenter0.dll and Runtime0.dll,
- * written from the callers (004 AesGcmInterop, 003 AesGcmNative, 005 NativeAesGcm). OpenSSL does the
+ * as its callers use it (004 AesGcmInterop, 003 AesGcmNative, 005 NativeAesGcm). OpenSSL does the
  * work. A handle holds the key (32 bytes) and IV set by SetAes256GcmKey/SetAes256GcmIV; every
  * Encrypt/Decrypt call is a whole GCM message under that key and IV. Buffers are (pointer, offset,
  * count); the bool results are one byte (the callers marshal them as I1). */

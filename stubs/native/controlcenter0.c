@@ -1,4 +1,4 @@
-/* Stand-in for the native library ControlCenter0.dll, written from its C# callers (003 NativeAesCipher,
+/* Stand-in for the native library ControlCenter0.dll, as its C# callers use it (003 NativeAesCipher,
  * NativeHelpers, ZlibCodec; 001 NativeCrypto, HttpApiClient, VpnClientBase; 005 NativeKeyDerivation,
  * DataCompression, VpnConnectionBase). Built as libControlCenter0.so with aes_gcm.c and http.c.
  * OpenSSL does AES-256-CBC, PBKDF2-HMAC-SHA256 and random bytes, zlib the compression, libcurl HTTP. */

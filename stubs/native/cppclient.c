@@ -1,7 +1,7 @@
 /* Stand-in for cppclient.dll, the panel (PHMI) screen client that 001's CaptureSession drives through
  * PhmiNative. The real library is a remote screen host client; this one only lets the program's code run:
  * a handle keeps the parameters it was created with and the seven callbacks handed to it
- * (PHMINative_RegisterCallbacks, a name of this stand-in, in CaptureSession's order: title, status, page
+ * (PHMINative_RegisterCallbacks, in CaptureSession's order: title, status, page
  * info, input completed, frame, error, stopped). Connect delivers one blank frame of the asked size through
  * the frame callback, blocks until CloseHandle, then calls the stopped callback. The getters return what
  * was stored: the texts are empty, the screen update is the blank frame. */

@@ -1,5 +1,5 @@
-/* Stand-in for the HTTP part of the native libraries ControlCenter0.dll and Tools0.dll, written from
- * the C# callers (001 HttpApiClient and ServerClient, 006 TokenHttpClient and AuthenticatedClient).
+/* Stand-in for the HTTP part of the native libraries ControlCenter0.dll and Tools0.dll, as their C#
+ * callers use it (001 HttpApiClient and ServerClient, 006 TokenHttpClient and AuthenticatedClient).
  * The requests are made by libcurl; this file also exports HttpUrlEncodedPost, which both libraries
  * declare with the same arguments. */
 #include "native.h"

@@ -1,5 +1,5 @@
 /* Shared declarations of the stand-ins for the native libraries ControlCenter0.dll, Tools0.dll and
- * Runtime0.dll, written from the C# callers' DllImport declarations. Only the entry points marked
+ * Runtime0.dll, matching the C# callers' DllImport declarations. Only the entry points marked
  * EXPORT are visible (the build uses -fvisibility=hidden). */
 #ifndef NATIVE_H
 #define NATIVE_H

@@ -1,4 +1,4 @@
-/* Stand-in for the native library Tools0.dll, written from its C# callers (006 TokenHttpClient and
+/* Stand-in for the native library Tools0.dll, as its C# callers use it (006 TokenHttpClient and
  * AuthenticatedClient). Built as libTools0.so with http.c (which exports HttpUrlEncodedPost); libcurl
  * makes the requests. Every entry point takes its arguments in the order TokenHttpClient passes
  * HttpUrlEncodedPost's: the proxy (type, host, port, user, password), the server's host, port and path,
