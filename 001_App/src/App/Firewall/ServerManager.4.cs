@@ -165,6 +165,8 @@ namespace App.Firewall
           }
           break;
         }
+        // A deleted folder (the folder's Delete, sent under SessionTimeout) is taken out of its parent.
+        case MessageKind.SessionTimeout:
         case MessageKind.CreateGroup:
         {
           ServerManager.DeviceMover handler = new ServerManager.DeviceMover();
@@ -344,6 +346,8 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // A folder's new group (CreateGroupExecute, sent under DeviceOwner) is answered as an added group.
+        case MessageKind.DeviceOwner:
         case MessageKind.AddUserGroup:
         {
           ServerManager.AddUserGroupHandler handler = new ServerManager.AddUserGroupHandler();
@@ -836,6 +840,8 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // An edited routing rule (the device's rule editor, sent under AssistanceRecord) updates its row.
+        case MessageKind.AssistanceRecord:
         case MessageKind.SaveFirewallPolicy:
         {
           ServerManager.FirewallPolicyHandler handler = new ServerManager.FirewallPolicyHandler();
