@@ -165,7 +165,9 @@ namespace App.Firewall
           }
           break;
         }
-        // A deleted folder (the folder's Delete, sent under SessionTimeout) is taken out of its parent.
+        // A deleted folder (the folder's Delete, sent under SessionTimeout): DeviceMover finds it under
+        // its parent's folder category, not as the parent's own child, so it asks for the parent's
+        // directory again (SessionState), and that reload drops the folder.
         case MessageKind.SessionTimeout:
         case MessageKind.CreateGroup:
         {
@@ -276,6 +278,9 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // A user added to a group (the group's Add user, sent under CoordinatePair): the group asks for
+        // its lists again.
+        case MessageKind.CoordinatePair:
         case MessageKind.DeleteComputer:
         {
           // The matcher carries the parsed message, so its Matches predicate can compare tree
@@ -294,6 +299,8 @@ namespace App.Firewall
           computer.RemoveFromServer();
           break;
         }
+        // A folder renamed, or its inheritance or default action changed (sent under AccessRights).
+        case MessageKind.AccessRights:
         case MessageKind.UpdateFolder:
         {
           UpdateFolderResponse response = MessageParser.Parse<UpdateFolderResponse>(envelope.Body);
@@ -369,6 +376,8 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // A user deleted (the user's Delete, sent under IdleTimeout) is taken out of its folder.
+        case MessageKind.IdleTimeout:
         case MessageKind.DeleteAccount:
         {
           ServerManager.DeleteAccountHandler handler = new ServerManager.DeleteAccountHandler();
@@ -382,6 +391,9 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // A user taken out of a group (the group's Remove user, sent under RangeSetting): the group
+        // asks for its lists again.
+        case MessageKind.RangeSetting:
         case MessageKind.RemoveComputer:
         {
           RemoveComputerResponse response = MessageParser.Parse<RemoveComputerResponse>(envelope.Body);
@@ -395,6 +407,8 @@ namespace App.Firewall
           computer.RemoveFromServer();
           break;
         }
+        // A group renamed (the group's Rename, sent under AdminCode).
+        case MessageKind.AdminCode:
         case MessageKind.RenameComputer:
         {
           RenameComputerResponse response = MessageParser.Parse<RenameComputerResponse>(envelope.Body);
@@ -758,6 +772,9 @@ namespace App.Firewall
           MainApplication.MainWindow.ShowMessage(Resources2.GetString(884107855));
           break;
         }
+        // A firewall policy deleted (the policy's Delete, sent under ConnectionLimit) is taken out of
+        // its folder.
+        case MessageKind.ConnectionLimit:
         case MessageKind.DeleteRule:
         {
           ServerManager.RuleDeleteHandler handler = new ServerManager.RuleDeleteHandler();
@@ -784,6 +801,8 @@ namespace App.Firewall
           MainApplication.MainWindow.ShowMessage(Resources2.GetString(884107410), MessageBoxImage.Exclamation);
           break;
         }
+        // A new folder (the folder's New folder, sent under SelectDevice) is added under its parent.
+        case MessageKind.SelectDevice:
         case MessageKind.UpdateGroup:
         {
           ServerManager.UpdateHandler handler = new ServerManager.UpdateHandler();
@@ -794,6 +813,8 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.CreateFolderNode), new object[] {});
           break;
         }
+        // An edited packet-filter rule (sent under EthernetFrame) takes its changed fields.
+        case MessageKind.EthernetFrame:
         case MessageKind.UpdateRule:
         {
           ServerManager.UpdateRuleHandler handler = new ServerManager.UpdateRuleHandler();
@@ -804,6 +825,8 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // A deleted packet-filter rule (sent under Range) is taken out of its policy.
+        case MessageKind.Range:
         case MessageKind.SaveComment:
         {
           ServerManager.CommentHandler handler = new ServerManager.CommentHandler();
@@ -904,6 +927,9 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // The policies the association dialog offers (asked under CapacityRequest) go to the folder's
+        // or device's open dialog.
+        case MessageKind.CapacityRequest:
         case MessageKind.UpdateAccountGroup:
         {
           ServerManager.AccountGroupHandler handler = new ServerManager.AccountGroupHandler();
@@ -914,6 +940,8 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // The users and groups the association dialog offers (asked under WriteRequest).
+        case MessageKind.WriteRequest:
         case MessageKind.LoadAssignments:
         {
           ServerManager.AssignmentListHandler handler = new ServerManager.AssignmentListHandler();
@@ -941,6 +969,18 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // A policy association removed (the association's Remove, sent under PolicyFlags): the reply
+        // names it as the request did.
+        case MessageKind.PolicyFlags:
+        {
+          ServerManager.PolicyAssociationRemover handler = new ServerManager.PolicyAssociationRemover();
+          handler.Owner = this;
+          handler.Association = MessageDecoder.Decode<PolicyFlagsRequest>(envelope.Body);
+          Dispatcher2.Get().BeginInvoke(new Action(handler.RemovePolicyAssociation), new object[] {});
+          break;
+        }
+        // An edited policy association (the dialog's OK on an association, sent under DisplayOptions).
+        case MessageKind.DisplayOptions:
         case MessageKind.UpdateDevicePolicy:
         {
           ServerManager.DevicePolicyHandler handler = new ServerManager.DevicePolicyHandler();
@@ -951,6 +991,8 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // A new policy association (the dialog's OK on a new one, sent under RemoteOptions).
+        case MessageKind.RemoteOptions:
         case MessageKind.AddPolicy:
         {
           ServerManager.AddPolicyHandler handler = new ServerManager.AddPolicyHandler();
@@ -989,6 +1031,10 @@ namespace App.Firewall
           MainApplication.MainWindow.ShowMessage(Resources2.GetString(884101755));
           break;
         }
+        // A user renamed (sent under UpdateUser) or edited (the user's and the account pages' Save,
+        // sent under EditUserRequestV2).
+        case MessageKind.UpdateUser:
+        case MessageKind.EditUserRequestV2:
         case MessageKind.UpdateAccount:
         {
           AccountUpdateResponse response = MessageDecoder.Decode<AccountUpdateResponse>(envelope.Body);
@@ -1175,6 +1221,8 @@ namespace App.Firewall
           }
           break;
         }
+        // A group deleted (the group's Delete, sent under LogLevel) is taken out of its node.
+        case MessageKind.LogLevel:
         case MessageKind.DeleteAccountGroup:
         {
           ServerManager.DeleteAccountGroupHandler handler = new ServerManager.DeleteAccountGroupHandler();
@@ -1216,6 +1264,9 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(() => MainApplication.MainWindow.servicePanel.GetCriteria().HandleLoadResponse(logs)));
           break;
         }
+        // An imported firewall policy (the import picker's OK, sent under TimeRange) is added to the
+        // folder.
+        case MessageKind.TimeRange:
         case MessageKind.CopyRuleSet:
         {
           ServerManager.RuleSetCopyHandler handler = new ServerManager.RuleSetCopyHandler();
@@ -1252,6 +1303,8 @@ namespace App.Firewall
           MainApplication.MainWindow.ShowMessage(Resources2.GetString(884107109));
           break;
         }
+        // A firewall policy renamed (the policy's Rename, sent under GroupFlag).
+        case MessageKind.GroupFlag:
         case MessageKind.LoadRuleDetails:
         {
           ServerManager.RuleDetailsHandler handler = new ServerManager.RuleDetailsHandler();
@@ -1319,11 +1372,16 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(notice.Show), new object[] {});
           break;
         }
+        // The domain's details, asked for under DomainRefresh (sign-in, DomainPage, after a save or a
+        // licence change).
+        case MessageKind.DomainRefresh:
         case MessageKind.DomainInfo:
         {
           this.ApplyDomainInfo(MessageDecoder.Decode<DomainInfo>(envelope.Body));
           break;
         }
+        // The domain's options, asked for under DomainState (sign-in, OptionsPage).
+        case MessageKind.DomainState:
         case MessageKind.DomainOptions:
         {
           DomainOptions options = MessageDecoder.Decode<DomainOptions>(envelope.Body);
@@ -1472,9 +1530,12 @@ namespace App.Firewall
         }
         case MessageKind.SessionState:
         {
+          // Once signed in, this kind answers SendSessionState (sign-in, Reload, a selected folder,
+          // a re-sync): the directory from the folder asked for, read as a LoadDirectory reply.
+          if (this.SignedIn)
+            goto case MessageKind.LoadDirectory;
           SessionStateMessage message = MessageDecoder.Decode<SessionStateMessage>(envelope.Body);
-          // Session state replies are acted on only while not signed in. Once signed in, they are
-          // ignored apart from the forwarding check.
+          // Session state replies are acted on only while not signed in.
           if (!this.SignedIn)
           {
             switch (message.State)

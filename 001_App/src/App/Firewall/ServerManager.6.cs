@@ -254,6 +254,70 @@ namespace App.Firewall
                 }
             }
         }
+        private sealed class PolicyAssociationRemover
+        {
+            public PolicyFlagsRequest Association;
+            public ServerMessageHandler Owner;
+            public Func<FirewallRule, bool> FirstPredicate;
+            public Func<FirewallRule, bool> SecondPredicate;
+
+            internal void RemovePolicyAssociation()
+            {
+                if (Owner.DirectoryViewModel.Count == 0)
+                {
+                    return;
+                }
+                // A folder target looks the ID up as a folder and a machine target looks it up as a
+                // device. Any other target changes nothing.
+                if (Association.GroupIdSource == BoolFlag.folder)
+                {
+                    FolderItem folder = Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(Association.GroupId);
+                    if (folder == null)
+                    {
+                        return;
+                    }
+                    FirewallRule association = folder.FirewallPolicyAssociations.FirstOrDefault(FirstPredicate ?? (FirstPredicate = MatchesAssociation));
+                    if (association == null)
+                    {
+                        return;
+                    }
+                    folder.FirewallPolicyAssociations.Remove(association);
+                    // The view is refreshed right after the removal, so what it shows follows the
+                    // collection.
+                    folder.FirewallPolicyAssociationsView.Refresh();
+                    return;
+                }
+                if (Association.GroupIdSource == BoolFlag.machine)
+                {
+                    DeviceViewModel device = Owner.DirectoryViewModel[0].FindDescendant<DeviceViewModel>(Association.GroupId);
+                    if (device == null)
+                    {
+                        return;
+                    }
+                    FirewallRule association = device.FirewallPolicyAssociations.FirstOrDefault(SecondPredicate ?? (SecondPredicate = MatchesPolicyId));
+                    if (association == null)
+                    {
+                        return;
+                    }
+                    device.FirewallPolicyAssociations.Remove(association);
+                    device.FirewallPolicyAssociationsView.Refresh();
+                }
+            }
+
+            /// <summary>
+            /// Both predicates compare the same ID, but each one is cached in its own field.
+            /// </summary>
+            internal bool MatchesAssociation(FirewallRule association)
+            {
+                return association.ID == Association.ParentGroupId;
+            }
+
+            internal bool MatchesPolicyId(FirewallRule association)
+            {
+                return association.ID == Association.ParentGroupId;
+            }
+        }
+
         private sealed class DeviceWindowShower
         {
             public ChatDevice Device;

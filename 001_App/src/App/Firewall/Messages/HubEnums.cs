@@ -1,22 +1,23 @@
 // The small enums the server hub's records carry.
 
 /// <summary>
-/// The one enum the hub's records use for both of their two-way markers (a value set on the item,
-/// Explicit, or taken from above, Inherited; a limit Enabled or Disabled) and for the kind of object a
-/// record names (a folder or a drive, an organisational unit, a machine, a user or a group).
+/// The one two-valued enum the hub's records use for the kind of object they name, under the names each
+/// caller reads it by. The requests tag a folder target Explicit (folder) and a device target Inherited
+/// (drive); the replies name them folder or ou, and machine. A principal is a user (the requests'
+/// Disabled) or a group (Enabled).
 /// </summary>
 internal enum BoolFlag
 {
     Explicit,
     Inherited,
-    Enabled,
-    Disabled,
-    folder,
-    drive,
-    ou,
-    machine,
-    user,
-    group,
+    Enabled = Inherited,
+    Disabled = Explicit,
+    folder = Explicit,
+    drive = Inherited,
+    ou = Explicit,
+    machine = Inherited,
+    user = Explicit,
+    group = Inherited,
 }
 
 /// <summary>
