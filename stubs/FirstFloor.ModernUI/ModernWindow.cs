@@ -1,8 +1,9 @@
 // Stand-in for FirstFloor.ModernUI's ModernWindow and ModernDialog (FirstFloor.ModernUI.Windows.Controls),
 // with the members this project calls. A ModernWindow shows a logo, its title links and menu link groups (a
 // link click opens the link's page), and a ModernFrame named "ContentFrame" showing ContentSource. A
-// ModernDialog shows its content above its Buttons; OK and Yes close it with DialogResult true, No and Cancel
-// with false, Close without one. The buttons close it through their Command, as the library's do, so a caller
+// ModernDialog shows its content above its Buttons; OK and Yes close it with FinalResult and DialogResult true,
+// No and Cancel with false, Close with neither. FinalResult is a stored answer: setting it does not close the
+// dialog. The buttons close it through their Command, as the library's do, so a caller
 // that clears or replaces a button's Command keeps the dialog open or closes it itself (the callers record
 // which button was pressed in their own Click handlers, which run before the Command).
 using System;
@@ -93,14 +94,9 @@ namespace FirstFloor.ModernUI.Windows.Controls
             set { SetValue(ButtonsProperty, value); }
         }
 
-        /// <summary>The dialog's answer, under the name the callers read and set it by: the DialogResult of
-        /// the button pressed (true for OK and Yes, false for No and Cancel, null when closed another way);
-        /// setting it closes a dialog shown with ShowDialog.</summary>
-        public bool? FinalResult
-        {
-            get { return DialogResult; }
-            set { DialogResult = value; }
-        }
+        /// <summary>The dialog's answer: set by the button pressed (true for OK and Yes, false for No and
+        /// Cancel, null for Close) or by the dialog's own code; setting it leaves the dialog open.</summary>
+        public bool? FinalResult { get; set; }
 
         public Button OkButton { get; }
         public Button CancelButton { get; }
@@ -113,7 +109,8 @@ namespace FirstFloor.ModernUI.Windows.Controls
             return new Button { Content = text, MinWidth = 80, Margin = new Thickness(4, 0, 0, 0), Command = new CloseCommand(this, dialogResult) };
         }
 
-        /// <summary>A dialog button's Command: closes the dialog with the button's answer.</summary>
+        /// <summary>A dialog button's Command: stores the button's answer in FinalResult and closes the dialog
+        /// with it as DialogResult.</summary>
         private sealed class CloseCommand : ICommand
         {
             private readonly ModernDialog dialog;
@@ -131,6 +128,7 @@ namespace FirstFloor.ModernUI.Windows.Controls
 
             public void Execute(object parameter)
             {
+                dialog.FinalResult = dialogResult;
                 if (dialogResult.HasValue)
                 {
                     // Setting DialogResult closes a dialog shown with ShowDialog; a window shown with Show refuses it.
