@@ -125,9 +125,12 @@ internal sealed partial class PipeClient : IDisposable
     /// </summary>
     public void Dispose()
     {
-        if (PipeStream != null)
+        lock (PipeLock)
         {
-            _ClosePipe();
+            if (PipeStream != null)
+            {
+                _ClosePipe();
+            }
         }
     }
 
