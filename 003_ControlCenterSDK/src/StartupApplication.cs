@@ -18,8 +18,8 @@ internal sealed class StartupApplication : System.Windows.Application
     /// These values are computed once from the product version of the executing assembly, when the
     /// class is first used.
     /// </summary>
-    public static readonly uint VersionHash = FirmwareVersionTable.EncodeVersion((uint)version.Major, (uint)version.Minor, (uint)version.Build);
-    public static readonly string VersionTag = FirmwareVersionTable.FormatVersion((uint)version.Major, (uint)version.Minor, (uint)version.Build);
+    public static readonly uint VersionHash = VersionCodes.BuildVersionCode((uint)version.Major, (uint)version.Minor, (uint)version.Build);
+    public static readonly string VersionTag = VersionCodes.FormatVersion((uint)version.Major, (uint)version.Minor, (uint)version.Build);
     public static readonly Guid ComponentGuid = new Guid("bf614b19-93d4-465a-ae25-2790b88e278b");
 
     static string[] componentsList = new string[]
