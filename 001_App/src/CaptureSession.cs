@@ -2,7 +2,7 @@
 // the session).
 
 /// <summary>
-/// CaptureSession's base: it holds nothing that CaptureSession or its callers use.
+/// CaptureSession's base, with no members.
 /// </summary>
 internal abstract class CaptureBase
 {

@@ -68,7 +68,7 @@ internal struct SynchronizeDeviceInfo
 /// A device as a peer announces it (RemoteDevice's first constructor): the permissions granted, the
 /// protocol version and flags, the client version, the device kind and OS platform, the private, bridge
 /// and WAN addresses, the TAP mode and the firmware version, in the order the constructor reads them. Each
-/// field carries the device field RemoteDevice copies it to, whatever its name.
+/// field holds the item at its place in that list.
 /// </summary>
 [BinaryContract]
 internal struct Transfer
@@ -124,7 +124,7 @@ internal struct PermissionUpdate
 
 /// <summary>
 /// 003's DeviceConfiguration, the device's full record (RemoteDevice.UpdateFromFullDetails, the device
-/// node's Router), under the names RemoteDevice reads its fields by. Its Notes field is the assistance
+/// node's Router): the properties RemoteDevice reads, each from a field. Its Notes field is the assistance
 /// request's name; the device's own notes are its Location.
 /// </summary>
 internal partial struct DeviceConfiguration

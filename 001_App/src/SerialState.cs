@@ -1,7 +1,7 @@
 /// <summary>
 /// The state of a device session's serial bridge (SerialPortBase.SerialStatus), with the members its
-/// callers name. The callers name the same four states differently, so the names share them: idle
-/// (ConfirmState; SerialPortConfig's Online, DeviceView's Initializing, 005's Disconnected), open
+/// four states go by, several names to each: idle (ConfirmState; SerialPortConfig's Online, DeviceView's
+/// Initializing, 005's Disconnected), open
 /// (OpenState; SerialPortConfig's Offline, DeviceView's Connected, ConnectionViewModel's ConnectionStarted),
 /// closing (StateTransitionHandler, RetryState, FaultState; Partial, 005's Disconnecting) and connecting
 /// (every other state; Failed, 005's Connecting). Idle comes first: a new bridge is idle.

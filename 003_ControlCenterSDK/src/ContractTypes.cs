@@ -1,6 +1,6 @@
 using System;
 
-// Types that InternalContracts' records and interfaces name, each with the members its callers use.
+// Types that InternalContracts' records and interfaces name.
 
 /// <summary>
 /// Kind of a server message; carried in <see cref="PayloadHeader.aesKeyID"/>. The Control Center's files

@@ -218,7 +218,7 @@ internal abstract partial class MessageBoxes
         }
     }
 
-    // The names other files of the program call these message boxes by. The caption is the program's
+    // Message boxes over ShowDialog: OK, Yes/No/Cancel and Yes/No. The caption is the program's
     // title where the caller gives none; a Yes/No question answers true for Yes only.
 
     public static MessageBoxResult Show(string message) => Show(message, MessageBoxImage.None);

@@ -1,28 +1,39 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
+using System.Reflection;
 using System.Threading;
 using Xunit;
 
 namespace ControlCenter.Tests
 {
     // The VPN client's routes go to the local helper service through PipeClient (AdapterCommandClient's
-    // pipe). The service is a host of its own, so a stand-in pipe server reads the command and answers it
-    // (Mono carries named pipes as Unix sockets). AdapterCommandClient's own requests log through hidden
-    // strings first, so the pipe is driven here as it drives it.
+    // pipe), and the service's answer goes to AdapterCommandClient.OnProcessCommand, which wakes the request
+    // waiting for it. The service is a host of its own, so a stand-in pipe server reads the command and
+    // answers it (Mono carries named pipes as Unix sockets). The client is made as Instance() makes it (Init:
+    // its events, its pipe, and OnProcessCommand as the pipe's handler); the pipe is pointed at a name of the
+    // test's own instead of the service's one fixed name, and since AdapterCommandClient's own requests log
+    // through hidden strings first, the pipe is driven here as AddRoutingRules drives it.
     public class AdapterPipeTests
     {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
         [Fact]
-        public void TheVpnRoutesReachTheHelperServiceAndItsAnswerComesBack()
+        public void TheVpnRoutesReachTheHelperServiceAndItsAnswerWakesTheRequest()
         {
+            var commandClient = new AdapterCommandClient();
+            typeof(AdapterCommandClient).GetMethod("Init", Private).Invoke(commandClient, null);
+            WaitHandle[] outcome =
+            {
+                (AutoResetEvent)typeof(AdapterCommandClient).GetField("m_vAddRoutingFinish", Private).GetValue(commandClient),
+                (AutoResetEvent)typeof(AdapterCommandClient).GetField("m_vAddRoutingError", Private).GetValue(commandClient),
+            };
             string name = "cc-test-" + Guid.NewGuid().ToString("N");
             using (var service = new NamedPipeServerStream(name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
-            using (var client = new PipeClient(name))
+            using (var client = (PipeClient)typeof(AdapterCommandClient).GetField("m_Hras", Private).GetValue(commandClient))
             {
-                var replies = new BlockingCollection<MessagePacket>();
-                client.AddHandler(replies.Add);
+                typeof(PipeClient).GetField("PipeName", Private).SetValue(client, name);
                 // a thread of its own, since the pool may be busy with the other tests
                 var accept = new Thread(service.WaitForConnection);
                 accept.Start();
@@ -48,9 +59,8 @@ namespace ControlCenter.Tests
                 service.Write(frame, 0, frame.Length);
                 service.Flush();
 
-                Assert.True(replies.TryTake(out MessagePacket reply, 10000));
-                Assert.Equal(MessageType.AddRoutingRules, (MessageType)reply.Header.MessageId);
-                Assert.Equal(AdapterCommandClient.CommandResult.Success, Serializer.Deserialize<AdapterCommandClient.CommandResult>(reply.Payload));
+                // AddRoutingRules returns true on the first of its two events, false on the second.
+                Assert.Equal(0, WaitHandle.WaitAny(outcome, 10000));
             }
         }
 

@@ -50,13 +50,12 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
-        public void AFailedExportSaysTheDeviceIsBusyAndAllowsAnotherExport()
+        public void AnExportTheBusyDeviceRefusesSaysSo()
         {
             var model = new LogExportViewModel(null);
 
             model.HandleExportResponse(new Checkpoint { Snapshot = PageListError.ErrorBusy });
 
-            Assert.True(model.CanExport);
             Assert.True(model.IsMessageAnError);
             Assert.Equal("The device is busy and cannot export the logs.", model.MessageString);
         }

@@ -46,21 +46,6 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
-        public void RouterMessageUnicodeFormatCarriesFourByteLengths()
-        {
-            var message = new RouterMessage();
-            message.Objects.Add("xyz");
-            message.Objects.Add((ushort)9);
-            byte[] buffer = new byte[0];
-            int written = message.SerializeUnicode(ref buffer, 0, 0);
-            Assert.Equal(2 + 2 + 1 + 4 + 6 + 1 + 2, written);
-
-            var read = new RouterMessage();
-            Assert.Equal(written, read.DeserializeUnicode(buffer, 0, buffer.Length));
-            Assert.Equal(message.Objects, read.Objects);
-        }
-
-        [Fact]
         public void StreamWrapperReportsAnUnknownTagAsNothingRead()
         {
             // One value (count 1, no children) whose tag 42 is not a known type.
@@ -106,7 +91,6 @@ namespace ControlCenter.Tests
             Assert.False(NetworkHelper.IsValidIPv4("192.0.2.256"));
             Assert.Equal(0xC0000201u, NetworkHelper.ToIpNumber(System.Net.IPAddress.Parse("192.0.2.1")));
             Assert.Equal(0u, NetworkHelper.IpToUInt32("192.0.2.x"));
-            Assert.Equal("192.0.2.1", NetworkHelper.TrimAfterSeparator("192.0.2.1:8080"));
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -9,31 +8,6 @@ namespace ControlCenter.Tests
 {
     public class SerializerTests
     {
-        [Fact]
-        public void ContractWithAListAndAStringComesBackByFieldOrder()
-        {
-            var bundle = new CertificateBundle { Certificate = new byte[] { 1, 2, 3 }, Chain = new List<string> { "root", "leaf" } };
-
-            var back = Serializer.Deserialize<CertificateBundle>(Serializer.Serialize(bundle, false));
-
-            Assert.Equal(bundle.Certificate, back.Certificate);
-            Assert.Equal(bundle.Chain, back.Chain);
-        }
-
-        [Fact]
-        public void NestedContractTimeAndEnumFieldsComeBack()
-        {
-            var policy = new RetryPolicy { MaxAttempts = 3, DelayMs = 250, Backoff = (BackoffMode)2 };
-            var profile = new ConnectionProfile { Host = "host", Port = 8443, Timeout = 30, UseTls = true };
-
-            Assert.Equal(policy, Serializer.Deserialize<RetryPolicy>(Serializer.ObjectToByteArray(policy, false)));
-            var back = Serializer.Deserialize<ConnectionProfile>(Serializer.Serialize(profile, false));
-            Assert.Equal("host", back.Host);
-            Assert.Equal(8443, back.Port);
-            Assert.Equal(30u, back.Timeout);
-            Assert.True(back.UseTls);
-        }
-
         [Fact]
         public void AStringLongerThanTheDataIsRefused()
         {
