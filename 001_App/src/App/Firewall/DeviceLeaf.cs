@@ -90,14 +90,14 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// Notifies the view of the changed rights first, then sends the two requests for this
-        /// group's ID in this order.
+        /// Notifies the view of the changed rights first, then asks for this group's users (Flag,
+        /// answered to UpdateUsers) and then for its name (BufferSize, answered to Apply).
         /// </summary>
         public override void RefreshAdministratorRights()
         {
             base.OnPropertyChanged(Resources2.ehy(884085262));
-            MainApplication.Manager.SendCounterValue(base.ID);
-            MainApplication.Manager.SendRetryCount2(base.ID);
+            MainApplication.Manager.SendFlagValue(base.ID);
+            MainApplication.Manager.SendBufferSize(base.ID);
         }
 
         public FolderItem ParentFolder

@@ -342,6 +342,8 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // A user's groups (the user's refresh, sent under Counter).
+        case MessageKind.Counter:
         case MessageKind.AssignComputers:
         {
           ServerManager.AssignComputersHandler handler = new ServerManager.AssignComputersHandler();
@@ -690,6 +692,8 @@ namespace App.Firewall
           }
           break;
         }
+        // A group's users (the group's refresh, sent under Flag).
+        case MessageKind.Flag:
         case MessageKind.LoadAccountGroups:
         {
           ServerManager.AccountGroupListHandler handler = new ServerManager.AccountGroupListHandler();
@@ -716,6 +720,8 @@ namespace App.Firewall
           Dispatcher2.Get().BeginInvoke(new Action(handler.Apply), new object[] {});
           break;
         }
+        // A group's name (the group's refresh, sent under BufferSize).
+        case MessageKind.BufferSize:
         case MessageKind.LoadGroupAssignment:
         {
           ServerManager.GroupAssignmentHandler handler = new ServerManager.GroupAssignmentHandler();
