@@ -368,6 +368,11 @@ internal sealed partial class AccountViewModel : INotifyPropertyChanged
 
     private void Change_Password(object anObj)
     {
+        if (this.NewPassword != this.ConfirmNewPassword)
+        {
+            ShellApplication.shellWindow.ShowMessage(LocalizationLookup.USERFORM_ERROR_NO_MATCH, MessageBoxImage.Exclamation);
+            return;
+        }
         this._CT_ClientDataManager.Change_Password(this.CurrentPassword, this.NewPassword);
         // Kept until the server answers: on success it becomes the hub's password (OnPasswordChangeResult).
         this.NEW_PASSWORD = this.NewPassword;
