@@ -175,6 +175,9 @@ namespace Accounts.Passwords
             // All three password boxes share this handler, so a keystroke in any box revalidates
             // all three fields together, including the match between the new and confirmation
             // passwords.
+            this.CurrentPassword = this.CurrentPasswordBox.Password;
+            this.Password = this.NewPasswordBox.Password;
+            this.ConfirmPassword = this.ConfirmPasswordBox.Password;
             this.ValidatePassword();
         }
 
