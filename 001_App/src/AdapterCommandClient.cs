@@ -13,7 +13,7 @@ sealed partial class AdapterCommandClient
     /// Written inside the lock but read outside it by the first null check in Instance, so a caller
     /// can see it non-null before any locked path has run for that caller.
     /// </summary>
-    static private AdapterCommandClient m_oIPv8Manager;
+    static private volatile AdapterCommandClient m_oIPv8Manager;
 
     PipeClient m_Hras;
     System.Threading.AutoResetEvent m_vClearARPCacheFinish;
@@ -62,12 +62,12 @@ sealed partial class AdapterCommandClient
             {
                 if (m_oIPv8Manager == null)
                 {
-                    m_oIPv8Manager = new AdapterCommandClient();
+                    AdapterCommandClient oManager = new AdapterCommandClient();
 
-                    // Init runs after the field is assigned, so a second thread that passes the
-                    // outer null check during this window gets an instance whose events and pipe
-                    // may still be null.
-                    m_oIPv8Manager.Init();
+                    // Init runs before the field is assigned, so a thread that passes the outer
+                    // null check only ever sees an instance whose events and pipe are set.
+                    oManager.Init();
+                    m_oIPv8Manager = oManager;
                 }
             }
         }
