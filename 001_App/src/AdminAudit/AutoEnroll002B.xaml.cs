@@ -67,7 +67,7 @@ namespace AdminAudit
         private void InputField_OnPreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             Regex regex = new Regex(@"^[0-9]$");
-            e.Handled = regex.IsMatch(e.Text);
+            e.Handled = !regex.IsMatch(e.Text);
         }
 
         /// <summary>
