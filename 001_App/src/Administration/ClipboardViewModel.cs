@@ -49,6 +49,7 @@ namespace Administration
     }
 
     private DirectoryItem _ClipboardItemVMD;
+    private RoleNode _SentRole;
 
     private DirectoryItem GetClipboardItemVMD
     {
@@ -105,6 +106,8 @@ namespace Administration
       if (GetClipboardItemVMD is RoleNode)
       {
         var fv = GetClipboardItemVMD as RoleNode;
+        _SentRole = fv;
+        _AutoResetEvent.Reset();
         MainApplication.Manager.ServerProtocol.SendFirewallRule(fv.Name, id);
 
         // Waiting happens on a background thread so the caller is not blocked for up to ten
@@ -127,7 +130,7 @@ namespace Administration
         }
 
         // Each rule is sent under the ID the server granted.
-        foreach (var rule in (GetClipboardItemVMD as RoleNode).Rules)
+        foreach (var rule in _SentRole.Rules)
           MainApplication.Manager.ServerProtocol.SendRuleCollection(_VoteID.Value, rule.MACAddress,
                                                                    (NetworkProtocol) rule.EthernetType,
                                                                    rule.IPAddress1,
