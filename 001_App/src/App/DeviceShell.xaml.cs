@@ -98,6 +98,15 @@ namespace App
                         _keyboardLocked = true;
                     }
                 }
+                else
+                {
+                    connectionList.StopKeyboardCapture();
+                    if (_keyboardLocked)
+                    {
+                        FocusLockService.GetInstance().Unlock(_device);
+                        _keyboardLocked = false;
+                    }
+                }
             };
             _countTimer.Interval = new TimeSpan(0, 0, 0, 0, 80);
 
@@ -237,6 +246,12 @@ namespace App
             // back-reference, so no later event reaches this closed window.
             _server.RemoveDevice(Device);
             _countTimer.Stop();
+            connectionList.StopKeyboardCapture();
+            if (_keyboardLocked)
+            {
+                FocusLockService.GetInstance().Unlock(_device);
+                _keyboardLocked = false;
+            }
             Device.DeviceWindow = null;
         }
 
