@@ -643,6 +643,10 @@ namespace App
                         (param) => 
                         {
                             TreeNodeView node = param as TreeNodeView;
+                            if (node == null)
+                            {
+                                return;
+                            }
                             // A user or group ID of 0 means "none", so only a non-zero ID is
                             // checked for an existing direct permission.
                             if (node.GetUserId() != 0)
@@ -987,9 +991,9 @@ namespace App
                 if (newPolicyIDs.Contains(pr.ID))
                 {
                     // New entries are built with the server's sort settings. The last flag is true
-                    // when the parent folder's ID is 0.
+                    // when there is no parent folder or the parent folder's ID is 0.
                     _Permissions.Add(new FirewallPermission(pr, data.SortingType, 
-                        data.SortReversedType, ParentFolder.ID == 0, false));
+                        data.SortReversedType, ParentFolder == null || ParentFolder.ID == 0, false));
                 }
                 else if (commonPolicyIDs.Contains(pr.ID))
                 {
