@@ -20,7 +20,7 @@ namespace App.Directory
         private RelayCommand __editRuleCommand;
 
         public FirewallRulesFolder(NodeInfo directoryStruct, DomainFolder parent)
-            : base(directoryStruct.DirectoryParentID, parent)
+            : base(directoryStruct.DirectoryID, parent)
         {
             // The collection and its view are created before Initialize, so property notifications
             // raised there find Rules and RulesView already set.
