@@ -143,9 +143,10 @@ namespace App.Directory
                         routerHost.bgi.WiFiEnabled = false;
                     }
 
-                    // Mode itself is not announced, only the values derived from it. EnableDHCP is
+                    // Mode is announced along with the values derived from it. EnableDHCP is
                     // included because its getter depends on the mode. IsModeAdapter is announced
                     // although no such property is declared in this class.
+                    OnPropertyChanged("Mode");
                     OnPropertyChanged("IsModeAdapter");
                     OnPropertyChanged("IsModeDisabled");
                     OnPropertyChanged("IsModeAccessPoint");
