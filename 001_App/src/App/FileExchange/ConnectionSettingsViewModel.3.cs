@@ -1292,6 +1292,10 @@ namespace App.FileExchange
                     MessageCallback notice = new MessageCallback();
                     DeviceCommandResponse command = CompressedPayloadSerializer.Deserialize<DeviceCommandResponse>(message.Payload);
                     DeviceListItem device = ExecuteOnUiThread(command.DeviceId);
+                    if (device == null)
+                    {
+                        return;
+                    }
                     switch (command.Result)
                     {
                         case CommandResult.Completed:
