@@ -538,9 +538,26 @@ namespace App.Firewall
 			if (e.PropertyName == StringTable.ehy(884193755) || e.PropertyName == StringTable.ehy(884193735))
 			{
 				OnPropertyChanged(StringTable.ehy(884197258));
-				// Replaces the whole collection. SelectedTimeZone still holds an entry from the
-				// old list, which is then no longer one of the TimeZones items.
+				// Replaces the whole collection. The selection is then moved to the entry with the
+				// same id in the new list, or to the first entry if that id is no longer present.
+				RuleSettings previous = selectedTimeZone;
 				LoadTimeZones();
+				if (previous != null)
+				{
+					RuleSettings match = TimeZones[0];
+					foreach (RuleSettings zone in TimeZones)
+					{
+						if (zone.Code == previous.Code)
+						{
+							match = zone;
+							break;
+						}
+					}
+					selectedTimeZone = match;
+					OnPropertyChanged(StringTable.ehy(884192581));
+					OnPropertyChanged(StringTable.ehy(884192570));
+					OnPropertyChanged(StringTable.ehy(884192542));
+				}
 			}
 		}
 		public Timer Timer
