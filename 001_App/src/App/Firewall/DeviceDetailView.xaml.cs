@@ -118,6 +118,7 @@ namespace App.Firewall
         // Runs on the UI thread; an empty or null NonReachableIPDisplay clears the text.
         this.HostNameText.Dispatcher.BeginInvoke((Action)delegate
       {
+        this.UpdateLatencyColor();
         if (!string.IsNullOrEmpty(this.Device.NonReachableIPDisplay))
         {
           this.UnreachableIpText.Text = this.Device.NonReachableIPDisplay.Replace("ReachableThrough", "Reachable through");
