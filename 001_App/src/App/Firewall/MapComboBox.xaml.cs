@@ -85,12 +85,11 @@ namespace App.Firewall
                         queryParam = this.queryToSearch;
                         this.queryToSearch = null;
                         this.requestNotStarted = false;
-                        // The request and the parsing both run on the UI dispatcher, so the
-                        // network call happens on the UI thread, not on this worker, and
-                        // LocationsFound is only changed from the UI thread.
+                        // The request runs on this worker and only the parsing runs on the UI
+                        // dispatcher, so LocationsFound is only changed from the UI thread.
+                        var resultXML = RequestLocations(queryParam);
                         UiDispatcher.GetDispatcher().BeginInvoke(new Action(() =>
                         {
-                            var resultXML = RequestLocations(queryParam);
                             performingXMLParsingAndGettingLocation(resultXML);
                         }));
                     }
@@ -163,7 +162,8 @@ namespace App.Firewall
         /// </summary>
         public XmlDocument RequestLocations(string query)
         {
-            HttpWebRequest request = WebRequest.Create(StringTable.Get(884204031) + Uri.EscapeDataString(query ?? string.Empty) + StringTable.Get(884203954) + SessionId) as HttpWebRequest;
+            string sessionId = CheckAccess() ? SessionId : (string)Dispatcher.Invoke(new Func<string>(() => SessionId));
+            HttpWebRequest request = WebRequest.Create(StringTable.Get(884204031) + Uri.EscapeDataString(query ?? string.Empty) + StringTable.Get(884203954) + sessionId) as HttpWebRequest;
 
             try
             {
@@ -187,7 +187,7 @@ namespace App.Firewall
                 // problem and the user is logged out.
                 if (ex.Message.ToLower().Contains(StringTable.Get(884203895)))
                 {
-                    SessionHandler.Instance.Logout();
+                    UiDispatcher.GetDispatcher().BeginInvoke(new Action(() => SessionHandler.Instance.Logout()));
                 }
                 return null;
             }
@@ -304,14 +304,17 @@ namespace App.Firewall
         private void ComboBox_Paste(object sender, DataObjectPastingEventArgs e)
         {
             var c = (ComboBox)sender;
-            // The paste is read from Text before the pasted content is inserted, so this queries
-            // the previous text.
-            if (!string.IsNullOrEmpty(c.Text))
+            // Text is read after the pasted content has been inserted, so the query holds the
+            // new text.
+            c.Dispatcher.BeginInvoke(new Action(() =>
             {
-                this.queryToSearch = c.Text;
-            }
+                if (!string.IsNullOrEmpty(c.Text))
+                {
+                    this.queryToSearch = c.Text;
+                }
 
-            this.OnAutocompleteInput(sender);
+                this.OnAutocompleteInput(sender);
+            }));
         }
 
         /// <summary>
