@@ -1352,6 +1352,8 @@ namespace App.Firewall
           ServerManager.DeviceStatusNotice notice = new ServerManager.DeviceStatusNotice();
           DeviceStatus status = MessageDecoder.Decode<DeviceStatus>(envelope.Body);
           DeviceViewModel device = this.FindDevice(status.DeviceId);
+          if (device == null)
+            break;
           switch (status.State)
           {
             case DeviceState.Connected:
