@@ -344,6 +344,8 @@ public DeviceViewModel SelectedDevice
     set
     {
         selectedDevice = value;
+        DeviceAccessButtonEnabled = false;
+        VpnAccessButtonEnabled = false;
         if (selectedDevice != null)
         {
             if (selectedDevice.DeviceInfo != null)
