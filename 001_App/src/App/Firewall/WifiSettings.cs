@@ -399,7 +399,7 @@ namespace App.Firewall
 		{
 			// IsSupported and IsSupportedNatWifiToLan read IsUSB and the selected router, so a
 			// change to either must refresh them.
-			if (e.PropertyName == "SelectedTarget" || e.PropertyName == "IsUSB")
+			if (e.PropertyName == "SelectedRouter" || e.PropertyName == "SelectedTarget" || e.PropertyName == "IsUSB")
 			{
 				this.OnPropertyChanged("IsSupported");
 				this.OnPropertyChanged("IsSupportedNatWifiToLan");
