@@ -20,7 +20,7 @@ namespace App
         {
             InitializeComponent();
 
-            StartDatePicker.SelectedDate = DateTime.Now;
+            StartDatePicker.SelectedDate = DateTime.Today;
             EndDatePicker.SelectedDate = DateTime.Now;
 
             // The default sort is set only when the grid already has an ItemsSource at
