@@ -25,7 +25,7 @@ namespace App
             var buttons = new List<Button>();
             var closeButton = new Button()
             {
-                Content = "Cancel"
+                Content = "OK"
             };
             // This button runs validation through CloseWindow. Its can-execute always returns
             // true.
