@@ -281,16 +281,16 @@ namespace App {
                     // information icon. Refused, Failed and unknown outcomes use the error icon.
                     switch (reply.Outcome) {
                         case CommandOutcome.Succeeded:
-                            action.Message = StringResources.Get(-2001868404) + device.DeviceInfo.Name;
+                            action.Message = StringResources.Get(-2001868404) + device?.DeviceInfo.Name;
                             action.Icon = MessageBoxImage.Asterisk;
                             break;
                         case CommandOutcome.Refused:
-                            action.Message = StringResources.Get(-2001868357) + device.DeviceInfo.Name;
+                            action.Message = StringResources.Get(-2001868357) + device?.DeviceInfo.Name;
                             action.Icon = MessageBoxImage.Hand;
                             break;
                         case CommandOutcome.Failed:
                         default:
-                            action.Message = StringResources.Get(-2001868542) + device.DeviceInfo.Name;
+                            action.Message = StringResources.Get(-2001868542) + device?.DeviceInfo.Name;
                             action.Icon = MessageBoxImage.Hand;
                             break;
                     }
