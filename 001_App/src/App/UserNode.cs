@@ -265,6 +265,7 @@ namespace App
 
                 NotifyPropertyChanged("CurrentEmail");
                 NotifyPropertyChanged("EditUserApplyEnable");
+                NotifyPropertyChanged("IsEmailChanged");
             }
         }
 
