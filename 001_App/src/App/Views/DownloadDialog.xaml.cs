@@ -57,7 +57,9 @@ namespace App.Views
             } catch (System.Exception ex) {
                 AppLog.dfc(string.Format(StringTable.ckx(-1248979747), name, address, ex.Message));
                 this.SetSucceeded(false);
-                this.Close();
+                this.Loaded += new System.Windows.RoutedEventHandler((object sender, System.Windows.RoutedEventArgs e) => {
+                    this.Close();
+                });
             }
         }
         public bool GetSucceeded()
