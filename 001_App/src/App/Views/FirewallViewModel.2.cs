@@ -256,9 +256,12 @@ namespace App.Views
                         message.FileName = report.Name;
                         message.FileVersion = report.Version;
                         message.FileDate = report.Date;
-                        SendData(null, ResultCode.DeviceStatus, message);
+                        if (SendData(ResultCode.DeviceStatus, message) < 0)
+                        {
+                            continue;
+                        }
                     }
-                    // The file is deleted only when reading and sending did not throw. Any
+                    // The file is deleted only when reading did not throw and the send succeeded. Any
                     // exception is swallowed, so one bad file does not stop the rest. A file that
                     // failed stays in the folder and is tried again the next time a connection
                     // closes.
