@@ -1,4 +1,5 @@
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace App.Views
@@ -9,10 +10,10 @@ namespace App.Views
         {
             public LoginWindow LoginDialog;
             public MainWindow MainWindow;
-            internal void ShowMainAfterDelay()
+            internal async void ShowMainAfterDelay()
             {
-                // Sleeps on the UI thread, so no input or repaint is processed for three seconds.
-                Thread.Sleep(3000);
+                // Waits three seconds without blocking the UI thread, so input and repaint continue.
+                await Task.Delay(3000);
                 // Closing the login dialog ends its modal ShowDialog loop.
                 LoginDialog.Close();
                 MainWindow.Show();
