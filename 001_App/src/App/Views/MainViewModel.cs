@@ -175,10 +175,10 @@ namespace App.Views
             {
                 // Persist the selection if necessary
                 if(SettingsStore.GetCurrent().GetValue(GlobalStateKey.VPNTransportProtocol, 0) != (int)value) {
-                    // The stored value is inverted relative to the enum: UDP writes the constant
-                    // named for TCP and every other value writes the one named for UDP, while the
-                    // guard above compares the stored value against the enum's integer value.
-                    SettingsStore.GetCurrent().SetValue(GlobalStateKey.VPNTransportProtocol, (value == VPNTransportProtocolEnum.UDP) ? Controller.Constants.NETWORKCONFIGURATION_SETTING_VPN_TCP : Controller.Constants.NETWORKCONFIGURATION_SETTING_VPN_UDP);
+                    // UDP writes the constant named for UDP and every other value writes the one
+                    // named for TCP; the guard above compares the stored value against the enum's
+                    // integer value.
+                    SettingsStore.GetCurrent().SetValue(GlobalStateKey.VPNTransportProtocol, (value == VPNTransportProtocolEnum.UDP) ? Controller.Constants.NETWORKCONFIGURATION_SETTING_VPN_UDP : Controller.Constants.NETWORKCONFIGURATION_SETTING_VPN_TCP);
                     SettingsStore.GetCurrent().Commit();
                 }
 
