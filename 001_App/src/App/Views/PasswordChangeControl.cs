@@ -188,6 +188,9 @@ namespace App.Views
             PasswordErrorMessage = value;
             CurrentPasswordErrorMessage = value2;
             ConfirmPasswordErrorMessage = value3;
+            CurrentPassword = CurrentPasswordBox.Password;
+            Password = NewPasswordBox.Password;
+            ConfirmPassword = ConfirmPasswordBox.Password;
             IsValid = isValid;
         }
 
