@@ -194,10 +194,10 @@ namespace App.Views
                                Name = policy.Name,
                                Inherited = false
                            });
+            // Inserted before the FirewallPolicies setter runs, so the PropertyChanged it raises
+            // covers this entry; the same list instance is shared with the bound ComboBox.
+            items.Insert(0, PolicySelectionDialog.anyPolicy);
             this.FirewallPolicies = items;
-            // Inserted after the FirewallPolicies setter ran, so no PropertyChanged is raised for
-            // this entry; the same list instance is shared with the bound ComboBox.
-            this.FirewallPolicies.Insert(0, PolicySelectionDialog.anyPolicy);
             FirewallPolicy Policy = PolicySelectionDialog.anyPolicy;
             if (this.existingRule != null)
             {
