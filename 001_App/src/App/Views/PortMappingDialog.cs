@@ -19,12 +19,23 @@ namespace App.Views {
 			this.InitializeComponent();
 			Binding binding=new Binding("IsNameEmpty");
 			binding.Source=this.Editor;
-			// OkButton enablement tracks the editor's IsNameEmpty value directly.
+			binding.Converter=new InverseBoolConverter();
+			// OkButton enablement tracks the inverse of the editor's IsNameEmpty value.
 			this.OkButton.SetBinding(Button.IsEnabledProperty, binding);
 			this.Editor.InputBox.TabIndex=1;
 			this.OkButton.TabIndex=2;
 			this.CancelButton.TabIndex=3;
 			this.Editor.InputBox.Focus();
+		}
+
+		private sealed class InverseBoolConverter :IValueConverter {
+			public object Convert (object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+				return value is bool ? !(bool)value : false;
+			}
+
+			public object ConvertBack (object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+				return value is bool ? !(bool)value : false;
+			}
 		}
 
 	}
