@@ -100,9 +100,12 @@ namespace App.Views
             System.Resources.ResourceManager rsManager = new System.Resources.ResourceManager($"{(new AssemblyName(assembly.FullName).Name)}.Properties.Resources", assembly);
             using (UnmanagedMemoryStream uMemoryStream = rsManager.GetStream(lowercaseName))
             {
-                // The Bitmap is built while the stream is still open, before the using block
-                // disposes it.
-                return new Bitmap(uMemoryStream);
+                // The Bitmap is built and copied while the stream is still open, before the using
+                // block disposes it.
+                using (Bitmap streamBitmap = new Bitmap(uMemoryStream))
+                {
+                    return new Bitmap(streamBitmap);
+                }
             }
         }
     }
