@@ -145,7 +145,7 @@ namespace App.Views
             this.SessionEnding += (s, k) =>
                 {
                     MainWindowInstance?.HandleSessionEnding();
-                    k.Cancel = true;
+                    k.Cancel = false;
                 };
             System.Uri resourceLocater = new System.Uri("/ControlCenter;component/Base/dje_q9ETR7REVPSLFDHSW63HJDZVY9B49F4X8X4H2WRADJJQYY6N4L2" +
                     "CA_ejd.xaml", System.UriKind.Relative);
