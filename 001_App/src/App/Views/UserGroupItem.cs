@@ -168,7 +168,7 @@ namespace App.Views
         {
             // A direct cast, so a parameter of another type throws; only null is skipped.
             UserItem user = (UserItem)parameter;
-            if (user == null)
+            if (user == null || !this.IsAdministratorWriteUsers)
                 return;
             ShellApplication.Manager.RemoveUserFromGroup(this.ID, user.ID);
         }
