@@ -110,9 +110,11 @@ namespace App.Views
                         EnableDHCP = false;
                     }
                     NotifyPropertyChanged("Mode");
+                    NotifyPropertyChanged("IsModeDisabled");
+                    NotifyPropertyChanged("IsModeAccessPoint");
                     NotifyPropertyChanged("SSID");
                     NotifyPropertyChanged("EnableNATWiFiToLan");
-                    NotifyPropertyChanged("IsSupportedNATWiFiToLan");
+                    NotifyPropertyChanged("IsSupportedNATWiFiToLAN");
                 }
             }
         }
@@ -239,6 +241,8 @@ namespace App.Views
                     _securityMode = value;
                     _controlCenter.ApplyWiFi = true;
                     NotifyPropertyChanged("SecurityMode");
+                    NotifyPropertyChanged("IsSecurityModeWPA2Personal");
+                    NotifyPropertyChanged("IsSecurityModeWPA2Enterprise");
                     // The username and key depend on the security mode, so bindings to them are
                     // refreshed as well. For example, switching to Enterprise may show the
                     // username field.
@@ -309,7 +313,7 @@ namespace App.Views
                 {
                     _enableNATWiFiToLan = value;
                     _controlCenter.ApplyWiFi = true;
-                    NotifyPropertyChanged("EnableNATWiFiToLan");
+                    NotifyPropertyChanged("IsEnableNATWiFiToLAN");
                 }
             }
         }
