@@ -49,6 +49,7 @@ namespace App.Views
                 {
                     this.isAdministratorViewDomainLogs = value;
                     this.OnPropertyChanged(nameof(IsAdministratorViewDomainLogs));
+                    this.OnPropertyChanged(nameof(ViewFirewallPolicyRules));
                     this.OnPropertyChanged("ViewPortConnectionFirewallRules");
                 }
             }
