@@ -157,6 +157,7 @@ namespace App.Views
             openWindowCount--;
             deviceManager.RemoveDeviceWindow(Device);
             updateTimer.Stop();
+            deviceMan.PropertyChanged -= OnDevicePropertyChanged;
             // The back-reference is cleared last because RemoveDeviceWindow above is still passed
             // this window's Device.
             Device.DeviceWindow = null;
