@@ -204,6 +204,10 @@ internal sealed class AuthFlow
             // decides which result code is reported.
             if (string.IsNullOrEmpty(response.GetCode()))
             {
+                if (this.cancellation == null || this.cancellation.IsCancellationRequested)
+                {
+                    return;
+                }
                 this.Complete(new LoginResultEventArgs(
                     LoginMethod.ByAuthorizationCode,
                     response.IsCancelled() ? LoginResultEventArgs.ResultCode.Cancelled : LoginResultEventArgs.ResultCode.Failed,
@@ -228,7 +232,8 @@ internal sealed class AuthFlow
     {
         return Task.Run(() =>
         {
-            if (this.cancellation?.IsCancellationRequested ?? false)
+            CancellationTokenSource source = this.cancellation;
+            if (source == null || source.IsCancellationRequested)
             {
                 this.cancellation = null;
                 return;
