@@ -57,7 +57,7 @@ internal class CodecStream
             return 0;
         }
 
-        return Write(data, offset, data.Length);
+        return Write(data, offset, data.Length - offset);
     }
 
     public virtual int Write(byte[] data, int offset, int count)
