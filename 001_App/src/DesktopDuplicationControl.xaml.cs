@@ -232,14 +232,15 @@ internal sealed class CaptureSession : CaptureBase
         _wb.Lock();
 
         const int ImagePixelSize = 3;
-        // Source and destination share the full-frame stride, so the same offset is used for both;
-        // e.g. x=10, y=2, width 100 gives 10*3 + 2*3*100 = 630 bytes.
-        var dstBuffer = (byte*)_wb.BackBuffer + x * ImagePixelSize + y * ImagePixelSize * _width;     // 送信先の左上画素位置
+        // The source uses the full-frame stride, e.g. x=10, y=2, width 100 gives 10*3 + 2*3*100 = 630
+        // bytes; the destination uses the back buffer's own stride, which may be padded.
+        var dstBuffer = (byte*)_wb.BackBuffer + x * ImagePixelSize + y * _wb.BackBufferStride;     // 送信先の左上画素位置
         var srcBuffer = (byte*)lpbuf + x * ImagePixelSize + y * ImagePixelSize * _width;    // 送信元の左上画素位置
 
         // After copying one row of wid pixels, skipping (_width - wid)*3 bytes lands on the same x
         // in the next row; for width 100 and wid 40 that is 180 bytes.
         var addWidth = (_width - wid) * ImagePixelSize;   // 画素列の加算値
+        var dstAddWidth = _wb.BackBufferStride - wid * ImagePixelSize;
 
         for (int lines = 0; lines < hgt; lines++)
         {
@@ -249,7 +250,7 @@ internal sealed class CaptureSession : CaptureBase
                 *dstBuffer++ = *srcBuffer++;
             }
 
-            dstBuffer += addWidth;
+            dstBuffer += dstAddWidth;
             srcBuffer += addWidth;
         }
 
@@ -264,9 +265,14 @@ internal sealed class CaptureSession : CaptureBase
     {
         // The state check makes repeated calls from Stop, OnIdleCheck and _ProcessTerminate
         // harmless; only the first one releases the handle.
-        if (_CleanUpState == CaptureState.NOT_STARTED)
+        bool claimed;
+        lock (_cleanUpLock)
         {
-            _CleanUpState = CaptureState.IN_PROGRESS;
+            claimed = _CleanUpState == CaptureState.NOT_STARTED;
+            if (claimed) _CleanUpState = CaptureState.IN_PROGRESS;
+        }
+        if (claimed)
+        {
 
             if(_ddf != null)
             {
@@ -319,6 +325,7 @@ internal sealed class CaptureSession : CaptureBase
     private HandleRegistry _callback = new HandleRegistry();
 
     private CaptureState _CleanUpState = CaptureState.COMPLETED;
+    private readonly object _cleanUpLock = new object();
 
     private enum CaptureState : int
     {
