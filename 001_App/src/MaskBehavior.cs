@@ -66,7 +66,7 @@ internal static class MaskBehavior
 		else
 		{
 			textBox.ClearValue(MaskProperty);
-			textBox.ClearValue(MaskExpressionProperty);
+			textBox.ClearValue(MaskExpressionPropertyKey);
 		}
 	}
 
