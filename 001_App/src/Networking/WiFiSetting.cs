@@ -104,6 +104,7 @@ namespace Networking
                     // no change events of their own.
                     this.OnPropertyChanged("ModeValues");
                     this.OnPropertyChanged("IsModeDisabled");
+                    this.OnPropertyChanged("IsModeAccessPoint");
                     this.OnPropertyChanged("IsSupportedNATWiFiToLAN");
                     this.OnPropertyChanged("Mode");
                 }
@@ -158,9 +159,10 @@ namespace Networking
                 {
                     this.enableDhcp = value;
                     this.host.ApplyWiFi = true;
-                    // The name raised here is "DHCP", not "EnableDHCP". A binding on the property
-                    // name will not refresh from this event.
+                    // Both "DHCP" and "EnableDHCP" are raised, so listeners on either name
+                    // refresh.
                     this.OnPropertyChanged("DHCP");
+                    this.OnPropertyChanged("EnableDHCP");
                 }
             }
         }
