@@ -40,9 +40,10 @@ internal sealed class ThemeSettings : NotifyPropertyChanged
             {
                 this.selectedTheme = value;
                 base.OnPropertyChanged(ResourceStrings.GetString(739889425));
-                // A null value would throw here; SyncFromAppearance can pass null when no listed
-                // theme matches.
-                AppearanceManager.Current.ThemeSource = value.Source;
+                // SyncFromAppearance can pass null when no listed theme matches; the current
+                // theme source is then left in place.
+                if (value != null)
+                    AppearanceManager.Current.ThemeSource = value.Source;
             }
         }
     }
