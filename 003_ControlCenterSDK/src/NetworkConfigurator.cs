@@ -19,11 +19,12 @@ internal sealed partial class NetworkConfigurator
             {
                 if (_instance == null)
                 {
-                    _instance = new NetworkConfigurator();
+                    NetworkConfigurator instance = new NetworkConfigurator();
                     // Init runs inside the lock, before any other caller can see the instance, so
                     // the wait events and the command channel exist before any command method can
                     // run.
-                    _instance.Init();
+                    instance.Init();
+                    Volatile.Write(ref _instance, instance);
                 }
             }
         }
