@@ -21,6 +21,8 @@ internal class QueuedSender : ProxySettings2
 
 	private Queue<object> threadSafeReceivedQueue = new Queue<object>();
 
+	private readonly object receivedQueueLock = new object();
+
 	private SendWorker processContext;
 
 	private EventHandler bufferEmptyHandler;
@@ -67,7 +69,7 @@ internal class QueuedSender : ProxySettings2
 				break;
 			}
 			Queue<object> queue;
-			lock (threadSafeReceivedQueue)
+			lock (receivedQueueLock)
 			{
 				// Swapping in a fresh queue keeps the lock short; items enqueued during delivery
 				// wait for the next wake signal.
@@ -195,7 +197,7 @@ internal class QueuedSender : ProxySettings2
 
 	protected void EnqueueObject(object data)
 	{
-		Queue<object> obj = threadSafeReceivedQueue;
+		object obj = receivedQueueLock;
 		bool lockTaken = false;
 		try
 		{
@@ -218,7 +220,7 @@ internal class QueuedSender : ProxySettings2
 
 	public override bool Connect()
 	{
-		if (processContext == null)
+		if (processContext == null || processContext.stopRequested)
 		{
 			BootstrapNetworkThread();
 		}
