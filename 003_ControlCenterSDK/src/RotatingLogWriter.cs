@@ -143,8 +143,7 @@ sealed class RotatingLogWriter
         {
             string[] files = Directory.GetFiles(directory, searchPattern);
             long totalSize = files.Sum(f => new FileInfo(f).Length);
-            // Each pass deletes one file and rescans. If nothing can be deleted, for example
-            // because every time is in the future, the loop does not end.
+            // Each pass deletes one file and rescans.
             while (totalSize > MaxTotalSize)
             {
                 DeleteOldestFile(files);
@@ -159,14 +158,14 @@ sealed class RotatingLogWriter
     /// </summary>
     private static void DeleteOldestFile(string[] files)
     {
-        // Starting from Now means a file whose write time is not earlier than the present moment
-        // is never chosen.
+        // The first file is always taken as a candidate, so a file is chosen whenever the list
+        // is not empty.
         DateTime oldestWriteTime = DateTime.Now;
         string oldestFile = string.Empty;
         foreach (string file in files)
         {
             DateTime writeTime = File.GetLastWriteTime(file);
-            if (DateTime.Compare(writeTime, oldestWriteTime) < 0)
+            if (oldestFile == string.Empty || DateTime.Compare(writeTime, oldestWriteTime) < 0)
             {
                 oldestWriteTime = writeTime;
                 oldestFile = file;
