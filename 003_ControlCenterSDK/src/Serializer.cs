@@ -499,7 +499,14 @@ internal sealed class Serializer
         {
             if (value == null && type != typeof(string) && type != typeof(byte[]))
             {
-                return null;
+                if (Serializer.IsGenericList(type))
+                {
+                    value = Activator.CreateInstance(type);
+                }
+                else
+                {
+                    return new byte[0];
+                }
             }
             if (type == typeof(short))
             {
