@@ -26,6 +26,7 @@ internal sealed class AboutDialogBuilder : ModelBase, AppSettings
             return MessageKind.Ok;
         case UrlOpener.OpenOutcome.Cancelled:
             return MessageKind.Cancel;
+        case UrlOpener.OpenOutcome.NotSupported:
         case UrlOpener.OpenOutcome.Failed:
             return MessageKind.None;
         }
