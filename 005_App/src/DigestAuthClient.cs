@@ -124,7 +124,7 @@ internal sealed class DigestAuthClient
 			if (tLine == null || !IsNoneTabSpaceString(tLine)) break;
 			if (tLine.StartsWith("WWW-Authenticate:", StringComparison.OrdinalIgnoreCase))
 			{
-				tLine = tLine.Substring(20);
+				tLine = tLine.Substring(17).TrimStart();
 				foreach (string tKey in tSupportedHeader)
 				{
 					if (tLine.StartsWith(tKey, StringComparison.OrdinalIgnoreCase))
@@ -163,7 +163,7 @@ internal sealed class DigestAuthClient
 		{
 			//key only part:
 			Match tMatch;
-			tMatch = Regex.Match(keyValueLine, @"(\s([A-Za-z0-9]+))=");
+			tMatch = Regex.Match(keyValueLine, @"(?:^|\s)([A-Za-z0-9]+)=");
 			if (!tMatch.Success) break;
 
 			string key = FindParamsSubPart(tMatch, ref keyValueLine);
