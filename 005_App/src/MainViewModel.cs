@@ -437,12 +437,12 @@ internal sealed partial class MainViewModel : IMainViewModel, ServiceClient, INo
                 DeviceInfoMapper.ApplyDeviceInfo(remoteDevice, response.GetData());
             }
             device = new Device(remoteDevice, _clientIdentity, this, status.Channel);
-            // This checks _device, the previously held device, not the new local one, so _device
-            // must already be set when this runs in full mode.
-            if (!_remoteDesktopOnly && _device.PrivateBridgeIP.Length == 0)
+            // In full mode the newly built device must have a private bridge IP.
+            if (!_remoteDesktopOnly && device.PrivateBridgeIP.Length == 0)
             {
                 string message = StringResolver.Get(1213842669);
                 ShowStatusMessage(message, message, StringResolver.Get(1213842540));
+                device = null;
                 return;
             }
             device.DeviceWindow = new DeviceWindow();
@@ -818,6 +818,8 @@ internal sealed partial class MainViewModel : IMainViewModel, ServiceClient, INo
 
     private void OnNotificationWindowClosed(object sender, EventArgs e)
     {
+        if (_isClosingInProgress)
+            return;
         CloseApplication();
     }
 
