@@ -162,9 +162,9 @@ internal sealed class PacketFilter2
                 }
                 if (flag)
                 {
-                    // Port ranges apply only when both bounds are set; a rule bounded only at one
-                    // end does not restrict that port.
-                    if ((protocolType == PacketDecoder.IPProtocolType.TCP || protocolType == PacketDecoder.IPProtocolType.UDP) && ((item.sourcePort != PacketFilter.MinPort && item.destPort != PacketFilter.MaxPort && (packetSourcePort < item.sourcePort || packetSourcePort > item.destPort)) || (item.minSourcePort != PacketFilter.MinPort && item.maxSourcePort != PacketFilter.MaxPort && (packetDestPort < item.minSourcePort || packetDestPort > item.maxSourcePort))))
+                    // Port ranges apply when either bound is set; a rule with neither bound set
+                    // does not restrict that port.
+                    if ((protocolType == PacketDecoder.IPProtocolType.TCP || protocolType == PacketDecoder.IPProtocolType.UDP) && (((item.sourcePort != PacketFilter.MinPort || item.destPort != PacketFilter.MaxPort) && (packetSourcePort < item.sourcePort || packetSourcePort > item.destPort)) || ((item.minSourcePort != PacketFilter.MinPort || item.maxSourcePort != PacketFilter.MaxPort) && (packetDestPort < item.minSourcePort || packetDestPort > item.maxSourcePort))))
                     {
                         flag = false;
                     }
