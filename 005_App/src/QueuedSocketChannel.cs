@@ -176,7 +176,8 @@ internal class QueuedSocketChannel : ChannelBase
 
     public override bool Open()
     {
-        if (sendWorker == null)
+        SendWorker worker = sendWorker;
+        if (worker == null || worker.StopRequested)
         {
             StartSendWorker();
         }
