@@ -1948,9 +1948,10 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
             this.SelectedDisplay = selectedIndex;
         }
 
-        // Raised even when nothing changed. Because the collection object stays the same,
-        // IsAvailableForMultiMonitor is not raised here.
+        // Raised even when nothing changed. IsAvailableForMultiMonitor is raised as well, because
+        // the number of entries may have changed.
         this.RaisePropertyChanged(nameof(this.Displays));
+        this.RaisePropertyChanged(nameof(this.IsAvailableForMultiMonitor));
     }
 
     public event PropertyChangedEventHandler? PropertyChanged;
@@ -2139,11 +2140,11 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 
         /// <summary>
         /// Entries are separated by ';' and empty pieces are skipped. Invalid entries are dropped,
-        /// so the result may be empty. The input is dereferenced without a null check.
+        /// so the result may be empty. A null input gives an empty result.
         /// </summary>
         public static IEnumerable<IpAddressRange> Parse(string? text)
         {
-            string[] entries = text!.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] entries = (text ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             // ToList materialises the entries once, so they are not re-parsed on each enumeration.
             return entries.Select(entry => new IpAddressRange(entry)).Where(range => !range.IsEmpty()).ToList();
         }
