@@ -241,6 +241,9 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
     /// </summary>
     void DoSelectedDeviceMountUnmount()
     {
+        if (SelectedDevice == null)
+            return;
+
         switch (SelectedDevice.Status)
         {
             case MountState.NotAvailable:
@@ -509,7 +512,9 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
         // do not alter the set being processed.
         Task.Factory.StartNew(() =>
         {
-            var matches = RemoteUSBDevices.Where(c => c.IsShared).ToList();
+            // The list is copied on the UI dispatcher, where the collection is rebuilt.
+            List<UsbPortItem> matches = new List<UsbPortItem>();
+            DesktopApplication.GetDispatcher().Invoke(new Action(() => matches = RemoteUSBDevices.Where(c => c.IsShared).ToList()));
             // Every device is marked Unmounting before any of them is released, which blocks new
             // mount and list requests for the whole batch.
             matches.ForEach(c => SetRemoteUSBDeviceStatus(c, MountState.Unmounting));
