@@ -5,7 +5,7 @@ using System.Threading;
 sealed partial class RouteManager
 {
   private static object syncRoot;
-  private static RouteManager instance;
+  private static volatile RouteManager instance;
   private PipeClient pipeClient;
   private AutoResetEvent clearArpCacheSucceeded;
   private AutoResetEvent clearArpCacheFailed;
@@ -43,10 +43,11 @@ sealed partial class RouteManager
       {
         if (RouteManager.instance == null)
         {
-          RouteManager.instance = new RouteManager();
+          RouteManager created = new RouteManager();
           // Initialize must run before the instance is used, because it creates the wait events
           // and the pipe client that every request method dereferences.
-          RouteManager.instance.Initialize();
+          created.Initialize();
+          RouteManager.instance = created;
         }
       }
     }
