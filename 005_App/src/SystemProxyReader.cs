@@ -35,6 +35,14 @@ internal static class SystemProxyReader
             // colon must parse as an integer, or int.Parse throws.
             string text = Marshal.PtrToStringUni(pProxyConfig.ProxyServer);
             proxy = DeviceSettings.HTTP;
+            // A per-scheme list such as "http=host:port;https=host:port" is reduced to its http entry,
+            // or to the first entry when there is none, and the scheme prefix is removed.
+            string[] entries = text.Split(';');
+            text = (Array.Find(entries, e => e.Trim().StartsWith("http=", StringComparison.OrdinalIgnoreCase)) ?? entries[0]).Trim();
+            if (text.Contains("="))
+            {
+                text = text.Substring(text.IndexOf('=') + 1);
+            }
             if (text.Contains(StringResolver.fgm(1213829272)))
             {
                 int num = text.IndexOf(':');
