@@ -182,12 +182,15 @@ internal sealed class DataloggerViewModel : INotifyPropertyChanged
     public void ApplyLogList(HMILogsList list)
     {
         // The lists are replaced before the status check, so an error leaves them empty rather
-        // than showing stale entries, but no change notification is raised on that path.
+        // than showing stale entries, and the error path raises change notifications for them.
         dataloggerList = new List<LogEntry>();
         historicalLogList = new List<LogEntry>();
         variableTraceList = new List<LogEntry>();
         if (list.Status != HMILogStatus.Ok)
         {
+            DataloggerList = dataloggerList;
+            HistoricalLogList = historicalLogList;
+            VariableTraceList = variableTraceList;
             ShowLogListError(list.Status);
             return;
         }
