@@ -155,7 +155,7 @@ sealed class AppearanceSettings : NotifyPropertyChanged
                 OnPropertyChanged("SelectedTheme");
 
                 // and update the actual theme
-                AppearanceManager.Current.ThemeSource = value.Source;
+                if (value != null) AppearanceManager.Current.ThemeSource = value.Source;
             }
         }
     }
