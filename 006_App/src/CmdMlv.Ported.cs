@@ -183,6 +183,8 @@ internal sealed class RouterMessage
         }
         else if (value is byte[])
         {
+            if (((byte[])value).Length > ushort.MaxValue)
+                throw (new ArgumentException());
             start += SerializeKey(MessageTag.MLVBARR, ref mlv, start, maximum);
             buffer = (byte[])value;
             start += SerializeData((ushort)buffer.Length, ref mlv, start, maximum);
