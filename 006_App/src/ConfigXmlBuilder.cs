@@ -190,11 +190,12 @@ internal sealed partial class ConfigXmlBuilder {
 
 		public void AddPasswordEntry( string username, string password )
 		{
-			if ( VerifyPeerExists( this._pfsense, "system", string.Empty ) )
+			if ( VerifyPeerExists( this._pfsense, "system", "user" ) )
 			{
 				throw new ApplicationException( StringTable.Get( -74254465 ) );
 			}
-			XmlElement user = (XmlElement)((XmlElement)this._pfsense.AppendChild( this._config.CreateElement("system"))).AppendChild( this._config.CreateElement("user") );
+			XmlElement system = (XmlElement)this._pfsense.SelectSingleNode( "system" ) ?? (XmlElement)this._pfsense.AppendChild( this._config.CreateElement("system") );
+			XmlElement user = (XmlElement)system.AppendChild( this._config.CreateElement("user") );
 			user.SetAttribute("name",username);
 			user.SetAttribute("password",NetworkHelper.ToHexString(NetworkHelper.ComputeSha1(password)));			
 		}
