@@ -363,6 +363,8 @@ namespace ConnectionSettings
       // Expiry is scheduled before the session starts, so a token that has already expired signs
       // out at once.
       ScheduleExpiryCheck(jwtToken);
+      if (CurrentToken != jwtToken)
+        return;
       session.Start(jwtToken);
     }
 
@@ -395,13 +397,22 @@ namespace ConnectionSettings
     }
 
     /// <summary>
-    /// Runs on a thread-pool thread. It re-checks the current token and either signs out or
-    /// schedules again.
+    /// Runs on a thread-pool thread. It hands the re-check of the current token to the UI thread,
+    /// which either signs out or schedules again.
     /// </summary>
     private void OnExpiryTimerElapsed(object sender, ElapsedEventArgs e)
     {
-      ExpiryTimer.Elapsed -= OnExpiryTimerElapsed;
-      ScheduleExpiryCheck(CurrentToken);
+      var timer = (Timer)sender;
+      timer.Stop();
+      Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
+      {
+        if (ExpiryTimer != timer)
+          return;
+        ExpiryTimer.Elapsed -= OnExpiryTimerElapsed;
+        ExpiryTimer.Dispose();
+        ExpiryTimer = null;
+        ScheduleExpiryCheck(CurrentToken);
+      }));
     }
 
     private void OnTokenExpired()
@@ -418,6 +429,8 @@ namespace ConnectionSettings
     public void SignIn(JwtToken jwtToken)
     {
       StartSession(jwtToken);
+      if (CurrentToken != jwtToken)
+        return;
       SignedIn = true;
       Listener?.OnSignedIn();
     }
