@@ -227,15 +227,15 @@ internal sealed class InternetSharingSettings : INotifyPropertyChanged
     {
         if ((param as string).Equals("0"))
         {
-            // The backing fields are set directly, so no change notification is raised for the two
-            // mode properties here.
-            _sharingModeAny = true;
-            _sharingModeWhiteList = false;
+            // The two mode properties are set through their setters, so each raises its change
+            // notification here.
+            SharingModeAny = true;
+            SharingModeWhiteList = false;
         }
         else
         {
-            _sharingModeAny = false;
-            _sharingModeWhiteList = true;
+            SharingModeAny = false;
+            SharingModeWhiteList = true;
         }
         _configurationViewModel.ApplyInternetSharing = true;
     }
