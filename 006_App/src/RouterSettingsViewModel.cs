@@ -1866,7 +1866,10 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
                     {
                         if (packet.Header.Objects != null && packet.Header.Objects.Count >= 1 && (ushort)packet.Header.Objects[0] == 0)
                         {
-                            this.Password = this.NewPassword;
+                            if (this.UsernameToUpdate == this.Username)
+                            {
+                                this.Password = this.NewPassword;
+                            }
                             this.ApplyPassword = false;
                         }
                     }
@@ -2972,6 +2975,7 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
         catch (Exception exception)
         {
             Logger.Error(StringTable.Get(-74252498) + exception.Message);
+            AppDialogs.MainWindow.ShowMessage(StringTable.Get(-74252498) + exception.Message, MessageBoxImage.Hand);
         }
     }
 
