@@ -33,9 +33,9 @@ internal sealed class WebPageLoader : IBrowserHost
     /// <param name="action"></param>
     public void Dispatch(Action action = null)
     {
-        // Queued asynchronously, so IsBusyNavigate can still return false just after Dispatch
+        // Runs synchronously on the dispatcher thread, so the wait page is set up before Dispatch
         // returns.
-        _Content.Dispatcher.BeginInvoke((Action)(() =>
+        _Content.Dispatcher.Invoke((Action)(() =>
             {
 
                 _NavigateFlags = true;
@@ -62,8 +62,8 @@ internal sealed class WebPageLoader : IBrowserHost
     /// <returns></returns>
     public bool IsSourceUri(System.Uri uri)
     {
-        // Throws if called when no page is saved, such as before Dispatch or after Close.
-        return (uri.ToString() == _curlock.ToString());
+        // Returns false when no page is saved, such as before Dispatch or after Close.
+        return (_curlock != null && uri.ToString() == _curlock.ToString());
     }
 
     bool IBrowserHost.IsOpen() => IsBusyNavigate();
