@@ -37,6 +37,14 @@ internal static class ProxyHelper
 		{
 			string text = Marshal.PtrToStringUni(config.ProxyServer);
 			proxyType = ProxyScheme.HTTP;
+			// A per-scheme list such as "http=host:port;https=host:port" is reduced to its http entry,
+			// or to the first entry when there is none, and the scheme prefix is removed.
+			string[] entries = text.Split(';');
+			text = (Array.Find(entries, e => e.Trim().StartsWith("http=", StringComparison.OrdinalIgnoreCase)) ?? entries[0]).Trim();
+			if (text.Contains("="))
+			{
+				text = text.Substring(text.IndexOf('=') + 1);
+			}
 			// Splits at the first colon, for example "proxy:8080" gives host "proxy" and port
 			// 8080; a non-numeric port makes int.Parse throw before the strings are freed.
 			if (text.Contains(":"))
