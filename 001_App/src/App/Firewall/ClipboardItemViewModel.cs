@@ -96,6 +96,7 @@ namespace App.Firewall
             {
                 FirewallRulesFolder rulesFolder = CopiedClipboardItemDetail as FirewallRulesFolder;
                 //写入规则&在这里等着
+                waitingForResult.Reset();
                 MainApplication.Manager.ServerProtocol.dmb(rulesFolder.Name, itemType);
                 //等待
                 new Thread(new ThreadStart(() => {
@@ -108,7 +109,7 @@ namespace App.Firewall
                         }
 
                         //拿到服务端返回的
-                        foreach (FirewallRule frChange in (CopiedClipboardItemDetail as FirewallRulesFolder).Rules)
+                        foreach (FirewallRule frChange in rulesFolder.Rules)
                         {
                             MainApplication.Manager.ServerProtocol.dmc(
                                 CachedItemID.Value, frChange.MACAddress, (EthernetProtocol)frChange.EthernetType, frChange.IPAddress1, frChange.IPAddress2,
