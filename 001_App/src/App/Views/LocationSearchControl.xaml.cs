@@ -92,7 +92,8 @@ namespace App.Views
 
             // The lookup text is placed in the URL path unescaped, and SessionId is sent as the
             // service key.
-            HttpWebRequest webRequest = WebRequest.Create("https://dev.virtualearth.net/REST/v1/Locations/"+lookup+"?includeEntityTypes=PopulatedPlace&key="+SessionId) as HttpWebRequest;
+            string sessionId = CheckAccess() ? SessionId : (string)Dispatcher.Invoke(new Func<string>(() => SessionId));
+            HttpWebRequest webRequest = WebRequest.Create("https://dev.virtualearth.net/REST/v1/Locations/"+lookup+"?includeEntityTypes=PopulatedPlace&key="+sessionId) as HttpWebRequest;
 
             try
             {
@@ -121,7 +122,7 @@ namespace App.Views
                 // returns null.
                 if (e.Message.ToLower().Contains("401".ToLower()))
                 {
-                    MapSessionManager.Instance.ResetCredentials();
+                    Application.Current.Dispatcher.BeginInvoke(new Action(() => MapSessionManager.Instance.ResetCredentials()));
                 }
 
                 return null;
@@ -230,11 +231,11 @@ namespace App.Views
                         lookUpString = storeText;
                         storeText = null;
                         searchThread = false;
-                        // The fetch and the list update run on the UI thread, because they touch
-                        // the dependency properties and the combo box.
+                        // The fetch runs on this thread; only the list update runs on the UI
+                        // thread, because it touches the collection and the combo box.
+                        XmlDocument xmldoc = FetchLocations(lookUpString);
                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            XmlDocument xmldoc = FetchLocations(lookUpString);
                             AddLocationFoundToList(xmldoc);
                         }));
                     }
@@ -330,14 +331,16 @@ namespace App.Views
         private void AddressBox_Paste(object sender, DataObjectPastingEventArgs e)
         {
             var text = (ComboBox)sender;
-            // The Pasting event fires before the paste is inserted, so this stores the text as it
-            // was before the paste.
-            if (!String.IsNullOrEmpty(text.Text))
+            // The Pasting event fires before the paste is inserted, so the text is read once it is in.
+            text.Dispatcher.BeginInvoke(new Action(() =>
             {
-                storeText = text.Text;
-            }
+                if (!String.IsNullOrEmpty(text.Text))
+                {
+                    storeText = text.Text;
+                }
 
-            changeAddress(sender);
+                changeAddress(sender);
+            }));
         }
 
         private void changeAddress(object sender)
