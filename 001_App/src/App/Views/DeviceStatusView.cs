@@ -97,6 +97,7 @@ namespace App.Views
 			if (propertyName == StringTable.GetString(739835767) || propertyName == StringTable.GetString(739835751) || propertyName == StringTable.GetString(739835729) || propertyName == StringTable.GetString(739835674))
 			{
 				this.HostNameText.Dispatcher.BeginInvoke(new Action(this.UpdateNonReachableIpList), new object[0]);
+				this.RoundTripText.Dispatcher.BeginInvoke(new Action(this.RefreshRoundTripColor), new object[0]);
 				return;
 			}
 			if (propertyName == StringTable.GetString(739835663))
