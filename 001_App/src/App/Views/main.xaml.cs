@@ -157,6 +157,10 @@ namespace App.Views
             openWindowCount--;
             deviceManager.RemoveDeviceWindow(Device);
             updateTimer.Stop();
+            if (focusChangeNotified) {
+                PresenceService.GetInstance().NotifyFocusLost(deviceMan);
+                focusChangeNotified = false;
+            }
             deviceMan.PropertyChanged -= OnDevicePropertyChanged;
             // The back-reference is cleared last because RemoveDeviceWindow above is still passed
             // this window's Device.
