@@ -95,7 +95,12 @@ namespace App.Views
             System.Drawing.Bitmap result;
             using (global::System.IO.UnmanagedMemoryStream unmanagedMemoryStream = resourceManager.GetStream(text))
             {
-                result = new System.Drawing.Bitmap(unmanagedMemoryStream);
+                // The Bitmap is copied while the stream is still open, because GDI+ reads the
+                // stream for the bitmap's lifetime.
+                using (System.Drawing.Bitmap streamBitmap = new System.Drawing.Bitmap(unmanagedMemoryStream))
+                {
+                    result = new System.Drawing.Bitmap(streamBitmap);
+                }
             }
             return result;
         }
