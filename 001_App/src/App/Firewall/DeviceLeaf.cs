@@ -204,7 +204,7 @@ namespace App.Firewall
         {
             // A parameter that is not a UserEditor makes the cast throw; only null is skipped.
             UserEditor user = (UserEditor) parameter;
-            if (user != null)
+            if (user != null && this.IsAdministratorWriteUsers)
             {
                 MainApplication.Manager.SendRangeSetting(base.ID, user.ID);
             }
