@@ -212,7 +212,7 @@ namespace App
 			// A direct cast throws if the parameter is some other type; only a null parameter
 			// returns quietly.
 			dje_qCNKW6Y3EXSUZUF7VC4B3NTR39ZNUMPABANT4SN3BNZXDDMPLE5ABS524VYE2RHY7JG99632WMYTT5_ejd user = (dje_qCNKW6Y3EXSUZUF7VC4B3NTR39ZNUMPABANT4SN3BNZXDDMPLE5ABS524VYE2RHY7JG99632WMYTT5_ejd)obj;
-			if (user == null)
+			if (user == null || !this.IsAdministratorWriteUsers)
 			{
 				return;
 			}
