@@ -21,7 +21,7 @@ internal sealed partial class ConnectionLogPage : PageBase
 	{
 		this.InitializeComponent();
 		// Both pickers start on today, so a first search covers the current day.
-		this.fromDatePicker.SelectedDate = new DateTime?(DateTime.Now);
+		this.fromDatePicker.SelectedDate = new DateTime?(DateTime.Today);
 		this.toDatePicker.SelectedDate = new DateTime?(DateTime.Now);
 		// Newest rows first, by the property named in the resource string; skipped when the grid
 		// has no source view or it cannot sort.
