@@ -14,7 +14,7 @@ namespace App.Firewall
         {
             InitializeComponent();
 
-            this.StartDatePicker.SelectedDate = DateTime.Now;
+            this.StartDatePicker.SelectedDate = DateTime.Today;
             this.EndDatePicker.SelectedDate = DateTime.Now;
 
             var pullDeviceView = System.Windows.Data.CollectionViewSource.GetDefaultView(this.ConnectionGrid.ItemsSource);
