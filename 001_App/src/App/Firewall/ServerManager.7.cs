@@ -82,6 +82,12 @@ namespace App.Firewall
             /// </summary>
             internal void Apply()
             {
+                // A move that arrives before the tree is loaded is dropped, as indexing an empty
+                // DirectoryViewModel would throw.
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                {
+                    return;
+                }
                 FolderItem source = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Message.SourceFolderId);
                 FolderItem target = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Message.TargetFolderId);
                 DeviceViewModel device = this.Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(this.Message.DeviceId);
@@ -583,6 +589,12 @@ namespace App.Firewall
             /// </summary>
             internal void Apply()
             {
+                // A move that arrives before the tree is loaded is dropped, as indexing an empty
+                // DirectoryViewModel would throw.
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                {
+                    return;
+                }
                 FolderItem source = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Message.SourceFolderId);
                 FolderItem target = this.Owner.DirectoryViewModel[0].gcn<FolderItem>(this.Message.TargetFolderId);
                 UserEditor user = this.Owner.DirectoryViewModel[0].gcn<UserEditor>(this.Message.AccountId);

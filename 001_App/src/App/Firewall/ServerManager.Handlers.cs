@@ -160,7 +160,7 @@ namespace App.Firewall
 
         /// <summary>
         /// Moves a folder under another one and leaves it expanded and selected; when any of the three is
-        /// missing, session state 0 is sent instead. DirectoryViewModel[0] must exist.
+        /// missing, session state 0 is sent instead. A move that arrives before the tree is loaded is dropped.
         /// </summary>
         private sealed class AddComputerHandler
         {
@@ -169,6 +169,8 @@ namespace App.Firewall
 
             internal void Apply()
             {
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                    return;
                 FolderItem source = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Message.SourceFolderId);
                 FolderItem folder = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Message.FolderId);
                 FolderItem target = this.Owner.DirectoryViewModel[0].FindDescendant<FolderItem>(this.Message.TargetFolderId);
