@@ -249,8 +249,7 @@ namespace App
 
             internal void MoveNode()
             {
-                // Requires DirectoryViewModel to hold at least one element; index 0 is read
-                // without a count check.
+                if (Owner.DirectoryViewModel.Count == 0) return;
                 DomainNode sourceDomain = Owner.DirectoryViewModel[0].hcj<DomainNode>(Source.fwr);
                 DomainNode dm = Owner.DirectoryViewModel[0].hcj<DomainNode>(Source.fwq);
                 DomainNode dm2 = Owner.DirectoryViewModel[0].hcj<DomainNode>(Source.fws);
