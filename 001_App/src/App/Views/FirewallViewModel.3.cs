@@ -252,7 +252,10 @@ namespace App.Views
 
             internal void Run()
             {
-                // There is no empty-tree check here, so the root must exist before this runs.
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                {
+                    return;
+                }
                 var sourceFolder =
                     this.Owner.DirectoryViewModel[0]
                         .bzo<DirectoryItem>(this.Ids.fqu);
@@ -345,7 +348,10 @@ namespace App.Views
 
             internal void Run()
             {
-                // There is no empty-tree check here, so the root must exist before this runs.
+                if (this.Owner.DirectoryViewModel.Count == 0)
+                {
+                    return;
+                }
                 var sourceFolder =
                     this.Owner.DirectoryViewModel[0]
                         .bzo<DirectoryItem>(this.Ids.dyv);
