@@ -109,7 +109,7 @@ namespace App.Firewall {
 
         /// <summary>
         /// Each error_*.log file is sent as its own ErrorLog message and then deleted. If reading,
-        /// sending or deleting throws, the file stays on disk for the next upload and the loop
+        /// sending or deleting fails, the file stays on disk for the next upload and the loop
         /// moves on. GetFiles is outside the try, so a missing log directory throws to the caller.
         /// </summary>
         private void UploadLogFiles() {
@@ -126,11 +126,13 @@ namespace App.Firewall {
                         payload.dgt = info.gie;
                         payload.dgx = info.gig;
                         payload.dgy = info.gii;
-                        this.SendMessage((byte[])null, MessageKind.ErrorLog, payload);
+                        if (this.SendMessage(MessageKind.ErrorLog, (object)payload) < 0) {
+                            continue;
+                        }
                     }
                     // The delete must run after the reader is disposed, because on Windows a file
                     // still open for reading cannot be deleted. It is reached only when the send
-                    // returned without throwing.
+                    // neither threw nor reported a failure.
                     System.IO.File.Delete(path);
                 } catch {
                     continue;
