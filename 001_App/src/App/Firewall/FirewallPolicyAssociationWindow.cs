@@ -195,11 +195,10 @@ namespace App.Firewall
                 Inherited = false
             });
             policies.AddRange(sorted);
+            // The sentinel is inserted before FirewallPolicies is assigned, so the notification
+            // covers it; it goes first, ahead of the sorted folders.
+            policies.Insert(0, noPolicyEntry);
             FirewallPolicies = policies;
-            // The sentinel is inserted after FirewallPolicies is assigned, so the list change
-            // raises no notification; the combo box sees it only because it binds to this same
-            // list instance. Keep this order: the sentinel is not part of the sorted folders.
-            FirewallPolicies.Insert(0, noPolicyEntry);
             var selected = noPolicyEntry;
             if (rule != null)
             {
