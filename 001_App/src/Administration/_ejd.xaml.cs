@@ -183,8 +183,8 @@ namespace Administration {
                                       orderby role.Name
                                       select new FirewallPolicyDialog.PolicyInfo {ID=role.ID, 
                                              Name=role.Name, Inherited=false});
+            firewallPolicies.Insert(0, _defaultFirewallPolicy);
             this.FirewallPolicies = firewallPolicies;
-            this.FirewallPolicies.Insert(0, _defaultFirewallPolicy);
             FirewallPolicyDialog.PolicyInfo selectedFirewallPolicy = _defaultFirewallPolicy;
             if ((this._options != null)) {
                 int index = this.FirewallPolicies.FindIndex(new Predicate<FirewallPolicyDialog.PolicyInfo>((FirewallPolicyDialog.PolicyInfo policy) => {
