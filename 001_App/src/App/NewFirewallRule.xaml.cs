@@ -186,8 +186,8 @@ namespace App
                 Name = response.Name,
                 Inherited = false
             }));
+            list.Insert(0, DefaultFirewallPolicy);
             FirewallPolicies = list;
-            FirewallPolicies.Insert(0, DefaultFirewallPolicy);
             var selectedPolicy = DefaultFirewallPolicy;
 
             if (_rule != null)
