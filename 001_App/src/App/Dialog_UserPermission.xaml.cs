@@ -225,10 +225,10 @@ namespace App
                 Inherited = false,
             }));
 
+            // The none entry goes in before the sorted list is assigned, so it sits at index 0
+            // and the setter's notification covers it.
+            policies.Insert(0, NONE_POLICY);
             FirewallPolicies = policies;
-            // The none entry goes in after the sorted list is assigned, so it always sits at index
-            // 0 and the setter's ready check has already run.
-            FirewallPolicies.Insert(0, NONE_POLICY);
 
             FirewallPolicy selectedPolicy = NONE_POLICY;
             if (permission != null)
