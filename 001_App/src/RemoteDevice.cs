@@ -1868,8 +1868,8 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 	{
 		get
 		{
-			// ParseList throws on a null string, so this getter relies on PrivateBridgeIP,
-			// PrivateIP and PrivateWANIP being non-null whenever a view reads it.
+			// A null address list counts as empty, so this getter can be read before the
+			// addresses are set.
 			IEnumerable<RemoteDevice.NetworkAddress> reachable = RemoteDevice.NetworkAddress.ParseList(this.PrivateBridgeIP);
 			IEnumerable<RemoteDevice.NetworkAddress> privateAddresses = RemoteDevice.NetworkAddress.ParseList(this.PrivateIP);
 			IEnumerable<RemoteDevice.NetworkAddress> candidates = RemoteDevice.NetworkAddress.MergeAddresses(RemoteDevice.NetworkAddress.ParseList(this.PrivateWANIP), privateAddresses);
@@ -2619,11 +2619,11 @@ internal sealed class RemoteDevice : INotifyPropertyChanged
 		/// <summary>
 		/// Splits on ';' and keeps only entries that parsed to a non-empty address. ToList
 		/// materialises the result so that callers enumerating it several times do not re-parse. A
-		/// null text throws here, because Split is called on it.
+		/// null text gives an empty list.
 		/// </summary>
 		public static IEnumerable<RemoteDevice.NetworkAddress> ParseList(string text)
 		{
-			string[] items = text.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] items = (text ?? string.Empty).Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 			IEnumerable<RemoteDevice.NetworkAddress> addresses = items.Select((string item) => new RemoteDevice.NetworkAddress(item));
 			return addresses.Where((RemoteDevice.NetworkAddress address) => !address.IsAddressEmpty()).ToList<RemoteDevice.NetworkAddress>();
 		}
