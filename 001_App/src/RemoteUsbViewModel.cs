@@ -218,6 +218,9 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
     /// </summary>
     void MountUnmountSelectedDevice()
     {
+        if (SelectedDevice == null)
+            return;
+
         // Mounting and Unmounting fall to the default case and are ignored, so pressing the button
         // again while a request is pending does nothing.
         switch (SelectedDevice.Status)
@@ -271,8 +274,10 @@ internal sealed partial class RemoteUsbViewModel : INotifyPropertyChanged, IDisp
     /// </summary>
     void UnmountAllMachineDevices()
     {
-        // The list is copied first, so later changes to RemoteUSBDevices do not affect this pass.
-        var list = RemoteUSBDevices.Where(d => d.IsShared).ToList();
+        // The list is copied first, on the UI dispatcher where RemoteUSBDevices is rebuilt, so later
+        // changes to RemoteUSBDevices do not affect this pass.
+        List<PortDeviceInfo> list = new List<PortDeviceInfo>();
+        AppDispatcher.Current().Invoke(new Action(() => list = RemoteUSBDevices.Where(d => d.IsShared).ToList()));
         // Every shared device is marked Unmounting before any unmount starts. This blocks
         // port-list refreshes and new mount clicks for the whole batch.
         list.ForEach(d => SetDeviceStatus(d, MountState.Unmounting));
