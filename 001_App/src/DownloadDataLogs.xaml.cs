@@ -206,6 +206,9 @@ internal sealed class LogExportViewModel : INotifyPropertyChanged
 
         if (response.infoReturnCode != PageListError.Ok)
         {
+            DataloggerList = dataloggerList;
+            HistoricalLogList = historicalLogList;
+            VariableTraceList = variableTraceList;
             ShowErrorMapping(response.infoReturnCode);
             return;
         }
