@@ -438,6 +438,11 @@ namespace App.Network
 		{
 			this.currentToken = token;
 			this.ScheduleExpiryCheck(token);
+			// A token that had already expired has signed out, so it is not stored.
+			if (this.currentToken != token)
+			{
+				return;
+			}
 			this.apiClient.SaveToken(token);
 		}
 
@@ -477,11 +482,22 @@ namespace App.Network
 
 		private void OnExpiryTimerElapsed(object sender, ElapsedEventArgs e)
 		{
-			// The elapsed timer is not reused: detaching here and scheduling a new one means each
-			// check arms exactly one fresh timer, and an expired token then goes to
-			// HandleTokenExpired.
-			this.expiryTimer.Elapsed -= this.OnExpiryTimerElapsed;
-			this.ScheduleExpiryCheck(this.currentToken);
+			// The elapsed timer is not reused: it is stopped here, and on the UI thread, if it is
+			// still the current one, it is detached and a fresh check is scheduled, so an expired
+			// token goes to HandleTokenExpired on the UI thread.
+			Timer timer = (Timer)sender;
+			timer.Stop();
+			Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
+			{
+				if (this.expiryTimer != timer)
+				{
+					return;
+				}
+				this.expiryTimer.Elapsed -= this.OnExpiryTimerElapsed;
+				this.expiryTimer.Dispose();
+				this.expiryTimer = null;
+				this.ScheduleExpiryCheck(this.currentToken);
+			}));
 		}
 
 		private void HandleTokenExpired()
@@ -498,6 +514,10 @@ namespace App.Network
 		public void SignIn(JwtToken token)
 		{
 			this.ApplyToken(token);
+			if (this.currentToken != token)
+			{
+				return;
+			}
 			this.SignedIn = true;
 			this.sessionListener?.Start();
 		}
