@@ -70,22 +70,23 @@ internal sealed class SettingsStore
     }
 
     private static readonly object _mySyncLockObj = new object();
-    private static SettingsStore _my = null;
+    private static volatile SettingsStore _my = null;
 
     /// <summary>
     /// 获取 <see cref="SettingsStore"/> 类型的唯一实例。
     /// </summary>
     public static SettingsStore GetInstance() {
         // Double-checked creation: the outer check skips the lock once the instance exists.
-        // LoadSettings runs inside the lock, so the first caller gets an instance that is already
-        // loaded.
+        // LoadSettings runs inside the lock before the instance is published, so no caller gets
+        // an instance that is not loaded yet.
         if (_my == null)
             lock (_mySyncLockObj) {
                 if (_my == null) {
-                    _my = new SettingsStore();
+                    SettingsStore store = new SettingsStore();
                     // The watcher is already active at this point, so a file change during this
                     // first load can start a second LoadSettings on another thread.
-                    _my.LoadSettings();
+                    store.LoadSettings();
+                    _my = store;
                 }
             }
 
