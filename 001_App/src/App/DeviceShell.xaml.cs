@@ -37,6 +37,7 @@ namespace App
         private DispatcherTimer _countTimer;
         private DeviceInfo _device;
         private bool _keyboardLocked;
+        private System.ComponentModel.PropertyChangedEventHandler _devicePropertyChanged;
 
         private PageKind CurrentNavigationPage = PageKind.RemoteDisplay;
         private List<PageKind> HomeMenuEntries = new List<PageKind>();
@@ -131,7 +132,7 @@ namespace App
                 {
                     _device = value;
                     _device.DeviceWindow = this;
-                    _device.PropertyChanged += (s, e) =>
+                    _device.PropertyChanged += _devicePropertyChanged = (s, e) =>
                     {
                         // Only the two connection flags drive page changes. Any other property
                         // change returns at once, so ordinary data updates never reset navigation.
@@ -246,6 +247,7 @@ namespace App
             // back-reference, so no later event reaches this closed window.
             _server.RemoveDevice(Device);
             _countTimer.Stop();
+            _device.PropertyChanged -= _devicePropertyChanged;
             connectionList.StopKeyboardCapture();
             if (_keyboardLocked)
             {
