@@ -51,7 +51,7 @@ namespace App {
         private void HandleSessionEnding(object sender, global::System.Windows.SessionEndingCancelEventArgs e) {
             ControlCenterApp.ActiveMainView?.ForceClose();
 
-            e.Cancel = true;
+            e.Cancel = false;
         }
         
         private void TextBoxPreviewMouseDown(object sender, global::System.Windows.RoutedEventArgs e) {
@@ -134,9 +134,9 @@ namespace App {
                     Shell = new MainWindow(),
                     Splash = new SplashWindow()
                 };
-                this.Dispatcher.BeginInvoke(new global::System.Action(delegate()
+                this.Dispatcher.BeginInvoke(new global::System.Action(async delegate()
                 {
-                    global::System.Threading.Thread.Sleep(3000);
+                    await global::System.Threading.Tasks.Task.Delay(3000);
                     loginLoader.Splash.Close();
                     ((global::System.Windows.Window)loginLoader.Shell).Show();
                 }));
