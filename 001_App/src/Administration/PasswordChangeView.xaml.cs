@@ -128,6 +128,7 @@ namespace Administration
             PasswordErrorMessage = passwordError;
             CurrentPasswordErrorMessage = currentPasswordError;
             ConfirmPasswordErrorMessage = confirmPasswordError;
+            Password = PasswordBox.Password;
             // Set last, so IsValid only changes after all three error texts match the same check.
             IsValid = isValid;
         }
