@@ -423,10 +423,12 @@ namespace App.Views
 				// There is no equality check, so the update buttons are refreshed even when the
 				// same device is set again.
 				selectedDeviceItem = value;
+				DeviceAccessButtonEnabled = false;
+				VpnAccessButtonEnabled = false;
 				if (selectedDeviceItem != null)
 				{
-					// The access button flags change only when DeviceInfo is present. For a null
-					// device or null DeviceInfo they keep their previous values.
+					// The access button flags are set only when DeviceInfo is present. For a null
+					// device or null DeviceInfo they stay off.
 					if (selectedDeviceItem.DeviceInfo != null)
 					{
 						DeviceAccessButtonEnabled = selectedDeviceItem.DeviceInfo.IsAvailableForDesktop;
