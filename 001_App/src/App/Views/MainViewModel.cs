@@ -498,9 +498,11 @@ namespace App.Views
             }
             set
             {
-                // The access buttons are changed only when the new device has DeviceInfo; with
-                // null or a device without info they keep their previous state.
+                // The access buttons are set only when the new device has DeviceInfo; with
+                // null or a device without info they are off.
                 this.lxs = value;
+                this.DeviceAccessButtonEnabled = false;
+                this.VpnAccessButtonEnabled = false;
 
                 // Update our button enabled/disabled state.
                 if (this.lxs != null)
