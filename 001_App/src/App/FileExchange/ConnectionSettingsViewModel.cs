@@ -454,6 +454,8 @@ namespace App.FileExchange
             set
             {
                 this.kxp = value;
+                DeviceAccessButtonEnabled = false;
+                VpnAccessButtonEnabled = false;
 
                 if (kxp != null)
                 {
@@ -467,7 +469,7 @@ namespace App.FileExchange
                     }
                 }
                 // Runs even when the device or its DeviceInfo is null. In that case the access
-                // button flags keep their previous values, but the update button is disabled.
+                // button flags are off and the update button is disabled.
                 UpdateButtonStatus();
                 Notify("SelectedDevice");
             }
