@@ -375,8 +375,10 @@ namespace Administration
             set
             {
                 lhf = value;
-                // When the device or its info is null, the access buttons keep their previous
-                // state; only the update buttons are reset.
+                DeviceAccessButtonEnabled = false;
+                VpnAccessButtonEnabled = false;
+                // When the device or its info is null, the access buttons stay off and the
+                // update buttons are reset.
                 if (lhf != null)
                 {
                     if (lhf.DeviceInfo != null)
