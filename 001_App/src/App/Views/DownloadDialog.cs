@@ -78,7 +78,10 @@ namespace App.Views
 					ex.Message
 				}));
 				this.SetSucceeded(false);
-				base.Close();
+				base.Loaded += delegate(object sender, RoutedEventArgs e)
+				{
+					base.Close();
+				};
 			}
 		}
 
