@@ -68,7 +68,7 @@ namespace App
             {
                 Logger.LogError(string.Format(StringResolver.fgm(1213851995), protocolName, protocolUri, ex.Message));
                 SetSucceeded(false);
-                Close();
+                Loaded += (sender, e) => Close();
             }
         }
 
