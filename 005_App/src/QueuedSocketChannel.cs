@@ -21,6 +21,8 @@ internal class QueuedSocketChannel : ChannelBase
 
     private Queue<object> receiveQueue;
 
+    private readonly object receiveQueueLock = new object();
+
     private SendWorker sendWorker;
 
     private EventHandler queueDrained;
@@ -164,7 +166,7 @@ internal class QueuedSocketChannel : ChannelBase
     /// </summary>
     protected void EnqueueReceived(object item)
     {
-        lock (receiveQueue)
+        lock (receiveQueueLock)
         {
             receiveQueue.Enqueue(item);
         }
@@ -208,7 +210,7 @@ internal class QueuedSocketChannel : ChannelBase
                         break;
                     }
                     Queue<object> queue;
-                    lock (receiveQueue)
+                    lock (receiveQueueLock)
                     {
                         queue = receiveQueue;
                         receiveQueue = new Queue<object>();
