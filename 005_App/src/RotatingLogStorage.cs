@@ -91,8 +91,7 @@ internal sealed class RotatingLogStorage
     lock (this.syncRoot)
     {
       string[] files = Directory.GetFiles(directoryName, fileNameWithoutExtension);
-      // The sum is rescanned after each deletion, so the loop ends once the total fits or no file
-      // is older than now.
+      // The sum is rescanned after each deletion, so the loop ends once the total fits.
       for (long num = files.Sum(file => new FileInfo(file).Length); num > MaxTotalLogBytes; num = files.Sum(file => new FileInfo(file).Length))
       {
         RotatingLogStorage.DeleteOldestFile(files);
@@ -108,8 +107,9 @@ internal sealed class RotatingLogStorage
     foreach (string str in e)
     {
       DateTime lastWriteTime = File.GetLastWriteTime(str);
-      // Only files written before the current time can be chosen; with none, nothing is deleted.
-      if (DateTime.Compare(lastWriteTime, now) < 0)
+      // The first file is always taken as a candidate, so a file is chosen whenever the list is
+      // not empty.
+      if (path == string.Empty || DateTime.Compare(lastWriteTime, now) < 0)
       {
         now = lastWriteTime;
         path = str;
