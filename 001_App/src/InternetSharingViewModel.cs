@@ -163,20 +163,19 @@ sealed class InternetSharingViewModel : INotifyPropertyChanged
 
     /// <summary>
     /// Any parameter other than "AllowAny" selects the white list. A null parameter throws. The
-    /// backing fields are set directly, so no change notification is raised for the two mode
-    /// properties.
+    /// two mode properties are set through their setters, so each change is announced.
     /// </summary>
     private void ChangeSharingMode(object target)
     {
         if ((target as string).Equals("AllowAny"))
         {
-            sharingModeAny = true;
-            sharingModeWhiteList = false;
+            SharingModeAny = true;
+            SharingModeWhiteList = false;
         }
         else
         {
-            sharingModeAny = false;
-            sharingModeWhiteList = true;
+            SharingModeAny = false;
+            SharingModeWhiteList = true;
         }
 
         routerConfiguration.ApplyInternetSharing = true;
