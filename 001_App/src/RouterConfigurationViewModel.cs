@@ -2090,8 +2090,9 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
 				if (payload.hmm != null && payload.hmm.Count >= 1 && (ushort)payload.hmm[0] == 0)
 				{
 					// Stores the new password as the current one so that later login payloads from
-					// CreateLoginRequest use it.
-					Password = NewPassword;
+					// CreateLoginRequest use it, when the changed account is the signed-in one.
+					if (UsernameToUpdate == Username)
+						Password = NewPassword;
 					ApplyPassword = false;
 				}
 			}
