@@ -290,6 +290,7 @@ internal sealed class DirectoryUserReferenceItem : DirectoryNode
 				_CurrentUserEmail = value;
 				this.notifyPropertyChanged("CurrentEmail");
 				this.notifyPropertyChanged("EditUserApplyEnable");
+				this.notifyPropertyChanged("IsEmailChanged");
 			}
 		}
 	}
