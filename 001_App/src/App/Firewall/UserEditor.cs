@@ -294,6 +294,7 @@ namespace App.Firewall
 				_CurrentEmail = value;
 				NotifyPropertyChanged("CurrentEmail");
                 NotifyPropertyChanged("EditUserApplyEnable");
+                NotifyPropertyChanged("IsEmailChanged");
             }
         }
         public string EMail
