@@ -389,6 +389,7 @@ namespace Administration
                     m_CurrentEmail = value;
                     OnPropertyChanged("CurrentEmail");
                     OnPropertyChanged("EditUserApplyEnable");
+                    OnPropertyChanged("IsEmailChanged");
                 }
             }
         }
