@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Xunit;
 
 namespace ControlCenter.Tests
@@ -47,6 +48,26 @@ namespace ControlCenter.Tests
             Assert.Empty(model.DataloggerList);
             Assert.True(model.IsMessageAnError);
             Assert.Equal("The device has no HMI licence.", model.MessageString);
+        }
+
+        [Fact]
+        public void AnErrorAnswerAfterAListTellsThePageTheListsAreEmptied()
+        {
+            var model = new LogExportViewModel(null);
+            model.HandleLogListResponse(new PHMILogListResponse
+            {
+                infoReturnCode = PageListError.Ok,
+                historicalLogsInfo = new[] { Log("trend", PHMILogType.DataLogger, new DateTime(2024, 5, 6)) },
+            });
+            var raised = new List<string>();
+            model.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+
+            model.HandleLogListResponse(new PHMILogListResponse { infoReturnCode = PageListError.ErrorNoHMILicense, historicalLogsInfo = new PHMILogInfo[0] });
+
+            Assert.Empty(model.DataloggerList);
+            Assert.Contains("DataloggerList", raised);
+            Assert.Contains("HistoricalLogList", raised);
+            Assert.Contains("VariableTraceList", raised);
         }
 
         [Fact]

@@ -124,6 +124,18 @@ namespace ControlCenter.Tests
         }
 
         [Fact]
+        public void ConfigXmlBuilderPutsAPasswordChangeBesideTheHostname()
+        {
+            var builder = new ConfigXmlBuilder("admin", "secret");
+            builder.AddValue("router1");
+            builder.AddPasswordEntry("user", "new");
+
+            XElement system = Assert.Single(XDocument.Parse(builder.ToXmlString()).Root.Elements("system"));
+            Assert.Equal("router1", (string)system.Attribute("name"));
+            Assert.Equal("user", (string)system.Element("user").Attribute("name"));
+        }
+
+        [Fact]
         public void ConfigXmlBuilderRefusesASecondPoolOrServerSection()
         {
             var builder = new ConfigXmlBuilder("admin", "secret");

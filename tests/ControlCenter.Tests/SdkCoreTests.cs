@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -15,6 +17,56 @@ namespace ControlCenter.Tests
             Array.Resize(ref data, data.Length - 4);
 
             Assert.Throws<ArgumentOutOfRangeException>(() => Serializer.Deserialize<ErrorInfo>(data));
+        }
+
+        [Fact]
+        public void ARecordWithANullListIsWrittenWithAnEmptyList()
+        {
+            PacketQueue back = Serializer.Deserialize<PacketQueue>(Serializer.Serialize(new PacketQueue { Retries = 3, Sequence = 7 }, false));
+
+            Assert.Empty(back.Packets);
+            Assert.Equal(3, back.Retries);
+            Assert.Equal(7u, back.Sequence);
+        }
+    }
+
+    public class LogWriterTests
+    {
+        [Fact]
+        public void LogFilesOverTheLimitAreTrimmedEvenWhenNoneIsOlderThanNow()
+        {
+            string directory = Path.Combine(Path.GetTempPath(), "cc-log-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(directory);
+            try
+            {
+                // Two files of 6 MB, together over the 10 MB limit, written an hour from now.
+                foreach (string name in new[] { "cc.debug", "cc.hmi" })
+                {
+                    string file = Path.Combine(directory, name);
+                    using (FileStream stream = File.Create(file))
+                    {
+                        stream.SetLength(6000000);
+                    }
+                    File.SetLastWriteTime(file, DateTime.Now.AddHours(1));
+                }
+                // The options the Logger gives its log file for the name "cc" and a prefix.
+                var writer = new RotatingLogWriter(new RotatingLogWriter.LogOptions
+                {
+                    directory = directory,
+                    baseFileName = "cc.",
+                    fileNameFormat = "cc.log",
+                    maxFileCount = 3,
+                    maxFileSize = 50000,
+                    fileNamePrefix = "p",
+                });
+
+                Assert.True(Task.Run(() => writer.Write("line")).Wait(10000));
+                Assert.True(Directory.GetFiles(directory).Sum(f => new FileInfo(f).Length) <= 10000000);
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
         }
     }
 
