@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using App.Views;
 
-// Server records that only the hub's tree and dialog updaters (ServerManager.7.cs) read. The other
+// Server records that only the hub's tree and dialog updaters (ServerManager.TreeUpdaters.cs) read. The other
 // replies are the dispatcher's records in Messages/ (a changed rule, for one, wraps the
 // EthernetFramePayload the client sends: the server returns the change to every administrator).
 

@@ -17,7 +17,7 @@ namespace App.Firewall
     /// <summary>
     /// The server hub's shared state, its construction (the protocol client, the collections the views
     /// bind, the settings it restores) and the members its other parts and the pages call. The main window
-    /// subscribes to StatusEvents; the dispatcher (ServerManager.4) and the session part (ServerManager.5)
+    /// subscribes to StatusEvents; the dispatcher (ServerManager.Dispatcher.cs) and the session part (ServerManager.ServerEvents.cs)
     /// raise it.
     /// </summary>
     internal sealed partial class ServerManager
@@ -570,7 +570,7 @@ namespace App.Firewall
             }
         }
 
-        /// <summary>The closure that removes a user from a folder (ServerManager.6): the hub and the notice it acts on.</summary>
+        /// <summary>The closure that removes a user from a folder (ServerManager.ReplyHandlers.cs): the hub and the notice it acts on.</summary>
         private sealed partial class PendingChangeContext
         {
             public ServerManager Owner;
@@ -578,7 +578,7 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// The members behind the hub's cached command delegates (ServerManager.3, .5 and .6). The commands
+        /// The members behind the hub's cached command delegates (ServerManager.Connection.cs, ServerManager.ServerEvents.cs and ServerManager.ReplyHandlers.cs). The commands
         /// can always run; the sort keys are saved before the session stops and restored by LoadSortSettings.
         /// </summary>
         private sealed partial class DelegateCache

@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 
 // The server's replies whose result App.Firewall.ServerManager.HandleMessage checks before it hands them to
-// a handler (ServerManager.5-.7, ServerManager.Handlers.cs), which reads the rest. The dispatcher compares
-// the result with numbers: 1 is success for most of them, AddComputerResponse tells 0 and -1 apart,
-// StatusResponse 2 and 3, and a domain registration casts StatusResponse's result to RegistrationResult.
+// a handler (ServerManager.ServerEvents.cs, ServerManager.ReplyHandlers.cs, ServerManager.TreeUpdaters.cs,
+// ServerManager.Handlers.cs), which reads the rest. The dispatcher compares the result with numbers: 1 is
+// success for most of them, AddComputerResponse tells 0 and -1 apart, StatusResponse 2 and 3, and a domain
+// registration casts StatusResponse's result to RegistrationResult.
 // The result comes first.
 
 [BinaryContract]
