@@ -137,9 +137,9 @@ namespace AdminAudit {
             this.OkButton.IsEnabled = false;
         }
         
-        public void SetBusy(bool busy) {
-            this.BusyProgressBar.Visibility = busy ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
-            this.ContentBorder.Visibility = busy ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+        public void SetListReady(bool ready) {
+            this.BusyProgressBar.Visibility = ready ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+            this.ContentBorder.Visibility = ready ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
         }
         
         public System.Windows.Controls.ListBox GetItemList() {

@@ -24,10 +24,10 @@ namespace App
             // handler turns it on.
             this.OkButton.IsEnabled = false;
         }
-        public void SetLoading(bool isLoading)
+        public void SetListReady(bool ready)
         {
-            this.progressBar.Visibility = isLoading ? Visibility.Collapsed : Visibility.Visible;
-            this.loadingBorder.Visibility = isLoading ? Visibility.Visible : Visibility.Collapsed;
+            this.progressBar.Visibility = ready ? Visibility.Collapsed : Visibility.Visible;
+            this.loadingBorder.Visibility = ready ? Visibility.Visible : Visibility.Collapsed;
         }
         /// <summary>
         /// Returns the live control, so callers fill and read it directly.

@@ -411,7 +411,7 @@ namespace App.Views
             folderPicker.MinWidth = 400d;
             folderPicker.Title = ResourceStrings.blv(739784707);
             // OK stays disabled until the group list arrives.
-            folderPicker.SetBusy(false);
+            folderPicker.SetListReady(false);
             ShellApplication.Manager.SendFolderRequest(ID);
             folderPicker.ShowDialog();
             if (folderPicker.FinalResult.GetValueOrDefault(false)) {
@@ -713,7 +713,7 @@ namespace App.Views
             list.ItemsSource = System.Linq.Enumerable.Select(ordered, group => new SessionInfo { ID = group.Id, Name = group.Name });
             picker.GetItemList().DisplayMemberPath = ResourceStrings.blv(739809185);
             picker.GetItemList().SelectedValue = ResourceStrings.blv(739784764);
-            picker.SetBusy(true);
+            picker.SetListReady(true);
         }
         /// <summary>
         /// Merges server lists into this subtree. Each item that matches a node here is applied and

@@ -20,10 +20,10 @@ namespace App.Views
 			base.OkButton.IsEnabled = false;
 		}
 
-		public void SetBusy(bool busy)
+		public void SetListReady(bool ready)
 		{
-			this.BusyProgressBar.Visibility = (busy ? Visibility.Collapsed : Visibility.Visible);
-			this.BusyBorder.Visibility = (busy ? Visibility.Visible : Visibility.Collapsed);
+			this.BusyProgressBar.Visibility = (ready ? Visibility.Collapsed : Visibility.Visible);
+			this.BusyBorder.Visibility = (ready ? Visibility.Visible : Visibility.Collapsed);
 		}
 
 		/// <summary>
