@@ -53,7 +53,7 @@ sealed class AddressTrafficViewModel : INotifyPropertyChanged
         string rPCAdd;
 
         // When the header check passes, every such packet is counted under the single key "IPv6".
-        if (!MacAddressFormatter.IspHeader(packet, offset, dLength))
+        if (!MacAddressFormatter.IsIPv6Frame(packet, offset, dLength))
         {
             // Input packets are keyed by their source, and everything else by their destination,
             // so the key always names the remote peer.

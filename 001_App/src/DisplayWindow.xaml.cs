@@ -57,7 +57,7 @@ internal sealed class ProtocolStatistics : INotifyPropertyChanged
         string key;
 
         // パケットからプロトコル種類を抽出し分類
-        if (MacAddressFormatter.IsValidPacket(packet, offset, length) == false)
+        if (MacAddressFormatter.IsIPv6Frame(packet, offset, length) == false)
         {
             MacAddressFormatter.EthernetType eth_proto = MacAddressFormatter.GetEthernetType(packet, offset, length);
 

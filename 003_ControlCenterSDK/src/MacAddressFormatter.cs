@@ -212,16 +212,9 @@ internal static class MacAddressFormatter
 	}
 
 	/// <summary>True for an IPv6 frame, which the traffic tables count under one key.</summary>
-	public static bool IspHeader(byte[] packet, int offset, int length)
+	public static bool IsIPv6Frame(byte[] packet, int offset, int length)
 	{
 		return GetEthernetType(packet, offset, length) == EthernetType.IPv6;
-	}
-
-	/// <summary>The name the protocol table calls <see cref="IspHeader"/> by: true for a frame it does
-	/// not break down by protocol.</summary>
-	public static bool IsValidPacket(byte[] packet, int offset, int length)
-	{
-		return IspHeader(packet, offset, length);
 	}
 
 	public static void GetSourceMacAddress(byte[] packet, int offset, int length, out byte[] mac)
