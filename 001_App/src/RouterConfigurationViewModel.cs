@@ -113,7 +113,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
 		forcePortModel = new ahf(this);
 		dateTimeConfig = new TimeSettingsViewModel(this);
 		// The messenger takes the encryption setting at creation. The setter later passes changes
-		// on through SetEncryptionEnabled.
+		// on through SetNoEncryptionSupport.
 		messenger = new UdpMessenger(NoEncryptionSupport, default(Guid));
 		messenger.AddMessageHandler(new MessageHandler2(OnMessageReceived));
 		uiDispatcher = dispatcher;
@@ -549,7 +549,7 @@ internal sealed partial class RouterConfigurationViewModel : INotifyPropertyChan
 		{
 			noEncryptionSupport = value;
 			RaisePropertyChanged(ResourceStrings.blv(739893883));
-			messenger.SetEncryptionEnabled(value);
+			messenger.SetNoEncryptionSupport(value);
 			// Persists the choice as one of two strings, which is read back as 1 at startup.
 			AppSettings.bts().bud(ResourceStrings.blv(739901133), noEncryptionSupport ? ResourceStrings.blv(739809775) : ResourceStrings.blv(739809767));
 		}

@@ -14,7 +14,7 @@ internal sealed class UdpMessenger
     private uint sequenceNumber = 0;
     private uint messageId = 0;
 
-    private bool encryptionEnabled = false;
+    private bool noEncryptionSupport = false;
     private AesGcmCipher cipher = new AesGcmCipher();
     private readonly byte[] hashSalt = System.Text.Encoding.ASCII.GetBytes("HASH_SALT_PLACEHOLDER");
 
@@ -23,13 +23,13 @@ internal sealed class UdpMessenger
     private static System.Guid broadcastId;
 
     /// <summary>
-    /// Both callers pass the encryption setting (SetEncryptionEnabled passes its later changes) and an
-    /// empty id, which keeps the client id above. The clean-up loop closes the sockets left idle for 4 s,
+    /// Both callers pass the router's NoEncryptionSupport setting (SetNoEncryptionSupport passes its later
+    /// changes) and an empty id, which keeps the client id above. The clean-up loop closes the sockets left idle for 4 s,
     /// since every send opens new ones.
     /// </summary>
-    public UdpMessenger(bool encryptionEnabled, System.Guid clientId)
+    public UdpMessenger(bool noEncryptionSupport, System.Guid clientId)
     {
-        this.encryptionEnabled = encryptionEnabled;
+        this.noEncryptionSupport = noEncryptionSupport;
         if (clientId != System.Guid.Empty)
         {
             this.clientId = clientId;
@@ -101,9 +101,9 @@ internal sealed class UdpMessenger
         }
     }
 
-    public void SetEncryptionEnabled(bool enabled)
+    public void SetNoEncryptionSupport(bool noEncryptionSupport)
     {
-        this.encryptionEnabled = enabled;
+        this.noEncryptionSupport = noEncryptionSupport;
     }
 
     private void CleanupClients()
@@ -176,7 +176,7 @@ internal sealed class UdpMessenger
         packet.TargetId = destination;
         packet.Length = (ushort)type;
         packet.Signature = System.BitConverter.GetBytes(this.sequenceNumber++);
-        bool encrypt = type != MessageType.KeyExchange && this.protocolVersion >= 1003 || (type == MessageType.KeyExchange && !this.encryptionEnabled);
+        bool encrypt = type != MessageType.KeyExchange && this.protocolVersion >= 1003 || (type == MessageType.KeyExchange && !this.noEncryptionSupport);
         this.SendPacket(packet, codec, encrypt);
     }
 

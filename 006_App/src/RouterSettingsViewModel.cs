@@ -493,7 +493,7 @@ internal sealed class RouterSettingsViewModel : INotifyPropertyChanged, IDataErr
             this.noEncryptionSupport = value;
             this.NotifyPropertyChanged(StringTable.Get(-74259030));
 
-            this.transport.SetEncryptionEnabled(value);
+            this.transport.SetNoEncryptionSupport(value);
             AppConfig.Instance.SetValue(StringTable.Get(-74259785), this.noEncryptionSupport ? StringTable.Get(-74259120) : StringTable.Get(-74281965));
         }
     }
