@@ -7,36 +7,36 @@ using App.Views;
 
 /// <summary>A question the server asks: MessageDialog.Show's caption, text, image and buttons.</summary>
 [BinaryContract]
-internal struct jk
+internal struct ServerQuestion
 {
     [FieldId(0)]
-    public string das;
+    public string Caption;
     [FieldId(1)]
-    public string dat;
+    public string Text;
     [FieldId(2)]
-    public ImageKind dau;
+    public ImageKind Image;
     [FieldId(3)]
-    public ButtonSet dav;
+    public ButtonSet Buttons;
 }
 
-/// <summary>The answer to a <see cref="jk"/> question: the question and the button pressed.</summary>
+/// <summary>The answer to a <see cref="ServerQuestion"/> question: the question and the button pressed.</summary>
 [BinaryContract]
-internal struct kv
+internal struct ServerQuestionAnswer
 {
     [FieldId(0)]
-    public jk dgd;
+    public ServerQuestion Question;
     [FieldId(1)]
-    public ModalResult dge;
+    public ModalResult Result;
 }
 
-/// <summary>A removed routing rule <see cref="dwo"/> of device <see cref="dwp"/>.</summary>
+/// <summary>A removed routing rule <see cref="RuleId"/> of device <see cref="DeviceId"/>.</summary>
 [BinaryContract]
-internal struct oi
+internal struct RoutingRuleRemoval
 {
     [FieldId(0)]
-    public int dwo;
+    public int RuleId;
     [FieldId(1)]
-    public int dwp;
+    public int DeviceId;
 }
 
 /// <summary>The whole routing rule list <see cref="fes"/> of device <see cref="fer"/>.</summary>
@@ -81,25 +81,25 @@ internal struct RoutingRequest
 
 /// <summary>A firewall rule of a rule list, with the fields of the client's EthernetFramePayload.</summary>
 [BinaryContract]
-internal struct fl
+internal struct RuleListEntry
 {
     [FieldId(0)]
-    public int bwx;
+    public int Id;
     [FieldId(1)]
-    public byte[] bwz;
+    public byte[] MacAddress;
     [FieldId(2)]
-    public uint bxa;
+    public uint IpAddress1;
     [FieldId(3)]
-    public uint bxb;
+    public uint IpAddress2;
     [FieldId(4)]
-    public IpAddressKind bxc;
+    public IpAddressKind AddressKind;
     [FieldId(5)]
-    public ushort bxd;
+    public ushort Port1;
     [FieldId(6)]
-    public ushort bxe;
+    public ushort Port2;
     [FieldId(7)]
-    public EthernetProtocol bxf;
+    public EthernetProtocol EthernetType;
     [FieldId(8)]
-    public ProtocolKind bxg;
+    public ProtocolKind Protocol;
 }
 

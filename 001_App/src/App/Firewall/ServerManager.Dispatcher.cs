@@ -906,7 +906,7 @@ namespace App.Firewall
         {
           ServerManager.RoutingRuleRemover handler = new ServerManager.RoutingRuleRemover();
           handler.Owner = this;
-          handler.Args = MessageDecoder.Decode<oi>(envelope.Body);
+          handler.Args = MessageDecoder.Decode<RoutingRuleRemoval>(envelope.Body);
           Dispatcher2.Get().BeginInvoke(new Action(handler.RemoveRoutingRule), new object[] {});
           break;
         }

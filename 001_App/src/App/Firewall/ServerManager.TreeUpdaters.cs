@@ -165,7 +165,7 @@ namespace App.Firewall
 
         private sealed class DialogResultHandler
         {
-            public jk Args;
+            public ServerQuestion Args;
 
             public ServerManager Owner;
 
@@ -174,7 +174,7 @@ namespace App.Firewall
             /// </summary>
             internal void ShowDialogAndNotify()
             {
-                App.Views.MessageDialog dialog = App.Views.MessageDialog.Show(this.Args.das, this.Args.dat, this.Args.dau, this.Args.dav);
+                App.Views.MessageDialog dialog = App.Views.MessageDialog.Show(this.Args.Caption, this.Args.Text, this.Args.Image, this.Args.Buttons);
                 // ShowDialog is modal, so the reply below is built only after the user has
                 // answered.
                 dialog.ShowDialog();
@@ -182,10 +182,10 @@ namespace App.Firewall
                 _ = dialog.FinalResult;
 
                 // The reply carries the original request arguments together with the answer.
-                kv response = new kv()
+                ServerQuestionAnswer response = new ServerQuestionAnswer()
                 {
-                    dgd = this.Args,
-                    dge = dialog.Result
+                    Question = this.Args,
+                    Result = dialog.Result
                 };
 
                 this.Owner.SendMessage((MessageKind)252, response);
@@ -407,7 +407,7 @@ namespace App.Firewall
 
         private sealed class RoutingRuleRemover
         {
-            public oi Args;
+            public RoutingRuleRemoval Args;
 
             public ServerManager Owner;
 
@@ -420,7 +420,7 @@ namespace App.Firewall
                     return;
                 }
 
-                DeviceViewModel device = this.Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(this.Args.dwp);
+                DeviceViewModel device = this.Owner.DirectoryViewModel[0].gcn<DeviceViewModel>(this.Args.DeviceId);
                 if (device == null)
                 {
                     return;
@@ -443,7 +443,7 @@ namespace App.Firewall
 
             internal bool MatchesRoutingRemoveId(wr rule)
             {
-                return rule.ID == this.Args.dwo;
+                return rule.ID == this.Args.RuleId;
             }
         }
 
@@ -640,25 +640,25 @@ namespace App.Firewall
                     // rules with the same ID both end up in the list.
                     folder.Rules.Clear();
 
-                    foreach (fl rule in this.Message.Rules)
+                    foreach (RuleListEntry rule in this.Message.Rules)
                     {
-                        folder.Rules.Add(new FirewallRule(rule.bwx)
+                        folder.Rules.Add(new FirewallRule(rule.Id)
                         {
-                            EthernetType = (EthernetFrameType.EthernetType)rule.bxf,
+                            EthernetType = (EthernetFrameType.EthernetType)rule.EthernetType,
 
-                            IPAddress1 = rule.bxa,
+                            IPAddress1 = rule.IpAddress1,
 
-                            IPAddress2 = rule.bxb,
+                            IPAddress2 = rule.IpAddress2,
 
-                            IsIPAddress2Subnet = rule.bxc == (IpAddressKind)1,
+                            IsIPAddress2Subnet = rule.AddressKind == (IpAddressKind)1,
 
-                            IPPort1 = rule.bxd,
+                            IPPort1 = rule.Port1,
 
-                            IPPort2 = rule.bxe,
+                            IPPort2 = rule.Port2,
 
-                            MACAddress = rule.bwz,
+                            MACAddress = rule.MacAddress,
 
-                            ProtocolType = (EthernetFrameType.IPProtocolType)rule.bxg
+                            ProtocolType = (EthernetFrameType.IPProtocolType)rule.Protocol
                         }
                         );
                     }

@@ -54,7 +54,7 @@ internal struct RuleList
     [FieldId(0)]
     public int RuleSetId;
     [FieldId(1)]
-    public List<fl> Rules;
+    public List<RuleListEntry> Rules;
 }
 
 /// <summary>The connection history (MessageKind.LoadSessions); the hub's connection list is rebuilt from it.</summary>
