@@ -15,7 +15,7 @@ using App.Views;
 using ControlCenter.ExternalAuthentication;
 using Newtonsoft.Json;
 
-internal sealed class HttpApiClient : ComponentHost, va
+internal sealed class HttpApiClient : ComponentHost, UrlReceiver
 {
 	private readonly CommandHost commandHost;
 
@@ -75,7 +75,7 @@ internal sealed class HttpApiClient : ComponentHost, va
 	}
 
 	/// <summary>The hub's reply with the web API's address (CommandHost's request).</summary>
-	void va.OnUrlReceived(string value)
+	void UrlReceiver.OnUrlReceived(string value)
 	{
 		OnUrlReceived(value);
 	}
@@ -146,7 +146,7 @@ internal sealed class HttpApiClient : ComponentHost, va
 
 	private void RequestUrl()
 	{
-		commandHost.__nc45b9fb27dc291860eb2f1ac();
+		commandHost.RequestWebApiUrl();
 	}
 
 	private bool CheckConnection(string path)

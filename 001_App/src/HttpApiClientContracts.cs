@@ -2,7 +2,7 @@
 // UpdateChecker and RecoveryService use it: a GET or a POST of a path below the web API's address, whose
 // JSON answer comes back as a ValidationResult.
 // CommandHost is the connection HttpApiClient asks for that address (RequestUrl): the server hub, which
-// asks the access server; va is how the hub's reply hands the address back (OnUrlReceived).
+// asks the access server; UrlReceiver is how the hub's reply hands the address back (OnUrlReceived).
 
 internal interface ComponentHost
 {
@@ -11,12 +11,12 @@ internal interface ComponentHost
 	ValidationResult<T> Post<T>(string path, object body);
 }
 
-internal interface va
+internal interface UrlReceiver
 {
 	void OnUrlReceived(string value);
 }
 
 internal interface CommandHost
 {
-	void __nc45b9fb27dc291860eb2f1ac();
+	void RequestWebApiUrl();
 }

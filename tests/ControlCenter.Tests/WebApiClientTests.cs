@@ -16,7 +16,7 @@ namespace ControlCenter.Tests
 {
     /// <summary>
     /// The web API client (HttpApiClient) against a web API served on this machine, through ControlCenter0's
-    /// HttpGet/HttpPost stand-in: its address comes from its CommandHost through the reply (va), as the hub
+    /// HttpGet/HttpPost stand-in: its address comes from its CommandHost through the reply (UrlReceiver), as the hub
     /// gives it. The client's users call Get and Post, which first run CheckConnection, whose address check
     /// compares with a hidden string; so the users here are handed the client's request (Send) without it.
     /// </summary>
@@ -28,10 +28,10 @@ namespace ControlCenter.Tests
             public string Url;
             public int Asked;
 
-            public void __nc45b9fb27dc291860eb2f1ac()
+            public void RequestWebApiUrl()
             {
                 Asked++;
-                ThreadPool.QueueUserWorkItem(_ => ((va)Client).OnUrlReceived(Url));
+                ThreadPool.QueueUserWorkItem(_ => ((UrlReceiver)Client).OnUrlReceived(Url));
             }
         }
 

@@ -346,7 +346,7 @@ internal sealed class ProtocolClient : INotifyPropertyChanged
     /// <summary>The empty answer the web API client takes as "no address" (as the dispatcher hands it the address).</summary>
     private static void NoWebApiUrl()
     {
-        va client = MainApplication.GetConfiguration();
+        UrlReceiver client = MainApplication.GetConfiguration();
         if (client != null)
         {
             client.OnUrlReceived(null);

@@ -1576,7 +1576,7 @@ namespace App.Firewall
         {
           // The web API's address the client asked for (CommandHost); a connection made only to ask
           // for it is closed again.
-          va client = MainApplication.GetConfiguration();
+          UrlReceiver client = MainApplication.GetConfiguration();
           if (client != null)
           {
             client.OnUrlReceived(MessageParser.Parse<TextPacket>(envelope.Body).Text);

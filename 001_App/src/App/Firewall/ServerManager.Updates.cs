@@ -13,7 +13,7 @@ namespace App.Firewall
     internal sealed partial class ServerManager : CommandHost
     {
         /// <summary>Asks the access server for the web API's address (connecting without signing in when needed).</summary>
-        public void __nc45b9fb27dc291860eb2f1ac()
+        public void RequestWebApiUrl()
         {
             protocolClient.RequestWebApiUrl();
         }
