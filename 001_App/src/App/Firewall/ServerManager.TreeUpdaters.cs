@@ -353,7 +353,7 @@ namespace App.Firewall
                 {
                     // The subnet flag is true only when the kind equals 1; every other kind clears
                     // it.
-                    rule.IsIPAddress2Subnet = this.Message.Rule.Address2Kind == (IpAddressKind)1;
+                    rule.IsIPAddress2Subnet = this.Message.Rule.Address2Kind == IpAddressKind.Subnet;
                 }
 
                 if (this.Message.Rule.Port1Changed)
@@ -650,7 +650,7 @@ namespace App.Firewall
 
                             IPAddress2 = rule.IpAddress2,
 
-                            IsIPAddress2Subnet = rule.AddressKind == (IpAddressKind)1,
+                            IsIPAddress2Subnet = rule.AddressKind == IpAddressKind.Subnet,
 
                             IPPort1 = rule.Port1,
 
