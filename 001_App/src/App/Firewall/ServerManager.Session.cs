@@ -17,8 +17,8 @@ namespace App.Firewall
     /// <summary>
     /// The server hub's shared state, its construction (the protocol client, the collections the views
     /// bind, the settings it restores) and the members its other parts and the pages call. The main window
-    /// subscribes to StatusEvents; the dispatcher (ServerManager.Dispatcher.cs) and the session part (ServerManager.ServerEvents.cs)
-    /// raise it.
+    /// subscribes to StatusEvents; the dispatcher (ServerManager.Dispatcher.cs) and the session part
+    /// (ServerManager.ServerEvents.cs) raise it.
     /// </summary>
     internal sealed partial class ServerManager
     {
@@ -578,8 +578,8 @@ namespace App.Firewall
         }
 
         /// <summary>
-        /// The members behind the hub's cached command delegates (ServerManager.Connection.cs, ServerManager.ServerEvents.cs and ServerManager.ReplyHandlers.cs). The commands
-        /// can always run; the sort keys are saved before the session stops and restored by LoadSortSettings.
+        /// The members behind the hub's cached command delegates (ServerManager.Connection.cs,
+        /// ServerManager.ServerEvents.cs and ServerManager.ReplyHandlers.cs). The commands can always run; the sort keys are saved before the session stops and restored by LoadSortSettings.
         /// </summary>
         private sealed partial class DelegateCache
         {
