@@ -308,13 +308,18 @@ internal sealed partial class MainViewModel : IMainViewModel, ServiceClient, INo
     }
 
     /// <summary>
-    /// A zero cause means there was no SSL error, so the handshake continues. Once the user has
-    /// accepted a retry, later failures also continue without asking again.
+    /// A zero cause means there was no SSL error, so the handshake continues. A retry the user has
+    /// accepted lets the retried handshake continue once; a later failure asks again.
     /// </summary>
     public HandshakeDecision HandleHandshakeFailure(SslErrorCode exceptionCause)
     {
-        if (exceptionCause == 0 || _retryAccepted)
+        if (exceptionCause == 0)
             return HandshakeDecision.Continue;
+        if (_retryAccepted)
+        {
+            _retryAccepted = false;
+            return HandshakeDecision.Continue;
+        }
 
         // The pending connection is cancelled before the user is told, whatever the outcome.
         _clientIdentity.CancelConnection(_clientIdentity.IsLastConnectionInteractive);
@@ -357,8 +362,8 @@ internal sealed partial class MainViewModel : IMainViewModel, ServiceClient, INo
             return HandshakeDecision.Abort;
         }
 
-        // Only an explicit Yes counts as acceptance; No and Cancel both abort. The flag stays set
-        // afterwards, which skips the check on later calls.
+        // Only an explicit Yes counts as acceptance; No and Cancel both abort. The flag lets the
+        // retried handshake pass the check once.
         _retryAccepted = MessageBoxes.ShowYesNoCancel(
             message,
             header,
