@@ -40,7 +40,7 @@ namespace Administration
     {
       var vmd = new AuthRequest
                   {
-                    UserName = MainApplication.Manager.UserPassword,
+                    UserName = MainApplication.Manager.UserName,
                     Info = PasswordSource.Password
                   };
       MainApplication.Manager.SendToServer(MessageCode.REQ_CHECKUSER, vmd);
