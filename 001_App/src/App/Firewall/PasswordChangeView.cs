@@ -266,7 +266,9 @@ namespace App.Firewall
             CurrentPasswordErrorMessage = currentPasswordError;
             ConfirmPasswordErrorMessage = confirmPasswordError;
             // The dialog sends the new password it reads here (PasswordDialog.OnOkClick).
+            CurrentPassword = CurrentPasswordBox.Password;
             Password = NewPasswordBox.Password;
+            ConfirmPassword = ConfirmPasswordBox.Password;
             IsValid = flag;
         }
     }
