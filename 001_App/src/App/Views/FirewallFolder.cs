@@ -807,7 +807,7 @@ namespace App.Views
                             group.Initialize(groupEntry);
                             groups.RemoveAt(index);
                         }
-                    } else if (removeMissingFolders) {
+                    } else if (removeMissingGroups) {
                         staleGroups.Add(group);
                     }
                 }
