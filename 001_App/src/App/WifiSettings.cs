@@ -353,10 +353,10 @@ namespace App
                     model.ApplyWiFi = true;
                     OnPropertyChanged(nameof(SecurityMode));
                     // Raising SecurityModeValues makes bound lists refresh, although the
-                    // dictionary itself is unchanged. IsSecurityModeWPA2Enterprise is not raised
-                    // here.
+                    // dictionary itself is unchanged. Both WPA2 flags follow the mode.
                     OnPropertyChanged(nameof(SecurityModeValues));
                     OnPropertyChanged(nameof(IsSecurityModeWPA2Personal));
+                    OnPropertyChanged(nameof(IsSecurityModeWPA2Enterprise));
                 }
             }
         }
