@@ -57,8 +57,7 @@ namespace App.Views
                 if (value != _NetworkInterface)
                 {
                     _NetworkInterface = value;
-                    // Listeners must match this exact name, with its space, not the property name.
-                    NotifyPropertyChanged("Network Interface");
+                    NotifyPropertyChanged("NetworkInterface");
                 }
             }
         }
