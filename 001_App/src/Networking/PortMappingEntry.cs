@@ -212,11 +212,11 @@ namespace Networking
         {
             if (value.IndexOf("WAN") != -1)
             {
-                return "LAN";
+                return "WAN";
             }
             else
             {
-                return "WAN";
+                return "LAN";
             }
         }
 
@@ -224,11 +224,11 @@ namespace Networking
         {
             if (interfaceType == NetworkInterfaceType.LAN)
             {
-                return "WAN";
+                return "LAN";
             }
             else
             {
-                return "LAN";
+                return "WAN";
             }
         }
 
