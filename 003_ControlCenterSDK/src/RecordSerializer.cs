@@ -97,13 +97,13 @@ internal static partial class RecordSerializer
             offset += 4;
             Buffer.BlockCopy(tmpKind, 0, buffer, offset, 4);
             offset += 4;
-            // The offset moves forward only when the primary address is written, so a null primary
-            // makes the secondary land at +8 instead of +24.
+            // A null primary leaves its 16 bytes as they are, so the secondary lands at +24 as in
+            // Serialize.
             if (primaryAddress != null)
             {
                 Buffer.BlockCopy(primaryAddress, 0, buffer, offset, 16);
-                offset += 16;
             }
+            offset += 16;
             if (secondaryAddress != null)
                 Buffer.BlockCopy(secondaryAddress, 0, buffer, offset, 16);
         }

@@ -28,6 +28,19 @@ namespace ControlCenter.Tests
             Assert.Equal(3, back.Retries);
             Assert.Equal(7u, back.Sequence);
         }
+
+        [Fact]
+        public void AnAddressRecordWithNoPrimaryIsWrittenInTheSerializedLayout()
+        {
+            byte[] secondary = Enumerable.Range(1, 16).Select(b => (byte)b).ToArray();
+            var record = new RecordSerializer.PayloadRecord { index = 2, primaryAddress = null, secondaryAddress = secondary };
+            byte[] buffer = new byte[40];
+
+            record.WriteTo(buffer, 0);
+
+            Assert.Equal(RecordSerializer.Serialize(record), buffer);
+            Assert.Equal(secondary, RecordSerializer.Deserialize(buffer).secondaryAddress);
+        }
     }
 
     public class LogWriterTests
