@@ -103,8 +103,11 @@ internal sealed class SocketLineReader
 			{
 				return null;
 			}
-			receiving = true;
-			IAsyncResult asyncResult = socket.BeginReceive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None, OnReceive, null);
+			if (!receiving)
+			{
+				receiving = true;
+				socket.BeginReceive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None, OnReceive, null);
+			}
 			bool flag = received.WaitOne(2500, exitContext: false);
 			if (failed)
 			{
@@ -113,11 +116,6 @@ internal sealed class SocketLineReader
 			received.Reset();
 			if (!flag)
 			{
-				if (receiving)
-				{
-					receiving = false;
-					socket.EndReceive(asyncResult);
-				}
 				return null;
 			}
 		}

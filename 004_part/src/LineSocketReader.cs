@@ -55,7 +55,7 @@ internal sealed class LineSocketReader
 
     private void ReceiveCallback(IAsyncResult ar)
     {
-        // A completion arriving after ReadLine gave up and cleared this flag is ignored.
+        // ReadLine sets this flag before each receive it starts, and only this callback clears it.
         if (!_asyncReceiveInProgress)
         {
             return;
@@ -125,9 +125,13 @@ internal sealed class LineSocketReader
             }
 
             // Set before the receive starts, since its callback may run before BeginReceive returns.
-            _asyncReceiveInProgress = true;
-            var ar = _socket.BeginReceive(_responseBuffer, 0, _responseBuffer.Length, SocketFlags.None,
-                ReceiveCallback, null);
+            // A receive still pending from an earlier wait is waited on again, not started twice.
+            if (!_asyncReceiveInProgress)
+            {
+                _asyncReceiveInProgress = true;
+                _socket.BeginReceive(_responseBuffer, 0, _responseBuffer.Length, SocketFlags.None,
+                    ReceiveCallback, null);
+            }
             // Each receive waits up to 2.5 seconds, so the total wait can pass the 10-second limit
             // by up to one wait.
             var success = _dataReceivedEvent.WaitOne(2500, false);
@@ -142,11 +146,7 @@ internal sealed class LineSocketReader
                 continue;
             }
 
-            if (_asyncReceiveInProgress)
-            {
-                _asyncReceiveInProgress = false;
-                _socket.EndReceive(ar);
-            }
+            // The receive stays pending: its callback keeps the bytes for the next ReadLine.
             break;
         }
 

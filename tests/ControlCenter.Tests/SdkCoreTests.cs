@@ -136,5 +136,27 @@ namespace ControlCenter.Tests
             proxy.Wait();
             listener.Stop();
         }
+
+        [Fact]
+        public void ALineThatArrivesAfterAReadTimedOutIsReadNext()
+        {
+            var (listener, port) = Listen();
+            using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                socket.Connect(IPAddress.Loopback, port);
+                using (Socket peer = listener.AcceptSocket())
+                {
+                    var reader = new LineSocketReader(socket);
+                    Task late = Task.Delay(4000).ContinueWith(t => peer.Send(System.Text.Encoding.ASCII.GetBytes("250 OK\r\n")));
+                    var watch = System.Diagnostics.Stopwatch.StartNew();
+
+                    Assert.Null(reader.ReadLine());
+                    Assert.True(watch.ElapsedMilliseconds < 3500);
+                    Assert.Equal("250 OK", reader.ReadLine());
+                    late.Wait();
+                }
+            }
+            listener.Stop();
+        }
     }
 }
