@@ -128,7 +128,9 @@ namespace Administration
             PasswordErrorMessage = passwordError;
             CurrentPasswordErrorMessage = currentPasswordError;
             ConfirmPasswordErrorMessage = confirmPasswordError;
+            CurrentPassword = CurrentPasswordBox.Password;
             Password = PasswordBox.Password;
+            ConfirmPassword = ConfirmPasswordBox.Password;
             // Set last, so IsValid only changes after all three error texts match the same check.
             IsValid = isValid;
         }

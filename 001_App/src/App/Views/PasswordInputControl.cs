@@ -210,6 +210,9 @@ namespace App.Views
             this.PasswordErrorMessage = passwordErrorMessage;
             this.CurrentPasswordErrorMessage = currentPasswordErrorMessage;
             this.ConfirmPasswordErrorMessage = confirmPasswordErrorMessage;
+            this.CurrentPassword = this.CurrentPasswordBox.Password;
+            this.Password = this.NewPasswordBox.Password;
+            this.ConfirmPassword = this.ConfirmPasswordBox.Password;
 
             this.IsValid = isValid;
         }
