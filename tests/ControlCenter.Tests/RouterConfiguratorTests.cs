@@ -182,6 +182,11 @@ namespace ControlCenter.Tests
             Assert.True(route.IsValid() && route.IsNetworkAddress());
             Assert.False(new AdapterEntry(route) { IpAddress = "192.0.2.1" }.IsNetworkAddress());
             Assert.False(new AdapterEntry(route) { SubnetMask = "255.255.255" }.IsValid());
+            // The route page's interface box is bound to NetworkInterface.
+            string changed = null;
+            route.PropertyChanged += (sender, e) => changed = e.PropertyName;
+            route.NetworkInterface = AdapterEntry.LanWanInterface.LAN;
+            Assert.Equal("NetworkInterface", changed);
         }
 
         private sealed class DirectConnection : IValueResolver

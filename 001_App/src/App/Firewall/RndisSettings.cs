@@ -61,12 +61,11 @@ namespace App.Firewall
 			}
 			set
 			{
-				// Notifies only on an actual change, under the name "LanWan" rather than the
-				// property name.
+				// Notifies only on an actual change.
 				if (value != networkInterface)
 				{
 					networkInterface = value;
-					RaisePropertyChanged("LanWan");
+					RaisePropertyChanged("NetworkInterface");
 				}
 			}
 		}
